@@ -1,0 +1,37 @@
+using UnityEngine;
+
+public class MenuCampaignGerman : MonoBehaviour 
+{
+	private SMSceneManager sm;
+	private bool go;
+	
+	void Start () 
+	{
+		sm = GameEnvironment.Instance.SceneManager;
+	}
+	
+	void Update () 
+	{
+		
+	}
+	
+	/// <summary>
+	/// Starts TORLETRO1 as a new game, not from a save, with no online scenario or game list
+	/// selected.
+	/// </summary>
+	public void Button_GO()
+	{
+		Debug.Log("OK");
+		Settings.SCENARIO_LOADSAVEDGAME = false;
+		Settings.SCENARIO_CURRENT_NAME = "TORLETRO1";
+		MultiplayerManager.Instance.PlayingScenario = null;
+        MultiplayerManager.Instance.PlayingGamesList = null;
+		sm.LoadLevel("FieldMain", "Transitions/SMFadeTransition");
+	}
+	
+	public void Button_BACK()
+	{
+		Debug.Log("OK");
+		sm.LoadLevel("MainMenuCampaign2", "Transitions/SMPLAINTransition");
+	}
+}

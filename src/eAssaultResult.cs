@@ -1,0 +1,4 @@
+/// <summary>
+/// Resultado de un assault
+/// </summary>
+public enum eAssaultResult { AttackerWins, DefenderWins, Tie}
