@@ -122,7 +122,7 @@ public class AIPlayer
             var s = new Scenario();
             s.LoadFromXml(value.Parent.ToXmlString());
             gameState = s.GameState;
-            gameState.ActionsQueue.DoActions();
+            gameState.ActionsQueue.DoActions(false);
         }
     }
 
@@ -320,7 +320,7 @@ public class AIPlayer
             case Phase.ORDER:
                 this.DebugThought("I must place my orders. Let's see...");
                 var action = this.FindBestOrderAction(this.GameState);
-                if (action.IsValid != ActionValidity.VALID)
+                if (action.IsValid != OrderActionValidation.OK)
                 {
                     this.DebugThought("Error! My order action is invalid! This is NOT supposed to happen, ever! " +
                         "\nI will try to end my turn, but I might get stuck in an infinite cycle!");
@@ -611,7 +611,7 @@ public class AIPlayer
                     cursor = lookUpCursor;
                 }
                 // A square still tied after all units have voted goes to this AI's own side.
-                square.Owner = (votes[0] > votes[1] ? PlayerSide.ALLIES : (votes[1] > votes[0] ? PlayerSide.AXIS : PlayerSide));
+                square.Owner = (votes[0] > votes[1] ? PlayerSide.ALLIES : (votes[1] > votes[0] ? PlayerSide.GERMAN : PlayerSide));
                 // -1 marks the depth as unassigned for the breadth-first pass below.
                 square.OwnerDepth = -1;
             }
@@ -799,7 +799,7 @@ public class AIPlayer
             {
                 if (condition.Consequences.Any(x => x.Action == ConsequenceAction.VICTORY))
                 {
-                    if (condition.Action == ConditionAction.SURVIVE || condition.Action == ConditionAction.INFORM || condition.Action == ConditionAction.USE)
+                    if (condition.Action == ConditionAction.SURVIVE || condition.Action == ConditionAction.ELIMINATE || condition.Action == ConditionAction.USE)
                     {
                         // SURVIVE conditions mark their actors, and INFORM and USE conditions mark
                         // their targets.
@@ -1165,7 +1165,7 @@ public class AIPlayer
                 // so the real state is left as it was.
                 mvmt.MustIgnoreOpportunityFire = true;
                 mvmt.MustIgnoreConsequences = true;
-                mvmt.DoAction();
+                mvmt.DoAction(false);
                 DebugThought("Done " + mvmt.DestPos);
             }
             this.DebugThought("Getting Fire Value ");
@@ -1210,7 +1210,7 @@ public class AIPlayer
                 }                
             }
             if (mvmt != null)
-                mvmt.UndoAction();
+                mvmt.UndoAction(false);
         }
         unit.HasMoved = false;
         this.riskCache = null;

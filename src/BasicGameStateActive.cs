@@ -119,7 +119,7 @@ public class BasicGameStateActive : FSMState
 		PHASES_SetupForCurrentPhase ();
 		
 		bool allDone = false;
-		if (gs.Phase == InterfacesGlobals.Phase.ACTIVATION)
+		if (gs.Phase == Phase.ACTIVATION)
 		{
 			// In ACTIVATION only the first listed unit decides. An empty list counts as done.
 			cGameUnit unit = (lstActiveUnits == null || lstActiveUnits.Count == 0) ? null : lstActiveUnits[0];
@@ -199,7 +199,7 @@ public class BasicGameStateActive : FSMState
 				allDone = true;
 			}
 		}
-		else if (gs.Phase == InterfacesGlobals.Phase.SUPPLY)
+		else if (gs.Phase == Phase.SUPPLY)
 		{
 			// SUPPLY is done when every listed unit has moved. An empty list gives zero left, so
 			// it counts as done.
@@ -228,7 +228,7 @@ public class BasicGameStateActive : FSMState
 	{
 		// Cleared first so repeated setup calls never duplicate units.
 		lstActiveUnits.Clear ();
-		if (gs.Phase == InterfacesGlobals.Phase.ACTIVATION)
+		if (gs.Phase == Phase.ACTIVATION)
 		{
 			iTotalUnitsActivable = 0;
 			int activationOrder = gs.ActivationCount;
@@ -250,7 +250,7 @@ public class BasicGameStateActive : FSMState
 				}
 			}
 		}
-		else if (gs.Phase == InterfacesGlobals.Phase.SUPPLY)
+		else if (gs.Phase == Phase.SUPPLY)
 		{
 			iTotalUnitsActivable = 0;
 			foreach (cGameUnit unit in Parent.CIM.game_world.OwnArmy.Units) 
@@ -446,7 +446,7 @@ public class BasicGameStateActive : FSMState
 			// The message, and the jump back to the active unit after 0.45 s, happen only in
 			// ACTIVATION and only when an active unit exists. Dragging passes
 			// avoidCheckCanBeActivated to skip them.
-			if (gs.Phase == InterfacesGlobals.Phase.ACTIVATION && actionEnabled == false && avoidCheckCanBeActivated == false && lstActiveUnits != null && lstActiveUnits.Count > 0 && lstActiveUnits[0] != null) {
+			if (gs.Phase == Phase.ACTIVATION && actionEnabled == false && avoidCheckCanBeActivated == false && lstActiveUnits != null && lstActiveUnits.Count > 0 && lstActiveUnits[0] != null) {
 				StartCoroutine(routine_ManageNotActiveUnit(unitnew));
 			}
 
@@ -502,7 +502,7 @@ public class BasicGameStateActive : FSMState
 
 			if (Settings.GAME_SETTINGS_SHOWCLINTWINDOW && newSelect) {
 				bool showDialog = false;
-				if (gs.Phase == InterfacesGlobals.Phase.ACTIVATION &&
+				if (gs.Phase == Phase.ACTIVATION &&
 				    gs.TurnSide == gs.OwnSide) 
 				{
 					foreach (cGameUnit u in lstActiveUnits) {
@@ -516,7 +516,7 @@ public class BasicGameStateActive : FSMState
 
 
 			if (Settings.GAME_SETTINGS_SHOWACTIVEUNITSLIST) {
-				if (gs.Phase == InterfacesGlobals.Phase.SUPPLY) {
+				if (gs.Phase == Phase.SUPPLY) {
 					List<cGameUnit> remainingUnits = new List<cGameUnit>();
 					foreach (cGameUnit u in Parent.CIM.game_world.OwnArmy.Units) {
 						// Supply list: live, in-play units with no order or a negative one.
@@ -527,7 +527,7 @@ public class BasicGameStateActive : FSMState
 					}
 					WinMessages.ShowActiveUnits(remainingUnits, true);
 					remainingUnits = null;
-				} else if (gs.Phase == InterfacesGlobals.Phase.ACTIVATION) {
+				} else if (gs.Phase == Phase.ACTIVATION) {
 					WinMessages.ShowActiveUnits(lstActiveUnits, true);
 				} else {
 					WinMessages.ShowActiveUnits(null, false);
@@ -550,7 +550,7 @@ public class BasicGameStateActive : FSMState
 		currentBuildingShoots = unit.GetBuildingShootingActions (selectedWeapon);
 		currentStickyShoots = unit.GetStickyBombActions (selectedWeapon);
 
-		if (gs.Phase == InterfacesGlobals.Phase.SUPPLY)
+		if (gs.Phase == Phase.SUPPLY)
 		{
 			currentWreckShoots = new List<WreckDestructionAction> ();
 			currentAreaShoots = new List<AreaShootingAction> ();
@@ -589,7 +589,7 @@ public class BasicGameStateActive : FSMState
 		currentBuildingShoots = selectedGameUnit.GetBuildingShootingActions (selectedWeapon);
 		currentStickyShoots = selectedGameUnit.GetStickyBombActions (selectedWeapon);
 
-		if (gs.Phase == InterfacesGlobals.Phase.SUPPLY)
+		if (gs.Phase == Phase.SUPPLY)
 		{
 			currentWreckShoots = new List<WreckDestructionAction> ();
 			currentAreaShoots = new List<AreaShootingAction> ();
@@ -758,7 +758,7 @@ public class BasicGameStateActive : FSMState
 					}
 				}
 				// FIRE WEAPON AREA
-				else if(gs.Phase == InterfacesGlobals.Phase.ACTIVATION && g.actionTime > 0.1f ||
+				else if(gs.Phase == Phase.ACTIVATION && g.actionTime > 0.1f ||
 				        selectedWeapon != null && selectedWeapon.WeaponType == eWeaponType.StickyBomb && g.actionTime > 0.1f )
 				{
 					if (selectedGameUnit != null && selectedGameUnit.unit.UsableWeapons.Count > 0 && PHASE_UnitCanBeActivated(selectedGameUnit)) 
@@ -789,7 +789,7 @@ public class BasicGameStateActive : FSMState
 							"\\nOnly the unit with [FFAA00]order #" + gs.ActivationCount + "[-] can be activated now";
 						WinMessages.DisplayMessageBox(msg, "Unit not active");
 					}
-				} else if(gs.Phase == InterfacesGlobals.Phase.SUPPLY && g.actionTime > 0.1f)	
+				} else if(gs.Phase == Phase.SUPPLY && g.actionTime > 0.1f)	
 				{
 					if(selectedWeapon != null && selectedWeapon.WeaponType == eWeaponType.StickyBomb) {
 						

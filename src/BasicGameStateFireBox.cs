@@ -269,7 +269,7 @@ public class BasicGameStateFireBox : FSMState
         // A short pause before the bomb is applied and the panel closes.
         yield return new WaitForSeconds(0.25f);
 
-        parameters.stickyBombAction.DoAction(writeLog: true);
+        parameters.stickyBombAction.DoAction(mustRegister: true);
         parameters.Defender.UpdateStickyBombs(parameters.Attacker);
         this.WinFireBox.Close();
 
@@ -460,7 +460,7 @@ public class BasicGameStateFireBox : FSMState
 
             if (parameters.combatType == eCombatType.FIRE)
             {
-                parameters.shootingAction.DoAction(writeLog: true);
+                parameters.shootingAction.DoAction(mustRegister: true);
                 parameters.result = CheckCombatResult();
                 winMessages.DisplayResultMessages_FIRE(parameters.result, parameters.shootingAction, parameters.Defender, 1);
                 Parent.GoToState(Parent.S_BasicGameStateCombatAnimation, parameters);
@@ -469,11 +469,11 @@ public class BasicGameStateFireBox : FSMState
             {
                 if (parameters.bda != null)
                 {
-                    parameters.bda.DoAction(writeLog: true);
+                    parameters.bda.DoAction(mustRegister: true);
                 }
                 else
                 {
-                    parameters.wda.DoAction(writeLog: true);
+                    parameters.wda.DoAction(mustRegister: true);
                 }
 
                 parameters.result = CheckCombatResult();

@@ -190,7 +190,7 @@ public class BasicGameStateFireBoxBlast : FSMState {
 
       DrawMirinoToActualBlastArea();
 
-      WinFireBox.SetupFireBlast(pars.Attacker, pars.areaShootingAction, 0);
+      WinFireBox.SetupFireBlast(pars.Attacker, pars.areaShootingAction, 0, false);
 
       WinFireButtons.ShowBlastInfo(pars.areaShootingAction.ActualBlastArea, false);
 

@@ -125,7 +125,7 @@ public class BuildingDestructionActionEnumerator : ActionEnumerator<BuildingDest
             return canShoot.Value;
         // A primary weapon cannot fire while the shooter is stunned, and no weapon with zero
         // Destruction can fire.
-        if (Shooter == null || Weapon.Destruction == 0 || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.STUNNED] > 0))
+        if (Shooter == null || Weapon.Destruction == 0 || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.PRIMARY_WEAPON] > 0))
         {
             canShoot = false;
             return canShoot.Value;

@@ -82,7 +82,7 @@ public class ConditionSet : XmlGameEntity
 				continue;
 			}
 
-			if (condition.Action == ConditionAction.ATTACK)
+			if (condition.Action == ConditionAction.ELIMINATE)
 			{
 				// Quantity defaults to all targets. A target counts once it is off the board or a
 				// wreck, and null entries never count.

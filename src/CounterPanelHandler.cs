@@ -116,7 +116,7 @@ public class CounterPanelHandler : MonoBehaviour
 				tempSprite.spriteName = opts[i].Name;
 				
 				// Only GERMANY and USA set an atlas. Other sides keep the prefab's atlas.
-				if((NationalityEnum)Enum.Parse(typeof(NationalityEnum), side)==NationalityEnum.GERMANY)
+				if((NationalityEnum)Enum.Parse(typeof(NationalityEnum), side)==NationalityEnum.GER)
 				{
 					tempSprite.atlas = MenuManager.instance.GetAtlas(AtlasEnum.CounterGER);
 				}

@@ -186,7 +186,7 @@ public class EndTurnAction : PlayerAction
             var turnSide = (i == 0) ? Consequence_TurnInitiative : Consequence_TurnInitiative.Enemy();
             var army = GameState.Armies[(int)turnSide];
             var data = new OrderAction(army);
-            if (army.Orders == null || data.IsValid != OrderData.ValidityResult.OK)
+            if (army.Orders == null || data.IsValid != OrderActionValidation.OK)
             {
                 Consequence_TurnSide = turnSide;
                 return;

@@ -210,7 +210,7 @@ public class GAME_SCENARIO
 
 			// Do actions we need for action we went do (maybe we try to recconnect after some turns)
 			if (gs.ActionsQueue.Actions.Any(x => x.PlayerSide == gs.OwnSide))
-				gs.ActionsQueue.DoActions();
+				gs.ActionsQueue.DoActions(false);
 		}
 
 
@@ -417,7 +417,7 @@ public class GAME_SCENARIO
 		foreach (cGameUnit gameUnit in a1.Units)
 		{
             // NPC units are skipped; every other unit refreshes its sticky bombs with no target.
-            if (gameUnit.unit.UnitType != UnitType.NPC)
+            if (!gameUnit.unit.IsNpc)
             {
                 // not yet setted in build
                 gameUnit.UpdateStickyBombs(null);// can go to the house
@@ -426,7 +426,7 @@ public class GAME_SCENARIO
 
 		foreach (cGameUnit gameUnit in a2.Units)
 		{
-            if (gameUnit.unit.UnitType != UnitType.NPC)
+            if (!gameUnit.unit.IsNpc)
             {
                 // not yet setted in build
                 gameUnit.UpdateStickyBombs(null);// can go to the house

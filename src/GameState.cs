@@ -494,7 +494,7 @@ public class GameState : XmlGameEntity
 		foreach (Unit unit in Units) {
 			// Only combat teams project zone of control, and only when they are not NPCs, not
 			// destroyed and not suppressed.
-			if (unit.UnitType != UnitType.COMBAT_TEAM || unit.IsNpc)
+			if (unit.UnitType != UnitType.INFANTRY || unit.IsNpc)
 				continue;
 
 			if (unit.IsDestroyed)

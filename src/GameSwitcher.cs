@@ -137,7 +137,7 @@ public class GameSwitcher : MonoBehaviour {
 			MultiplayerManager.Instance.PlayingScenario = downloadedInstance;
 			
 			SMSceneManager sceneManager = GameEnvironment.Instance.SceneManager;
-			if (downloadedInstance.GameState.Phase == ScenarioPhase.PURCHASE) {
+			if (downloadedInstance.GameState.Phase == Phase.PURCHASE) {
 				sceneManager.LoadLevel("MpPurchase", "Transitions/SMFadeTransition");
 			} else {
 				sceneManager.LoadLevel("FieldMain", "Transitions/SMFadeTransition");

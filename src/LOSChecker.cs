@@ -23,6 +23,97 @@ public class LOSChecker {
     public MapBuilding BuildingHit { get; set; }
 	public List<BonusModifier> Penalties { get; set; }
     public bool NoRange { get; set; }
+
+    /// <summary>
+    /// Traces a shot from each watcher square (WatcherSquare, else the Watcher's squares) to each
+    /// target square (TargetSquare, else the Target's squares; TargetPosition for an interspace or
+    /// a bare point). Of the pairs that hit, the one with the smallest LOS penalty is kept, with its
+    /// squares, Penalties and ShotSide. Without a hit the fields tell about the last pair tried.
+    /// NoRange is set when no pair is within LimitedRange.
+    /// </summary>
+    public bool CheckLOS() {
+        GameState = Watcher != null ? Watcher.GameState : (WatcherSquare != null ? WatcherSquare.GameState : null);
+        Hit = false;
+        if (GameState == null) return false;
+        if (!GameState.IsMapCached) GameState.CacheMap();
+
+        MapSquare[] watcherSquares = WatcherSquare != null ? new MapSquare[] { WatcherSquare } : Watcher.Squares;
+        List<MapPoint> targetPositions = new List<MapPoint>();
+        if (IsInterspace || (TargetSquare == null && Target == null)) {
+            if (TargetPosition != null) targetPositions.Add(TargetPosition);
+        } else if (TargetSquare != null) {
+            targetPositions.Add(TargetSquare.Position);
+        } else {
+            foreach (MapSquare s in Target.Squares) targetPositions.Add(s.Position);
+        }
+
+        bool inRange = false, found = false;
+        int bestPenalty = 0;
+        MapSquare bestWatcherSquare = null, bestTargetSquare = null, bestLastSquare = null;
+        MapPoint bestTargetPosition = null;
+        MapBuilding bestLastBuilding = null;
+        List<BonusModifier> bestPenalties = null;
+
+        foreach (MapSquare watcherSquare in watcherSquares) {
+            foreach (MapPoint targetPosition in targetPositions) {
+                WatcherSquare = watcherSquare;
+                TargetPosition = targetPosition;
+                if (!IsInterspace) TargetSquare = GameState.GetMapSquareAt(targetPosition);
+                targetPositionX = targetPosition.Micro_x;
+                targetPositionY = targetPosition.Micro_y;
+                shotRay = null;
+                LastCheckedSquare = null;
+                BuildingHit = null;
+                if (Penalties == null) Penalties = new List<BonusModifier>();
+
+                int distance = Mathf.Max(Mathf.Abs(targetPositionX - watcherSquare.Position.Micro_x) / 2, Mathf.Abs(targetPositionY - watcherSquare.Position.Micro_y) / 2);
+                if (IsInterspace || !LimitedRange.HasValue || distance <= LimitedRange.Value) inRange = true;
+
+                RayTrace();
+                if (!Hit) continue;
+
+                int penalty = 0;
+                foreach (BonusModifier p in Penalties) penalty += p.Value * p.Count;
+                if (!found || penalty > bestPenalty) {
+                    found = true;
+                    bestPenalty = penalty;
+                    bestWatcherSquare = WatcherSquare;
+                    bestTargetSquare = TargetSquare;
+                    bestTargetPosition = TargetPosition;
+                    bestLastSquare = LastCheckedSquare;
+                    bestLastBuilding = LastCheckedBuilding;
+                    bestPenalties = Penalties;
+                }
+            }
+        }
+
+        NoRange = !inRange;
+        if (found) {
+            WatcherSquare = bestWatcherSquare;
+            TargetSquare = bestTargetSquare;
+            TargetPosition = bestTargetPosition;
+            LastCheckedSquare = bestLastSquare;
+            LastCheckedBuilding = bestLastBuilding;
+            Penalties = bestPenalties;
+            BuildingHit = null;
+            Hit = true;
+            ShotSide = GetShotSide();
+        }
+        return Hit;
+    }
+
+    /// <summary>
+    /// 0 when the shot comes from in front of the target (the half the target faces), 1 from its
+    /// flank or rear; the index into the target side's DefenseValues.
+    /// </summary>
+    private int GetShotSide() {
+        if (Target == null || TargetSquare == null) return 0;
+        MapPoint facing = Target.Direction.Delta;
+        int dx = WatcherSquare.Position.Micro_x - TargetSquare.Position.Micro_x;
+        int dy = WatcherSquare.Position.Micro_y - TargetSquare.Position.Micro_y;
+        return (dx * facing.X + dy * facing.Y > 0) ? 0 : 1;
+    }
+
     #region Ray trace algorithm
     public static System.Diagnostics.Stopwatch sw = new System.Diagnostics.Stopwatch();
     private int roomsCrossed = 0;
@@ -222,7 +313,7 @@ public class LOSChecker {
                     if ((unit != null && unit.CurrentSide!=null)) {
                         // In interspace mode any unit with a side blocks, except infantry when the
                         // watcher is not infantry.
-                        if (unit.UnitType != Unit.Type.Infantry || (Watcher != null && Watcher.UnitType == Unit.Type.Infantry)) {
+                        if (unit.UnitType != UnitType.INFANTRY || (Watcher != null && Watcher.UnitType == UnitType.INFANTRY)) {
                             Hit = false;
                             this.mustContinue = false;
                             return;
@@ -234,7 +325,7 @@ public class LOSChecker {
                     // Infantry screens only a shot from infantry at infantry.
                     if (unit != null && unit != this.Target && unit.CurrentSide != null) {
                         if (this.CanSeeAmbushedUnits || unit.CurrentSide.Ambush!=true) {
-                            if (unit.UnitType != Unit.Type.Infantry || (this.Watcher != null && this.Target!=null && this.Watcher.UnitType == Unit.Type.Infantry && this.Target.UnitType == Unit.Type.Infantry)) {
+                            if (unit.UnitType != UnitType.INFANTRY || (this.Watcher != null && this.Target!=null && this.Watcher.UnitType == UnitType.INFANTRY && this.Target.UnitType == UnitType.INFANTRY)) {
                                 this.mustContinue = false;
                                 return;
                             }

@@ -1315,7 +1315,7 @@ public class Map3dManager : MonoBehaviour
 
 	public void TurnOnUnit(Unit unRef, int x, int y, string texture, bool rightPos)
 	{
-		print("UNIT LENGTH IS "+unRef.length+" OR "+unRef.Length);
+		print("UNIT LENGTH IS "+unRef.Length+" OR "+unRef.Length);
 		int buildIndex=0;
 
 		// Length is compared exactly against 1, 1.5 and 2. Any other value keeps prefab 0 and
@@ -1387,7 +1387,7 @@ public class Map3dManager : MonoBehaviour
 
 	public void TurnOnUnitCustomRot(Unit unRef, int x, int y, string texture, bool rightPos)
 	{
-		print("UNIT LENGTH IS "+unRef.length+" OR "+unRef.Length);
+		print("UNIT LENGTH IS "+unRef.Length+" OR "+unRef.Length);
 		int buildIndex=0;
 		
 		if(unRef.Length == 1)

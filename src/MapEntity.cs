@@ -219,6 +219,13 @@ public class MapEntity : XmlGameEntity, System.IComparable<XmlGameEntity>
 		}
     }
  
+    public override bool OnBeforeAddToXml(XmlNode node)
+    {
+        // Written relative to the parent, the way LoadFromXml reads it back.
+        RelativePosition.AddToXml(node);
+        return true;
+    }
+
     public override Boolean OnBeforeAddEditedChildrenToXml(XmlNode node, XmlGameEntity srcEntity, XmlGameEntity root)
     {
         MapEntity me = (MapEntity)srcEntity;

@@ -235,7 +235,7 @@ public class MovementAction : PlayerAction
                 {
                     foreach (Unit unit in possibleOpportunityFirers) {
                         foreach (UnitWeapon weapon in unit.UsableWeapons.Where(x => !x.IgnoreOpportunityFire)) {
-                            ShootingAction shootingAction = weapon.GetShootingEnumerator(unit).GetShootingActionForTarget(MovingUnit, mustCheckWatch: true);
+                            ShootingAction shootingAction = weapon.GetShootingEnumerator(unit).GetShootingActionForTarget(MovingUnit, checkContext: false);
                             if (shootingAction != null) UnityEngine.Debug.Log("I have " + shootingAction.Consequence_Probability + "% of probability");
                             if (shootingAction != null && shootingAction.Consequence_Probability >= GetOpportunityThresholdForUnit(unit)) possibleShots.Add(shootingAction);
                         }
@@ -337,7 +337,7 @@ public class MovementAction : PlayerAction
 
         // A non-infantry mover pushes out the first other unit found on each of its squares and
         // must stop.
-        if (MovingUnit.UnitType != Unit.Type.Infantry) {
+        if (MovingUnit.UnitType != UnitType.INFANTRY) {
             foreach (MapSquare square in MovingUnit.Squares) {
                 Unit withdrawnUnit = square.Units.Find(x => x != MovingUnit);
                 if (withdrawnUnit != null) {
@@ -413,7 +413,7 @@ public class MovementAction : PlayerAction
         // destination position and, except for infantry, the facing; a match must exist.
         MovementAction correctMovement = xmlLoad_unit.MovementEnumerator.EnumerateAsList(true).Find(x =>
             x.Destination.Position == xmlLoad_destination.Position &&
-            (x.MovingUnit.UnitType == Unit.Type.Infantry || x.DirectionAfter == xmlLoad_direction));
+            (x.MovingUnit.UnitType == UnitType.INFANTRY || x.DirectionAfter == xmlLoad_direction));
         this.MovementData = correctMovement.MovementData;
         this.Subject = xmlLoad_unit;
 

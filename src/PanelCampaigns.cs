@@ -56,7 +56,7 @@ public class PanelCampaigns : UISmartPanel
 
         // Only "GER" counts as the Axis. Any other nationality, null included, gets the Allied
         // look.
-        side = (CampaignManager.Instance.Nationality == "GER") ? PlayerSide.AXIS : PlayerSide.ALLIED;
+        side = (CampaignManager.Instance.Nationality == "GER") ? PlayerSide.GERMAN : PlayerSide.ALLIES;
 
         UpdateCampaignList();
         // UpdateCampaignList has already selected the first campaign. A campaign in progress
@@ -74,13 +74,13 @@ public class PanelCampaigns : UISmartPanel
         if (backPanel != null)
         {
             UITexture sprBarBack = backPanel.transform.FindChild("sprBar").GetComponent<UITexture>();
-            if (side == PlayerSide.AXIS)
+            if (side == PlayerSide.GERMAN)
                 sprBarBack.mainTexture = (Texture)Resources.Load("GAME_TEXTURES/GUI/firebar_new_ger");
             else
                 sprBarBack.mainTexture = (Texture)Resources.Load("GAME_TEXTURES/GUI/firebar_new_us");
         }
 
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
             lblTitleCampaign.text = "German campaigns";
         else
         {
@@ -189,7 +189,7 @@ public class PanelCampaigns : UISmartPanel
             lblTitle.text = campaign.Title;
 
             string finalTitle = string.Empty;
-            if(side == PlayerSide.AXIS)
+            if(side == PlayerSide.GERMAN)
                 finalTitle = ("German Campaign #" + index.ToString());
             else
             {
@@ -342,7 +342,7 @@ public class PanelCampaigns : UISmartPanel
     /// </summary>
     public Color GetColor1(PlayerSide side)
     {
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
         {
             return new Color(0.36078432f, 0.46666667f, 0.5529412f, 0.8235294f);
         }
@@ -354,7 +354,7 @@ public class PanelCampaigns : UISmartPanel
 
     public Color GetColor2(PlayerSide side)
     {
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
         {
             return new Color(0.45882353f, 0.5803922f, 0.69803923f, 0.7529412f);
         }
@@ -366,7 +366,7 @@ public class PanelCampaigns : UISmartPanel
 
     public Color GetColor3(PlayerSide side)
     {
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
         {
             return new Color(0.5294118f, 0.6901961f, 0.9490196f, 0.9411765f);
         }
@@ -378,7 +378,7 @@ public class PanelCampaigns : UISmartPanel
 
     public Color GetColor4(PlayerSide side)
     {
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
         {
             return new Color(0.36078432f, 0.46666667f, 0.5529412f, 0.8235294f);
         }
@@ -393,7 +393,7 @@ public class PanelCampaigns : UISmartPanel
     /// </summary>
     public Color GetColorCell(PlayerSide side)
     {
-        if (side == PlayerSide.AXIS)
+        if (side == PlayerSide.GERMAN)
         {
             return new Color(0.5294118f, 0.6901961f, 0.9490196f, 1f);
         }

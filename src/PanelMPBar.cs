@@ -254,7 +254,7 @@ public class PanelMPBar : MonoBehaviour
 			SMSceneManager sceneManager = GameEnvironment.Instance.SceneManager;
 			// Games still in SelectForces open the purchase scene; any other phase opens the
 			// field.
-			if (s.GameState.Phase == GamePhase.SelectForces)
+			if (s.GameState.Phase == Phase.PURCHASE)
 			{
 				sceneManager.LoadLevel("MpPurchase", "Transitions/SMFadeTransition");
 			}
@@ -437,7 +437,7 @@ public class PanelMPBar : MonoBehaviour
         txtChallengePassword.value = string.Empty;
 
         Scenario fullScenario = new Scenario();
-        fullScenario.LoadFromXml(scenarioNodes[selectedScenario]);
+        fullScenario.LoadFromXml(scenarioNodes[selectedScenario], null, true, false);
         // The reduced copy keeps title, description, phase, turn side, map and per-army id, points
         // and required packs. It goes into MiscData for previews and accepting, while the full XML
         // is sent separately.
@@ -504,13 +504,13 @@ public class PanelMPBar : MonoBehaviour
         scenario.LoadFromXml(downloadedScenario);
         // Queued actions are applied before the queue is cleared, so the uploaded state includes
         // them.
-        scenario.GameState.ActionsQueue.DoActions();
+        scenario.GameState.ActionsQueue.DoActions(false);
         scenario.GameState.ActionsQueue.RemoveAll();
         scenario.GameState.OwnSide = (PlayerSide?)(gameToDelete.TurnSide - 1);
         scenario.GameState.DoBackup();
         // Resign
         EndTurnAction action = new EndTurnAction(scenario.GameState) { HasResigned = true };
-        action.DoAction();
+        action.DoAction(true);
         // Upload again
         Debug.Log ("SCENARIO: " + scenario.ToXmlString());
         // GameOver is 1, and both the next player and the winning side are taken from the player
@@ -711,7 +711,7 @@ public class PanelMPBar : MonoBehaviour
 
         GameObject.Find("armyPoints").GetComponent<UIWidget>().alpha = 1;
         Scenario s = new Scenario();
-        s.LoadFromXml(node);
+        s.LoadFromXml(node, null, true, false);
         this.PreviewScenario(s);
     }
 

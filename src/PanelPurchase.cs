@@ -570,7 +570,7 @@ public class PanelPurchase : MonoBehaviour
                optionItemSprite.spriteName = option.Name;
                AddButtonDelegate( recruitmentOptionItem, "OnOptionClick" );
 
-               if( option.Type == RecruitmentOptionType.STANDARD )
+               if( option.Type == RecruitmentOptionType.UNIT )
                {
                   // Show units   
                   List<Unit> subUnits = option.FindAll<Unit>( x => x.Parent == option );
@@ -875,7 +875,7 @@ public class PanelPurchase : MonoBehaviour
       // key "06789750".
       sortingNumber += 3 - (int)unit.UnitType;
       sortingNumber *= 10;
-      sortingNumber += 3 - unit.length;
+      sortingNumber += 3 - unit.Length;
       sortingNumber *= 10;
       sortingNumber += unit.IsHero ? 1 : 0;
       sortingNumber *= 10000;
@@ -1056,7 +1056,7 @@ public class PanelPurchase : MonoBehaviour
       RecruitmentOption option = button.GetComponent<XmlGameEntityBehaviour>().XmlGameEntity as RecruitmentOption;
       if( option.IsDead )
       {
-         if( option.Type == RecruitmentOptionType.STANDARD )
+         if( option.Type == RecruitmentOptionType.UNIT )
             WinMessage.Show( "All units provided by this tile are dead!", forClose: true, titleTag: "These heroes have fallen" );
          else
             WinMessage.Show( "You already used all the assets provided by this option!", forClose: true, titleTag: "Only dust, here..." );
@@ -1109,7 +1109,7 @@ public class PanelPurchase : MonoBehaviour
       string msg = "Do you want to repair your tank(s) for [ffae00]{0} gold[-]?";
       msg = LabelTranslator.Translate( msg, cost.ToString() );
       // Gold is charged only in Repair, after the player confirms.
-      WinMessage.Show( msg, false, false, null, null, () => Repair( option ), "Message from Workshop", confirmCancel: true );
+      WinMessage.Show( msg, false, false, null, null, () => Repair( option ), "Message from Workshop", showYesNo: true );
    }
 
    public void Repair( XmlGameEntity option )

@@ -1181,7 +1181,7 @@ public class PanelPurchaseStory : MonoBehaviour {
 
     number *= 10;
 
-    number += 3 - unit.length;
+    number += 3 - unit.Length;
 
     number *= 10;
 

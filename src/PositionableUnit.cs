@@ -57,7 +57,7 @@ public class PositionableUnit : PositionableItem {
         // The square is cleared before the deploy list and counter are refreshed. The list is
         // rebuilt only when the panel for this unit's side is open.
         unitReference.Square=null;
-        if ((unitReference.PlayerSide==PlayerSide.AXIS&&MenuManager.instance.unitListSide1Panel.activeSelf)||(unitReference.PlayerSide==PlayerSide.ALLIES&&MenuManager.instance.unitListSide2Panel.activeSelf))
+        if ((unitReference.PlayerSide==PlayerSide.GERMAN&&MenuManager.instance.unitListSide1Panel.activeSelf)||(unitReference.PlayerSide==PlayerSide.ALLIES&&MenuManager.instance.unitListSide2Panel.activeSelf))
         {
             MenuManager.instance.OnUpdateDeploySide(unitReference.PlayerSide);
         }
@@ -317,7 +317,7 @@ public class PositionableUnit : PositionableItem {
            print("QUERY " + (unitReference.Square.Position.Micro_x + modX) + " " + (unitReference.Square.Position.Micro_y + modY) + " " + ScenarioCreator.instance.QueryOnPosition(unitReference.Square.Position.Micro_x + modX, unitReference.Square.Position.Micro_y+modY));
             // That square must report LooseState.NONE, and no unit of either army may sit on it or
             // have its Rear there.
-            if (ScenarioCreator.instance.QueryOnPosition(unitReference.Square.Position.Micro_x + modX, unitReference.Square.Position.Micro_y + modY) == LooseState.NONE)
+            if (ScenarioCreator.instance.QueryOnPosition(unitReference.Square.Position.Micro_x + modX, unitReference.Square.Position.Micro_y + modY) == MapTerrainType.CLEAR)
             {
 
                 isPosRight = true;

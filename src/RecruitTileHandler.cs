@@ -113,7 +113,7 @@ public class RecruitTileHandler : MonoBehaviour
     tileSpriteName.enabled = true;
     side =  sd;
     // CENTRAL uses the GER atlas; every other side uses the USA atlas.
-    if(sd == PlayerSide.CENTRAL)
+    if(sd == PlayerSide.GERMAN)
       tileSpriteName.atlas = MenuManager.instance.GetAtlas(AtlasEnum.RecruitTileGER);
 
     else
@@ -146,7 +146,7 @@ public class RecruitTileHandler : MonoBehaviour
   public void SetTileFromLoad(RecruitmentTile recTile, int tileIndex, Vector2 panelSizeLimit, RecruitPanelHandler hand){
     tileSpriteName.enabled = true;
     side =  recTile.PlayerSide;
-    if(recTile.PlayerSide == PlayerSide.CENTRAL)
+    if(recTile.PlayerSide == PlayerSide.GERMAN)
       tileSpriteName.atlas = MenuManager.instance.GetAtlas(AtlasEnum.RecruitTileGER);
 
     else
@@ -154,7 +154,7 @@ public class RecruitTileHandler : MonoBehaviour
 
     foreach(UnitRecruitArea a in recruitAreas){
 
-      if(recTile.PlayerSide == PlayerSide.CENTRAL){
+      if(recTile.PlayerSide == PlayerSide.GERMAN){
         a.SetArea(NationalityEnum.GER, this);
       }
       else{
@@ -195,7 +195,7 @@ public class RecruitTileHandler : MonoBehaviour
     print("SET OPTION "  + tileIndex);
     tileSpriteName.enabled = true;
     side =  recTile.PlayerSide;
-    if(recTile.PlayerSide == PlayerSide.CENTRAL)
+    if(recTile.PlayerSide == PlayerSide.GERMAN)
       tileSpriteName.atlas = MenuManager.instance.GetAtlas(AtlasEnum.RecruitTileGER);
 
     else
@@ -220,7 +220,7 @@ public class RecruitTileHandler : MonoBehaviour
     deleteButton.SetActive(true);
     foreach(UnitRecruitArea a in recruitAreas){
 
-      if(recTile.PlayerSide == PlayerSide.CENTRAL){
+      if(recTile.PlayerSide == PlayerSide.GERMAN){
         a.SetArea(NationalityEnum.GER, this);
       }
       else{
@@ -305,7 +305,7 @@ public class RecruitTileHandler : MonoBehaviour
 
   public void SetRecruitArea(int ID, UnitEnum type){
     // Sides other than CENTRAL and ALLIES add no area type, but the type is still recorded.
-    if(side == PlayerSide.CENTRAL){
+    if(side == PlayerSide.GERMAN){
       recruitAreas[ID].AddAreaType(type, NationalityEnum.GER, this);
     }
     else if(side == PlayerSide.ALLIES){

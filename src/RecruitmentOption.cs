@@ -108,6 +108,10 @@ public class RecruitmentOption : XmlGameEntity
     {
         get { return FindAll<Unit>(null, null, true); }
     }
+    public List<Ability> Abilities
+    {
+        get { return FindAll<Ability>(null, null, true); }
+    }
 
     public bool IsDead
     {

@@ -316,7 +316,7 @@ public class SaveLoadHandler : MonoBehaviour
 		List<Condition> conditions = ScenarioCreator.instance.editorScenario.GameState.ConditionSet.Conditions;
 		foreach(Condition cond in conditions)
 		{
-			foreach(AbstractSMComponent sm in cond.Consequences)
+			foreach(Consequence sm in cond.Consequences)
 			{
 				// Every consequence is cast to Consequence, and its actors to RecruitmentOption or
 				// Unit. Any other type throws here.
@@ -332,7 +332,7 @@ public class SaveLoadHandler : MonoBehaviour
 				}
 				if(cons.Action == ConsequenceAction.UNITS_UNFREEZE)
 				{
-					foreach(AbstractSMComponent u in cons.Actors)
+					foreach(XmlGameEntity u in cons.Actors)
 					{
 						Unit un = (Unit)u;
 						un.IsFrozen = true;

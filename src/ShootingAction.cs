@@ -6,8 +6,8 @@ using System.Xml;
 public class ShootingAction : PlayerAction {
 	public ShootingAction() {
 		// These names must match the lookups in AttackerDiceRolls and DamageMarkerDiceRolls.
-		AddChild(new DiceRollList { Name = "ATTACKER" }, registerAction: false, parentalAction: false);
-		AddChild(new DiceRollList { Name = "DAMAGEMARKER" }, registerAction: false, parentalAction: false);
+		AddChild(new DiceRollList { Name = "ATTACKER" }, false, false);
+		AddChild(new DiceRollList { Name = "DAMAGEMARKER" }, false, false);
 	}
 
 	private static HashSet<string> xmlChildTags = new HashSet<string>(new string[] { "DICEROLLLIST", "DICEROLL" });
@@ -556,7 +556,7 @@ public class ShootingAction : PlayerAction {
 			Weapon.GetShootingEnumerator(Shooter).GetShootingActionForTarget(Target, action => {
 				LOSPenalties = action.LOSPenalties;
 				return false;
-			}, preferOppFire: true);
+			}, checkContext: false);
 		}
 		// Forces both modifier lists to rebuild against the loaded units.
 		attackerModifiers = null;

@@ -213,7 +213,7 @@ public class ShootingActionEnumerator : ActionEnumerator<ShootingAction>
 		}
 
 		// A ruined gun disables only the primary weapon.
-		if (Shooter == null || Weapon.IsAreaWeapon || Weapon.IsStickyBomb || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.GUNRUINED] > 0))
+		if (Shooter == null || Weapon.IsAreaWeapon || Weapon.IsStickyBomb || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.PRIMARY_WEAPON] > 0))
 		{
 			return (bool)(canShoot = false);
 		}

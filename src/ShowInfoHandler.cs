@@ -243,8 +243,8 @@ public class ShowInfoHandler : MonoBehaviour {
             GameObject gO = (GameObject)Instantiate(itemInfo, transform.position, Quaternion.identity);
             gO.transform.parent = skillList.transform;
             gO.transform.localScale = new Vector3(1f, 1f, 1f);
-            InfoItem info = gO.GetComponent<InfoItem>();
-            info.SetSkillItem(skill[0], skill[1]);
+            InfoItem infoItem = gO.GetComponent<InfoItem>();
+            infoItem.SetSkillItem(skill[0], skill[1]);
         }
         // Lays out the newly added skill rows in the grid.
         skillList.Reposition();

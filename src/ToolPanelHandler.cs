@@ -73,7 +73,7 @@ public class ToolPanelHandler : MonoBehaviour {
         // tools keep those buttons as they were.
         rotateButton.SetActive(true);
         switch (en) {
-            case ToolEnum.Hexagon:
+            case ToolEnum.Map:
                 deleteButton.SetActive(false);
                 flipButton.SetActive(false);
                 break;

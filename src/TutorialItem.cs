@@ -84,7 +84,7 @@ public class TutorialItem : XmlGameEntity
     {
         // The stored text goes through Translate and is then split on '|'. For example "Hi|Next"
         // gives two messages, "Hi" and "Next".
-        get { return messages.Translate().Split('|'); }
+        get { return LabelTranslator.Translate(messages).Split('|'); }
     }
 
     [XmlGameProperty]

@@ -115,6 +115,10 @@ public class WinMessage : MonoBehaviour
         WinMessage WinMessage = FindWindow();
         WinMessage.ShowMessage(text, hasCloseButton, hasSpinningIndicator, onClose, inputDefaultText, onOk, title, showYesNo);
     }
+    public static void Show(string text, bool forClose, string titleTag)
+    {
+        Show(text, forClose, false, title: LabelTranslator.Translate(titleTag));
+    }
     private void ShowMessage(string text, bool hasCloseButton, bool hasSpinningIndicator, System.Action onClose = null, string inputDefaultText = null, System.Action onOk = null, string title = "Heroes of Normandie", bool showYesNo = false)
     {
         transform.localPosition = Vector3.zero;

@@ -139,7 +139,7 @@ public class WreckDestructionActionEnumerator : ActionEnumerator<WreckDestructio
 
         // A weapon with zero destruction dice, or a primary weapon with GUN damage, can never
         // shoot.
-        if (Shooter == null || Weapon.Destruction == 0 || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.GUN] > 0)) { canShoot = false; return canShoot.Value; }
+        if (Shooter == null || Weapon.Destruction == 0 || (Weapon.IsPrimary && Shooter.DamageMarkers != null && Shooter.DamageMarkers[(int)DamageMarker.PRIMARY_WEAPON] > 0)) { canShoot = false; return canShoot.Value; }
         if (!checkContext) { canShoot = true; return canShoot.Value; }
         else
         {

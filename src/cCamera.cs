@@ -84,7 +84,7 @@ public class cCamera : MonoBehaviour {
         if (vChatWindow.IsShown)
             return;
         
-        if (zoomType==eZoomType.PC) {
+        if (zoomType==eZoomType.Mouse) {
             Vector3 v3=transform.parent.transform.position;
             // A negative ve steps out one level (higher), and zero or positive steps in. Each call
             // moves one level at most, clamped to 0..max.

@@ -952,7 +952,7 @@ public class cGameUnit : cSelectableObject {
         // Multi-square tanks and vehicles get a turret sprite and XML-driven dimensions.
         // TURRETLOCALPOS is read without a null check, so their XML entry must define it.
         // DIMENSION, TURRETSCALE and MGLOCALPOS are optional.
-        if (unit.length > 1)
+        if (unit.Length > 1)
         {
             if (unit.UnitType == UnitType.TANK || unit.UnitType == UnitType.VEHICLE)
             {

@@ -19,9 +19,9 @@ public class cGameUnitSound : MonoBehaviour {
     public string ClipName_SoundMovement {
         get { 
             if( Unit.unit.CLIP_MOVE == null || Unit.unit.CLIP_MOVE == string.Empty ) {
-                if( Unit.unit.UnitType == Descr.GameBoard.UnitType.TANK )
+                if( Unit.unit.UnitType == UnitType.TANK )
                     return eSoundsGUNS.S008617835_tank_centurion_start_stop02.ToString();
-                else if( Unit.unit.UnitType == Descr.GameBoard.UnitType.VEHICLE )
+                else if( Unit.unit.UnitType == UnitType.VEHICLE )
                     return eSoundsGUNS.Truck_military_m816.ToString();
 
                 return null;
@@ -81,11 +81,11 @@ public class cGameUnitSound : MonoBehaviour {
 	/// <summary>
 	/// Plays with no fade and a fade time of zero.
 	/// </summary>
-	public void PlaySound( string tipo, string clipname, float pitchMod, int audioSourceIdx) {
+	public void PlaySound( string tipo, string clipname, float pitchMod = 0f, int audioSourceIdx = 0) {
         PlaySound( tipo, clipname, pitchMod, eSoundFade.None, 0.0f, 0);
     }
 
-    public void PlaySound( string tipo, string clipname, float pitchMod, eSoundFade fade, float fadeTime, int audioSourceIdx) {
+    public void PlaySound( string tipo, string clipname, float pitchMod, eSoundFade fade, float fadeTime, int audioSourceIdx = 0) {
         if (audioSourceIdx >= audioSources.Length)
             audioSourceIdx = audioSources.Length - 1;
         // A request for a busy source is dropped, not queued.
@@ -130,13 +130,13 @@ public class cGameUnitSound : MonoBehaviour {
 
     public void PlaySound_Movement() {
         float pitch = 0f, fadeTime = 0f;
-        if (Unit.unit.UnitType == Descr.GameBoard.UnitType.INFANTRY) {
+        if (Unit.unit.UnitType == UnitType.INFANTRY) {
             pitch = 0f;
             fadeTime = 0f;
         }
         else {
             pitch = 0f;
-            if( Unit.unit.length == 1 )
+            if( Unit.unit.Length == 1 )
                 fadeTime = 0f;
             else
                 fadeTime = 0f;
@@ -148,16 +148,16 @@ public class cGameUnitSound : MonoBehaviour {
         // This returns early for a unit that is not on a square.
         if (Unit == null || Unit.unit == null || Unit.unit.Square == null)
             return;
-        Descr.Map.TerrainType t = Unit.unit.Square.TerrainType;
+        MapTerrainType t = Unit.unit.Square.TerrainType;
         // Terrain decides first. Only open terrain falls through to the sound chosen by unit type.
-        if (t == Descr.Map.TerrainType.FOREST || t == Descr.Map.TerrainType.BUSHES || t == Descr.Map.TerrainType.BOCAGE)
+        if (t == MapTerrainType.FOREST || t == MapTerrainType.BUSHES || t == MapTerrainType.BOCAGE)
             PlaySound("VARIOUS", eSoundsVARIOUS.foliage_hit_medium_02.ToString(), -0.4f, 0);
-        else if (t == Descr.Map.TerrainType.ROOM)
+        else if (t == MapTerrainType.ROOM)
             PlaySound("VARIOUS", eSoundsVARIOUS.footstep_stone_large_04.ToString(), -0.2f, 0);
         else {
-            if (Unit.unit.UnitType == Descr.GameBoard.UnitType.INFANTRY)
+            if (Unit.unit.UnitType == UnitType.INFANTRY)
                 PlaySound("VARIOUS", eSoundsVARIOUS.footstep_dirt_large_02.ToString(), 0.3f, 0);
-            else if (Unit.unit.UnitType == Descr.GameBoard.UnitType.VEHICLE)
+            else if (Unit.unit.UnitType == UnitType.VEHICLE)
                 PlaySound("VARIOUS", eSoundsVARIOUS.footstep_dirt_large_05.ToString(), 0.3f, 0);
             else
                 PlaySound("VARIOUS", eSoundsVARIOUS.footstep_wood_large_03.ToString(), 0.3f, 0);

@@ -26,11 +26,11 @@ public class cUnitNumbers {
         // The base is chosen by side, then by whether any weapon is valid, then non-infantry
         // versus infantry, then by hit state. A side other than ALLIES or AXIS leaves baseTexture
         // null, and the next line throws.
-        if (Unit.unit.PlayerSide == Descr.GameBoard.PlayerSide.ALLIES) {
+        if (Unit.unit.PlayerSide == PlayerSide.ALLIES) {
             if (!Unit.HasAtLeasetOneValidWeapon())
                 baseTexture = cUnitNumbersMain.BaseFireMods3Ambush;
             else {
-                if (Unit.unit.UnitType != Descr.GameBoard.UnitType.INFANTRY)
+                if (Unit.unit.UnitType != UnitType.INFANTRY)
                     baseTexture = cUnitNumbersMain.BaseFireMods1Life_LV_US;
                 else {
                     if (Unit.unit.CurrentSide.Hit == true) {
@@ -40,11 +40,11 @@ public class cUnitNumbers {
                     }
                 }
             }
-        } else if (Unit.unit.PlayerSide == Descr.GameBoard.PlayerSide.AXIS) {
+        } else if (Unit.unit.PlayerSide == PlayerSide.GERMAN) {
             if (!Unit.HasAtLeasetOneValidWeapon())
                 baseTexture = cUnitNumbersMain.BaseFireMods3Ambush;
             else {
-                if (Unit.unit.UnitType != Descr.GameBoard.UnitType.INFANTRY)
+                if (Unit.unit.UnitType != UnitType.INFANTRY)
                     baseTexture = cUnitNumbersMain.BaseFireMods1Life_LV_GER;
                 else {
                     if (Unit.unit.CurrentSide.Hit == true) {
@@ -177,13 +177,13 @@ public class cUnitNumbers {
         mainTexture.transform.localPosition = new Vector3(-15.8f, 0.1f, -2.4f);
 
 
-        if (Unit.unit.UnitType == Descr.GameBoard.UnitType.INFANTRY) {
+        if (Unit.unit.UnitType == UnitType.INFANTRY) {
 
             // Allied names are tinted green and all others blue-grey.
             GameObject goPanel = Unit.gameObject.transform.FindChild("Panel_unitname").gameObject;
             UILabel labo = goPanel.GetComponentInChildren<UILabel>();
             labo.text = this.Unit.unit.Descr;
-            if (this.Unit.unit.PlayerSide == Descr.GameBoard.PlayerSide.ALLIES)
+            if (this.Unit.unit.PlayerSide == PlayerSide.ALLIES)
                 labo.color = new Color(185f / 255f, 208f / 255f, 153f / 255f);
             else
                 labo.color = new Color(180f / 255f, 193f / 255f, 205f / 255f);
@@ -194,7 +194,7 @@ public class cUnitNumbers {
                 UILabel labo = goPanel.GetComponentInChildren<UILabel>();
                 if (labo != null) {
                     labo.text = this.Unit.unit.Descr;
-                    if (this.Unit.unit.PlayerSide == Descr.GameBoard.PlayerSide.ALLIES)
+                    if (this.Unit.unit.PlayerSide == PlayerSide.ALLIES)
                         labo.color = new Color(185f / 255f, 208f / 255f, 153f / 255f);
                     else
                         labo.color = new Color(180f / 255f, 193f / 255f, 205f / 255f);
@@ -228,9 +228,9 @@ public class cUnitNumbers {
     /// null cell.
     /// </summary>
     public void DrawDynamicArmor(int bonus) {
-        if (Unit.unit.UnitType == Descr.GameBoard.UnitType.INFANTRY && bonus > 0) {
+        if (Unit.unit.UnitType == UnitType.INFANTRY && bonus > 0) {
             Texture2D BaseTexture = null;
-            if (Unit.unit.PlayerSide == Descr.GameBoard.PlayerSide.ALLIES) {
+            if (Unit.unit.PlayerSide == PlayerSide.ALLIES) {
                 BaseTexture = cUnitNumbersMain.BaseDynamicArmor_US;
             } else {
                 BaseTexture = cUnitNumbersMain.BaseDynamicArmor_GER;

@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Utilities;
+using static Utilities;
 using System.Linq;
 
 /// <summary>
@@ -314,7 +314,7 @@ public class vEffectsManager : MonoBehaviour {
         GameObject goNew = null;
 
         // Units longer than one square get the large wreck fire.
-        if(unit.unit.length > 1){
+        if(unit.unit.Length > 1){
             // Fetched without hiding so wrecks already burning on other units stay.
             goNew = GetEffects(1, eEffectTypes.Alpha_Core08_mod_tank_wreck, false)[0];
         }
@@ -1258,7 +1258,7 @@ public class vEffectsManager : MonoBehaviour {
         // One start marker per square of unit length: 1 marks the front, 2 or more adds the rear,
         // and markers past the second are fetched but not set up. A length of 0 makes GetEffects
         // return null.
-        int num = unit.unit.length;
+        int num = unit.unit.Length;
 
         GameObject[] go1 = GetEffects(num, eEffectTypes.MAP_AREAOUTSIDE_GREEN);
 
@@ -1290,7 +1290,7 @@ public class vEffectsManager : MonoBehaviour {
     public void Highlight_StartAreas(cGameUnit unit)
     {
         float dimension = 0.15f;
-        int num = unit.unit.length;
+        int num = unit.unit.Length;
         GameObject[] go1 = GetEffects(num, eEffectTypes.MAP_AREAOUTSIDE_GREEN);
 
         AnimateRotateObject scr = go1[0].GetComponent<AnimateRotateObject>();

@@ -187,7 +187,7 @@ public class vEffectsManagerAssault :MonoBehaviour {
 		iTween.MoveTo(pars.Defender.DraggableObject,iTween.Hash("position",defPos,"time",time,"easetype",iTween.EaseType.easeOutBack));
 		iTween.MoveTo(pars.Attacker.DraggableObject,iTween.Hash("position",attPos,"time",time,"easetype",iTween.EaseType.easeOutBack));
 		
-		pars.Attacker.gameUnitSound.PlaySound(eSounds.GUNS,eSoundsGUNS.warsounds_explosion_grenade_10.ToString(),-0.2f);
+		pars.Attacker.gameUnitSound.PlaySound(eSounds.GUNS.ToString(),eSoundsGUNS.warsounds_explosion_grenade_10.ToString(),-0.2f);
 
 		yield return new WaitForSeconds(time+0.1f);
 		

@@ -138,7 +138,7 @@ public class vEffectsManagerFire : MonoBehaviour {
                 wt == eWeaponType.Panzerschreck ||
                     wt == eWeaponType.Panzerfaust) //attacco di un inf di fronte
             BazookaFire(att, target, res, id, shootingAction.TargetSquare);
-        else if (wt == eWeaponType.PistolMachinePistol || wt == eWeaponType.MachineGunInf)
+        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.MachineGunInf)
             InfantryFire(att, target, res, shootingAction.Weapon, id);
         else if (wt == eWeaponType.Cannon)
             TankFire(att, target, res, id);
@@ -172,7 +172,7 @@ public class vEffectsManagerFire : MonoBehaviour {
         if (wt == eWeaponType.Bazooka ||
                 wt == eWeaponType.Panzerschreck) //attacco di un inf di fronte 
             BazookaFire(att, target, res, null, targetSquare);
-        else if (wt == eWeaponType.PistolMachinePistol || wt == eWeaponType.MachineGunInf)
+        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.MachineGunInf)
             InfantryFire(att, target, res, weapon, null);
         else if (wt == eWeaponType.Cannon)
             TankFire(att, target, res, null);
@@ -3581,7 +3581,7 @@ public class vEffectsManagerFire : MonoBehaviour {
             target = Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(sa.target, false);
             eCombatResult result = CheckCombatResult(sa);
             // Non-explosive kills are not hidden here; the next step handles them.
-            if (result == eCombatResult.KILL && sa.Weapon.WeaponIsExplosive)
+            if (result == eCombatResult.KILL && sa.Weapon.IsExplosive)
             {
                 target.gameObject.SetActive(false);
 
@@ -3677,7 +3677,7 @@ public class vEffectsManagerFire : MonoBehaviour {
     {
         cFireParameters pars = GetParsFromID(id);
 
-        if (result == eCombatResult.KILL && pars.shootingAction.Weapon.WeaponIsExplosive)
+        if (result == eCombatResult.KILL && pars.shootingAction.Weapon.IsExplosive)
         {
             target.gameObject.SetActive(false);
 

@@ -938,7 +938,7 @@ public class vWinDiceCamera : vNguiWindow
     private void WearDice(int dieRoll, int dieIdx, PlayerSide side, string nationality = null)
     {
         string mySide = String.Empty;
-        if (side == PlayerSide.Germany)
+        if (side == PlayerSide.GERMAN)
         {
             mySide = "GER";
         }

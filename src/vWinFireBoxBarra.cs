@@ -175,7 +175,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				string nation = "GER";
 				
 				// The side picks the die sprite set: GER for AXIS, US for any other side.
-				if (_attacker.unit.PlayerSide == ePlayerSide.AXIS) {
+				if (_attacker.unit.PlayerSide == PlayerSide.GERMAN) {
 						nation = "GER";	
 				} else {
 						nation = "US";
@@ -234,7 +234,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				
 				string nation = "GER";
 
-				if (_attacker.unit.PlayerSide == ePlayerSide.AXIS) {
+				if (_attacker.unit.PlayerSide == PlayerSide.GERMAN) {
 						nation = "GER";	
 				} else {
 						nation = "US";
@@ -294,7 +294,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				// The symbol shown is the winning side's, not always the attacker's.
 				if (assault_result == eAssaultResult.AttackerWins) {
 
-						if (action.Attacker.PlayerSide == ePlayerSide.AXIS) {
+						if (action.Attacker.PlayerSide == PlayerSide.GERMAN) {
 								atSymbol = "SYMBOL_GER";
 						} else {
 								atSymbol = "SYMBOL_US";
@@ -303,7 +303,7 @@ public class vWinFireBoxBarra : vNguiWindow
 						noWinner = "Attacker wins!";
 				} else if (assault_result == eAssaultResult.DefenderWins) {
 
-						if (action.defender.PlayerSide == ePlayerSide.AXIS) {
+						if (action.defender.PlayerSide == PlayerSide.GERMAN) {
 								atSymbol = "SYMBOL_GER";
 						} else {
 								atSymbol = "SYMBOL_US";
@@ -489,7 +489,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				// Soldiers get a square 100x100 picture plus the texture from their
 				// "go_firemodsNew/MainTexture" child. Other units get 100x200 plus their turret
 				// texture. The child or turret must exist, or this throws.
-				if (this.attacker.unit.UnitType == eUnitType.SOLDIER) {
+				if (this.attacker.unit.UnitType == UnitType.INFANTRY) {
 						
 						this.TextureBarraAtt.width = 100;
 						
@@ -507,7 +507,7 @@ public class vWinFireBoxBarra : vNguiWindow
 					this.TextureBarraAtt_Turret.mainTexture = t1;
 				}
 				
-				if (this.defender.unit.UnitType == eUnitType.SOLDIER) {
+				if (this.defender.unit.UnitType == UnitType.INFANTRY) {
 						
 						this.TextureBarraDef.width = 100;
 						
@@ -553,7 +553,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				
 				this.TextureBarraDef.gameObject.SetActive (active);
 				
-				if (this.attacker.unit.UnitType == eUnitType.SOLDIER) {
+				if (this.attacker.unit.UnitType == UnitType.INFANTRY) {
 						
 						this.TextureBarra_UNIT_FIREMODS_ATT.gameObject.SetActive (active);
 						
@@ -566,7 +566,7 @@ public class vWinFireBoxBarra : vNguiWindow
 						this.TextureBarraAtt_Turret.gameObject.SetActive (true);
 				}
 				
-				if (this.defender.unit.UnitType == eUnitType.SOLDIER) {
+				if (this.defender.unit.UnitType == UnitType.INFANTRY) {
 						
 						this.TextureBarra_UNIT_FIREMODS_DEF.gameObject.SetActive (active);
 						
@@ -582,7 +582,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				this.TexureBarraDice.gameObject.SetActive (active);
 				
 				string nation = string.Empty;
-				if (this.attacker.unit.PlayerSide == ePlayerSide.AXIS) {
+				if (this.attacker.unit.PlayerSide == PlayerSide.GERMAN) {
 						nation = "GER";	
 				} else {
 						nation = "US";
@@ -740,7 +740,7 @@ public class vWinFireBoxBarra : vNguiWindow
 				
 				string nation = "GER";
 				
-				if (this.attacker.unit.PlayerSide == ePlayerSide.AXIS) {
+				if (this.attacker.unit.PlayerSide == PlayerSide.GERMAN) {
 						nation = "GER";	
 				} else {
 						nation = "US";

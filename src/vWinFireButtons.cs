@@ -152,7 +152,7 @@ public class vWinFireButtons : vNguiWindow
         // that SetupAll fetches.
         this.SetupAll();        
 
-        this.WinFireBox = (vWinFireBox)this.Settings.GAMEWORLD.CIM.NguiWindowsManager.GetWindow(vWinFireBox.Name);
+        this.WinFireBox = (vWinFireBox)Settings.GAMEWORLD.CIM.NguiWindowsManager.GetWindow(vWinFireBox.Name);
 
         this.HideAllButtons();
     }
@@ -577,7 +577,7 @@ public class vWinFireButtons : vNguiWindow
         if (_bda != null)
         {
             this.destructionBuildinAction = _bda;
-            this.targetBld = this.Settings.GAMEWORLD.GAME_Scenario.GetBuilding(_bda.Target);
+            this.targetBld = Settings.GAMEWORLD.GAME_Scenario.GetBuilding(_bda.Target);
             this.destructionWreckAction = null;            
             this.def = null;
             weaponUsed = _bda.Weapon;
@@ -588,7 +588,7 @@ public class vWinFireButtons : vNguiWindow
             this.targetBld = null;
             this.destructionWreckAction = _wda;
             // For a wreck, def becomes the wreck's unit, so the fire text names a vehicle wreck.
-            this.def = this.Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(_wda.Target, false);
+            this.def = Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(_wda.Target, false);
             weaponUsed = _wda.Weapon;
         }
 
@@ -815,7 +815,7 @@ public class vWinFireButtons : vNguiWindow
         {
             sfondoToLoad += "ger";
         } else {
-            sfondoToLoad += this.Settings.GAMEWORLD.GAME_Scenario.GetMainAlliesNationality();
+            sfondoToLoad += Settings.GAMEWORLD.GAME_Scenario.GetMainAlliesNationality();
         }
         // The texture is loaded only when the name differs. Resources.Load names a texture after
         // its asset, so repeated calls for the same side skip the load. GERMAN gives firebar_ger,
@@ -872,7 +872,7 @@ public class vWinFireButtons : vNguiWindow
         {
             // With GAME_SETTINGS_STOP_AT_AIFIRE on, the dice wait for a click. Otherwise the AI
             // rolls after one second.
-            if (this.Settings.GAME_SETTINGS_STOP_AT_AIFIRE)
+            if (Settings.GAME_SETTINGS_STOP_AT_AIFIRE)
             {
                 EnableDice(true);
             }
@@ -1200,15 +1200,15 @@ public class vWinFireButtons : vNguiWindow
         ChangeSfondo(attacker.unit.PlayerSide);
         this.SetupInactiveMsg(false);
         this.sfondo.gameObject.SetActive(true);
-        if(this.Settings.GAMEWORLD.GAME_Model.lastActionForUndo != null  && !this.Settings.GAMEWORLD.GAME_Model.gameState.IsTutorial)
+        if(Settings.GAMEWORLD.GAME_Model.lastActionForUndo != null  && !Settings.GAMEWORLD.GAME_Model.gameState.IsTutorial)
         {
             // Undo appears after 0.5 s, plus 0.5 s per path step when the last action moved
             // infantry, so a three-step infantry move waits 2 s. In tutorials, or when there is no
             // undoable action, it stays hidden.
             float time = 0.5f;
-            if (this.Settings.GAMEWORLD.GAME_Model.lastActionForUndo is MovementAction)
+            if (Settings.GAMEWORLD.GAME_Model.lastActionForUndo is MovementAction)
             {
-                MovementAction ma = (MovementAction)this.Settings.GAMEWORLD.GAME_Model.lastActionForUndo;
+                MovementAction ma = (MovementAction)Settings.GAMEWORLD.GAME_Model.lastActionForUndo;
                 if (ma.Unit.UnitType == UnitType.INFANTRY)
                 {
                     time += 0.5f * ma.GetPath().Count;
@@ -1384,11 +1384,11 @@ public class vWinFireButtons : vNguiWindow
         {
             cGameUnit[] cgu = new cGameUnit[1];
             cgu[0] = this.def;
-            this.Settings.GAMEWORLD.CIM.EffectsManager.SHOW_TARGET_TRIS(cgu, this.shootingAction);
+            Settings.GAMEWORLD.CIM.EffectsManager.SHOW_TARGET_TRIS(cgu, this.shootingAction);
         }
         else
         {
-            this.Settings.GAMEWORLD.CIM.EffectsManager.HideAll(eEffectTypes.TARGET_SELECTED_TRI);
+            Settings.GAMEWORLD.CIM.EffectsManager.HideAll(eEffectTypes.TARGET_SELECTED_TRI);
         }
     }
 
@@ -1577,7 +1577,7 @@ public class vWinFireButtons : vNguiWindow
         // damage markers never block it. A weapon without a fire-on-move value for this unit
         // cannot fire once the unit has moved. DamageMarkers holds 1 at the index of each marker
         // on the unit.
-        if (this.Settings.GAMEWORLD.GAME_Model.gameState.Phase == Phase.SUPPLY && !w.IsStickyBomb)
+        if (Settings.GAMEWORLD.GAME_Model.gameState.Phase == Phase.SUPPLY && !w.IsStickyBomb)
         {
             ws.weaponStatus = eWeaponStatus.SUPPLY_PHASE;
             ws.buttonStatus = eButtonLogicalStatus.Disabled;
@@ -1607,12 +1607,12 @@ public class vWinFireButtons : vNguiWindow
             ws.weaponStatus = eWeaponStatus.NO_VALID_TARGETS;
             ws.buttonStatus = eButtonLogicalStatus.Disabled;
         }
-        else if (isPrimary && this.att.unit.DamageMarkers!=null && this.att.unit.DamageMarkers[(int)DamageMarker.DestroyedMainGun] == 1)
+        else if (isPrimary && this.att.unit.DamageMarkers!=null && this.att.unit.DamageMarkers[(int)DamageMarker.PRIMARY_WEAPON] == 1)
         {
             ws.weaponStatus = eWeaponStatus.DM_PRIMARY;
             ws.buttonStatus = eButtonLogicalStatus.Disabled;
         }
-        else if (!isPrimary && this.att.unit.DamageMarkers != null && this.att.unit.DamageMarkers[(int)DamageMarker.CrewKilled] == 1 && crewWeapon.HasFired)
+        else if (!isPrimary && this.att.unit.DamageMarkers != null && this.att.unit.DamageMarkers[(int)DamageMarker.CREW] == 1 && crewWeapon.HasFired)
         {
             ws.weaponStatus = eWeaponStatus.DM_CREW;
             ws.buttonStatus = eButtonLogicalStatus.Disabled;
@@ -2070,19 +2070,19 @@ public class vWinFireButtons : vNguiWindow
             }
             else if (go.name == "btnUNDO")
             {
-                PlayerAction pa = this.Settings.GAMEWORLD.GAME_Model.lastActionForUndo;
+                PlayerAction pa = Settings.GAMEWORLD.GAME_Model.lastActionForUndo;
                 if (pa != null)
                 {
                     this.StartCoroutine(this.startCameraFade());
                     // The action is cleared before undoing, so any rebuild of this panel during
                     // the undo finds no action and keeps btnUNDO hidden, and the same action
                     // cannot be undone twice.
-                    this.Settings.GAMEWORLD.GAME_Model.lastActionForUndo = null;
+                    Settings.GAMEWORLD.GAME_Model.lastActionForUndo = null;
                     pa.UndoAction(true);
                     // After the undo, units and items are placed again from the model. Then the
                     // acting unit is reselected and the camera moves to it.
-                    this.Settings.GAMEWORLD.GAME_Scenario.RePlaceAllUnits();
-                    this.Settings.GAMEWORLD.GAME_Scenario.RepositionItems();
+                    Settings.GAMEWORLD.GAME_Scenario.RePlaceAllUnits();
+                    Settings.GAMEWORLD.GAME_Scenario.RepositionItems();
                     BasicGameStateActive currentStateBasic = (BasicGameStateActive)this.currentState;
                     Unit unit = pa.Subject;
                     cGameUnit unitU = this.game_world.GAME_Scenario.GetUnitByUnitInBothArmies(unit, false);
@@ -2774,23 +2774,23 @@ public class vWinFireButtons : vNguiWindow
             // For DAMAGEMARKERS results damageMarker must hold a value, and the cast picks the
             // translated text.
             int tankDamage = (int)damageMarker;
-            if (tankDamage == (int)DamageMarker.CrewKilled)
+            if (tankDamage == (int)DamageMarker.CREW)
             {
                 this.lblResult_CR.text = LabelTranslator.Translate("DAMAGE_MARKER_CREW", null, null, null);
             }
-            else if (tankDamage == (int)DamageMarker.TrackSuspensionDamaged)
+            else if (tankDamage == (int)DamageMarker.TRACK)
             {
                 this.lblResult_CR.text = LabelTranslator.Translate("DAMAGE_MARKER_TRACK", null, null, null);
             }
-            else if (tankDamage == (int)DamageMarker.HullHit)
+            else if (tankDamage == (int)DamageMarker.HULL)
             {
                 this.lblResult_CR.text = LabelTranslator.Translate("DAMAGE_MARKER_HULL", null, null, null);
             }
-            else if (tankDamage == (int)DamageMarker.PrimaryWeaponDisabled)
+            else if (tankDamage == (int)DamageMarker.PRIMARY_WEAPON)
             {
                 this.lblResult_CR.text = LabelTranslator.Translate("DAMAGE_MARKER_PW", null, null, null);
             }
-            else if (tankDamage == (int)DamageMarker.DestroyedMainGun)
+            else if (tankDamage == (int)DamageMarker.DESTRUCTION)
             {
                 this.lblResult_CR.text = LabelTranslator.Translate("DAMAGE_MARKER_DESTROY", null, null, null);
             }
@@ -2899,7 +2899,7 @@ public class vWinFireButtons : vNguiWindow
         this.ShowBlastInfo(blastareatouse, false);
 
         //controlla le blastarea
-        this.Settings.GAMEWORLD.CIM.EffectsManager.Highlight_BlastAreas(asa);
+        Settings.GAMEWORLD.CIM.EffectsManager.Highlight_BlastAreas(asa);
     }
 
     //MANAGE BLAST FIRE
@@ -2994,7 +2994,7 @@ public class vWinFireButtons : vNguiWindow
         foreach (ShootingAction sa in asa.ActualBlastArea.ShootingActions)
         {
 
-            target = this.Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(sa.target, false);
+            target = Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(sa.target, false);
             for (int i = 0; i < this.TextureUnit.Length; i++)
             {
                 UITexture texture = this.TextureUnit[i];
@@ -3008,7 +3008,7 @@ public class vWinFireButtons : vNguiWindow
                     out2.gameObject.SetActive(true);
                     // The result comes from EffectsFire.CheckCombatResult for each action, not
                     // from a value passed in.
-                    eCombatResult result = this.Settings.GAMEWORLD.CIM.EffectsManager.EffectsFire.CheckCombatResult(sa);
+                    eCombatResult result = Settings.GAMEWORLD.CIM.EffectsManager.EffectsFire.CheckCombatResult(sa);
                     if (result == eCombatResult.DAMAGE)
                     {
                         outDamage.spriteName = "DAMAGE_REDUCED";

@@ -93,7 +93,7 @@ public class vWinInfo_Unit : vNguiWindow
         // The mortar check applies only to MAN units and scans both sides, so a mortar on either
         // side labels the back as deployed.
         bool IsMortarBarrage = false;
-        if (unit.unit.UnitType == eUnitType.MAN)
+        if (unit.unit.UnitType == UnitType.INFANTRY)
         {
             foreach (UnitWeapon w in unit.unit.CurrentSide.Weapons)
             {
@@ -270,7 +270,7 @@ public class vWinInfo_Unit : vNguiWindow
 
         // Infantry shows front and back side pictures with a marker on the side currently in use.
         // Tanks show one front picture and hide the side labels.
-        if (unit.unit.UnitType == eUnitType.MAN)
+        if (unit.unit.UnitType == UnitType.INFANTRY)
         {
             lblSideFront.gameObject.SetActive(true);
             lblSideBack.gameObject.SetActive(true);
@@ -410,7 +410,7 @@ public class vWinInfo_Unit : vNguiWindow
 
         // A unit longer than one square also occupies a rear square. The front/back caption on the
         // terrain widgets is shown only then.
-        bool IsLong = (unit.unit.length > 1);
+        bool IsLong = (unit.unit.Length > 1);
         
         MapSquare square = unit.unit.Front;
         if (square != null)
@@ -425,7 +425,7 @@ public class vWinInfo_Unit : vNguiWindow
             // sprite. A building without a bonus falls back to the terrain type.
             if (square.Building != null && square.Building.DefenseBonus > 0)
             {
-                sprSquare.spriteName = eNguiCOMMON.SQUARE_ROOM.ToString();
+                sprSquare.spriteName = eInfoSpriteType.SQUARE_ROOM.ToString();
                 lblDescr.text = "Building";
             }
             else
@@ -500,7 +500,7 @@ public class vWinInfo_Unit : vNguiWindow
         }
 
         int intTrait = 0;
-        if (sq.Modifiers.DefValue != eDefensive.NONE)
+        if (sq.Modifiers.DefValue != eSquareDefensiveValue.NONE)
         {
             // Trait sprite names are the enum names in upper case. The sprite atlas must contain a
             // sprite for every non-default value.
@@ -510,7 +510,7 @@ public class vWinInfo_Unit : vNguiWindow
             intTrait++;
         }
 
-        if (sq.Modifiers.SquareCrossableBy != eCrossableBy.FREE)
+        if (sq.Modifiers.SquareCrossableBy != eSquareCrossableBy.ALL)
         {
             sprData = Settings.GAMEWORLD.CIM.InfoTypeManager.GetInfo(sq.Modifiers.SquareCrossableBy.ToString().ToUpper());
             sprTrait[intTrait].gameObject.SetActive(true);
@@ -526,7 +526,7 @@ public class vWinInfo_Unit : vNguiWindow
             intTrait++;
         }
 
-        if (sq.Modifiers.SquareBlocksLos != eBlocksLos.NONE)
+        if (sq.Modifiers.SquareBlocksLos != eSquareBlocksLos.NONE)
         {
             sprData = Settings.GAMEWORLD.CIM.InfoTypeManager.GetInfo(sq.Modifiers.SquareBlocksLos.ToString().ToUpper());
             sprTrait[intTrait].gameObject.SetActive(true);
@@ -584,7 +584,7 @@ public class vWinInfo_Unit : vNguiWindow
       
         SetupBackgrounds(unit);
 
-        if (unit.unit.UnitType == eUnitType.MAN)
+        if (unit.unit.UnitType == UnitType.INFANTRY)
         {
             lblSideFront.gameObject.SetActive(true);
             lblSideBack.gameObject.SetActive(true);

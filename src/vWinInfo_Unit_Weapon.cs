@@ -253,7 +253,7 @@ public class vWinInfo_Unit_Weapon : vNguiWindow
 		eWeaponType type = w.WeaponType;
 		string id = string.Empty;
 
-		if (type == eWeaponType.Rifle) {
+		if (type == eWeaponType.Rifles) {
 			wi.SpriteName = "RIFLES_" + u.nationPrefix3char;
 			wi.Name = "Rifles";
 		} else if (type == eWeaponType.Panzerschreck) {

@@ -94,7 +94,7 @@ public class vWinInfo_Unit_Wiki : vNguiWindow
     {
         bool mortarTeam = false;
 
-        if (unit.unit.UnitType == eUnitType.INFANTRY)
+        if (unit.unit.UnitType == UnitType.INFANTRY)
         {
             foreach (UnitWeapon item in unit.unit.UsableWeapons_OnlyPrimary)
             {
@@ -177,7 +177,7 @@ public class vWinInfo_Unit_Wiki : vNguiWindow
 		
         // Infantry shows both side sprites with captions. Other types show only the front sprite,
         // resized below.
-        if(unit.unit.UnitType == eUnitType.INFANTRY) {
+        if(unit.unit.UnitType == UnitType.INFANTRY) {
 			
             lblSideFront.gameObject.SetActive(true);
             lblSideBack.gameObject.SetActive(true);

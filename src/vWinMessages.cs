@@ -234,7 +234,7 @@ public class vWinMessages : vNguiWindow
 
                 // Units with length below 2 use sprUnit1, longer ones use sprUnit2. Exactly one of
                 // the two is visible per slot.
-                if (u.unit.length < 2)
+                if (u.unit.Length < 2)
                 {
                     if (u.unit.CurrentSide.IsFront)
                     {
@@ -525,7 +525,7 @@ public class vWinMessages : vNguiWindow
             return "Panzerschreck";
         else if (wt == eWeaponType.RifleGrenade)
             return "Riflegrenade";
-        else if (wt == eWeaponType.Rifle)
+        else if (wt == eWeaponType.Rifles)
             return "Rifles";
         else if (wt == eWeaponType.SniperRifle)
             return "Sniper rifle";

@@ -366,7 +366,7 @@ public class vWinOrders : vNguiWindow {
 		script.textureUnit.gameObject.SetActive(true);
 
 		// Infantry art is 80x80 at y 31. Other units are 80x160, lowered 40 to y -9.
-		if(script.unit.unit.UnitType == EntityType.INFANTRY){
+		if(script.unit.unit.UnitType == UnitType.INFANTRY){
 			script.textureUnit.width = 80;
 			script.textureUnit.height = 80;
 			Vector3 pos = new Vector3(0, 31, 0);
@@ -385,7 +385,7 @@ public class vWinOrders : vNguiWindow {
 		iTween.Stop(script.spriteNumber.gameObject);
 		iTween.PunchScale(script.spriteNumber.gameObject, new Vector3(2,2,2), 1);
 
-        script.unit.AssignOrder(script.unit.unit.Order);
+        script.unit.AssignOrder(script.unit.unit.Order, true);
 
 		if (update)
 			UpdateProceedButton();
@@ -395,7 +395,7 @@ public class vWinOrders : vNguiWindow {
 		if (script.iOrderNumber >= 0 && unit.unit.CurrentSide.Autonomous && CanConsiderAnonymous())
 		{
 			string message = LabelTranslator.Translate("ORDERS_2", unit.unit.Descr);
-			WinMessage.Show(message, true, false, notetitle: "Autonomous unit");
+			WinMessage.Show(message, true, false, title: "Autonomous unit");
 		}
 	}
 
@@ -505,7 +505,7 @@ public class vWinOrders : vNguiWindow {
 				// latest assignments.
 				UpdateProceedButton();
 				if (orderAction.IsValid == OrderActionValidation.CORRECT){
-					orderAction.DoAction();
+					orderAction.DoAction(true);
 
 					stateOrders.Exit(true);
 				}

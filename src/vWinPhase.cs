@@ -407,7 +407,7 @@ public class vWinPhase : vNguiWindow
             }
         }
         lblSubTitle.text = subTitle;
-        if (gs.TurnSide == PlayerSide.GERMANS)
+        if (gs.TurnSide == PlayerSide.GERMAN)
         {
             sprLeader.spriteName = "phase_leader_ger";
         }

@@ -524,7 +524,7 @@ public class vWinTutorialMessage : vNguiWindow
 				// destination, instead of sliding from the unit.
 				if (this.currentTutorialItem.idxChooseDirection>0)
 				{
-					if ((gu.unit.UnitType != eUnitTypes.TRUCK)&&(this.currentTutorialItem.CurrentMessageIndex == this.currentTutorialItem.idxChooseDirection))
+					if ((gu.unit.UnitType != UnitType.VEHICLE)&&(this.currentTutorialItem.CurrentMessageIndex == this.currentTutorialItem.idxChooseDirection))
 					{
 						MapPoint mp = ai.Destination.Position - ai.DirectionAfter.Delta;
 						target = this.gs.GetMapSquareAt(mp);

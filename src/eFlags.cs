@@ -1,0 +1,6 @@
+/// <summary>
+/// Flag sprites of the sides, by sprite name.
+/// </summary>
+public enum eFlags {
+	FLAG_SMALL_US, FLAG_SMALL_GER
+}
