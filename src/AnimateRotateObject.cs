@@ -42,7 +42,7 @@ public class AnimateRotateObject : MonoBehaviour
         this.origPos = game_world.GAME_Scenario.MapManager.GetWorldPosition_Units(this.ms.Position.Micro_y, this.ms.Position.Micro_x, UnitType.INFANTRY);
         this.origPos.y += yOffset;
         base.transform.position = this.origPos;
-        if (this.hot == eHighlightObjectType.Positional)
+        if (this.hot == eHighlightObjectType.SimplePositional)
         {
             this.AllowRotation = true;
         }
@@ -69,7 +69,7 @@ public class AnimateRotateObject : MonoBehaviour
         this.origPos.x += Settings.GAMEWORLD.GAME_Scenario.MapManager.AreaWidth;
         this.origPos.z -= Settings.GAMEWORLD.GAME_Scenario.MapManager.AreaWidth;
         base.transform.position = this.origPos;
-        if (this.hot == eHighlightObjectType.Positional)
+        if (this.hot == eHighlightObjectType.SimplePositional)
         {
             this.AllowRotation = true;
         }

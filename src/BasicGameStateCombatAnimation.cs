@@ -37,7 +37,7 @@ public class BasicGameStateCombatAnimation : FSMState {
 	void HandleEvent_Anim_Fire_End() {
 		winBoxRight.ForcePoints();
 		Settings.GAMEWORLD.GAME_Scenario.RepositionHiddenItems();
-		if (parameters.combatType == eCombatType.SHOOTING || parameters.combatType == eCombatType.ASSAULT) {
+		if (parameters.combatType == eCombatType.FIRE || parameters.combatType == eCombatType.ASSAULT) {
 			WinFireButtons.CombatResult_ShowResult(parameters.Defender, parameters.result, parameters.shootingAction.Consequence_DamageMarker);
 			
 			if (firingUnit != null) {

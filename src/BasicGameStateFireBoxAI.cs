@@ -332,12 +332,12 @@ public class BasicGameStateFireBoxAI : FSMState {
 
       shootingAction = sa;
 
-      // The first fire click rolls to hit; once FireRollDiceStatus has left Idle, a fire click
+      // A fire click rolls to hit while FireRollDiceStatus is RollingForFire; otherwise it
       // rolls damage markers instead. Cancelling closes the box and returns to the active state
       // with the same unit selected.
       if (fire) {
 
-         if (FireRollDiceStatus == eFireRollDiceStatus.Idle) {
+         if (FireRollDiceStatus == eFireRollDiceStatus.RollingForFire) {
 
             Proceed(eFireGUIState.FireRollDice);
 
@@ -363,7 +363,7 @@ public class BasicGameStateFireBoxAI : FSMState {
       // the phase in progress is rolled again.
       if (ro == null) {
          Proceed(eFireGUIState.FireRollDamageMarkersSetup);
-      } else if (FireRollDiceStatus == eFireRollDiceStatus.Idle) {
+      } else if (FireRollDiceStatus == eFireRollDiceStatus.RollingForFire) {
 
          Proceed(eFireGUIState.FireRollDice, ro);
 
@@ -390,10 +390,9 @@ public class BasicGameStateFireBoxAI : FSMState {
          NormalFireRollsProcessed++;
          String desctoShow = string.Empty;
 
-         // Leaving Idle makes the next fire click go to damage markers.
          FireRollDiceStatus = eFireRollDiceStatus.RollingForFire;
 
-         if (parameters.combatType == eCombatType.NORMAL) {
+         if (parameters.combatType == eCombatType.FIRE) {
 
             WinFireButtons.CombatResult_ShowDamageTarget(parameters.Defender);
 
@@ -418,7 +417,7 @@ public class BasicGameStateFireBoxAI : FSMState {
 
       } else if (guiState == eFireGUIState.FireAskForReroll) {
 
-         if (FireRollDiceStatus == eFireRollDiceStatus.Idle) {
+         if (FireRollDiceStatus == eFireRollDiceStatus.RollingForFire) {
 
             Proceed(eFireGUIState.FireRollDamageMarkersSetup);
 
@@ -433,7 +432,7 @@ public class BasicGameStateFireBoxAI : FSMState {
          // One round per entry of DamageMarkerDiceRolls.DiceRolls. With two entries, the first two
          // calls each launch a round and the third goes to the animation. A reroll enters
          // FireRollDamageMarkers directly, so it does not use up a round.
-         if (parameters.combatType == eCombatType.NORMAL && 
+         if (parameters.combatType == eCombatType.FIRE && 
              DamageFireRollsProcessed < parameters.shootingAction.DamageMarkerDiceRolls.DiceRolls.Count) {
 
             DamageFireRollsProcessed++;
@@ -457,7 +456,7 @@ public class BasicGameStateFireBoxAI : FSMState {
       // the animation.
       if (guiState == eFireGUIState.FireRollDamageMarkers) {
 
-         if (parameters.combatType == eCombatType.NORMAL) {
+         if (parameters.combatType == eCombatType.FIRE) {
 
             if (parameters.Weapon.Perforating) {
                WinFireButtons.TankDamageAbilityShow(eAbilities.perforante);
@@ -494,7 +493,7 @@ public class BasicGameStateFireBoxAI : FSMState {
 
 
 
-         if (parameters.combatType == eCombatType.NORMAL) {
+         if (parameters.combatType == eCombatType.FIRE) {
 
 
             // DoAction gets true only for a partial action whose attacker is not on the local
@@ -595,7 +594,7 @@ public class BasicGameStateFireBoxAI : FSMState {
 
       eCombatResult result = eCombatResult.FAIL;
 
-      if (parameters.combatType == eCombatType.NORMAL) {
+      if (parameters.combatType == eCombatType.FIRE) {
 
          ShootingAction sa = parameters.shootingAction;
          result = eCombatResult.FAIL;

@@ -1,5 +1,5 @@
 /// <summary>
-/// GENERIC is 0 and the default; ENDTURN is last, at 13.
+/// GENERIC is 0 and the default; ENDTURN is at 13, and CONSUMABLE, which the opponent's replay reads, after it.
 /// </summary>
 public enum PlayerActionType
 {
@@ -16,5 +16,6 @@ public enum PlayerActionType
     DESTRUCTION,
     DEPLOYMENT,
     OPPORTUNITY,
-    ENDTURN
+    ENDTURN,
+    CONSUMABLE
 }

@@ -294,10 +294,18 @@ public class Unit : XmlGameEntity, Positionable
 	}
 
 	/// <summary>
-	/// Off the board, dead, or turned to a wreck.
+	/// Dead, turned to a wreck, or taken off the board (while deploying, a unit off the board is
+	/// only not deployed yet).
 	/// </summary>
 	public virtual bool IsDestroyed {
-		get { return IsDead || !IsOnBoard || CurrentSide == null || CurrentSide.IsWreck; }
+		get {
+			if (IsDead || CurrentSide == null || CurrentSide.IsWreck)
+				return true;
+			if (IsOnBoard)
+				return false;
+			GameState gameState = GameState;
+			return gameState == null || gameState.Phase != Phase.DEPLOY;
+		}
 	}
 
 	public bool IsWounded {

@@ -16,7 +16,7 @@ public class cGameUnit : cSelectableObject {
     public cInfantryAnimationInfo InfantryAnimationInfo;
     public cUnitNumbers vUnitNumbers;
 
-    public ArrayList StickyBombs = new ArrayList();
+    public List<GameObject> StickyBombs = new List<GameObject>();
 
     public int ArmyDirection;
 
@@ -171,12 +171,12 @@ public class cGameUnit : cSelectableObject {
     }
 
     /// <summary>
-    /// none resolves to the unit's current side. English nationality is checked before PlayerSide,
+    /// current resolves to the unit's current side. English nationality is checked before PlayerSide,
     /// so English units use their own atlas. Sides other than allied and German get null.
     /// </summary>
     public UIAtlas GetEditorAtlas_WIKI(eUnitSideAtlas side)
     {
-        if (side == eUnitSideAtlas.none)
+        if (side == eUnitSideAtlas.current)
             side = unit.CurrentSide.IsFront ? eUnitSideAtlas.front : eUnitSideAtlas.back;
 
         if (side == eUnitSideAtlas.front)
@@ -214,7 +214,7 @@ public class cGameUnit : cSelectableObject {
     /// </summary>
     public UIAtlas GetEditorAtlas(eUnitSideAtlas side)
     {
-        if (side == eUnitSideAtlas.none)
+        if (side == eUnitSideAtlas.current)
             side = unit.CurrentSide.IsFront ? eUnitSideAtlas.front : eUnitSideAtlas.back;
 
         if (side == eUnitSideAtlas.front)
@@ -371,7 +371,7 @@ public class cGameUnit : cSelectableObject {
 
     public string GetEditorSpriteName(eUnitSideAtlas side)
     {
-        if (side == eUnitSideAtlas.none)
+        if (side == eUnitSideAtlas.current)
             return unit.CurrentSide.Texture_Editor;
         else
         {

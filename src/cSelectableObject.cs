@@ -9,7 +9,7 @@ public abstract class cSelectableObject : MonoBehaviour {
 	/// Units and 2D deck layouts count as 2D; every other type is 3D.
 	/// </summary>
 	[HideInInspector] public eSelectableObjectType2D3D SelectableObjectType2D3D {
-		get{ return (SelectableObjectType==eSelectableObjectType.Unit || SelectableObjectType==eSelectableObjectType.DeckLayout2D) ? eSelectableObjectType2D3D.obj2D : eSelectableObjectType2D3D.obj3D; }
+		get{ return (SelectableObjectType==eSelectableObjectType.Card2D || SelectableObjectType==eSelectableObjectType.DeckLayout2D) ? eSelectableObjectType2D3D.obj2D : eSelectableObjectType2D3D.obj3D; }
 	}
 	[HideInInspector] public bool isDragging;
 	

@@ -2045,7 +2045,7 @@ public class vEffectsManager : MonoBehaviour {
             effectMuzzle = eEffectTypes.machinegunAutoMuzzleFire_v1;
             fireSoundName = eSoundsGUNS.S0003_machine_gun_03_loop.ToString();
             effectLight = eEffectTypes.PointLight_LVMG;
-            if (result == eCombatResult.NOTHING)
+            if (result == eCombatResult.FAIL)
             {
                 effectGround = eEffectTypes.groundImpact1_FAIL;
                 bulletSoundName = eSoundsGUNS.S008723971_bullet_pass.ToString();
@@ -2061,7 +2061,7 @@ public class vEffectsManager : MonoBehaviour {
             effectMuzzle = eEffectTypes.PistolMuzzleFire_INF;
             fireSoundName = eSoundsGUNS.S0003_gun_1_shot_1.ToString();
             effectLight = eEffectTypes.PointLight_INF;
-            if (result == eCombatResult.NOTHING)
+            if (result == eCombatResult.FAIL)
             {
                 effectGround = eEffectTypes.WFX_Explosion_StarSmoke_FAIL;
                 bulletSoundName = eSoundsGUNS.S008723971_bullet_pass.ToString();
@@ -2084,7 +2084,7 @@ public class vEffectsManager : MonoBehaviour {
 			targetRecoilDistance = 4.5f;
 			numRecoils = 3;
 		}
-        else if (result == eCombatResult.NOTHING)
+        else if (result == eCombatResult.FAIL)
         {
 			targetRecoilDistance = 1;
 			numRecoils = 2;
@@ -2252,14 +2252,14 @@ public class vEffectsManager : MonoBehaviour {
 
         // Any hit result gives 4 impacts, 3 bursts and a push of 5; NOTHING gives 4 misses, 2
         // bursts and a push of 2.5.
-        if (result != eCombatResult.NOTHING)
+        if (result != eCombatResult.FAIL)
         {
             fire_groundimpacts = GetEffects(4, eEffectTypes.groundImpact1);
             targetRecoilDistance = 5f;
             bulletSoundName = eSoundsGUNS.S008723875_bullet_impact.ToString();
             numRecoils = 3;
         }
-        else if (result == eCombatResult.NOTHING)
+        else if (result == eCombatResult.FAIL)
         {
             fire_groundimpacts = GetEffects(4, eEffectTypes.groundImpact1_FAIL);
             bulletSoundName = eSoundsGUNS.S008723961_bullet_pass.ToString();
@@ -2486,7 +2486,7 @@ public class vEffectsManager : MonoBehaviour {
             eff_ground = GetEffects(1, eEffectTypes.Explosion_02_TANK)[0];
             soundImpactName = eSoundsGUNS.S025679622_explosion_8.ToString();
         }
-        else if (result == eCombatResult.NOTHING)
+        else if (result == eCombatResult.FAIL)
         {
 
             targetRecoilDistance = -0.5f;
@@ -2697,7 +2697,7 @@ public class vEffectsManager : MonoBehaviour {
         GameObject TheArrow = null;
         GameObject TheArrowShadow = null;
 
-        if (arrowType == eArrowType.Normal)
+        if (arrowType == eArrowType.Arrow)
         {
             TheArrow = goArrow;
             TheArrowShadow = goArrow_shadow;
@@ -3031,7 +3031,7 @@ public class vEffectsManager : MonoBehaviour {
 
     public void ShowArrows(eArrowType at)
     {
-        if (at == eArrowType.Normal)
+        if (at == eArrowType.Arrow)
         {
             goArrow.gameObject.SetActive(true);
             goArrow_shadow.gameObject.SetActive(true);

@@ -2707,7 +2707,7 @@ public class vWinFireButtons : vNguiWindow
         {
             outDamage.spriteName = "DAMAGE_HIT";
         }
-        else if (result == eCombatResult.NODAMAGE)
+        else if (result == eCombatResult.FAIL)
         {
             // A miss on a known target shows that unit's own damage sprite. Without a target it
             // shows DAMAGE_MISS.
@@ -2736,7 +2736,7 @@ public class vWinFireButtons : vNguiWindow
             out2.spriteName = "Highlight - Shadowed";
             out2.color = Color.black;
         }
-        else if (result == eCombatResult.NODAMAGE)
+        else if (result == eCombatResult.FAIL)
         {
             out2.spriteName = "Highlight - Thin";
             out2.color = Color.white;
@@ -2752,7 +2752,7 @@ public class vWinFireButtons : vNguiWindow
             out2.gameObject.SetActive(false);
             
         }
-        if (result != eCombatResult.NODAMAGE)
+        if (result != eCombatResult.FAIL)
         {
             this.hitimpact_flesh_NGUI_CR.gameObject.SetActive(true);
         }
@@ -2765,7 +2765,7 @@ public class vWinFireButtons : vNguiWindow
         {
             this.lblResult_CR.text = "Target unit [FF2200]eliminated[-]!";
         }
-        else if (result == eCombatResult.NODAMAGE)  
+        else if (result == eCombatResult.FAIL)  
         {
             this.lblResult_CR.text = "[BBBBBB]No hit![-]";
         }
@@ -2862,7 +2862,7 @@ public class vWinFireButtons : vNguiWindow
             out2.color = Color.white;
         }
 
-        if (result != eCombatResult.DESTRUCTION_NODAMAGE)
+        if (result != eCombatResult.FAIL)
         {
             this.hitimpact_flesh_NGUI_CR.gameObject.SetActive(true);
         }
@@ -3017,7 +3017,7 @@ public class vWinFireButtons : vNguiWindow
                     {
                         outDamage.spriteName = "DAMAGE_HIT";
                     }
-                    else if (result == eCombatResult.NODAMAGE)
+                    else if (result == eCombatResult.FAIL)
                     {
                         if (target != null)
                         {
@@ -3034,7 +3034,7 @@ public class vWinFireButtons : vNguiWindow
                         outDamage.spriteName = spriteId;
                     }
 
-                    if (result != eCombatResult.NODAMAGE)
+                    if (result != eCombatResult.FAIL)
                     {
                         GameObject hit_effect = texture.transform.FindChild("hitimpact_flesh_NGUI").gameObject;
                         hit_effect.SetActive(true);
@@ -3065,7 +3065,7 @@ public class vWinFireButtons : vNguiWindow
                 {
                     outDamage.spriteName = "DAMAGE_HIT";
                 }
-                else if (result == eCombatResult.NODAMAGE)
+                else if (result == eCombatResult.FAIL)
                 {
                     if (target != null)
                     {
@@ -3082,7 +3082,7 @@ public class vWinFireButtons : vNguiWindow
                     outDamage.spriteName = spriteId;
                 }
 
-                if (result != eCombatResult.NODAMAGE)
+                if (result != eCombatResult.FAIL)
                 {
                     GameObject hit_effect = texture.transform.FindChild("hitimpact_flesh_NGUI").gameObject;
                     hit_effect.SetActive(true);

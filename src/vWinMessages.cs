@@ -1025,7 +1025,7 @@ public class vWinMessages : vNguiWindow
             msg = "This is a friend unit";
             col = Color.yellow;
         }
-        else if (res == eFireTargetResult.INVALID)
+        else if (res == eFireTargetResult.NO_LOS)
         {
             msg = "Line of sight is blocked";
             col = Color.red;

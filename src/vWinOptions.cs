@@ -169,7 +169,7 @@ public class vWinOptions : vNguiWindow
             if (go.name == "btnAbandon")
             {
                 // fail the scenario ... count it as a loss...
-                CampaignManager.Instance.AbandonScenario(null);
+                CampaignManager.Instance.AbandonScenario((Scenario)null);
                 
                 // back to main campaign menu
                 SMSceneManager smm = GameEnvironment.Instance.SceneManager;

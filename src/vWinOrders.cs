@@ -504,7 +504,7 @@ public class vWinOrders : vNguiWindow {
 				// This rebuilds orderAction from the current unit orders, so validation sees the
 				// latest assignments.
 				UpdateProceedButton();
-				if (orderAction.IsValid == OrderActionValidation.CORRECT){
+				if (orderAction.IsValid == OrderActionValidation.OK){
 					orderAction.DoAction(true);
 
 					stateOrders.Exit(true);
@@ -597,7 +597,7 @@ public class vWinOrders : vNguiWindow {
 		// Rebuilt on every call because validity depends on the Order values units hold right now.
 		orderAction = new OrderAction(gs, (PlayerSide)gs.OwnSide);
 		
-		if(orderAction.IsValid == OrderActionValidation.CORRECT){
+		if(orderAction.IsValid == OrderActionValidation.OK){
 			btnProceed.gameObject.GetComponentInChildren<UILabel>().color = Color.green;
 			message = LabelTranslator.Translate("ORDERS_MSG1");
 		}else{
