@@ -15,7 +15,7 @@ public static class SceneTable
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
 		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" } } },
-		{ "MainMenu", new string[0][] },
+		{ "MainMenu", new[] { new[] { "MainMenu", "MenuStart", "cGameUnitSound" } } },
 	};
 
 	public static void Build(string scene)
@@ -43,7 +43,8 @@ public static class SceneTable
 	}
 
 	// What the scene file would have set in the inspector: an empty array or list where the field is null,
-	// and a placeholder object (child of the root) for each object or component field left null.
+	// and a placeholder object (child of the root) for each object or component field left null; the game's
+	// own components only for the fields of the root's components (deeper ones the scene would have left empty).
 	static void FillInspectorFields(Component c, Transform parent, int depth)
 	{
 		if (c.GetType().Assembly.GetName().Name != "Game") return;
@@ -53,7 +54,7 @@ public static class SceneTable
 			Type t = f.FieldType;
 			if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
 			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
-			else if (depth < 3 && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract))
+			else if (depth < 3 && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (depth == 0 || t.Assembly.GetName().Name != "Game")))
 			{
 				GameObject ph = EngineHost.Placeholder(f.Name);
 				ph.transform.parent = parent;
