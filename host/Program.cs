@@ -18,6 +18,7 @@ static class Program
 		}
 		EngineHost.SceneNames.AddRange(SceneTable.Order);
 		EngineHost.BuildScene = SceneTable.Build;
+		MultiplayerManager.Instance.BaseHref = PbemServer.Start();
 		Application.LoadLevel(scene);
 		EngineHost.Frame();
 
