@@ -15,18 +15,19 @@ using Newtonsoft.Json;
 
 public static class PbemServer
 {
-    // Error codes of the first answer line.
+    // Error codes of the first answer line: the numbers of the game's MultiplayerMessages, then
+    // the codes it has no message for.
     public const int WrongLogin = 1;
     public const int LoginTaken = 2;
-    public const int MissingLogin = 3;
-    public const int UnknownSerial = 4;
-    public const int NotLoggedIn = 5;
-    public const int UnknownChallenge = 6;
-    public const int WrongChallengePassword = 7;
-    public const int OwnChallenge = 8;
-    public const int UnknownGame = 9;
-    public const int NotYourTurn = 10;
-    public const int GameIsOver = 11;
+    public const int NotLoggedIn = 3;
+    public const int UnknownChallenge = 4;
+    public const int WrongChallengePassword = 5;
+    public const int NotYourTurn = 7;
+    public const int UnknownGame = 8;
+    public const int MissingLogin = 10;
+    public const int UnknownSerial = 11;
+    public const int OwnChallenge = 12;
+    public const int GameIsOver = 13;
 
     const string CookieName = "PBEMSESSID";
 

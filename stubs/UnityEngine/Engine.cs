@@ -41,6 +41,9 @@ namespace UnityEngine
 				return parts.Length > 1 ? root.m_transform.Find(parts[1]).gameObject : root;
 			}
 			foreach (GameObject g in s_objects) if (g.name == name && g.activeInHierarchy) return g;
+			// A live component's own type name (or "_" and it) is a name its code gives its object at
+			// run time, not a scene object: missing, it is missing, as in Unity.
+			if (Live().Any(m => m.GetType().Name == name.TrimStart('_'))) return null;
 			return new GameObject(name) { m_placeholder = true };
 		}
 
