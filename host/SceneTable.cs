@@ -15,7 +15,7 @@ public static class SceneTable
 	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it)
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
-		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" } } },
+		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" }, new[] { "ThreadManager", "ThreadManager" } } },
 		{ "MainMenu", new[] {
 			new[] { "MainMenu", "MenuStart", "cGameUnitSound", "UnityEngine.AudioSource" },
 			new[] { "btnTutorial", "UIButton(MenuStart.PlayMenu_Click)" },
