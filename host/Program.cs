@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 
 // Starts the game on the stand-in engine: loads a scene, then runs typed commands from standard input.
-// Usage: dotnet run --project host -- [SCENE] [--data DIR]
+// Usage: dotnet run --project host -- [SCENE] [--data DIR] [--scenario NAME]
 static class Program
 {
 	static int Main(string[] args)
@@ -13,7 +13,8 @@ static class Program
 		for (int i = 0; i < args.Length; i++)
 		{
 			if (args[i] == "--data" && i + 1 < args.Length) EngineHost.DataFolder = args[++i];
-			else if (args[i].StartsWith("--")) { Console.Error.WriteLine("usage: Host [SCENE] [--data DIR]"); return 2; }
+			else if (args[i] == "--scenario" && i + 1 < args.Length) Settings.SCENARIO_CURRENT_NAME = args[++i];
+			else if (args[i].StartsWith("--")) { Console.Error.WriteLine("usage: Host [SCENE] [--data DIR] [--scenario NAME]"); return 2; }
 			else scene = args[i];
 		}
 		EngineHost.SceneNames.AddRange(SceneTable.Order);

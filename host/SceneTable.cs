@@ -9,17 +9,29 @@ using UnityEngine;
 public static class SceneTable
 {
 	// Build order (Application.LoadLevel(int) counts in it).
-	public static readonly string[] Order = { "LevelZero", "MainMenu" };
+	public static readonly string[] Order = { "LevelZero", "MainMenu", "InfoUnits", "FieldMain" };
 
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
-	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it)
+	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it (a
+	// "UISlider(Type.Method)" likewise its onChange);
+	// "Parent/A,B" makes one object per name, "Name#TAG" tags the object, "Name!" is saved inactive;
+	// "@field" in a root's list makes that object the one the inspector fields of that name point to)
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
-		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" }, new[] { "ThreadManager", "ThreadManager" } } },
+		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" }, new[] { "ThreadManager", "ThreadManager" }, new[] { "CrashReporter", "CrashReporter" } } },
 		{ "MainMenu", new[] {
 			new[] { "MainMenu", "MenuStart", "cGameUnitSound", "UnityEngine.AudioSource" },
-			new[] { "btnTutorial", "UIButton(MenuStart.PlayMenu_Click)" },
-			new[] { "btnOptions", "UIButton(MenuStart.Button_Options)" },
+			new[] { "MainMenu/Panel_Welcome", "UIPanel", "TweenPosition", "UnityEngine.AudioSource" },
+			new[] { "MainMenu/Panel_Welcome/btnCampaign,btnTutorial,btnMultiplayer,btnSkirmish,btnBack,btnUSA,btnGER", "UIButton(MenuStart.PlayMenu_Click)" },
+			new[] { "MainMenu/Panel_Buttons", "UIPanel" },
+			new[] { "MainMenu/Panel_Buttons/btnPlay", "UIButton(MenuStart.Button_MenuPlay)" },
+			new[] { "MainMenu/Panel_Buttons/btnOptions", "UIButton(MenuStart.Button_Options)" },
+			new[] { "MainMenu/Panel_Buttons/btnEditor", "UIButton(MenuStart.Button_ScenarioEditor)" },
+			new[] { "MainMenu/Panel_Buttons/btnStore", "UIButton(MenuStart.Button_Store)" },
+			new[] { "MainMenu/Panel_Buttons/btnInfoUnits", "UIButton(MenuStart.Button_InfoUnits)" },
+			new[] { "MainMenu/Panel_Buttons/btnRanking", "UIButton(MenuStart.Button_Ranking)" },
+			new[] { "MainMenu/Panel_Buttons/btnCredits", "UIButton(MenuStart.Button_Story)" },
+			new[] { "MainMenu/Panel_Buttons/btn_EXIT", "UIButton(MenuStart.Button_Quit)" },
 			new[] { "MainMenu/Panel_Options", "vWinMainOptions", "UIPanel", "TweenPosition" },
 			new[] { "MainMenu/Panel_Options/sprBack1", "UISprite" },
 			new[] { "MainMenu/Panel_Options/sprBack2", "UISprite" },
@@ -44,7 +56,313 @@ public static class SceneTable
 			new[] { "MainMenu/Panel_Options/lblDescr4", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr5", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr6", "UILabel" } } },
+		{ "FieldMain", new[] {
+			new[] { "GameArea", "vNguiWindowsManager" },
+			new[] { "GameArea/GAME_WORLD", "UnityEngine.AudioSource", "UnityEngine.AudioSource", "GAME_INTERFACE", "GAME_WORLD", "fsmGameStateBasic_GameArea", "cInput", "vEffectsManager", "vEffectsManagerFire", "vEffectsManagerAssault", "vInfantrySimulator", "vInfantrySimulatorAI", "vTankSimulator", "vTankSimulatorAI" },
+			new[] { "CameraRig" },
+			new[] { "CameraRig/Main Camera#MainCamera", "UnityEngine.Camera", "cCamera", "CamTest", "vMapManager" },
+			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera" },
+			new[] { "Camera2D/Panel_Phase", "UIPanel", "TweenPosition", "vWinPhase" },
+			new[] { "Camera2D/Panel_Phase/lblTitle_GER,lblTitle_US,lblSubTitle,lblContinue", "UILabel" },
+			new[] { "Camera2D/Panel_Phase/sprLeader,sprTimeOfDay,sprBackMessage", "UISprite" },
+			new[] { "Camera2D/Panel_Phase/sprBackMessage/lblMsgChat", "UILabel" },
+			new[] { "Camera2D/Panel_TutorialMessage", "UIPanel", "vWinTutorialMessage" },
+			new[] { "Camera2D/Panel_TutorialMessage/sprSpeech,sprLeader,sprSpeechBack1,sprSpeechBack2,sprBackContinue", "UISprite" },
+			new[] { "Camera2D/Panel_TutorialMessage/sprIconTouch", "UISprite", "TweenScale" },
+			new[] { "Camera2D/Panel_TutorialMessage/sprArrow", "UISprite", "TweenPosition" },
+			new[] { "Camera2D/Panel_TutorialMessage/sprSpeech/lblSpeech,lblContinue", "UILabel" },
+			new[] { "Camera2D/Panel_TutorialMessage/sprBackMessage", "UITexture" },
+			new[] { "Camera2D/Panel_BoxRight", "UIPanel", "vBoxRight" },
+			new[] { "Camera2D/Panel_BoxRight/btn_BACK,btnMenu,btnChat", "UISprite", "UIButton(vBoxRight.Button_Click)" },
+			new[] { "Camera2D/Panel_BoxRight/sprUnit,sprJobDone", "UISprite" },
+			new[] { "Camera2D/Panel_BoxRight/lblUnitName", "UILabel" },
+			new[] { "Camera2D/Panel_Messages", "UIPanel", "vWinMessages" },
+			new[] { "Camera2D/Panel_Messages/lblMessage1,lblMessage2,lblMessage3,lbl3DMessage,lblMessageFireTarget,lblMessageSpot1,lblMessageSpot2,lblMsgOpportunityFireFriend,lblMsgOpportunityFireEnemy", "UILabel" },
+			new[] { "Camera2D/Panel_Messages/lblMsgEnemyAction1", "UILabel", "TweenAlpha", "UIFollowTarget" },
+			new[] { "Camera2D/Panel_Messages/textureInfo", "UIWidget" },
+			new[] { "Camera2D/Panel_Messages/Panel_Event,Panel_Mission", "UIPanel", "TweenScale" },
+			new[] { "Camera2D/Panel_Messages/Panel_MessageBox,Panel_ActiveUnits", "UIPanel" },
+			new[] { "Camera2D/Panel_Messages/Panel_Event/sprShadowEvent,texTargetEvent", "UISprite" },
+			new[] { "Camera2D/Panel_Messages/Panel_Event/btn_OK_EVENT", "UISprite", "UIButton(vWinMessages.Button_Click)" },
+			new[] { "Camera2D/Panel_Messages/Panel_Event/texMainEvent", "UITexture" },
+			new[] { "Camera2D/Panel_Messages/Panel_Event/lblTitleEvent,lblBodyEvent,lblList", "UILabel" },
+			new[] { "Camera2D/Panel_Messages/Panel_Mission/texMainMission,texLeaderMission", "UITexture" },
+			new[] { "Camera2D/Panel_Messages/Panel_Mission/lblTitleMission,lblTypeMission,lblBodyMission", "UILabel" },
+			new[] { "Camera2D/Panel_Messages/Panel_Mission/lblConsequence", "UILabel", "TweenPosition" },
+			new[] { "Camera2D/Panel_Messages/Panel_Mission/texStarMission1,texStarMission2,sprReward,sprStar,texCheckMission", "UISprite" },
+			new[] { "Camera2D/Panel_Messages/Panel_Mission/btn_OK_MISSION", "UISprite", "UIButton(vWinMessages.Button_Click)" },
+			new[] { "Camera2D/Panel_Messages/Panel_MessageBox/ContainerMB", "UIWidget", "TweenAlpha" },
+			new[] { "Camera2D/Panel_Messages/Panel_ActiveUnits/containerActiveUnit1,containerActiveUnit2,containerActiveUnit3,containerActiveUnit4,containerActiveUnit5,containerActiveUnit6", "UIWidget", "scriptActiveUnitInfo" },
+			new[] { "Camera2D/Panel_Messages/Panel_ActiveUnits/sprTitle", "UISprite" },
+			new[] { "Camera2D/Panel_Orders", "UIPanel", "vWinOrders" },
+			new[] { "Camera2D/Panel_Orders/Container1,Container2,Container3,Container4,Container5,Container6,Container7,Container8,Container9,Container10,Container11", "UIWidget", "scriptButtonOrderType" },
+			new[] { "Camera2D/Panel_Orders/btnProceed,btnObjectives,btnAuto", "UISprite", "UIButton(vWinOrders.Button_Click)" },
+			new[] { "Camera2D/Panel_Orders/btnProceed/lblProceed", "UILabel" },
+			new[] { "Camera2D/Panel_Orders/lblFondo,lblInit", "UILabel" },
+			new[] { "Camera2D/Panel_Orders/lblMessageFade", "UILabel", "TweenAlpha" },
+			new[] { "Camera2D/Panel_Orders/sprFondo,sprInit", "UISprite" },
+			new[] { "Camera2D/Panel_MessageWait", "UIPanel", "vWinMessageWait" },
+			new[] { "Camera2D/Panel_FireBox", "UIPanel", "TweenPosition", "vWinFireBox" },
+			new[] { "Camera2D/Panel_FireBox/Texture,FIREMODS_UP,FIREMODS_DOWN", "UITexture" },
+			new[] { "Camera2D/Panel_FireBox/up_mod_1,up_mod_2,up_mod_3,up_mod_4,down_mod_1,down_mod_2,down_mod_3,down_mod_4", "UISprite", "scriptSpriteInfoType" },
+			new[] { "Camera2D/Panel_FireBox/SpriteDice1,SpriteDice2,SpriteDice3,SpriteDice4,SpriteDice5,SpriteDice6,unit_up,unit_down,unit_up_vehicle,unit_down_vehicle", "UISprite" },
+			new[] { "Camera2D/Panel_FireBox/down_mod_final,up_mod_final", "UISprite", "TweenScale" },
+			new[] { "Camera2D/Panel_FireBox/btn_down_up,btn_down_down,btn_up_up,btn_up_down", "UISprite", "UIButton(vWinFireBox.Button_Click)" },
+			new[] { "Camera2D/Panel_FireBox/up_label_1,up_label_2,up_label_3,up_label_4,down_label_1,down_label_2,down_label_3,down_label_4,lblUpName,lblDownName", "UILabel" },
+			new[] { "Camera2D/Panel_FireBox/up_label_final1,up_label_final2,down_label_final1,down_label_final2", "UILabel", "TweenScale" },
+			new[] { "Camera2D/Panel_FireBox/Panel_Tutorial", "UIPanel", "TweenScale" },
+			new[] { "Camera2D/Panel_FireBox/Panel_Tutorial/widget_myunit,widget_enemyunit,widget_die,widget_weapon", "UIWidget" },
+			new[] { "Camera2D/Panel_FireBoxBarra", "UIPanel", "vWinFireBoxBarra" },
+			new[] { "Camera2D/Panel_FireButtons", "UIPanel", "TweenPosition", "vWinFireButtons" },
+			new[] { "Camera2D/Panel_FireButtons/btnFire1,btnFire2,btnFire3,btnFire4,btnFire5,sprAbility1,sprAbility2", "UISprite", "UIButton(vWinFireButtons.Button_Click)", "scriptButtonFireType", "scriptSpriteAssetType" },
+			new[] { "Camera2D/Panel_FireButtons/btnDice", "UISprite", "UIButton(vWinFireButtons.Button_Click)", "TweenScale" },
+			new[] { "Camera2D/Panel_FireButtons/btnHelmet,btn_Cancel,btnConfirmSticky,btnUNDO", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/button_high1,sprDiceScatter,sprFireRuntime", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/sprResult", "UISprite", "TweenRotation" },
+			new[] { "Camera2D/Panel_FireButtons/ProgressBar", "UISprite", "UIProgressBar" },
+			new[] { "Camera2D/Panel_FireButtons/lblInactiveUnitMsg,lblFireMessage1,lblFireMessage2,lblUnitFrozen,lblFired1", "UILabel" },
+			new[] { "Camera2D/Panel_FireButtons/lblDiceHelp", "UILabel", "TweenAlpha" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire,Panel_BlastTargets,Panel_Sfondo,Panel_CombatResult", "UIPanel" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_DamageMarkers,Panel_Sniper", "UIPanel", "TweenPosition" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastFireIndirect", "UIPanel", "TweenPosition" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_Sfondo/Sfondo", "UITexture" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_Sfondo/Background", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire/btnMod1,btnMod2", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire/sprPlus,button_highMod1,button_highMod2", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/sprArrow,Background_Blast", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/btn_CancelBlast", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/TextureUnit1,TextureUnit2,TextureUnit3,TextureUnit4", "UITexture", "scriptBlastShootInfo" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/lblResult,lblMessage_Blast", "UILabel" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_CombatResult/sprArrow_CR,Background_CR,sprDamageDM", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_CombatResult/TextureUnit_INF,TextureUnit_TANK", "UITexture" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_CombatResult/lblResult_CR", "UILabel" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_CombatResult/Container_CR", "UIWidget" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_CombatResult/hitimpact_flesh_NGUI_CR" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_DamageMarkers/btnDM1,btnDM2,btnDM3,btnDM4,btnDM5", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_DamageMarkers/sprSfondoDM,sprTankShape1,sprTankShape2,sprTankShape3,sprTankShape4,sprTankShape5,sprSfondoAbility1,sprSfondoAbility2", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_Sniper/btnSN1,btnSN2,btnSN3,btnSN4,btnSN5,btnSN6", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_Sniper/sprSfondoSN", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastFireIndirect/sprSfondoSC,sprIconSC,sprDieSC,sprNoDieSC", "UISprite" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_BlastFireIndirect/lblMessage1SC,lblMessage2SC", "UILabel" },
+			new[] { "Camera2D/Panel_DiceCamera", "UIPanel", "vWinDiceCamera" },
+			new[] { "Camera2D/Panel_DiceCamera/dice1,dice2,dice3,dice4,dice5,dice6", "UnityEngine.MeshRenderer", "UnityEngine.Animation", "UnityEngine.AudioSource", "cGameUnitSound", "AnimateUnitTransparentByCommand" },
+			new[] { "Camera2D/Panel_Reroll", "UIPanel", "vWinReroll" },
+			new[] { "Camera2D/Panel_EndSupplyCheck", "UIPanel", "vWinEndSupplyCheck" },
+			new[] { "Camera2D/Panel_Options", "UIPanel", "vWinOptions" },
+			new[] { "Camera2D/Panel_EndGame", "UIPanel", "vWinEndGame" },
+			new[] { "Camera2D/Panel_Info_Unit", "UIPanel", "vWinInfo_Unit" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon", "UIPanel", "vWinInfo_Unit_Weapon" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/sprBackWeapon,sprWeapon1,sprWTrait1,sprWTrait2,sprWTrait3,sprAvailable", "UISprite" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Weapon.Button_Click)" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/sprBackWeapon/lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/lblMessageBottom", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability", "UIPanel", "vWinInfo_Unit_Ability" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/sprBackWeapon,sprAbility,sprAvailable", "UISprite" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Ability.Button_Click)" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/sprBackWeapon/lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/lblMessageBottom,lblMainDescr", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable", "UIPanel", "vWinInfo_Unit_Consumable" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable/sprBackWeapon,sprWeapon1,sprWTrait1,sprWTrait2,sprWTrait3,sprAvailable", "UISprite" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Consumable.Button_Click)" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable/sprBackWeapon/lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable/lblMessageBottom", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Square", "UIPanel", "vWinInfo_Unit_Square" },
+			new[] { "Camera2D/Panel_Info_Building", "UIPanel", "vWinInfo_Building" },
+			new[] { "Camera2D/Panel_Tutorial_INF", "UIPanel", "vWinTutorial_INF" },
+			new[] { "Camera2D/Panel_Tutorial_INF/sprArrow1,sprArrow2,sprArrow3,sprArrow4,sprArrow5,sprArrow6", "UISprite", "TweenPosition" },
+			new[] { "Camera2D/Panel_Tutorial_INF/sprBack,sprUnit", "UISprite" },
+			new[] { "Camera2D/Panel_Tutorial_INF/lblTitle,lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Tutorial_INF/lblMsg", "UILabel", "TypewriterEffect" },
+			new[] { "Camera2D/Panel_Tutorial_INF/btnBackward,btnForward,btnINF,btnLV,btnTANK,btnClose", "UISprite", "UIButton(vWinTutorial_INF.Button_Click)" },
+			new[] { "Camera2D/Panel_Tutorial_LV", "UIPanel", "vWinTutorial_LV" },
+			new[] { "Camera2D/Panel_Tutorial_LV/sprArrow1,sprArrow2,sprArrow3,sprArrow4,sprArrow5,sprArrow6", "UISprite", "TweenPosition" },
+			new[] { "Camera2D/Panel_Tutorial_LV/sprBack,sprUnit", "UISprite" },
+			new[] { "Camera2D/Panel_Tutorial_LV/lblTitle,lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Tutorial_LV/lblMsg", "UILabel", "TypewriterEffect" },
+			new[] { "Camera2D/Panel_Tutorial_LV/btnBackward,btnForward,btnINF,btnLV,btnTANK,btnClose", "UISprite", "UIButton(vWinTutorial_LV.Button_Click)" },
+			new[] { "Camera2D/Panel_Tutorial_TANK", "UIPanel", "vWinTutorial_TANK" },
+			new[] { "Camera2D/Panel_Tutorial_TANK/sprArrow1,sprArrow2,sprArrow3,sprArrow4,sprArrow5,sprArrow6,sprArrow7,sprArrow8", "UISprite", "TweenPosition" },
+			new[] { "Camera2D/Panel_Tutorial_TANK/sprBack,sprUnit", "UISprite" },
+			new[] { "Camera2D/Panel_Tutorial_TANK/lblTitle,lblType", "UILabel" },
+			new[] { "Camera2D/Panel_Tutorial_TANK/lblMsg", "UILabel", "TypewriterEffect" },
+			new[] { "Camera2D/Panel_Tutorial_TANK/btnBackward,btnForward,btnINF,btnLV,btnTANK,btnClose", "UISprite", "UIButton(vWinTutorial_TANK.Button_Click)" },
+			new[] { "Atlases" },
+			new[] { "Atlases/InfoAtlas", "UIAtlas" },
+			new[] { "Atlases/UnitENGAtlas", "UIAtlas" },
+			new[] { "Atlases/UnitUSAAtlas", "UIAtlas" },
+			new[] { "Atlases/UnitGERAtlas", "UIAtlas" },
+			new[] { "Atlases/UnitENGAtlas_back", "UIAtlas" },
+			new[] { "Atlases/UnitUSAAtlas_back", "UIAtlas" },
+			new[] { "Atlases/UnitGERAtlas_back", "UIAtlas" },
+		} },
 		{ "MainMenuCampaign2", new[] { new[] { "MainMenuCampaign2", "MenuStart2" }, new[] { "btnUS", "UIButton(MenuStart2.Button_US)" }, new[] { "btnGERMAN", "UIButton(MenuStart2.Button_GERMAN)" }, new[] { "btnUK", "UIButton(MenuStart2.Button_UK)" }, new[] { "btnBack", "UIButton(MenuStart2.Button_Back)" } } },
+		{ "Skirmish", new[] {
+			new[] { "MapPreviewerContainer", "UnityEngine.AudioSource" },
+			new[] { "MapPreviewerContainer/MapPreviewer", "MapPreviewer" },
+			new[] { "QuickMenu", "PanelQuickMenu" },
+			new[] { "QuickMenu/mapPreviewerPrefab", "MapPreviewer" },
+			new[] { "PanelTitleBar" },
+			new[] { "PanelButtons" },
+			new[] { "PanelButtons/sprBtnBack,sprBtnPlay", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelButtons/sprBtnPlay/lblPlay", "UILabel" },
+			new[] { "PanelButtons/sprBtnHelp", "UISprite", "UIButton" },
+			new[] { "PanelQuickMenu" },
+			new[] { "PanelQuickMenu/MapContainer0,MapContainer1,MapContainer2,SideContainer0,SideContainer1" },
+			new[] { "PanelQuickMenu/MapContainer0/Map", "UISprite" },
+			new[] { "PanelQuickMenu/MapContainer1/Map", "UISprite" },
+			new[] { "PanelQuickMenu/MapContainer2/Map", "UISprite" },
+			new[] { "PanelQuickMenu/MapContainer0/Checkmark", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelQuickMenu/MapContainer1/Checkmark", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelQuickMenu/MapContainer2/Checkmark", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelQuickMenu/MapContainer0/Lock", "UITexture" },
+			new[] { "PanelQuickMenu/MapContainer1/Lock", "UITexture" },
+			new[] { "PanelQuickMenu/MapContainer2/Lock", "UITexture" },
+			new[] { "PanelQuickMenu/MapContainer0/Lock/lblLock", "UILabel" },
+			new[] { "PanelQuickMenu/MapContainer1/Lock/lblLock", "UILabel" },
+			new[] { "PanelQuickMenu/MapContainer2/Lock/lblLock", "UILabel" },
+			new[] { "PanelQuickMenu/MapContainer0/Lock/sprLock", "UISprite" },
+			new[] { "PanelQuickMenu/MapContainer1/Lock/sprLock", "UISprite" },
+			new[] { "PanelQuickMenu/MapContainer2/Lock/sprLock", "UISprite" },
+			new[] { "PanelQuickMenu/SideContainer0/Icon", "UISprite" },
+			new[] { "PanelQuickMenu/SideContainer1/Icon", "UISprite" },
+			new[] { "PanelQuickMenu/SideContainer0/Checkmark", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelQuickMenu/SideContainer1/Checkmark", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelQuickMenu/arrow0,arrow1,arrow2,arrow3", "UISprite", "UIButton(PanelQuickMenu.Button_Click)", "TweenPosition" },
+			new[] { "PanelQuickMenu/hourSlider", "UISlider(PanelQuickMenu.OnChangeDayTime)" },
+			new[] { "PanelQuickMenu/lblHour,lblMapTitle,lblHiScore,lblNotCompleted", "UILabel" },
+			new[] { "PanelQuickMenu/sprCupIcon", "UITexture" },
+			new[] { "PanelQuickMenu/sprLocked", "UISprite", "TweenAlpha", "TweenScale", "UnityEngine.AudioSource" },
+			new[] { "PanelQuickMenu/sprLocked/Label", "UILabel" },
+			new[] { "Point light", "UnityEngine.Light" },
+			new[] { "RecruitmentName" },
+			new[] { "RecruitmentName/lblRecruitmentName", "UILabel" },
+			new[] { "RecruitmentName/armyArrow0,armyArrow1", "UISprite", "UIButton(PanelQuickMenu.Button_Click)" },
+			new[] { "PanelPurchase", "PanelPurchase" },
+			new[] { "Atlases" },
+			new[] { "Atlases/RecruitGERAtlas,RecruitUSAAtlas,CounterGERAtlas,CounterUSAAtlas,UnitGERAtlas,UnitUSAAtlas,UnitGERAtlas_back,UnitUSAAtlas_back", "UIAtlas" },
+		} },
+		{ "Campaign", new[] {
+			new[] { "PanelCampaignsRoot", "PanelCampaignsRoot" },
+			new[] { "PanelCampaignsRoot/PanelCampaigns", "UIPanel", "PanelCampaigns2" },
+			new[] { "PanelCampaignsRoot/PanelCampaigns/gridScrCampaigns", "UIGrid" },
+			new[] { "PanelCampaignsRoot/PanelCampaigns/lblScenarioTitle,lblRanking,lblPoints,lblScenarioDescr,lblTitleCampaign", "UILabel" },
+			new[] { "PanelCampaignsRoot/PanelCampaigns/sprDifficulty,sprMaxDifficulty,sprCampaignsBackUp,sprCampaignsBack,sprCampaignBackAndIcon,sprScenarioDescrBack,frameDifficulty,framePoints,frameRanking,sprIcon", "UISprite" },
+			new[] { "PanelCampaignsRoot/PanelCampaigns/texCampaignImage,Texture_mainback,Texture_bottomback", "UITexture" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail", "UIPanel", "PanelCampaignsDetail" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/gridScrScenarios", "UIGrid" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/lblCampaignTitle,lblScenarioDescr,lblScenarioTitle,lblScenarioDuration,lblPrimaryObjective,lblSecondaryObjective,lblInitiative", "UILabel" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/sprDifficulty,sprMaxDifficulty,sprScenarioDetailBackBriefing,sprScenarioDetailBackMain,sprCampaignTitleBack,frameDifficulty,frameDuration,framePrimary,frameSecondary,frameInitiative", "UISprite" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/texCampaignImage", "UITexture" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog", "UIPanel", "PanelCampaignsDialog" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/texLeftCharacter,texRightCharacter", "UITexture", "TweenPosition" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtDialog", "UILabel", "TypewriterEffect" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtName,lblClickToContinue", "UILabel" },
+			new[] { "PanelCampaignBar", "UIPanel" },
+			new[] { "PanelCampaignBar/sprBar", "UITexture" },
+			new[] { "PanelCampaignBar/sprBtnPlay,sprBtnPlayScenario,sprBtnBuy,sprBtnTutorial,sprBtnBack,sprBtnSkip,sprBtnHelp,sprBtnResignScenario", "UISprite", "UIButton" },
+			new[] { "PanelCampaignBar/sprBtnPrize", "UISprite", "UIButton(PanelCampaignsDetail.Button_Click)" },
+			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" } } },
+		{ "EndCampaign", new[] {
+			new[] { "Panel_EndCampaign", "UIPanel", "vWinEndCampaign" },
+			new[] { "Panel_EndCampaign/Panel_Back", "UIPanel" },
+			new[] { "Panel_EndCampaign/Panel_Back/TextureBackGER,TextureBackALL", "UITexture" },
+			new[] { "Panel_EndCampaign/TITLE,SUBTITLE,lblSpeech,lblResult,lblScore", "UILabel" },
+			new[] { "Panel_EndCampaign/texRibbon2,sprGold,sprBack2", "UISprite" },
+			new[] { "Panel_EndCampaign/texHero", "UITexture" },
+			new[] { "Panel_EndCampaign/lblScore/NGUI_Psys_sparks_FAST" },
+			new[] { "Panel_EndCampaign/texRibbon2/NGUI_Psys_sparks_FAST" },
+			new[] { "Panel_EndCampaign/texRibbon2/sprMiniRib", "UISprite" },
+			new[] { "Panel_EndCampaign/btn_BACK", "UISprite", "UIButton(vWinEndCampaign.Button_Click)" },
+			new[] { "winPrize", "UIPanel", "vWindow_ShowPrize" },
+			new[] { "winPrize/Container", "UIWidget", "TweenScale" },
+			new[] { "winPrize/Container/lblTitle,lblTitle2", "UILabel" },
+			new[] { "winPrize/Container/SpritePrize,SpriteCheck,SpritePrizeBack", "UISprite" },
+			new[] { "winPrize/Background", "UISprite", "UIButton(vWindow_ShowPrize.Button_Click)" } } },
+		{ "CampaignStory", new[] {
+			new[] { "PanelCampaignsRoot", "PanelCampaignsRootStory" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail", "UIPanel", "PanelCampaignsDetailStory" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/lblCampaignTitle,lblScenarioDescr,lblScenarioTitle,lblScenarioDuration,lblPrimaryObjective,lblSecondaryObjective,lblInitiative,lblBestScore,lblGoldAmount", "UILabel" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/sprScenarioDetailBackBriefing,sprScenarioDetailBackMain,sprCampaignTitleBack,frameBestScore,frameDuration,framePrimary,frameSecondary,frameInitiative,sprHelmetNumber", "UISprite" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/texCampaignImage,texTodoMap,texDoneMap,texCurrentMap,texHelmet", "UITexture" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/DynamicScore", "UIWidget" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/helmetTextures0,helmetTextures1,barTextures0,barTextures1" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog", "UIPanel", "PanelCampaignsDialogStory" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/texLeftCharacter,texRightCharacter", "UITexture", "TweenPosition" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtDialog", "UILabel", "TypewriterEffect" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtName", "UILabel" },
+			new[] { "PanelCampaignBar", "UIPanel" },
+			new[] { "PanelCampaignBar/sprBar", "UITexture" },
+			new[] { "PanelCampaignBar/sprBtnPlay,sprBtnBack,sprBtnSkip,sprBtnResign", "UISprite", "UIButton" },
+			new[] { "PanelCampaignBar/sprBtnPlay/Label", "UILabel" },
+			new[] { "PanelCampaignBar/sprBtnPrize", "UISprite", "UIButton(PanelCampaignsDetailStory.Button_Click)" },
+			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" },
+			new[] { "winHelpCampaignOver!", "UIPanel", "vWindow_EndRogueLost" },
+			new[] { "winHelpCampaignOver/Container", "UIWidget", "TweenScale" },
+			new[] { "winHelpCampaignOver/Container/lblTitle,lblBody,lblScoreDescr,lblScoreNumer", "UILabel" },
+			new[] { "winHelpCampaignOver/Background", "UISprite", "UIButton(vWindow_EndRogueLost.Button_Click)" } } },
+		{ "Leaderboard", new[] {
+			new[] { "Panel_Leaderboard", "UIPanel", "vWinLeaderboard" },
+			new[] { "Panel_Leaderboard/CMP0,CMP1,CMP2,CMP3,CMP4", "UIWidget" },
+			new[] { "Panel_Leaderboard/TITLE", "UILabel" },
+			new[] { "Panel_Leaderboard/Background", "UITexture" },
+			new[] { "Panel_Leaderboard/btnBack,btnHelp,btnLeaderboard", "UISprite", "UIButton(vWinLeaderboard.Button_Click)" },
+			new[] { "Panel_Leaderboard/WinRanking", "vWinRanking", "TweenPosition" },
+			new[] { "Panel_Leaderboard/panelRank", "UIPanel", "winRankScrollView" },
+			new[] { "Panel_Leaderboard/panelRank/grid", "UIGrid", "UICenterOnChild" },
+			new[] { "Panel_Leaderboard/panelRank/grid/Rank1,Rank2,Rank3,Rank4,Rank5" },
+			new[] { "Panel_Leaderboard/panelHelpAwards", "UIPanel", "win_HelpAwards" },
+			new[] { "Panel_Leaderboard/panelHelpAwards/btnClose", "UISprite", "UIButton(win_HelpAwards.Button_Click)" },
+			new[] { "winLeaderboard", "UIPanel", "TweenPosition", "WinLeaderboard" },
+			new[] { "winLeaderboard/scrCampaigns,scrScores,scrScenarios", "UIScrollView" },
+			new[] { "winLeaderboard/scrCampaigns/gridScrCampaigns", "UIGrid" },
+			new[] { "winLeaderboard/scrScores/gridScrScores", "UIGrid" },
+			new[] { "winLeaderboard/scrScenarios/scenarioCellAll,scenarioCell1,scenarioCell2,scenarioCell3,scenarioCell4,scenarioCell5,scenarioCell6", "UIToggle", "UIButton(WinLeaderboard.FetchScores)" },
+			new[] { "winLeaderboard/yourScoreCell", "UIWidget" },
+			new[] { "winLeaderboard/lblLoadingScores", "UILabel" },
+			new[] { "winLeaderboard/btnCloseLeaderboard", "UISprite", "UIButton(WinLeaderboard.Hide)" } } },
+		{ "Store", new[] {
+			new[] { "PanelStore", "PanelStore", "UnibillerInitializer" },
+			new[] { "PanelStore/sprBtnBack,sprBtnRestorePurchases", "UISprite", "UIButton(PanelStore.Button_Click)" },
+			new[] { "PanelStore/scrPurchaseItems,scrScreenshots", "UIScrollView" },
+			new[] { "PanelStore/scrPurchaseItems/gridScrPurchaseItems", "UIGrid" },
+			new[] { "PanelStore/scrScreenshots/gridScrScreenshots", "UIGrid" },
+			new[] { "PanelStore/lblCannotConnect,lblPreviewTitle,lblPreviewMainText", "UILabel" },
+			new[] { "PanelStore/sprPreviewImage", "UITexture" },
+			new[] { "_PanelWinMessage" },
+			new[] { "_PanelWinMessage/winMessage!", "WinMessage" } } },
+		{ "InfoUnits", new[] {
+			new[] { "Camera#MainCamera", "UnityEngine.Camera", "cInputEditor" },
+			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera" },
+			new[] { "InfoUnits", "InfoUnitsPanelHandler" },
+			new[] { "InfoUnits/btnGER", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonGER)" },
+			new[] { "InfoUnits/btnUSA", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonUSA)" },
+			new[] { "InfoUnits/btnENG", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonENG)" },
+			new[] { "InfoUnits/btnBOOK", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonBOOK)" },
+			new[] { "InfoUnits/btnBack", "UISprite", "UIButton(InfoUnitsPanelHandler.OnBackButton)" },
+			new[] { "InfoUnits/UnitGER,UnitUSA,UnitGE2,UnitENG,UnitENG_BACK,UnitGER_BACK,UnitUSA_BACK,Atlas7,UnitGE2_BACK", "UIAtlas" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit", "UIPanel", "TweenScale", "vWinInfo_Unit_Wiki", "cGameUnit" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprMainBack,sprBackAbilities,sprBackWeapons,tex_Side1,tex_Side2,tex_SideTank,SprAbility1,SprAbility2,SprAbility3,SprAbility4,sprWeapon1,sprWeapon2,sprWeaponShared1,sprWeaponShared2,sprWeaponShared3,sprWTrait1,sprWTrait2,sprWTrait3,sprWTrait4,sprWTrait5,sprWTrait6,sprBackTitleFlag", "UISprite" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/lblType,lblName,lblSideFront,lblSideBack,lblDescr,lblTitle_Abilities1,lblTitle_Abilities2", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/SprAbility1/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/SprAbility2/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/SprAbility3/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/SprAbility4/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait1/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait2/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait3/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait4/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait5/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_WinInfo_Unit/sprWTrait6/Label", "UILabel" },
+			new[] { "InfoUnits/Panel_Topics", "@unitListPanelBOOK", "UIPanel", "vWinPanelTopics" },
+			new[] { "InfoUnits/Panel_Topics/Grid", "UIGrid" },
+			new[] { "InfoUnits/Panel_Topics/Grid/TopicItem1,TopicItem2,TopicItem3,TopicItem4,TopicItem5,TopicItem6,TopicItem7,TopicItem8", "UISprite", "scriptTopicItem", "UIButton(vWinPanelTopics.Button_Click)" },
+			new[] { "InfoUnits/Panel_Rules", "@Panel_Rules", "UIPanel", "TweenScale", "vWinInfoRules" },
+			new[] { "InfoUnits/Panel_Rules/Background", "UISprite" },
+			new[] { "InfoUnits/Panel_Rules/sprArrowRight,sprArrowLeft", "UISprite", "UIButton(vWinInfoRules.Button_Click)" },
+			new[] { "InfoUnits/Panel_Rules/ScreenShot", "UITexture", "TweenAlpha" },
+			new[] { "InfoUnits/Panel_Rules/widInfo1,widInfo2,widInfo3,widInfo4", "UIWidget", "UIButton(vWinInfoRules.Button_Click)" } } },
 	};
 
 	public static void Build(string scene)
@@ -55,56 +373,91 @@ public static class SceneTable
 			Console.Out.WriteLine("host: scene '" + scene + "' is not in the scene table");
 			return;
 		}
+		// Everything is made under one inactive holder, so that all objects are active when the first Awake runs, as
+		// in a loaded scene; Start runs in the order of the table.
+		FieldObjects.Clear();
+		var holder = new GameObject(scene);
+		holder.SetActive(false);
 		var made = new Dictionary<string, GameObject>();
 		var added = new List<Component>();
-		var clicks = new List<KeyValuePair<UIButton, string>>();
+		var clicks = new List<KeyValuePair<Component, string>>();
 		foreach (string[] root in roots)
 		{
-			int slash = root[0].LastIndexOf('/');
-			var go = new GameObject(root[0].Substring(slash + 1));
-			go.SetActive(false);
-			if (slash >= 0) go.transform.parent = made[root[0].Substring(0, slash)].transform;
-			foreach (string entry in root.Skip(1))
+			string[] tagged = root[0].Split('#');
+			int slash = tagged[0].LastIndexOf('/');
+			foreach (string name in tagged[0].Substring(slash + 1).Split(','))
 			{
-				string typeName = entry.Split('(')[0];
-				Type t = Type.GetType(typeName + ", Game") ?? Type.GetType(typeName + ", Stubs");
-				if (t == null) Console.Out.WriteLine("host: component type '" + typeName + "' of scene '" + scene + "' is not in the build");
-				else
+				var go = new GameObject(name.TrimEnd('!'));
+				if (name.EndsWith("!")) go.SetActive(false);
+				if (tagged.Length > 1) go.tag = tagged[1];
+				go.transform.parent = slash >= 0 ? made[tagged[0].Substring(0, slash)].transform : holder.transform;
+				foreach (string entry in root.Skip(1))
 				{
-					Component c = go.AddComponent(t);
-					added.Add(c);
-					if (c is UIButton && entry != typeName) clicks.Add(new KeyValuePair<UIButton, string>((UIButton)c, entry.Substring(typeName.Length + 1).TrimEnd(')')));
+					if (entry.StartsWith("@")) { FieldObjects[entry.Substring(1)] = go; continue; }
+					string typeName = entry.Split('(')[0];
+					Type t = Type.GetType(typeName + ", Game") ?? Type.GetType(typeName + ", Stubs");
+					if (t == null) Console.Out.WriteLine("host: component type '" + typeName + "' of scene '" + scene + "' is not in the build");
+					else
+					{
+						Component c = go.AddComponent(t);
+						added.Add(c);
+						if ((c is UIButton || c is UIProgressBar) && entry != typeName) clicks.Add(new KeyValuePair<Component, string>(c, entry.Substring(typeName.Length + 1).TrimEnd(')')));
+					}
 				}
+				made.Add(tagged[0].Substring(0, slash + 1) + name.TrimEnd('!'), go);
 			}
-			made.Add(root[0], go);
 		}
-		foreach (Component c in added) FillInspectorFields(c, c.transform, 0);
+		foreach (Component c in added) FillInspectorFields(c, c.transform, 0, added);
 		// "UIButton(Type.Method)": the button's onClick calls Method of the scene's Type component, as the scene file sets it.
 		foreach (var click in clicks)
 		{
 			string[] tm = click.Value.Split('.');
 			Component target = made.Values.Select(g => g.GetComponent(tm[0])).FirstOrDefault(c => c != null);
 			if (target == null) Console.Out.WriteLine("host: no " + tm[0] + " in scene '" + scene + "' for button " + click.Key.name);
-			else click.Key.onClick.Add(new EventDelegate((MonoBehaviour)target, tm[1]));
+			else (click.Key is UIButton ? ((UIButton)click.Key).onClick : ((UIProgressBar)click.Key).onChange).Add(new EventDelegate((MonoBehaviour)target, tm[1]));
 		}
-		foreach (GameObject go in made.Values) go.SetActive(true);
+		holder.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList()) root.parent = null;
+		UnityEngine.Object.DestroyImmediate(holder);
 	}
 
-	// What the scene file would have set in the inspector: an empty array or list where the field is null,
-	// and a placeholder object (child of the root) for each object or component field left null; the game's
-	// own components only for the fields of the root's components (deeper ones the scene would have left empty).
-	static void FillInspectorFields(Component c, Transform parent, int depth)
+	// What the scene file would have set in the inspector: an array of the scene's components of its element type
+	// (of objects: the children named after the field and numbered, e.g. dice1..dice6; else empty) or an empty list where the field is null, a component of the field's type on the same object or a
+	// game component of that type in the scene, and a placeholder object (child of the root) for each object or
+	// component field left null; the game's own components only for the fields of the root's components (deeper
+	// ones the scene would have left empty).
+	static readonly Dictionary<string, GameObject> FieldObjects = new Dictionary<string, GameObject>();
+
+	static void FillInspectorFields(Component c, Transform parent, int depth, List<Component> scene)
 	{
 		if (c.GetType().Assembly.GetName().Name != "Game") return;
 		foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
 		{
 			if (f.IsInitOnly || !(f.IsPublic || f.IsDefined(typeof(SerializeField), true)) || f.IsDefined(typeof(NonSerializedAttribute), true) || f.IsDefined(typeof(HideInInspector), true) || f.GetValue(c) != null) continue;
 			Type t = f.FieldType;
-			if (t.IsArray) f.SetValue(c, Array.CreateInstance(t.GetElementType(), 0));
+			Transform named = FieldObjects.ContainsKey(f.Name) ? FieldObjects[f.Name].transform : parent.Cast<Transform>().FirstOrDefault(ch => ch.name == f.Name);
+			Component link = scene.FirstOrDefault(s => t.IsInstanceOfType(s) && s.gameObject == c.gameObject) ?? (depth == 0 && t.Assembly.GetName().Name == "Game" ? scene.FirstOrDefault(t.IsInstanceOfType) : null);
+			Transform[] numbered = parent.Cast<Transform>().Where(ch => ch.name.Length > f.Name.Length && ch.name.StartsWith(f.Name) && ch.name.Substring(f.Name.Length).All(char.IsDigit)).ToArray();
+			if (t.IsArray && t.GetElementType() == typeof(GameObject)) f.SetValue(c, numbered.Select(ch => ch.gameObject).ToArray());
+			else if (t.IsArray && typeof(UnityEngine.Object).IsAssignableFrom(t.GetElementType()) && !typeof(Component).IsAssignableFrom(t.GetElementType()))
+			{
+				// Art (textures, sprites, clips): one blank asset per numbered child, as for objects.
+				Array art = Array.CreateInstance(t.GetElementType(), numbered.Length);
+				for (int i = 0; i < numbered.Length; i++) art.SetValue(Activator.CreateInstance(t.GetElementType(), true), i);
+				f.SetValue(c, art);
+			}
+			else if (t.IsArray)
+			{
+				Component[] listed = depth == 0 ? scene.Where(t.GetElementType().IsInstanceOfType).ToArray() : new Component[0];
+				Array a = Array.CreateInstance(t.GetElementType(), listed.Length);
+				for (int i = 0; i < listed.Length; i++) a.SetValue(listed[i], i);
+				f.SetValue(c, a);
+			}
 			else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(t));
+			else if (link != null && named == null) f.SetValue(c, link);
 			else if (depth < 3 && (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && (depth == 0 || t.Assembly.GetName().Name != "Game")))
 			{
-				Transform declared = parent.Cast<Transform>().FirstOrDefault(ch => ch.name == f.Name);
+				Transform declared = named ?? (depth == 0 ? scene.Select(s => s.transform).FirstOrDefault(s => s.name == f.Name) : null);
 				if (declared != null)
 				{
 					f.SetValue(c, t == typeof(GameObject) ? declared.gameObject : t == typeof(Transform) ? declared : (object)declared.GetComponent(t));
@@ -117,7 +470,7 @@ public static class SceneTable
 				{
 					Component added = t == typeof(Transform) ? ph.transform : ph.AddComponent(t);
 					f.SetValue(c, added);
-					FillInspectorFields(added, ph.transform, depth + 1);
+					FillInspectorFields(added, ph.transform, depth + 1, scene);
 				}
 			}
 		}

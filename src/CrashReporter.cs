@@ -77,7 +77,7 @@ public class CrashReporter : MonoBehaviour
 
                 po ["sender"] = CampaignManager.Instance.PlayerName;
 
-                var scenario = Settings.GAMEWORLD.GAME_Model.scenario;
+                var scenario = Settings.GAMEWORLD != null ? Settings.GAMEWORLD.GAME_Model.scenario : null;
                 if (scenario != null) {
                     po ["scenarioName"] = scenario.Name;
                     po ["scenarioXml"] = scenario.ToXmlString();

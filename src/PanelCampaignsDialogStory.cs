@@ -89,7 +89,7 @@ public class PanelCampaignsDialogStory : UISmartPanel {
 		PlayNextLine();
 	}
 	
-	private PanelCampaignsRoot Root { get { return transform.parent.gameObject.GetComponent<PanelCampaignsRoot>(); } }
+	private PanelCampaignsRootStory Root { get { return transform.parent.gameObject.GetComponent<PanelCampaignsRootStory>(); } }
 		
 	#endregion
 		

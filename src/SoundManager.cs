@@ -19,6 +19,9 @@ public class SoundManager
 
 	public AudioClip GetClip(string tipo, string clipName)
 	{
+		// Callers pass no category and clip when an effect has no sound.
+		if (tipo == null || clipName == null)
+			return null;
 		return Resources.Load<AudioClip>("GAME_SOUNDS/" + tipo.ToUpper() + "/" + clipName);
 	}
 

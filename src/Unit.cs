@@ -294,17 +294,12 @@ public class Unit : XmlGameEntity, Positionable
 	}
 
 	/// <summary>
-	/// Dead, turned to a wreck, or taken off the board (while deploying, a unit off the board is
-	/// only not deployed yet).
+	/// Dead, turned to a wreck, or off the board (the game's loops skip destroyed units and read
+	/// the square of the others; a unit not deployed yet is told by its null Square).
 	/// </summary>
 	public virtual bool IsDestroyed {
 		get {
-			if (IsDead || CurrentSide == null || CurrentSide.IsWreck)
-				return true;
-			if (IsOnBoard)
-				return false;
-			GameState gameState = GameState;
-			return gameState == null || gameState.Phase != Phase.DEPLOY;
+			return IsDead || CurrentSide == null || CurrentSide.IsWreck || !IsOnBoard;
 		}
 	}
 

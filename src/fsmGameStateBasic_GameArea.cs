@@ -11,10 +11,10 @@ public class fsmGameStateBasic_GameArea : MonoBehaviour {
 
 	[HideInInspector] public GAME_INTERFACE CIM;
 
-	public FSMState CurrentState;
-	public FSMState NextState;
+	[HideInInspector] public FSMState CurrentState;
+	[HideInInspector] public FSMState NextState;
 	/// <summary>The state PopState would return to, null when nothing is pushed.</summary>
-	public FSMState _previousStateForPop;
+	[HideInInspector] public FSMState _previousStateForPop;
 
 	private Stack<FSMState> stack = new Stack<FSMState>();
 

@@ -138,7 +138,7 @@ public class vEffectsManagerFire : MonoBehaviour {
                 wt == eWeaponType.Panzerschreck ||
                     wt == eWeaponType.Panzerfaust) //attacco di un inf di fronte
             BazookaFire(att, target, res, id, shootingAction.TargetSquare);
-        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.MachineGunInf)
+        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.Rifles)
             InfantryFire(att, target, res, shootingAction.Weapon, id);
         else if (wt == eWeaponType.Cannon)
             TankFire(att, target, res, id);
@@ -172,7 +172,7 @@ public class vEffectsManagerFire : MonoBehaviour {
         if (wt == eWeaponType.Bazooka ||
                 wt == eWeaponType.Panzerschreck) //attacco di un inf di fronte 
             BazookaFire(att, target, res, null, targetSquare);
-        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.MachineGunInf)
+        else if (wt == eWeaponType.MachineGunInf || wt == eWeaponType.Rifles)
             InfantryFire(att, target, res, weapon, null);
         else if (wt == eWeaponType.Cannon)
             TankFire(att, target, res, null);

@@ -19,7 +19,7 @@ public class UIButton : UIButtonColor
 	public static UIButton current;
 
 	public List<EventDelegate> onClick = new List<EventDelegate>();
-	public string normalSprite;
+	public string normalSprite = "";
 	public string hoverSprite;
 	public string pressedSprite;
 

@@ -65,7 +65,9 @@ public class UILabel : UIWidget
 	public string text = "";
 	public Color effectColor = Color.black;
 	public int fontSize = 16;
-	public Font trueTypeFont;
+	// Fonts are art, which the stand-in has none of: a label keeps a blank one, as a scene's label always has a font.
+	Font m_font = new Font();
+	public Font trueTypeFont { get { return m_font; } set { m_font = value ?? new Font(); } }
 	public bool IgnoreTranslation;
 }
 
@@ -91,7 +93,8 @@ public class UITexture : UIWidget
 
 	public UIDrawCall drawCall { get { return null; } }
 
-	public override Texture mainTexture { get { return tex; } set { tex = value; } }
+	// A texture widget in a scene shows a texture: a blank one (art is not here) until one is set.
+	public override Texture mainTexture { get { return tex ?? (tex = new Texture2D(0, 0)); } set { tex = value; } }
 
 	public override void MakePixelPerfect()
 	{
@@ -110,13 +113,13 @@ public class UIAtlas : MonoBehaviour
 {
 	public List<UISpriteData> spriteList = new List<UISpriteData>();
 
-	// An atlas standing in for one a scene would have supplied (on a placeholder object) knows
-	// every sprite asked of it, at NGUI's default widget size.
+	// An atlas standing in for one a scene would have supplied (a scene-table object or a placeholder;
+	// the code makes none) knows every sprite asked of it, at NGUI's default widget size.
 	public UISpriteData GetSprite(string spriteName)
 	{
 		foreach (UISpriteData sd in spriteList)
 			if (sd.name == spriteName) return sd;
-		if (spriteName == null || gameObject == null || !gameObject.isPlaceholder) return null;
+		if (spriteName == null || gameObject == null) return null;
 		UISpriteData made = new UISpriteData { name = spriteName, width = 100, height = 100 };
 		spriteList.Add(made);
 		return made;

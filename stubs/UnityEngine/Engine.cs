@@ -36,7 +36,7 @@ namespace UnityEngine
 			if (name.Contains("/"))
 			{
 				string[] parts = name.Trim('/').Split(new[] { '/' }, 2);
-				GameObject root = s_objects.FirstOrDefault(g => !g.m_destroyed && g.m_transform.m_parent == null && g.name == parts[0] && g.activeInHierarchy)
+				GameObject root = s_objects.FirstOrDefault(g => !g.m_destroyed && (g.m_transform.m_parent == null || !name.StartsWith("/")) && g.name == parts[0] && g.activeInHierarchy)
 					?? new GameObject(parts[0]) { m_placeholder = true };
 				return parts.Length > 1 ? root.m_transform.Find(parts[1]).gameObject : root;
 			}

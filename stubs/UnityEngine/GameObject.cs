@@ -91,8 +91,12 @@ namespace UnityEngine
 			Type t = m_placeholder ? Engine.FindType(type) : null;
 			return t != null ? GetComponent(t) : null;
 		}
-		public Component[] GetComponents(Type type) { return m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray(); }
-		public T[] GetComponents<T>() { return m_components.Where(c => !c.m_destroyed && c is T).Cast<T>().ToArray(); }
+		public Component[] GetComponents(Type type)
+		{
+			if (m_placeholder && !m_components.Any(c => !c.m_destroyed && type.IsInstanceOfType(c))) GetComponent(type);
+			return m_components.Where(c => !c.m_destroyed && type.IsInstanceOfType(c)).ToArray();
+		}
+		public T[] GetComponents<T>() { return GetComponents(typeof(T)).Cast<T>().ToArray(); }
 		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
 
 		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }

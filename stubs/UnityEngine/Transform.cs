@@ -117,7 +117,12 @@ namespace UnityEngine
 		}
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
-		public Transform GetChild(int index) { return m_children[index]; }
+		public Transform GetChild(int index)
+		{
+			// A placeholder stands for an object of the scene with all the children asked of it.
+			while (m_gameObject.m_placeholder && index >= m_children.Count) Find(m_gameObject.name + "_" + m_children.Count);
+			return m_children[index];
+		}
 		public bool IsChildOf(Transform p)
 		{
 			for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true;

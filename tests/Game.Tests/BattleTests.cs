@@ -1,0 +1,127 @@
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+public class BattleTests
+{
+	static GAME_WORLD StartBattle(string scenario)
+	{
+		Settings.SCENARIO_LOADSAVEDGAME = false;
+		Settings.SCENARIO_CURRENT_NAME = scenario;
+		Play.Start("FieldMain");
+		EngineHost.RunSeconds(1);
+		return Settings.GAMEWORLD;
+	}
+
+	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
+
+	// Runs frames until the machine is in that state; the computer thinks on its own thread, in real time.
+	static void RunUntil(GAME_WORLD world, string state)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (State(world) != state && clock.Elapsed < TimeSpan.FromSeconds(60))
+		{
+			EngineHost.RunFrames(1);
+			Thread.Sleep(2);
+		}
+		Assert.Equal(state, State(world));
+	}
+
+	[Fact]
+	public void FieldMainLoadsTheScenarioWithBothArmiesOnTheBoard()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW1");
+
+		Assert.Equal(49, world.GAME_Model.gameState.Squares.Count());
+		foreach (cArmy army in new[] { world.OwnArmy, world.EnemyArmy })
+		{
+			cGameUnit[] units = army.Units.Cast<cGameUnit>().ToArray();
+			Assert.Equal(5, units.Length);
+			Assert.All(units, u => Assert.NotNull(u.unit.Square));
+		}
+		cGameUnit john = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_HERO_JOHN");
+		Assert.Equal(PlayerSide.ALLIES, john.unit.PlayerSide);
+		Assert.Equal("BasicGameStateStartMission", State(world));
+		string shown = NGUIDriver.Show();
+		Assert.Contains("lblTitle_GER: AI - DEPLOY PHASE", shown);
+		Assert.Contains("lblMBMessage2: Eliminate", shown);
+	}
+
+	[Fact]
+	public void AfterTheComputerDeploysEndingTheOwnDeploymentLeadsToTheOrders()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW1");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateDeploy");
+		Assert.Equal(PlayerSide.ALLIES, gs.TurnSide);
+		Assert.Equal(DeploymentActionValidation.OK, new DeploymentAction(gs.OwnArmy).IsValid);
+		Assert.All(gs.EnemyArmy.Units, u => Assert.Contains(u.Square, gs.EnemyArmy.DeploymentSquares));
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.Equal(Phase.ORDER, gs.Phase);
+		EngineHost.RunSeconds(1);
+		Assert.Contains("lblTitle_US: ORDER PHASE", NGUIDriver.Show());
+	}
+
+	[Fact]
+	public void OrdersAreRefusedUntilAssignedThenEndTheOrderPhase()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW2");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.Equal(PlayerSide.ALLIES, gs.TurnSide);
+
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		Assert.Equal("BasicGameStateOrders", State(world));
+		Assert.NotEqual(OrderActionValidation.OK, new OrderAction(gs, PlayerSide.ALLIES).IsValid);
+
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.Equal(OrderActionValidation.OK, new OrderAction(gs, PlayerSide.ALLIES).IsValid);
+		Assert.Contains(gs.OwnArmy.Units, u => u.Order != null);
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		EngineHost.RunFrames(2);
+		Assert.Equal(Phase.ACTIVATION, gs.Phase);
+		Assert.Equal(PlayerSide.GERMAN, gs.TurnSide);
+	}
+
+	[Fact]
+	public void TheComputerPlaysItsActivationsAndTheTurnComesBack()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW2");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		Assert.Equal(PlayerSide.GERMAN, gs.TurnSide);
+
+		RunUntil(world, "BasicGameStateActive");
+		Assert.Equal(PlayerSide.ALLIES, gs.TurnSide);
+		Assert.Equal(Phase.ACTIVATION, gs.Phase);
+		Assert.Contains(gs.EnemyArmy.Units, u => u.IsActivated);
+	}
+
+	[Fact]
+	public void EndingTheOwnActivationHandsTheNextOneToTheComputer()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW2");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		RunUntil(world, "BasicGameStateActive");
+		int activation = gs.ActivationCount;
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Equal(PlayerSide.GERMAN, gs.TurnSide);
+		Assert.Equal(activation + 1, gs.ActivationCount);
+		Assert.Equal("BasicGameStateAgent", State(world));
+	}
+}

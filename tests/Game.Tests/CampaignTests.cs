@@ -1,0 +1,252 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Campaign screens (scene "Campaign") and the campaign manager's progress rules behind them.
+public class CampaignTests
+{
+	static void StartCampaign(string nationality)
+	{
+		CampaignManager.Instance.Nationality = nationality;
+		CampaignManager.Instance.PlayingCampaign = null;
+		CampaignManager.Instance.PlayingScenario = null;
+		Play.Start("Campaign");
+		EngineHost.RunSeconds(0.6f);
+	}
+
+	static string Label(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
+
+	// A scene object by path, active or not.
+	static GameObject Child(string path)
+	{
+		string[] parts = path.Split(new[] { '/' }, 2);
+		return GameObject.Find(parts[0]).transform.Find(parts[1]).gameObject;
+	}
+
+	static bool Shown(string name)
+	{
+		return EngineHost.AllObjects.Any(g => g.name == name && g.GetComponent<UIButton>() != null);
+	}
+
+	// Job 18: list -> campaign detail -> play scenario -> opening dialog -> skip asks for FieldMain
+	// with the campaign's first scenario as the playing one.
+	[Fact]
+	public void PlayingTheFirstUsCampaignGoesThroughItsDialogToTheBattle()
+	{
+		StartCampaign("USA");
+		Assert.Equal("US campaigns", Label("lblTitleCampaign"));
+		Assert.Equal("Boot Camp", Label("lblScenarioTitle"));
+
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal("Boot Camp", Label("lblCampaignTitle"));
+		Assert.Equal("6 Turns", Label("lblScenarioDuration"));
+		Assert.Equal("Play Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
+
+		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
+		EngineHost.RunSeconds(2f);
+		Assert.Equal("John", Label("txtName"));
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(NGUIDriver.Click("sprBtnSkip"));
+		EngineHost.Frame();
+
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		Assert.Equal("USA_C00", CampaignManager.Instance.PlayingCampaign.Name);
+		Assert.Equal("USA_C00_1", CampaignManager.Instance.PlayingScenario.Name);
+		Assert.Equal(PlayerSide.ALLIES, CampaignManager.Instance.PlayingScenario.GameState.OwnSide);
+	}
+
+	// A pack campaign stays locked: the store stand-in answers unpaid, so only Buy is offered.
+	[Fact]
+	public void APackCampaignOffersBuyInsteadOfPlay()
+	{
+		StartCampaign("USA");
+		Assert.True(NGUIDriver.Click("USA_C01"));
+		EngineHost.Frame();
+
+		Assert.Equal("Across the Street", Label("lblScenarioTitle"));
+		Assert.False(Shown("sprBtnPlay"));
+		Assert.True(Shown("sprBtnBuy"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static Scenario Finish(string scenarioName, bool won)
+	{
+		Scenario scenario = new Scenario { Src = scenarioName };
+		CampaignManager.Instance.PlayingScenario = scenario;
+		GameState gs = scenario.GameState;
+		gs.ReasonForVictory = ReasonForVictory.VICTORY_CONDITION_REACHED;
+		gs.Winner = won ? gs.OwnSide : (gs.OwnSide == PlayerSide.GERMAN ? PlayerSide.ALLIES : PlayerSide.GERMAN);
+		return scenario;
+	}
+
+	static string DetailTitle() { return Label("PanelCampaignsRoot/PanelCampaignsDetail/lblScenarioTitle"); }
+
+	static void OpenDetailAndPick(string scenario)
+	{
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click(scenario));
+		EngineHost.Frame();
+	}
+
+	// Winning stores points (kept only when beaten) and objectives, which unlock the next scenario;
+	// a loss stores nothing and the next scenario stays locked.
+	[Fact]
+	public void AWinStoresPointsKeepsTheBestAndUnlocksTheNextScenario()
+	{
+		StartCampaign("GER");
+		CampaignManager cm = CampaignManager.Instance;
+		Campaign campaign = new Campaign { Src = "GER_C00" };
+		cm.PlayingCampaign = campaign;
+
+		Assert.False(cm.SaveProgress(Finish("TORLETRO1", false)));
+		Assert.Equal(int.MinValue, cm.GetScenarioPoints("TORLETRO1"));
+		Assert.Equal(-1, cm.GetCampaignLastCompletedScenario(campaign));
+		OpenDetailAndPick("TORLETRO2");
+		Assert.Equal("Counterattack", DetailTitle());
+		Assert.True(NGUIDriver.Click("sprBtnBack"));
+		EngineHost.RunSeconds(0.6f);
+
+		Assert.True(cm.SaveProgress(Finish("TORLETRO1", true)));
+		int points = cm.GetScenarioPoints("TORLETRO1");
+		Assert.Equal(CampaignManager.PointsForVictory, points);
+		Assert.Equal(0, cm.GetScenarioObjectives("TORLETRO1"));
+		Assert.Equal(0, cm.GetCampaignLastCompletedScenario(campaign));
+		Assert.False(cm.IsCampaignCompleted(campaign));
+		Assert.Equal(points, cm.GetCampaignPoints(campaign));
+
+		cm.SetScenarioPoints("TORLETRO1", points + 1);
+		Assert.False(cm.SaveProgress(Finish("TORLETRO1", true)));
+		Assert.Equal(points + 1, cm.GetScenarioPoints("TORLETRO1"));
+
+		OpenDetailAndPick("TORLETRO2");
+		Assert.Equal("The Crossroads Again", DetailTitle());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Reached after a battle, which leaves the battle's sound manager behind.
+	static void StartEndCampaign(Campaign campaign)
+	{
+		CampaignManager.Instance.PlayingCampaign = campaign;
+		Play.Start("EndCampaign");
+		GameObject snd = new GameObject("snd");
+		Utilities.soundManager = new SoundManager(snd.AddComponent<AudioSource>(), snd.AddComponent<AudioSource>());
+	}
+
+	// Job 18 end: the campaign's score and empty ribbon, then Back shows the won prize (checked as
+	// the campaign is complete) and closing it returns to the main menu.
+	[Fact]
+	public void TheEndOfACampaignShowsItsScoreThenItsPrizeThenTheMainMenu()
+	{
+		StartEndCampaign(new Campaign { Src = "USA_C00" });
+		CampaignManager.Instance.SetScenarioPoints("USA_C00_1", 1200);
+		EngineHost.RunSeconds(4f);
+		Assert.Equal("1200", Label("lblScore"));
+		Assert.False(Child("Panel_EndCampaign/sprGold").activeSelf);
+		Assert.Equal("rib_camp_empty_US", Child("Panel_EndCampaign/texRibbon2/sprMiniRib").GetComponent<UISprite>().spriteName);
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.Frame();
+		Assert.Equal("US_TILE_PRIZE", GameObject.Find("SpritePrize").GetComponent<UISprite>().spriteName);
+		Assert.True(Child("winPrize/Container/SpriteCheck").activeSelf);
+		Assert.Equal("EndCampaign", Application.loadedLevelName);
+		Assert.True(NGUIDriver.Click("Background"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// A story campaign shows its gold instead of points; without a prize Back goes straight home.
+	[Fact]
+	public void TheEndOfAStoryCampaignShowsGoldAndWithoutAPrizeGoesHome()
+	{
+		StartEndCampaign(new Campaign { Src = "USA_S", GoldEarned = new[] { 120, 35 } });
+		EngineHost.RunSeconds(4f);
+		Assert.Equal("155", Label("lblScore"));
+		Assert.True(Child("Panel_EndCampaign/sprGold").activeSelf);
+		Assert.False(Child("Panel_EndCampaign/texRibbon2/sprMiniRib").activeSelf);
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 19: the story campaign screen shows the saved story, and Play goes through the opening
+	// dialog to the battle of its current scenario.
+	[Fact]
+	public void PlayingTheUsStoryCampaignGoesThroughItsDialogToTheBattle()
+	{
+		CampaignManager.Instance.Nationality = "USA";
+		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = "USA_S" };
+		CampaignManager.Instance.PlayingScenario = null;
+		Play.Start("CampaignStory");
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal("Behind the Lines", Label("lblCampaignTitle"));
+		Assert.Equal("Play", Child("PanelCampaignBar/sprBtnPlay/Label").GetComponent<UILabel>().text);
+		Assert.Equal("0", Label("lblBestScore"));
+
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(2f);
+		Assert.Equal("John", Label("txtName"));
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.True(NGUIDriver.Click("sprBtnSkip"));
+		EngineHost.Frame();
+
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		Assert.Equal("USA_S", CampaignManager.Instance.PlayingCampaign.Name);
+		Assert.Equal("USA_S_1", CampaignManager.Instance.PlayingScenario.Name);
+		Assert.True(CampaignManager.Instance.PlayingScenario.IsStoryMode);
+	}
+
+	// Story saves: a loss keeps the gold as last points and wipes the saved story, a win of the last
+	// scenario stores the best gold, adds it to the campaign and completes the campaign.
+	[Fact]
+	public void StoryProgressIsResumedWipedOnALossAndCompletedOnAWin()
+	{
+		StartCampaign("USA");
+		CampaignManager cm = CampaignManager.Instance;
+		cm.PlayingCampaign = cm.GetStoryModeCampaign("USA_S");
+		cm.SaveStoryModeScenario(cm.PlayingCampaign, cm.GetStoryModeScenario("USA_S"));
+		Assert.True(PlayerPrefs.HasKey(CampaignManager.StoryScenarioPrefix + "USA_S"));
+
+		Scenario lost = Finish("USA_S_1", false);
+		cm.SaveProgress(lost);
+		Assert.True(cm.HasCampaignLastPoints("USA_S"));
+		Assert.False(PlayerPrefs.HasKey(CampaignManager.StoryScenarioPrefix + "USA_S"));
+
+		cm.PlayingCampaign = cm.GetStoryModeCampaign("USA_S");
+		Scenario won = Finish("USA_S_1", true);
+		int gold = won.GameState.OwnArmy.TotalGoldEarned;
+		Assert.True(gold > 0);
+		Assert.True(cm.SaveProgress(won));
+		Assert.Equal(gold, cm.GetScenarioPoints("USA_S"));
+		Assert.True(cm.IsCampaignCompleted(cm.PlayingCampaign));
+		Assert.Equal(200 + gold, cm.PlayingCampaign.Gold);
+	}
+
+	// winEndRogue: after a story loss the story screen shows the lost campaign's gold once, then the
+	// window closes.
+	[Fact]
+	public void AfterAStoryLossTheStoryScreenShowsTheGoldOnceAndCloses()
+	{
+		StartCampaign("USA");
+		CampaignManager cm = CampaignManager.Instance;
+		cm.PlayingCampaign = new Campaign { Src = "USA_S", GoldEarned = new[] { 40, 25 } };
+		cm.SaveProgress(Finish("USA_S_1", false));
+		cm.PlayingCampaign = new Campaign { Src = "USA_S" };
+		Application.LoadLevel("CampaignStory");
+		EngineHost.RunSeconds(0.6f);
+
+		GameObject win = GameObject.Find("winHelpCampaignOver");
+		Assert.NotNull(win.GetComponent<vWindow_EndRogueLost>());
+		Assert.Equal("65", Label("lblScoreNumer"));
+		Assert.False(cm.HasCampaignLastPoints("USA_S"));
+		Assert.True(NGUIDriver.Click("Background"));
+		EngineHost.RunSeconds(1.5f);
+		Assert.False(win.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
+

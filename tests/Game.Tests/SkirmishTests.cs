@@ -1,0 +1,183 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The skirmish menu (scene "Skirmish"): map, side and hour, both armies, then the game asks for FieldMain.
+// The battle itself is FieldMain's; here the test stands in for its outcome where the game saves it.
+public class SkirmishTests : IDisposable
+{
+	// The chosen skirmish and side outlive the scene as statics; each test starts as the program does.
+	public SkirmishTests() { PanelQuickMenu.Scenario = null; PanelQuickMenu.SideIndex = 0; }
+	public void Dispose() { PanelQuickMenu.Scenario = null; PanelQuickMenu.SideIndex = 0; }
+
+	static PanelQuickMenu Menu { get { return UnityEngine.Object.FindObjectOfType<PanelQuickMenu>(); } }
+
+	static string Label(string name) { return GameObject.Find(name).GetComponent<UILabel>().text; }
+
+	static void OpenSkirmish()
+	{
+		PanelQuickMenu.Scenario = null;
+		Application.LoadLevel("Skirmish");
+		EngineHost.RunSeconds(2);
+	}
+
+	// Play (own army), Next (enemy army), Play: the game builds the battle and asks for FieldMain.
+	static void PlayChosenMap()
+	{
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.Frame();
+		Assert.Equal("NEXT", Label("lblPlay"));
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.Frame();
+		Assert.Equal("PLAY", Label("lblPlay"));
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		Assert.True(Application.isLoadingLevel);
+	}
+
+	// What the battle's end hands to PanelQuickMenu.SaveProgress (BasicGameStateEndScenario).
+	static bool EndBattle(bool won, bool sideObjective = false)
+	{
+		GameState g = PanelQuickMenu.Scenario.GameState;
+		g.Winner = won ? g.OwnSide : g.OwnSide.Value.Enemy();
+		g.ConditionSet.FindAll<Condition>(c => c.Action == ConditionAction.OCCUPY).ForEach(c => c.TriggerCount = sideObjective ? 1 : 0);
+		return PanelQuickMenu.SaveProgress();
+	}
+
+	[Fact]
+	public void PlayTakesTheChosenMapSideHourAndArmiesIntoTheBattle()
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.Equal("1. The House Across The Street", Label("lblMapTitle"));
+
+		Assert.True(NGUIDriver.Click("arrow1"));
+		Assert.True(NGUIDriver.Click("SideContainer1/Checkmark"));
+		Assert.True(NGUIDriver.Type("hourSlider", "0.5"));
+		EngineHost.RunSeconds(2);
+		Assert.Equal("2. The Orchard", Label("lblMapTitle"));
+		Assert.Equal("10:00 ", Label("lblHour"));
+
+		PlayChosenMap();
+		EngineHost.Frame();
+
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		GameState g = PanelQuickMenu.Scenario.GameState;
+		Assert.Equal("The Orchard", g.Map.Name);
+		Assert.Equal(PlayerSide.ALLIES, g.OwnSide);
+		Assert.Equal(3, g.ScenarioTimeOfDay);
+		Assert.Equal("US_ARMY_0", g.OwnArmy.Name);
+		Assert.Equal("GE_ARMY_0", g.EnemyArmy.Name);
+		Assert.Equal(Phase.DEPLOY, g.Phase);
+		Assert.Equal(4, g.LastTurn);
+		Condition victory = g.ConditionSet.Conditions.First();
+		Assert.Equal(ConditionAction.POINTS, victory.Action);
+		Assert.Equal(ConsequenceAction.VICTORY, victory.FindAll<Consequence>().Single().Action);
+		Assert.All(g.OwnArmy.Units.Concat(g.EnemyArmy.Units), u => Assert.NotNull(u.Square));
+		Assert.Equal(1, PanelQuickMenu.MapIndex);
+	}
+
+	[Fact]
+	public void TheNextWidthOpensOnlyWhenEveryMapOfTheWidthBeforeIsWon()
+	{
+		Play.Start("Skirmish");
+		string[] maps = { "The House Across The Street", "The Orchard", "The Mill", "The Farmyard" };
+		for (int i = 0; i < maps.Length; i++)
+		{
+			OpenSkirmish();
+			// The menu opens on the first map not won yet.
+			Assert.Equal((i + 1) + ". " + maps[i], Label("lblMapTitle"));
+			if (i == maps.Length - 1)
+			{
+				Assert.True(NGUIDriver.Click("MapContainer1/Checkmark"));
+				EngineHost.RunSeconds(2);
+				Assert.Equal("Locked", Label("lblNotCompleted"));
+				Assert.True(NGUIDriver.Click("sprBtnPlay"));
+				EngineHost.Frame();
+				Assert.True(Menu.panelQuickMenu.activeSelf);
+				Assert.False(Menu.panelPurchase.gameObject.activeSelf);
+				Assert.True(NGUIDriver.Click("MapContainer0/Checkmark"));
+				Assert.True(NGUIDriver.Click("arrow3"));
+				EngineHost.RunSeconds(2);
+				Assert.Equal("4. The Farmyard", Label("lblMapTitle"));
+			}
+			PlayChosenMap();
+			Assert.True(EndBattle(won: true));
+		}
+		Assert.Equal(PanelQuickMenu.PointsForCompleted[0], PanelQuickMenu.GetSkirmishRankingPoints());
+
+		OpenSkirmish();
+		Assert.Equal("1. The Crossroads", Label("lblMapTitle"));
+		Assert.Equal("Not Completed", Label("lblNotCompleted"));
+		PlayChosenMap();
+		Assert.Equal(PanelQuickMenu.ArmyPointsForMapWidth[1], PanelQuickMenu.Scenario.GameState.OwnArmy.Points);
+	}
+
+	[Fact]
+	public void OnlyAWonBattleIsSavedAndOnlyABetterScoreReplacesIt()
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		PlayChosenMap();
+
+		Assert.False(EndBattle(won: false));
+		Assert.Null(PanelQuickMenu.GetSkirmishWin(0, 0));
+		Assert.True(EndBattle(won: true));
+		int? plain = PanelQuickMenu.GetSkirmishWin(0, 0);
+		Assert.True(EndBattle(won: true, sideObjective: true));
+		Assert.Equal(plain + PanelQuickMenu.PointsForSideObjective, PanelQuickMenu.GetSkirmishWin(0, 0));
+		Assert.False(EndBattle(won: true));
+		Assert.Equal(plain + PanelQuickMenu.PointsForSideObjective, PanelQuickMenu.GetSkirmishWin(0, 0));
+		Assert.Equal(new int?[] { plain + 150, null, null, null }, PanelQuickMenu.SkirmishWins.Take(4));
+
+		// Back from the battle the menu shows the best score of that map.
+		Application.LoadLevel("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.Equal("1. The House Across The Street", Label("lblMapTitle"));
+		Assert.Equal((plain + 150) + " points", Label("lblHiScore"));
+		Assert.Equal("", Label("lblNotCompleted"));
+	}
+
+	[Fact]
+	public void TheArmyPurchaseSpendsAndRefundsTheWidthsGoldBudget()
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.Frame();
+		Army own = PanelQuickMenu.Scenario.GameState.OwnArmy;
+		int gold = PanelQuickMenu.ArmyPointsForMapWidth[0] - own.UsedPoints;
+		Assert.Equal(gold, int.Parse(Label("lblGoldAmount")));
+
+		// Selling the platoon refunds it and its options; bought back from the side bar it comes with empty slots.
+		RecruitmentTile platoon = own.RecruitmentTiles.Single(t => t.VisibleInEditor);
+		int options = platoon.RecruitmentOptions.Sum(o => o.Cost);
+		Assert.True(NGUIDriver.Click("D0S0C0030-GE_TILE_PLATOON"));
+		EngineHost.Frame();
+		Assert.Equal(gold + platoon.Cost + options, int.Parse(Label("lblGoldAmount")));
+		Assert.False(own.RecruitmentTiles.Contains(platoon));
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-GE_TILE_PLATOON"));
+		EngineHost.Frame();
+		Assert.Equal(gold + options, int.Parse(Label("lblGoldAmount")));
+		Assert.Empty(platoon.RecruitmentOptions);
+
+		// An empty slot, then an option from the side bar for it.
+		Assert.True(NGUIDriver.Click(platoon.RecruitmentSlots[0].ToString()));
+		EngineHost.Frame();
+		Assert.True(NGUIDriver.Click("D0B1C0015-GE_OPT_INF"));
+		EngineHost.Frame();
+		Assert.Equal(gold + options - 15, int.Parse(Label("lblGoldAmount")));
+		Assert.Equal("GE_OPT_INF", platoon.RecruitmentSlots[0].RecruitmentOption.Name);
+
+		// Next shows the enemy army read-only; back twice returns to the map screen.
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.Frame();
+		Assert.Equal("PLAY", Label("lblPlay"));
+		Assert.False(Menu.panelPurchase.allowEditing);
+		Assert.True(NGUIDriver.Click("sprBtnBack"));
+		Assert.True(NGUIDriver.Click("sprBtnBack"));
+		EngineHost.Frame();
+		Assert.True(Menu.panelQuickMenu.activeSelf);
+		Assert.False(Menu.panelPurchase.gameObject.activeSelf);
+	}
+}
