@@ -7,7 +7,7 @@ using Xunit;
 
 public class BattleTests
 {
-	static GAME_WORLD StartBattle(string scenario)
+	internal static GAME_WORLD StartBattle(string scenario)
 	{
 		Settings.SCENARIO_LOADSAVEDGAME = false;
 		Settings.SCENARIO_CURRENT_NAME = scenario;
@@ -19,7 +19,7 @@ public class BattleTests
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
 
 	// Runs frames until the machine is in that state; the computer thinks on its own thread, in real time.
-	static void RunUntil(GAME_WORLD world, string state)
+	internal static void RunUntil(GAME_WORLD world, string state)
 	{
 		Stopwatch clock = Stopwatch.StartNew();
 		while (State(world) != state && clock.Elapsed < TimeSpan.FromSeconds(60))

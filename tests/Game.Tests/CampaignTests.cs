@@ -3,8 +3,17 @@ using UnityEngine;
 using Xunit;
 
 // Campaign screens (scene "Campaign") and the campaign manager's progress rules behind them.
-public class CampaignTests
+public class CampaignTests : System.IDisposable
 {
+	// The campaign manager is static: leave no campaign behind for the battle tests.
+	public void Dispose()
+	{
+		CampaignManager.Instance.PlayingCampaign = null;
+		CampaignManager.Instance.PlayingScenario = null;
+		CampaignManager.Instance.Nationality = null;
+		Utilities.soundManager = null;
+	}
+
 	static void StartCampaign(string nationality)
 	{
 		CampaignManager.Instance.Nationality = nationality;
@@ -186,6 +195,7 @@ public class CampaignTests
 		Assert.Equal("Behind the Lines", Label("lblCampaignTitle"));
 		Assert.Equal("Play", Child("PanelCampaignBar/sprBtnPlay/Label").GetComponent<UILabel>().text);
 		Assert.Equal("0", Label("lblBestScore"));
+		Assert.DoesNotContain(EngineHost.AllObjects, g => g.name == "winHelpCampaignOver");
 
 		Assert.True(NGUIDriver.Click("sprBtnPlay"));
 		EngineHost.RunSeconds(2f);
@@ -246,6 +256,64 @@ public class CampaignTests
 		Assert.True(NGUIDriver.Click("Background"));
 		EngineHost.RunSeconds(1.5f);
 		Assert.False(win.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 19: recruiting with gold in the story shop (buy, undo, redo), then Play saves the story
+	// and asks for the battle.
+	[Fact]
+	public void TheStoryShopRecruitsWithGoldAndPlaySavesTheStoryForTheBattle()
+	{
+		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = "USA_S" };
+		Play.Start("RecruitmentTileStory");
+		Assert.Equal("200", Label("lblGoldAmount"));
+		Assert.Equal("Mission 1", Label("lblRogueMissionNumber"));
+
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.Equal("170", Label("lblGoldAmount"));
+		Assert.True(NGUIDriver.Click("sprBtnUndo"));
+		Assert.Equal("200", Label("lblGoldAmount"));
+		Assert.True(NGUIDriver.Click("sprBtnRedo"));
+		Assert.Equal("170", Label("lblGoldAmount"));
+		Assert.Empty(EngineHost.Exceptions);
+
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.Frame();
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		Campaign saved = CampaignManager.Instance.GetStoryModeCampaign("USA_S");
+		Assert.Equal(170, saved.Gold);
+		Assert.True(saved.HasBegun);
+		Scenario next = CampaignManager.Instance.GetStoryModeScenario("USA_S");
+		Assert.Equal(Phase.DEPLOY, next.GameState.Phase);
+		Assert.Contains(next.GameState.OwnArmy.RecruitmentTiles, x => x.Name == "US_TILE_PLATOON");
+	}
+
+	// Job 19 end: a story battle won (the battle itself is FieldMain's) is scored in gold on the
+	// end-of-mission screen; winning the campaign's last scenario leads on to the campaign's end.
+	[Fact]
+	public void WinningTheLastStoryBattleShowsTheGoldThenTheCampaignEnd()
+	{
+		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = "USA_S" };
+		Play.Start("RecruitmentTileStory");
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(1f);
+		GameState gs = Settings.GAMEWORLD.GAME_Model.gameState;
+		gs.ReasonForVictory = ReasonForVictory.VICTORY_CONDITION_REACHED;
+		gs.Winner = gs.OwnSide;
+		CampaignManager.Instance.SaveProgress();
+		EngineHost.Exceptions.Clear();
+
+		Application.LoadLevel("EndMissionStory");
+		EngineHost.RunSeconds(8f);
+		Assert.Equal("ROGUE MISSION COMPLETE!", Label("lblTitle1"));
+		Assert.Equal("Primary objective reached!", Label("lblResult"));
+		Assert.Equal(gs.OwnArmy.TotalGoldEarned.ToString(), Label("lblPointsTOT"));
+		Assert.True(CampaignManager.Instance.IsCampaignCompleted(CampaignManager.Instance.PlayingCampaign));
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.Frame();
+		Assert.Equal("EndCampaign", Application.loadedLevelName);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
