@@ -15,7 +15,10 @@ public static class SceneTable
 	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it (a
 	// "UISlider(Type.Method)" likewise its onChange);
 	// "Parent/A,B" makes one object per name, "Name#TAG" tags the object, "Name!" is saved inactive;
-	// "@field" in a root's list makes that object the one the inspector fields of that name point to)
+	// "@field" in a root's list makes that object the one the inspector fields of that name point to;
+	// "field=value" sets what the scene file set: "layer=14", "position=[x,y,z]", "rotation=[x,y,z]" on the object, else
+	// the field or property of its component that has it, object fields as paths of the table's objects ("A,B" for an
+	// array), other values as JSON ("[0,1.5]", "'text'"); "UIToggle(Type.Method)", "UIPopupList(Type.Method)": onChange)
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
 		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" }, new[] { "ThreadManager", "ThreadManager" }, new[] { "CrashReporter", "CrashReporter" } } },
@@ -261,6 +264,12 @@ public static class SceneTable
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/texLeftCharacter,texRightCharacter", "UITexture", "TweenPosition" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtDialog", "UILabel", "TypewriterEffect" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtName,lblClickToContinue", "UILabel" },
+			new[] { "_PanelWinMessage", "UIPanel" },
+			new[] { "_PanelWinMessage/winMessage!", "UIWidget", "WinMessage" },
+			new[] { "_PanelWinMessage/winMessage/lblMessage,lblMessageWithBtn,lblTitle", "UILabel" },
+			new[] { "_PanelWinMessage/winMessage/sprMsgBtnClose,sprBtnOk,sprBtnYes,sprBtnNo", "UISprite", "UIButton(WinMessage.Button_Click)" },
+			new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
+			new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" },
 			new[] { "PanelCampaignBar", "UIPanel" },
 			new[] { "PanelCampaignBar/sprBar", "UITexture" },
 			new[] { "PanelCampaignBar/sprBtnPlay,sprBtnPlayScenario,sprBtnBuy,sprBtnTutorial,sprBtnBack,sprBtnSkip,sprBtnHelp,sprBtnResignScenario", "UISprite", "UIButton" },
@@ -412,6 +421,210 @@ public static class SceneTable
 			new[] { "UI Root/Panel_EndMission/ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
 			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
+		{ "ScenarioEditorFinalUser", new[] {
+			new[] { "Editor", "ScenarioCreator", "GameState_Manager", "ControllerManager", "cInputEditor", "EffectManagerEditor" },
+			new[] { "Prefabs!" },
+			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera", "orthographic=true", "orthographicSize=360", "position=[0,5000,0]" },
+			new[] { "Main Camera#MainCamera", "UnityEngine.Camera", "CameraManager", "orthographic=true", "position=[0,10,0]", "rotation=[90,0,0]" },
+			new[] { "Map3dManager", "Map3dManager", "mapQuad=Prefabs/mapQuad", "units=Prefabs/unit1,Prefabs/unit15,Prefabs/unit2", "xStartPos=[0,0,0]", "yStartPos=[0,0,0]", "microSquareSize=0.0714286" },
+			new[] { "Map3dManager/firstMicroSquare", "position=[-0.4642857,0,0.4642857]" },
+			new[] { "Map3dManager/unitsContainer,buildingsContainer,objectsContainer,gridContainer" },
+			new[] { "Prefabs/unit1,unit15,unit2", "PositionableUnit", "UnityEngine.BoxCollider" },
+			new[] { "Prefabs/unit1/toRender", "UnityEngine.MeshRenderer" },
+			new[] { "Prefabs/unit15/toRender", "UnityEngine.MeshRenderer" },
+			new[] { "Prefabs/unit2/toRender", "UnityEngine.MeshRenderer" },
+			new[] { "Prefabs/mapQuad#Map3D", "GridManager", "UnityEngine.BoxCollider", "layer=14" },
+			new[] { "Prefabs/mapQuad/toRender", "UnityEngine.MeshRenderer" },
+			new[] { "Atlases" },
+			new[] { "Atlases/Map,Building,UnitGER,UnitUSA,RecruitTileGER,RecruitTileUSA,CounterGER,CounterUSA,Item,UnitENG", "UIAtlas", "spriteList=[{'name':'tile'}]" },
+			new[] { "UI", "MenuManager", "position=[0,5000,100]", "roundSlider=UI/mapSizePanel/secondPanel/roundSlider", "roundLabel=UI/mapSizePanel/secondPanel/roundLabel", "mapSizePanel=UI/mapSizePanel", "mapSprites=UI/mapSizePanel/secondPanel/size1/spr,UI/mapSizePanel/secondPanel/size2/spr,UI/mapSizePanel/secondPanel/size3/spr,UI/mapSizePanel/secondPanel/size4/spr,UI/mapSizePanel/secondPanel/size5/spr,UI/mapSizePanel/secondPanel/size6/spr", "buttons=UI/mainPanel/set0/btnMap/icon,UI/mainPanel/set0/btnBuild/icon,UI/mainPanel/set1/btnRecTile1_1/icon,UI/mainPanel/set1/btnRecTile1_2/icon,UI/mainPanel/set1/btnRecTile2_1/icon,UI/mainPanel/set1/btnRecTile2_2/icon,UI/mainPanel/set2/btnGerUnits1/icon,UI/mainPanel/set2/btnGerUnits2/icon,UI/mainPanel/set2/btnUsaUnits1/icon,UI/mainPanel/set2/btnUsaUnits2/icon,UI/mainPanel/set3/btnGerOptions/icon,UI/mainPanel/set3/btnUsaOptions/icon,UI/mainPanel/set4/btnArea/icon,UI/mainPanel/set4/btnItems/icon,UI/mainPanel/set5/btnVictory/icon,UI/mainPanel/set4/btnDeploy1/icon,UI/mainPanel/set4/btnDeploy2/icon", "buttonSets=UI/mainPanel/set0,UI/mainPanel/set1,UI/mainPanel/set2,UI/mainPanel/set3,UI/mainPanel/set4,UI/mainPanel/set5" },
+			new[] { "UI/mapSizePanel", "StartPanelHandler", "firstPanel=UI/mapSizePanel/firstPanel", "secondPanel=UI/mapSizePanel/secondPanel", "isMultiplayerBox=UI/mapSizePanel/firstPanel/chkMultiplayer", "side1=UI/mapSizePanel/secondPanel/side1", "side2=UI/mapSizePanel/secondPanel/side2", "germanBox=UI/mapSizePanel/secondPanel/germanBox", "isMultiPoints=UI/mapSizePanel/secondPanel/multiPoints/chkMultiPoints" },
+			new[] { "UI/mapSizePanel/firstPanel" },
+			new[] { "UI/mapSizePanel/firstPanel/chkMultiplayer", "UIToggle" },
+			new[] { "UI/mapSizePanel/firstPanel/btnOK", "UIButton(StartPanelHandler.OnOkButton)" },
+			new[] { "UI/mapSizePanel/firstPanel/btnBack", "UIButton(MenuManager.OnBackButton)" },
+			new[] { "UI/mapSizePanel/firstPanel/btnLoadScenario", "UIButton(MenuManager.OnLoadButton)" },
+			new[] { "UI/mapSizePanel/firstPanel/btnPlayScenario", "UIButton(MenuManager.OnPlaySavedButton)" },
+			new[] { "UI/mapSizePanel/secondPanel" },
+			new[] { "UI/mapSizePanel/secondPanel/side1,side2", "UIPopupList", "items=['GERMANY','USA','ENGLAND']" },
+			new[] { "UI/mapSizePanel/secondPanel/germanBox", "ToggleFix", "firstBox=UI/mapSizePanel/secondPanel/germanBox/chkGerman", "secondBox=UI/mapSizePanel/secondPanel/germanBox/chkAllies" },
+			new[] { "UI/mapSizePanel/secondPanel/germanBox/chkGerman", "UIToggle", "value=true" },
+			new[] { "UI/mapSizePanel/secondPanel/germanBox/chkAllies", "UIToggle" },
+			new[] { "UI/mapSizePanel/secondPanel/multiPoints" },
+			new[] { "UI/mapSizePanel/secondPanel/multiPoints/chkMultiPoints", "UIToggle" },
+			new[] { "UI/mapSizePanel/secondPanel/size1", "UIButton(MenuManager.On2x1Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size1/spr", "UISprite", "spriteName='size_on'" },
+			new[] { "UI/mapSizePanel/secondPanel/size2", "UIButton(MenuManager.On1x2Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size2/spr", "UISprite", "spriteName='size_off'" },
+			new[] { "UI/mapSizePanel/secondPanel/size3", "UIButton(MenuManager.On1x3Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size3/spr", "UISprite", "spriteName='size_off'" },
+			new[] { "UI/mapSizePanel/secondPanel/size4", "UIButton(MenuManager.On2x2Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size4/spr", "UISprite", "spriteName='size_off'" },
+			new[] { "UI/mapSizePanel/secondPanel/size5", "UIButton(MenuManager.On3x2Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size5/spr", "UISprite", "spriteName='size_off'" },
+			new[] { "UI/mapSizePanel/secondPanel/size6", "UIButton(MenuManager.On2x3Size)" },
+			new[] { "UI/mapSizePanel/secondPanel/size6/spr", "UISprite", "spriteName='size_off'" },
+			new[] { "UI/mapSizePanel/secondPanel/roundSlider", "UISlider(MenuManager.OnSliderRoundChange)" },
+			new[] { "UI/mapSizePanel/secondPanel/roundLabel", "UILabel" },
+			new[] { "UI/mapSizePanel/secondPanel/btnCreate", "UIButton(MenuManager.OnNewScenarioButton)" },
+			new[] { "UI/mapSizePanel/secondPanel/btnBack", "UIButton(StartPanelHandler.OnBackButton)" },
+			new[] { "UI/mainPanel!" },
+			new[] { "UI/mainPanel/set0" },
+			new[] { "UI/mainPanel/set1!" },
+			new[] { "UI/mainPanel/set2!" },
+			new[] { "UI/mainPanel/set3!" },
+			new[] { "UI/mainPanel/set4!" },
+			new[] { "UI/mainPanel/set5!" },
+			new[] { "UI/mainPanel/set0/btnMap", "UIButton(MenuManager.OnMapButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set0/btnMap/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set0/btnBuild", "UIButton(MenuManager.OnBuildButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set0/btnBuild/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile1_1", "UIButton(MenuManager.OnRecTileSide1_1Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile1_1/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile1_2", "UIButton(MenuManager.OnRecTileSide1_2Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile1_2/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile2_1", "UIButton(MenuManager.OnRecTileSide2_1Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile2_1/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile2_2", "UIButton(MenuManager.OnRecTileSide2_2Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set1/btnRecTile2_2/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnGerUnits1", "UIButton(MenuManager.OnGermanUnitButton1)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnGerUnits1/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnGerUnits2", "UIButton(MenuManager.OnGermanUnitButton2)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnGerUnits2/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnUsaUnits1", "UIButton(MenuManager.OnAlliesUnitButton1)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnUsaUnits1/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnUsaUnits2", "UIButton(MenuManager.OnAlliesUnitButton2)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set2/btnUsaUnits2/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set3/btnGerOptions", "UIButton(MenuManager.OnGermanOptionButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set3/btnGerOptions/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set3/btnUsaOptions", "UIButton(MenuManager.OnAlliesOptionButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set3/btnUsaOptions/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnArea", "UIButton(MenuManager.OnAreaButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnArea/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnItems", "UIButton(MenuManager.OnItemButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnItems/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set5/btnVictory", "UIButton(MenuManager.OnVictoryPanelButton)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set5/btnVictory/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnDeploy1", "UIButton(MenuManager.OnDeploySide1Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnDeploy1/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnDeploy2", "UIButton(MenuManager.OnDeploySide2Button)", "normalSprite='btn_off'" },
+			new[] { "UI/mainPanel/set4/btnDeploy2/icon", "UISprite", "spriteName='btn_off'" },
+			new[] { "UI/mainPanel/btnForward", "UIButton(MenuManager.OnForwardButton)" },
+			new[] { "UI/mainPanel/btnBackStep", "UIButton(MenuManager.OnBackButton)" },
+			new[] { "UI/infoLog!", "InfoLogHandler" },
+			new[] { "UI/mapPanel!" },
+			new[] { "UI/buildingPanel!" },
+			new[] { "UI/recruitList1_1Panel!" },
+			new[] { "UI/recruitList1_2Panel!" },
+			new[] { "UI/recruitList2_1Panel!" },
+			new[] { "UI/recruitList2_2Panel!" },
+			new[] { "UI/buyOptionPanelSide1!" },
+			new[] { "UI/buyOptionPanelSide2!" },
+			new[] { "UI/optionBoxPanelSide1!" },
+			new[] { "UI/optionBoxPanelSide2!" },
+			new[] { "UI/rotationPanel!" },
+			new[] { "UI/areaSelectPanel!" },
+			new[] { "UI/extraFreezeButton!" },
+			new[] { "UI/eventDeletePanel!" },
+			new[] { "UI/recruitBoxPanelSide1!", "RecruitPanelHandler" },
+			new[] { "UI/recruitBoxPanelSide2!", "RecruitPanelHandler", "currentPanelSide=1" },
+			new[] { "UI/buyUnitList1_1Panel!", "UnitListPanelManager", "item=Prefabs/buyCard", "loadItemOnStart=false", "listInEditor=true", "limitXSize=1" },
+			new[] { "UI/buyUnitList1_1Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/buyUnitList1_2Panel!", "UnitListPanelManager", "item=Prefabs/buyCard", "loadItemOnStart=false", "listInEditor=true", "limitXSize=1" },
+			new[] { "UI/buyUnitList1_2Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/buyUnitList2_1Panel!", "UnitListPanelManager", "item=Prefabs/buyCard", "loadItemOnStart=false", "listInEditor=true", "limitXSize=1" },
+			new[] { "UI/buyUnitList2_1Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/buyUnitList2_2Panel!", "UnitListPanelManager", "item=Prefabs/buyCard", "loadItemOnStart=false", "listInEditor=true", "limitXSize=1" },
+			new[] { "UI/buyUnitList2_2Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/unitListSide1Panel", "UnitListPanelManager", "item=Prefabs/deployCard", "loadItemOnStart=false", "listInEditor=true", "position=[-807,100,0]" },
+			new[] { "UI/unitListSide1Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/unitListSide2Panel", "UnitListPanelManager", "item=Prefabs/deployCard", "loadItemOnStart=false", "listInEditor=true", "position=[-807,-100,0]" },
+			new[] { "UI/unitListSide2Panel/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "UI/unitBoxPanelSide1!", "BuyUnitBoxHandler", "unitItem=Prefabs/boughtUnit", "currentPanelSide=0" },
+			new[] { "UI/unitBoxPanelSide1/listFather", "UIGrid" },
+			new[] { "UI/unitBoxPanelSide2!", "BuyUnitBoxHandler", "unitItem=Prefabs/boughtUnit", "currentPanelSide=1" },
+			new[] { "UI/unitBoxPanelSide2/listFather", "UIGrid" },
+			new[] { "Prefabs/buyCard" },
+			new[] { "Prefabs/buyCard/sprite", "UISprite", "BuyableUnit" },
+			new[] { "Prefabs/boughtUnit" },
+			new[] { "Prefabs/boughtUnit/sprite", "UISprite", "BoughtUnit" },
+			new[] { "Prefabs/deployCard" },
+			new[] { "Prefabs/deployCard/sprite", "UISprite", "SelectableUnit", "UnityEngine.BoxCollider" },
+			new[] { "UI/counterPanel!", "CounterPanelHandler" },
+			new[] { "UI/infoPanel!", "InfoPanelHandler" },
+			new[] { "UI/toolPanel!", "ToolPanelHandler", "limitXSize=60" },
+			new[] { "UI/toolPanel/spritePreview", "UISprite" },
+			new[] { "UI/toolPanel/nameItem", "UILabel" },
+			new[] { "UI/toolPanel/rotateButton", "UIButton(ToolPanelHandler.OnRotateButton)" },
+			new[] { "UI/toolPanel/flipButton", "UIButton(ToolPanelHandler.OnFlipButton)" },
+			new[] { "UI/toolPanel/deleteButton", "UIButton(ToolPanelHandler.OnDeleteButton)" },
+			new[] { "UI/toolPanel/btnCloseTool", "UIButton(MenuManager.OnCloseTool)" },
+			new[] { "UI/armyPanel!", "ArmyPanelHandler" },
+			new[] { "UI/itemListPanel!", "ItemListPanelHandler" },
+			new[] { "UI/saveLoadPanel!", "SaveLoadHandler", "glowFile=Prefabs/glow", "saveInput=UI/saveLoadPanel/savePanel/saveInput", "loadTitle=UI/saveLoadPanel/loadPanel/loadTitle", "saveList=UI/saveLoadPanel/savePanel/saveList", "loadList=UI/saveLoadPanel/loadPanel/loadList", "saveSlots=UI/saveLoadPanel/savePanel/saveList/saveSlot1,UI/saveLoadPanel/savePanel/saveList/saveSlot2,UI/saveLoadPanel/savePanel/saveList/saveSlot3", "loadSlots=UI/saveLoadPanel/loadPanel/loadList/loadSlot1,UI/saveLoadPanel/loadPanel/loadList/loadSlot2,UI/saveLoadPanel/loadPanel/loadList/loadSlot3" },
+			new[] { "UI/saveLoadPanel/savePanel" },
+			new[] { "UI/saveLoadPanel/savePanel/saveList", "UIGrid" },
+			new[] { "UI/saveLoadPanel/savePanel/saveList/saveSlot1", "FileItem", "slotID=0" },
+			new[] { "UI/saveLoadPanel/savePanel/saveList/saveSlot2", "FileItem", "slotID=1" },
+			new[] { "UI/saveLoadPanel/savePanel/saveList/saveSlot3", "FileItem", "slotID=2" },
+			new[] { "UI/saveLoadPanel/savePanel/saveInput", "UIInput" },
+			new[] { "UI/saveLoadPanel/savePanel/btnOkSave", "UIButton(SaveLoadHandler.OnOkSaveButton)" },
+			new[] { "UI/saveLoadPanel/savePanel/btnCloseSave", "UIButton(SaveLoadHandler.OnClosePanel)" },
+			new[] { "UI/saveLoadPanel/loadPanel" },
+			new[] { "UI/saveLoadPanel/loadPanel/loadList", "UIGrid" },
+			new[] { "UI/saveLoadPanel/loadPanel/loadList/loadSlot1", "FileItem", "slotID=0" },
+			new[] { "UI/saveLoadPanel/loadPanel/loadList/loadSlot2", "FileItem", "slotID=1" },
+			new[] { "UI/saveLoadPanel/loadPanel/loadList/loadSlot3", "FileItem", "slotID=2" },
+			new[] { "UI/saveLoadPanel/loadPanel/loadTitle", "UILabel" },
+			new[] { "UI/saveLoadPanel/loadPanel/btnOkLoad", "UIButton(SaveLoadHandler.OnOkLoadButton)" },
+			new[] { "UI/saveLoadPanel/loadPanel/btnDelete", "UIButton(SaveLoadHandler.DeleteFiles)" },
+			new[] { "UI/saveLoadPanel/loadPanel/btnCloseLoad", "UIButton(SaveLoadHandler.OnClosePanel)" },
+			new[] { "UI/saveLoadPanel/saveFeedbackPanel!,loadFeedbackPanel!" },
+			new[] { "Prefabs/glow", "UISprite" },
+			new[] { "UI/victoryConditionPanel", "ConditionPanelManager", "pointsPanel=UI/victoryConditionPanel/pointsPanel", "survivePanel=UI/victoryConditionPanel/survivePanel", "eliminatePanel=UI/victoryConditionPanel/eliminatePanel", "eventListPanel=UI/victoryConditionPanel/eventList", "conditionTypeList=UI/victoryConditionPanel/conditionType", "germanSide=UI/victoryConditionPanel/germanSide", "eventLabels=UI/victoryConditionPanel/eventList/event0,UI/victoryConditionPanel/eventList/event1,UI/victoryConditionPanel/eventList/event2,UI/victoryConditionPanel/eventList/event3,UI/victoryConditionPanel/eventList/event4,UI/victoryConditionPanel/eventList/event5,UI/victoryConditionPanel/eventList/event6,UI/victoryConditionPanel/eventList/event7,UI/victoryConditionPanel/eventList/event8,UI/victoryConditionPanel/eventList/event9" },
+			new[] { "UI/victoryConditionPanel/eventList" },
+			new[] { "UI/victoryConditionPanel/eventList/event0,event1,event2,event3,event4,event5,event6,event7,event8,event9", "UILabel" },
+			new[] { "UI/victoryConditionPanel/eventList/btnEvent0,btnEvent1,btnEvent2,btnEvent3,btnEvent4,btnEvent5,btnEvent6,btnEvent7,btnEvent8,btnEvent9", "UIButton(ConditionPanelManager.OnEventButton)" },
+			new[] { "UI/victoryConditionPanel/conditionType", "UIPopupList(ConditionPanelManager.OnConditionTypeSelected)" },
+			new[] { "UI/victoryConditionPanel/germanSide", "ToggleFix" },
+			new[] { "UI/victoryConditionPanel/germanSide/firstBox", "UIToggle", "value=true" },
+			new[] { "UI/victoryConditionPanel/germanSide/secondBox", "UIToggle" },
+			new[] { "UI/victoryConditionPanel/survivePanel", "SurvivePanelHandler", "surviveListPanel=UI/victoryConditionPanel/survivePanel/surviveList", "unitPickPanel=UI/victoryConditionPanel/survivePanel/surviveList", "conseqPanel=UI/victoryConditionPanel/survivePanel/conseq", "roundCheckboxes=UI/victoryConditionPanel/survivePanel/rounds/turn1,UI/victoryConditionPanel/survivePanel/rounds/turn2,UI/victoryConditionPanel/survivePanel/rounds/turn3,UI/victoryConditionPanel/survivePanel/rounds/turn4,UI/victoryConditionPanel/survivePanel/rounds/turn5,UI/victoryConditionPanel/survivePanel/rounds/turn6,UI/victoryConditionPanel/survivePanel/rounds/turn7,UI/victoryConditionPanel/survivePanel/rounds/turn8" },
+			new[] { "UI/victoryConditionPanel/survivePanel/surviveList!", "PickPanelHandler" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn1,turn2,turn3,turn4,turn5,turn6,turn7,turn8", "UIToggle(SurvivePanelHandler.OnRoundBox)" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn1/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn2/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn3/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn4/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn5/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn6/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn7/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/rounds/turn8/label", "UILabel" },
+			new[] { "UI/victoryConditionPanel/survivePanel/unitSlider", "UISlider(SurvivePanelHandler.OnUnitSlider)" },
+			new[] { "UI/victoryConditionPanel/survivePanel/btnOkSurvive", "UIButton(SurvivePanelHandler.OnOkButton)" },
+			new[] { "UI/victoryConditionPanel/survivePanel/btnBackSurvive", "UIButton(SurvivePanelHandler.OnBackButton)" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq", "ConsequencesPanelHandler", "optionSet=UI/victoryConditionPanel/survivePanel/conseq/options/option0,UI/victoryConditionPanel/survivePanel/conseq/options/option1,UI/victoryConditionPanel/survivePanel/conseq/options/option2,UI/victoryConditionPanel/survivePanel/conseq/options/option3,UI/victoryConditionPanel/survivePanel/conseq/options/option4,UI/victoryConditionPanel/survivePanel/conseq/options/option5,UI/victoryConditionPanel/survivePanel/conseq/options/option6,UI/victoryConditionPanel/survivePanel/conseq/options/option7,UI/victoryConditionPanel/survivePanel/conseq/options/option8,UI/victoryConditionPanel/survivePanel/conseq/options/option9", "checkboxList=UI/victoryConditionPanel/survivePanel/conseq/checks/check0,UI/victoryConditionPanel/survivePanel/conseq/checks/check1,UI/victoryConditionPanel/survivePanel/conseq/checks/check2,UI/victoryConditionPanel/survivePanel/conseq/checks/check3,UI/victoryConditionPanel/survivePanel/conseq/checks/check4,UI/victoryConditionPanel/survivePanel/conseq/checks/check5,UI/victoryConditionPanel/survivePanel/conseq/checks/check6,UI/victoryConditionPanel/survivePanel/conseq/checks/check7,UI/victoryConditionPanel/survivePanel/conseq/checks/check8,UI/victoryConditionPanel/survivePanel/conseq/checks/check9", "sideVictory=UI/victoryConditionPanel/survivePanel/conseq/options/option8/sideVictory", "sidePoints=UI/victoryConditionPanel/survivePanel/conseq/options/option6/sidePoints" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/checks" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/checks/check0,check1,check2,check3,check4,check5,check6,check7,check8,check9", "UIToggle(ConsequencesPanelHandler.OnToggleConseq)" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option0!,option1!,option2!,option3!,option4!,option5!,option6!,option7!,option8!,option9!" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option8/sideVictory", "ToggleFix" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option8/sideVictory/firstBox", "UIToggle", "value=true" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option8/sideVictory/secondBox", "UIToggle" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option6/sidePoints", "ToggleFix" },
+			new[] { "UI/victoryConditionPanel/survivePanel/conseq/options/option6/sidePoints/firstBox,secondBox", "UIToggle" },
+			new[] { "UI/victoryConditionPanel/eliminatePanel", "EliminateUnitHandler" },
+			new[] { "UI/victoryConditionPanel/pointsPanel", "PointsHandler" },
+			new[] { "UI/missionInfoPanel!", "MissionInfoPanelHandler", "germanCheckbox=UI/missionInfoPanel/germanCheckbox", "southCheckbox=UI/missionInfoPanel/southCheckbox" },
+			new[] { "UI/missionInfoPanel/titleInput,numberInput,infoInput", "UIInput" },
+			new[] { "UI/missionInfoPanel/germanCheckbox,southCheckbox", "ToggleFix" },
+			new[] { "UI/missionInfoPanel/germanCheckbox/firstBox,secondBox", "UIToggle" },
+			new[] { "UI/missionInfoPanel/southCheckbox/firstBox,secondBox", "UIToggle" },
+			new[] { "UI/missionInfoPanel/btnSaveMission", "UIButton(MissionInfoPanelHandler.OnSaveButton)" },
+			new[] { "UI/missionInfoPanel/btnMenu", "UIButton(MissionInfoPanelHandler.OnMenuButton)" },
+			new[] { "UI/AreaSelectHandler", "AreaSelectHandler" },
+		} },
 	};
 
 	public static void Build(string scene)
@@ -443,6 +656,7 @@ public static class SceneTable
 				foreach (string entry in root.Skip(1))
 				{
 					if (entry.StartsWith("@")) { FieldObjects[entry.Substring(1)] = go; continue; }
+					if (entry.Contains("=")) continue;
 					string typeName = entry.Split('(')[0];
 					Type t = Type.GetType(typeName + ", Game") ?? Type.GetType(typeName + ", Stubs");
 					if (t == null) Console.Out.WriteLine("host: component type '" + typeName + "' of scene '" + scene + "' is not in the build");
@@ -450,12 +664,20 @@ public static class SceneTable
 					{
 						Component c = go.AddComponent(t);
 						added.Add(c);
-						if ((c is UIButton || c is UIProgressBar) && entry != typeName) clicks.Add(new KeyValuePair<Component, string>(c, entry.Substring(typeName.Length + 1).TrimEnd(')')));
+						if ((c is UIButton || c is UIProgressBar || c is UIToggle || c is UIPopupList) && entry != typeName) clicks.Add(new KeyValuePair<Component, string>(c, entry.Substring(typeName.Length + 1).TrimEnd(')')));
 					}
 				}
 				made.Add(tagged[0].Substring(0, slash + 1) + name.TrimEnd('!'), go);
 			}
 		}
+		foreach (string[] root in roots)
+			foreach (string entry in root.Skip(1).Where(e => e.Contains("=")))
+			{
+				string[] tagged = root[0].Split('#');
+				int slash = tagged[0].LastIndexOf('/');
+				foreach (string name in tagged[0].Substring(slash + 1).Split(','))
+					SetValue(made[tagged[0].Substring(0, slash + 1) + name.TrimEnd('!')], entry, made);
+			}
 		foreach (Component c in added) FillInspectorFields(c, c.transform, 0, added);
 		// "UIButton(Type.Method)": the button's onClick calls Method of the scene's Type component, as the scene file sets it.
 		foreach (var click in clicks)
@@ -463,11 +685,46 @@ public static class SceneTable
 			string[] tm = click.Value.Split('.');
 			Component target = made.Values.Select(g => g.GetComponent(tm[0])).FirstOrDefault(c => c != null);
 			if (target == null) Console.Out.WriteLine("host: no " + tm[0] + " in scene '" + scene + "' for button " + click.Key.name);
-			else (click.Key is UIButton ? ((UIButton)click.Key).onClick : ((UIProgressBar)click.Key).onChange).Add(new EventDelegate((MonoBehaviour)target, tm[1]));
+			else ((List<EventDelegate>)click.Key.GetType().GetField(click.Key is UIButton ? "onClick" : "onChange").GetValue(click.Key)).Add(new EventDelegate((MonoBehaviour)target, tm[1]));
 		}
 		holder.SetActive(true);
 		foreach (Transform root in holder.transform.Cast<Transform>().ToList()) root.parent = null;
 		UnityEngine.Object.DestroyImmediate(holder);
+	}
+
+	static void SetValue(GameObject go, string entry, Dictionary<string, GameObject> made)
+	{
+		string key = entry.Substring(0, entry.IndexOf('=')), value = entry.Substring(key.Length + 1);
+		if (key == "layer") { go.layer = int.Parse(value); return; }
+		if (key == "position" || key == "rotation")
+		{
+			float[] v = Newtonsoft.Json.JsonConvert.DeserializeObject<float[]>(value);
+			if (key == "position") go.transform.localPosition = new Vector3(v[0], v[1], v[2]);
+			else go.transform.localRotation = Quaternion.Euler(v[0], v[1], v[2]);
+			return;
+		}
+		foreach (Component c in go.GetComponents<Component>())
+		{
+			FieldInfo f = c.GetType().GetField(key, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+			PropertyInfo p = f == null ? c.GetType().GetProperty(key) : null;
+			if (f == null && (p == null || !p.CanWrite)) continue;
+			Type t = f != null ? f.FieldType : p.PropertyType, e = t.IsArray ? t.GetElementType() : t;
+			Func<string, object> obj = path => e == typeof(GameObject) ? made[path] : (object)made[path].GetComponent(e);
+			object set;
+			if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) set = Newtonsoft.Json.JsonConvert.DeserializeObject(value, t);
+			else if (!t.IsArray) set = obj(value);
+			else
+			{
+				string[] paths = value.Split(',');
+				Array a = Array.CreateInstance(e, paths.Length);
+				for (int i = 0; i < paths.Length; i++) a.SetValue(obj(paths[i]), i);
+				set = a;
+			}
+			if (f != null) f.SetValue(c, set);
+			else p.SetValue(c, set);
+			return;
+		}
+		Console.Out.WriteLine("host: no field '" + key + "' on " + go.name);
 	}
 
 	// What the scene file would have set in the inspector: an array of the scene's components of its element type

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// The scenario editor's camera: one instance on the main camera. Zoom is the orthographic size,
-/// set directly by the editor (SetZoom) or stepped by the mouse wheel and pinches, within
-/// minZoom..maxZoom.
+/// set directly by the editor (SetZoom, the map's zoom, which ResetZoom goes back to) or stepped
+/// by the mouse wheel and pinches, within minZoom..maxZoom.
 /// </summary>
 public class CameraManager : MonoBehaviour
 {
@@ -15,6 +15,7 @@ public class CameraManager : MonoBehaviour
 	public float pinchSpeed = 0.05f;
 
 	private Camera cam;
+	private float mapZoom;
 
 	void Awake()
 	{
@@ -24,7 +25,16 @@ public class CameraManager : MonoBehaviour
 
 	public void SetZoom(float size)
 	{
-		cam.orthographicSize = Mathf.Clamp(size, minZoom, maxZoom);
+		cam.orthographicSize = mapZoom = Mathf.Clamp(size, minZoom, maxZoom);
+	}
+
+	/// <summary>
+	/// Sent after a piece is dropped on the map: back to the zoom the map was laid out with.
+	/// </summary>
+	public void ResetZoom()
+	{
+		if (mapZoom > 0)
+			cam.orthographicSize = mapZoom;
 	}
 
 	/// <summary>
@@ -33,9 +43,7 @@ public class CameraManager : MonoBehaviour
 	/// </summary>
 	public void Pinch(float ve, eZoomType zoomType)
 	{
-		if (zoomType == eZoomType.Mouse)
-			SetZoom(cam.orthographicSize + (ve < 0 ? wheelStep : -wheelStep));
-		else
-			SetZoom(cam.orthographicSize - ve * pinchSpeed * Time.deltaTime);
+		float size = zoomType == eZoomType.Mouse ? cam.orthographicSize + (ve < 0 ? wheelStep : -wheelStep) : cam.orthographicSize - ve * pinchSpeed * Time.deltaTime;
+		cam.orthographicSize = Mathf.Clamp(size, minZoom, maxZoom);
 	}
 }

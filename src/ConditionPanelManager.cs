@@ -45,9 +45,14 @@ public class ConditionPanelManager : MonoBehaviour {
 	private int currentEvent;
 	private GameObject openPanel;
 
+	/// <summary>
+	/// The panel is in the scene from the start, so the scenario builder finds it, and hides
+	/// itself until the victory button drops it.
+	/// </summary>
 	void Awake()
 	{
 		_instance = this;
+		gameObject.SetActive(false);
 	}
 
 	/// <summary>

@@ -81,7 +81,7 @@ public class GameStateEditorActive : FSMStateEditor {
 		if (draggedCard == null && g.swipe == EasyTouch.SwipeType.Right)
 		{
 			RaycastHit uiHit;
-			if (Physics.Raycast(Camera.allCameras[0].ScreenPointToRay(g.position), out uiHit))
+			if (Physics.Raycast(Camera.allCameras[0].ScreenPointToRay(g.startPosition), out uiHit))
 			{
 				SelectableUnit card = uiHit.collider.GetComponent<SelectableUnit>();
 				if (card != null && card.unitReference != null && card.unitReference.Square == null && IsInDeployList(card))

@@ -34,12 +34,12 @@ public static class TouchDriver
 
 	// A press at (x1,y1) held one frame, moved to (x2,y2) in even steps a frame apart, and
 	// released there. As in EasyTouch it is a drag when the press is on an object (a ray from
-	// the main camera hits a collider), otherwise a swipe.
+	// the main camera, or from another camera such as the UI's, hits a collider), otherwise a swipe.
 	public static void Drag(float x1, float y1, float x2, float y2)
 	{
 		Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2);
 		RaycastHit hit;
-		bool onObject = Physics.Raycast(Camera.main.ScreenPointToRay(a), out hit);
+		bool onObject = Physics.Raycast(Camera.main.ScreenPointToRay(a), out hit) || System.Array.Exists(Camera.allCameras, c => Physics.Raycast(c.ScreenPointToRay(a), out hit));
 		EasyTouch.Kind start = onObject ? EasyTouch.Kind.DragStart : EasyTouch.Kind.SwipeStart;
 		EasyTouch.Kind move = onObject ? EasyTouch.Kind.Drag : EasyTouch.Kind.Swipe;
 		EasyTouch.Kind end = onObject ? EasyTouch.Kind.DragEnd : EasyTouch.Kind.SwipeEnd;

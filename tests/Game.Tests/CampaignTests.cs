@@ -79,6 +79,41 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// A battle left half-way is resumed from its save; resigning (confirmed in the message box)
+	// drops the save so the scenario starts over.
+	[Fact]
+	public void AHalfPlayedScenarioIsResumedAndResigningStartsItOver()
+	{
+		StartCampaign("GER");
+		CampaignManager cm = CampaignManager.Instance;
+		cm.PlayingCampaign = new Campaign { Src = "GER_C00" };
+		cm.PlayingScenario = new Scenario { Src = "TORLETRO1" };
+		cm.StartNewScenario();
+		// The battle keeps its state as of its last backup, which is what a save writes.
+		cm.PlayingScenario.GameState.TurnCount = 4;
+		cm.PlayingScenario.GameState.DoBackup();
+		Assert.True(cm.SaveProgress());
+
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.Equal("Continue Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
+		Assert.True(NGUIDriver.Click("sprBtnResignScenario"));
+		Assert.True(NGUIDriver.Click("sprBtnNo"));
+		Assert.NotNull(cm.GetSavedScenario("TORLETRO1"));
+		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
+		Assert.Equal(4, cm.PlayingScenario.GameState.TurnCount);
+
+		EngineHost.RunSeconds(2f);
+		Assert.True(NGUIDriver.Click("sprBtnBack"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click("sprBtnResignScenario"));
+		Assert.True(NGUIDriver.Click("sprBtnYes"));
+		Assert.Null(cm.GetSavedScenario("TORLETRO1"));
+		Assert.Equal("Play Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
+		Assert.False(Shown("sprBtnResignScenario"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	static Scenario Finish(string scenarioName, bool won)
 	{
 		Scenario scenario = new Scenario { Src = scenarioName };
@@ -213,7 +248,7 @@ public class CampaignTests : System.IDisposable
 	// Story saves: a loss keeps the gold as last points and wipes the saved story, a win of the last
 	// scenario stores the best gold, adds it to the campaign and completes the campaign.
 	[Fact]
-	public void StoryProgressIsResumedWipedOnALossAndCompletedOnAWin()
+	public void StoryProgressIsWipedOnALossAndCompletedOnAWin()
 	{
 		StartCampaign("USA");
 		CampaignManager cm = CampaignManager.Instance;
@@ -259,8 +294,8 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 19: recruiting with gold in the story shop (buy, undo, redo), then Play saves the story
-	// and asks for the battle.
+	// Job 19: recruiting with gold in the story shop (refused when short, buy, undo, redo), then
+	// Play saves the story and asks for the battle.
 	[Fact]
 	public void TheStoryShopRecruitsWithGoldAndPlaySavesTheStoryForTheBattle()
 	{
@@ -268,6 +303,14 @@ public class CampaignTests : System.IDisposable
 		Play.Start("RecruitmentTileStory");
 		Assert.Equal("200", Label("lblGoldAmount"));
 		Assert.Equal("Mission 1", Label("lblRogueMissionNumber"));
+
+		// Too little gold: the tile is refused.
+		Campaign campaign = CampaignManager.Instance.PlayingCampaign;
+		campaign.Gold = 20;
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.Equal(20, campaign.Gold);
+		Assert.Empty(CampaignManager.Instance.PlayingScenario.GameState.OwnArmy.RecruitmentTiles);
+		campaign.Gold = 200;
 
 		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
 		Assert.Equal("170", Label("lblGoldAmount"));

@@ -1,0 +1,285 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The scenario editor (scene ScenarioEditorFinalUser), played through its panels as the host plays them: buttons
+// clicked, input fields typed, unit cards dragged from the deploy lists onto the map.
+public class EditorTests
+{
+	// Screen points: the deploy list cards of each side (UI camera) and two squares of the 2x2 map (map camera).
+	const float cardX = 350, card1Y = 460, card2Y = 260, mapY = 360, tile0X = 640, tile1X = 712;
+
+	static void Click(string name)
+	{
+		Assert.True(NGUIDriver.Click(name), "no active button " + name);
+		EngineHost.RunSeconds(1);
+	}
+
+	static void Type(string name, string text)
+	{
+		Assert.True(NGUIDriver.Type(name, text), "no active field " + name);
+		EngineHost.Frame();
+	}
+
+	static GameState Edited { get { return ScenarioCreator.instance.editorScenario.GameState; } }
+
+	// Start panel: single player, 6 rounds, German side, a 2x2 map.
+	static void NewScenario()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("btnOK");
+		Type("roundSlider", "0.5");
+		Click("size4");
+		Click("btnCreate");
+	}
+
+	// Step 2: one unit bought for each side; step 4: both deployed on the map.
+	static void BuyAndDeploy(int germanCard = 0)
+	{
+		Click("btnForward");
+		Click("btnGerUnits1");
+		Click("buyCard(Clone)" + germanCard + "/sprite");
+		Click("btnUsaUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnForward");
+		Click("btnDeploy1");
+		TouchDriver.Drag(cardX, card1Y, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("btnDeploy2");
+		TouchDriver.Drag(cardX, card2Y, tile1X, mapY);
+		EngineHost.RunSeconds(1);
+	}
+
+	// Step 5: a survive condition for the Germans whose consequence is their victory; forward opens mission info.
+	static void WinBySurvivingAndOpenMissionInfo()
+	{
+		Click("btnForward");
+		Type("conditionType", "SURVIVE");
+		Click("check8");
+		Click("btnOkSurvive");
+		Click("btnForward");
+	}
+
+	static void SaveAs(string title)
+	{
+		Type("titleInput", title);
+		Type("infoInput", "Hold the bridge.");
+		Click("btnSaveMission");
+		Type("saveInput", title);
+		Click("btnOkSave");
+	}
+
+	[Fact]
+	public void NewScenarioLaysOutTheMapTilesAndBuildsTheScenarioFromTheStartPanel()
+	{
+		NewScenario();
+
+		GridManager[] tiles = Object.FindObjectsOfType<GridManager>();
+		Assert.Equal(4, tiles.Length);
+		Assert.All(tiles, t => Assert.True(t.CompareTag("Map3D") && t.gameObject.layer == 14));
+		Assert.Equal(new[] { "C1-A" }, tiles.Select(t => t.GetMapTile().Src).Distinct());
+		Assert.Equal(14, Edited.Map.Width);
+		Assert.Equal(196, Edited.Squares.Length);
+		Assert.Equal(6, Edited.LastTurn);
+		Assert.Equal(PlayerSide.GERMAN, Edited.OwnSide);
+		Assert.Equal(2, Edited.Armies.Length);
+		Assert.False(MenuManager.instance.mapSizePanel.activeSelf);
+		Assert.True(MenuManager.instance.mainPanel.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	[Fact]
+	public void MissionInfoSavesTheScenarioWhichLoadsBackIntoTheEditorAndPlaysInTheBattleScene()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		WinBySurvivingAndOpenMissionInfo();
+		Assert.True(MenuManager.instance.missionInfoPanel.activeSelf);
+		SaveAs("Bridge");
+
+		Assert.Empty(EngineHost.Exceptions);
+
+		Application.LoadLevel("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("btnLoadScenario");
+		Assert.Contains("fileLabel: Bridge", NGUIDriver.Show());
+		Click("btnOkLoad");
+
+		Assert.Equal("Bridge", ScenarioCreator.instance.editorScenario.Name);
+		Assert.Equal("Hold the bridge.", ScenarioCreator.instance.editorScenario.Descr);
+		Assert.Equal(Phase.ORDER, Edited.Phase);
+		Assert.All(Edited.Units, u => Assert.NotNull(u.Square));
+		Assert.Contains(Edited.ConditionSet.Conditions, c => c.Action == ConditionAction.SURVIVE && c.Consequences.Any(x => x.Action == ConsequenceAction.VICTORY));
+		Assert.Equal(4, Object.FindObjectsOfType<GridManager>().Length);
+		Assert.Empty(EngineHost.Exceptions);
+
+		Application.LoadLevel("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("btnPlayScenario");
+		try
+		{
+			Click("btnOkLoad");
+			Assert.Equal("FieldMain", Application.loadedLevelName);
+			Assert.Equal("Bridge", PanelQuickMenu.Scenario.Name);
+			Assert.Equal(2, PanelQuickMenu.Scenario.GameState.Units.Count);
+		}
+		finally
+		{
+			// The battle scenario the editor hands on stays set until the main menu clears it.
+			PanelQuickMenu.Scenario = null;
+		}
+	}
+
+	// Step 4: a placed anti-tank gun tapped on the map opens the tool panel; rotate turns it a step, flip shows its
+	// other side, delete takes it off the map and back into the deploy count.
+	[Fact]
+	public void ToolPanelRotatesFlipsAndDeletesAUnitTappedOnTheMap()
+	{
+		NewScenario();
+		BuyAndDeploy(5);
+		Unit gun = Edited.Armies[0].Units.Single();
+		Assert.Equal("GE_PAK40", gun.Src);
+		Assert.Equal(4, gun.Direction.DirectionValue);
+
+		TouchDriver.Tap(tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Assert.True(MenuManager.instance.toolPanel.activeSelf);
+		Assert.Same(GameState_Manager.instance.S_GameStateSelectItem, GameState_Manager.instance.CurrentState);
+		Assert.Contains("nameItem: GE_PAK40", NGUIDriver.Show());
+
+		Click("rotateButton");
+		Assert.Equal(5, gun.Direction.DirectionValue);
+		UnitSide shown = gun.CurrentSide;
+		Click("flipButton");
+		Assert.NotSame(shown, gun.CurrentSide);
+		Click("deleteButton");
+
+		Assert.Null(gun.Square);
+		Assert.Equal("0 / 1", MenuManager.instance.deployGerCounter.text);
+		Assert.DoesNotContain(Object.FindObjectsOfType<PositionableUnit>(), p => p.unitReference == gun);
+		Assert.Same(GameState_Manager.instance.S_BasicGameStateActive, GameState_Manager.instance.CurrentState);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Step 0: a map tile tapped opens its tool panel; rotate turns the tile a quarter and puts a new tile in its
+	// place in the scenario's map.
+	[Fact]
+	public void ToolPanelRotatesATappedMapTileInTheScenarioMap()
+	{
+		NewScenario();
+		MapTile old = ScenarioCreator.instance.mapTiles[0];
+
+		TouchDriver.Tap(tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Assert.Same(GameState_Manager.instance.S_GameStateSelectMap, GameState_Manager.instance.CurrentState);
+		Assert.Contains("nameItem: C1-A", NGUIDriver.Show());
+		Click("rotateButton");
+		Click("btnCloseTool");
+
+		MapTile turned = ScenarioCreator.instance.mapTiles[0];
+		Assert.NotSame(old, turned);
+		Assert.Equal(1, turned.Rotation);
+		Assert.Equal("C1-A", turned.Src);
+		List<MapTile> inMap = Edited.Map.FindAll<MapTile>();
+		Assert.Equal(4, inMap.Count);
+		Assert.Contains(inMap, t => ReferenceEquals(t, turned));
+		Assert.DoesNotContain(inMap, t => ReferenceEquals(t, old));
+		Assert.Same(GameState_Manager.instance.S_BasicGameStateActive, GameState_Manager.instance.CurrentState);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static bool AtStep(int step) { return MenuManager.instance.buttonSets[step].activeSelf; }
+
+	// Forward moves on only when the step's work is done: units bought for both sides, every unit placed, a
+	// condition whose consequence is a victory; otherwise the step stays and the info log says what is missing.
+	[Fact]
+	public void ForwardStaysOnAStepUntilItsWorkIsDone()
+	{
+		NewScenario();
+		Click("btnForward");
+		Assert.True(AtStep(2));
+		Click("btnForward");
+		Assert.True(AtStep(2));
+		Assert.Equal("You need to select at least one unit for each side.", InfoLogHandler.instance.logLabel.text);
+
+		Click("btnGerUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnUsaUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnForward");
+		Assert.True(AtStep(4));
+		Click("btnDeploy1");
+		TouchDriver.Drag(cardX, card1Y, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("btnForward");
+		Assert.True(AtStep(4));
+		Assert.Equal("You need to deploy on map every unit.", InfoLogHandler.instance.logLabel.text);
+
+		Click("btnDeploy2");
+		TouchDriver.Drag(cardX, card2Y, tile1X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("btnForward");
+		Assert.True(AtStep(5));
+		Assert.True(MenuManager.instance.victoryConditionPanel.activeSelf);
+		Type("conditionType", "SURVIVE");
+		Click("btnOkSurvive");
+		Assert.Single(Edited.ConditionSet.Conditions);
+		Click("btnForward");
+		Assert.True(AtStep(5));
+		Assert.False(MenuManager.instance.missionInfoPanel.activeSelf);
+		Assert.Equal("You need to set up the victory condition.", InfoLogHandler.instance.logLabel.text);
+
+		Click("btnEvent0");
+		Click("check8");
+		Click("btnOkSurvive");
+		Assert.Single(Edited.ConditionSet.Conditions);
+		Click("btnForward");
+		Assert.False(AtStep(5));
+		Assert.True(MenuManager.instance.missionInfoPanel.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// A unit card dropped on a square another unit holds is not placed; the card stays in its list.
+	[Fact]
+	public void DeployRefusesASquareAnotherUnitHolds()
+	{
+		NewScenario();
+		Click("btnForward");
+		Click("btnGerUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnUsaUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnForward");
+		Click("btnDeploy1");
+		TouchDriver.Drag(cardX, card1Y, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("btnDeploy2");
+		TouchDriver.Drag(cardX, card2Y, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+
+		Assert.NotNull(Edited.Armies[0].Units.Single().Square);
+		Assert.Null(Edited.Armies[1].Units.Single().Square);
+		Assert.Equal("0 / 1", MenuManager.instance.deployUsaCounter.text);
+		Assert.Single(Object.FindObjectsOfType<PositionableUnit>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Mission info needs a title and a description before it saves.
+	[Fact]
+	public void MissionInfoWithoutATitleShowsWhatIsMissingAndDoesNotSave()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		WinBySurvivingAndOpenMissionInfo();
+		Type("titleInput", "");
+		Type("infoInput", "Hold the bridge.");
+		Click("btnSaveMission");
+
+		Assert.False(MenuManager.instance.saveLoadPanel.activeSelf);
+		Assert.Equal("You need to enter mission name and mission description.", InfoLogHandler.instance.logLabel.text);
+		Assert.Empty(PlayerPrefsX.GetStringArray("SingleFilesToLoad"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
