@@ -26,6 +26,8 @@ public class BasicGameStateOrders : FSMState {
 		Parent.CIM.NguiWindowsManager.WinPhase.ShowTitle();
 		WinOrders = (vWinOrders)Parent.CIM.NguiWindowsManager.GetWindow(vWinOrders.Name);
 		WinOrders.SetupWindow(this);
+		if (Parent.CIM.game_world.GAME_Model.gameState.CurrentTutorialItem != null)
+			Parent.CIM.NguiWindowsManager.WinTutorialMessage.Show();
 	}
 
 	public override void OnEnter(object userData) {

@@ -34,6 +34,8 @@ public class BasicGameStateStartMission : FSMState {
 			wm.WinMessages.DisplayMessageBox(mi.SubtitleText[0] ?? string.Empty, mi.TitleText[0]);
 		wm.WinMessages.DisplayClickToContinue(true, "CLICK_TO_CONTINUE");
 		waitForTouchToExit = true;
+		if (Parent.CIM.game_world.GAME_Model.gameState.CurrentTutorialItem != null)
+			wm.WinTutorialMessage.Show();
 	}
 
 	public void EventWindow_Proceed() {

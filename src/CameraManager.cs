@@ -29,6 +29,14 @@ public class CameraManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Sent while a piece is dragged over the map: the closest zoom, to place it.
+	/// </summary>
+	public void AutoZoom()
+	{
+		cam.orthographicSize = minZoom;
+	}
+
+	/// <summary>
 	/// Sent after a piece is dropped on the map: back to the zoom the map was laid out with.
 	/// </summary>
 	public void ResetZoom()

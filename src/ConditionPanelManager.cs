@@ -96,33 +96,36 @@ public class ConditionPanelManager : MonoBehaviour {
 		OpenPanel(first.Action, first.PlayerSide, index, events[index]);
 	}
 
+	/// <summary>
+	/// The type panel gets its side and event before it shows, as its OnEnable counts that side's units.
+	/// </summary>
 	private void OpenPanel(ConditionAction action, PlayerSide side, int eventIndex, List<Condition> conds)
 	{
 		currentEvent = eventIndex;
 		if (action == ConditionAction.POINTS)
 		{
 			openPanel = pointsPanel.gameObject;
-			openPanel.SetActive(true);
 			pointsPanel.SetSide(side);
 			pointsPanel.SetNumEvent(eventIndex);
+			openPanel.SetActive(true);
 			if (conds != null)
 				pointsPanel.LoadCondition(conds);
 		}
 		else if (action == ConditionAction.SURVIVE)
 		{
 			openPanel = survivePanel.gameObject;
-			openPanel.SetActive(true);
 			survivePanel.SetSide(side);
 			survivePanel.SetNumEvent(eventIndex);
+			openPanel.SetActive(true);
 			if (conds != null)
 				survivePanel.LoadCondition(conds[0]);
 		}
 		else if (action == ConditionAction.ELIMINATE)
 		{
 			openPanel = eliminatePanel.gameObject;
-			openPanel.SetActive(true);
 			eliminatePanel.SetSide(side);
 			eliminatePanel.SetNumEvent(eventIndex);
+			openPanel.SetActive(true);
 			if (conds != null)
 				eliminatePanel.LoadCondition(conds[0]);
 		}

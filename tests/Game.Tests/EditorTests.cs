@@ -282,4 +282,136 @@ public class EditorTests
 		Assert.Empty(PlayerPrefsX.GetStringArray("SingleFilesToLoad"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
+
+	// Step 5: an eliminate condition (two German units destroy the one American) with two consequences, points for
+	// the Germans and their victory, kept in the scenario's condition set and listed as the primary event.
+	[Fact]
+	public void EliminateConditionKeepsItsTargetsTurnsAndConsequences()
+	{
+		NewScenario();
+		Click("btnForward");
+		Click("btnGerUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("buyCard(Clone)1/sprite");
+		Click("btnUsaUnits1");
+		Click("buyCard(Clone)0/sprite");
+		Click("btnForward");
+		Click("btnDeploy1");
+		TouchDriver.Drag(cardX, card1Y, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		TouchDriver.Drag(cardX + 80, card1Y, tile0X - 30, mapY - 30);
+		EngineHost.RunSeconds(1);
+		Click("btnDeploy2");
+		TouchDriver.Drag(cardX, card2Y, tile1X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("btnForward");
+		Type("conditionType", "ELIMINATE");
+		Click("btnConsequences");
+		Click("checkE6");
+		Click("checkE8");
+		Type("sliderPoints", "0.5");
+		Click("btnOkEliminate");
+
+		Condition cond = Edited.ConditionSet.Conditions.Single();
+		Assert.Equal(ConditionAction.ELIMINATE, cond.Action);
+		Assert.Equal(PlayerSide.GERMAN, cond.PlayerSide);
+		Assert.Equal(Edited.Armies[0].Units.ToArray(), cond.Actors);
+		Assert.Equal(new XmlGameEntity[] { Edited.Armies[1].Units.Single() }, cond.Targets);
+		Assert.Equal(1, cond.TargetQuantity);
+		Assert.Equal(new[] { 5 }, cond.Turns);
+		Consequence points = cond.Consequences.Single(c => c.Action == ConsequenceAction.POINTS);
+		Assert.Equal(50, points.Quantity);
+		Assert.Equal(PlayerSide.GERMAN, points.PlayerSide);
+		Assert.Equal(PlayerSide.GERMAN, cond.Consequences.Single(c => c.Action == ConsequenceAction.VICTORY).PlayerSide);
+		Assert.Contains("event0: ELIMINATE (GERMAN)", NGUIDriver.Show());
+
+		Click("btnForward");
+		Assert.True(MenuManager.instance.missionInfoPanel.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Multiplayer: 300 recruit points a side; at step 1 a platoon tile picked from each side's tile list goes into
+	// that side's recruit box and army with its units, its cost off the side's points, and leaves the list.
+	[Fact]
+	public void RecruitTilesPickedForEachSideComeWithTheirUnitsAndCost()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("chkMultiplayer");
+		Click("btnOK");
+		Click("size4");
+		Click("btnCreate");
+		Assert.True(Edited.IsMultiplayer);
+		Assert.Equal(300, Edited.Armies[0].Points);
+		Click("btnForward");
+		Assert.True(AtStep(1));
+
+		Click("btnRecTile1_1");
+		Click("recruitCard(Clone)0/sprite");
+		Assert.Equal("GE_TILE_PLATOON", Edited.Armies[0].RecruitmentTiles.Single(t => t.VisibleInEditor).Src);
+		Assert.Equal(3, Edited.Armies[0].Units.Count);
+		Assert.Equal(195, Edited.Armies[0].AvailablePoints);
+		Assert.Equal("195", MenuManager.instance.recruitBoxPanelSide1.GetComponent<RecruitPanelHandler>().pointsLabel.text);
+		Assert.Empty(MenuManager.instance.recruitList1_1Panel.GetComponentsInChildren<DraggableRecruit>());
+		Click("btnRecTile2_1");
+		Click("recruitCard(Clone)0/sprite");
+		Assert.Equal("US_TILE_PLATOON", Edited.Armies[1].RecruitmentTiles.Single(t => t.VisibleInEditor).Src);
+		Assert.Equal(300, Edited.Armies[0].Points);
+
+		Click("btnForward");
+		Assert.True(AtStep(4));
+		Assert.Equal("0 / 3", MenuManager.instance.deployUsaCounter.text);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Step 4: with the item panel open the editor places items; an item card dragged onto the map stands on the
+	// square it was dropped on and joins the scenario; tapped, its tool panel deletes it again.
+	[Fact]
+	public void ItemPanelPlacesAnItemOnTheMapThatTheToolPanelDeletes()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		Click("btnItems");
+		Assert.Same(GameState_Manager.instance.S_GameStatePositionItem, GameState_Manager.instance.CurrentState);
+		TouchDriver.Drag(cardX, mapY, tile1X - 12, mapY - 30);
+		EngineHost.RunSeconds(2);
+
+		Item placed = Edited.FindAll<Item>(null, null, true).Single();
+		Assert.Equal("ITEM_REX", placed.Src);
+		Assert.NotNull(placed.Square);
+		PositionableObject shown = Object.FindObjectsOfType<PositionableObject>().Single();
+		Assert.Same(placed, shown.itemReference);
+
+		TouchDriver.Tap("item3D(Clone)");
+		EngineHost.RunSeconds(1);
+		Assert.True(MenuManager.instance.toolPanel.activeSelf);
+		Click("deleteButton");
+		Assert.Empty(Edited.FindAll<Item>(null, null, true));
+		Assert.Empty(Object.FindObjectsOfType<PositionableObject>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Multiplayer with points per unit: forward goes straight to the options step; an option bought for the
+	// Germans goes into the box and, as a slot of the side's hidden tile, into the German army.
+	[Fact]
+	public void OptionsBoughtWithPointsPerUnitGoIntoTheSidesHiddenTile()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("chkMultiplayer");
+		Click("btnOK");
+		Click("chkMultiPoints");
+		Click("size4");
+		Click("btnCreate");
+		Click("btnForward");
+		Assert.True(AtStep(3));
+
+		Click("btnGerOptions");
+		Click("optionCard(Clone)0/sprite");
+		RecruitmentSlot slot = ScenarioCreator.instance.fakeGermanTile.FindAll<RecruitmentSlot>().Single();
+		Assert.Equal("GE_OPT_ORDER", slot.RecruitmentOption.Src);
+		Assert.Contains(Edited.Armies[0].FindAll<RecruitmentOption>(null, null, true), o => o.Src == "GE_OPT_ORDER");
+		Assert.Single(MenuManager.instance.optionBoxPanelSide1.GetComponentsInChildren<BoughtOption>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
 }

@@ -1,0 +1,201 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The end of a battle (victory conditions, end-of-mission scene), the in-battle windows and the tutorial.
+public class BattleEndTests : IDisposable
+{
+	// The campaign manager is static: leave no campaign behind for the other tests.
+	public void Dispose()
+	{
+		CampaignManager.Instance.PlayingCampaign = null;
+		CampaignManager.Instance.PlayingScenario = null;
+		CampaignManager.Instance.Nationality = null;
+	}
+
+	static void StartCampaignBattle(string campaign, string scenario)
+	{
+		CampaignManager.Instance.Nationality = "USA";
+		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = campaign };
+		CampaignManager.Instance.PlayingScenario = new Scenario { Src = scenario };
+	}
+
+	static GameState ToOwnActivation(GAME_WORLD world)
+	{
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		return world.GAME_Model.gameState;
+	}
+
+	// Job 14: the victory condition is met at the end of an activation, the game's own check ends the
+	// battle, the end-of-mission scene shows the result and leads back to the campaign.
+	[Fact]
+	public void EliminatingTheTargetsWinsAndTheEndOfMissionSceneShowsTheVictory()
+	{
+		StartCampaignBattle("USA_C01", "TORLETRONEW2");
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		GameState gs = ToOwnActivation(world);
+		// Three of the four German targets were shot off the board, as a kill leaves them.
+		foreach (Unit u in gs.EnemyArmy.Units.Take(3)) u.Square = null;
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Equal(PlayerSide.ALLIES, gs.Winner);
+		Assert.Equal(ReasonForVictory.VICTORY_CONDITION_REACHED, gs.ReasonForVictory);
+		EngineHost.RunSeconds(4);
+		Assert.Equal("EndMission", Application.loadedLevelName);
+		Assert.Equal(gs.OwnArmy.TotalWinPoints, CampaignManager.Instance.GetScenarioPoints());
+
+		EngineHost.RunSeconds(6);
+		string shown = NGUIDriver.Show();
+		Assert.Contains("lblTitle1: MISSION COMPLETE!", shown);
+		Assert.Contains("lblResult: Primary objective reached!", shown);
+		Assert.Contains("lblPointsTOT: " + gs.OwnArmy.TotalWinPoints.ToString("#,##0"), shown);
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.Frame();
+		Assert.Equal("Campaign", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 16: the in-game options over a campaign battle: close plays on, restart reloads the battle
+	// from its start, abandon drops the saved battle and goes back to the campaign.
+	[Fact]
+	public void TheInGameOptionsCloseRestartAndAbandonACampaignBattle()
+	{
+		StartCampaignBattle("USA_C01", "TORLETRONEW2");
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		ToOwnActivation(world);
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.Equal("BasicGameStateMenuOptions", world.CIM.GameStateBasic.CurrentState.GetType().Name);
+		Assert.True(NGUIDriver.Click("btnClose"));
+		Assert.Equal("BasicGameStateActive", world.CIM.GameStateBasic.CurrentState.GetType().Name);
+
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.True(NGUIDriver.Click("btnRestart"));
+		EngineHost.RunSeconds(2);
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		GameState gs = Settings.GAMEWORLD.GAME_Model.gameState;
+		Assert.NotSame(world, Settings.GAMEWORLD);
+		Assert.Equal(Phase.ORDER, gs.Phase);
+		Assert.Equal(1, gs.TurnCount);
+
+		ToOwnActivation(Settings.GAMEWORLD);
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.True(CampaignManager.Instance.SaveProgress());
+		Assert.True(PlayerPrefs.HasKey(CampaignManager.ScenarioPrefix + "TORLETRONEW2"));
+		Assert.True(NGUIDriver.Click("btnAbandon"));
+		EngineHost.Frame();
+		Assert.Equal("Campaign", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+		Assert.False(PlayerPrefs.HasKey(CampaignManager.ScenarioPrefix + "TORLETRONEW2"));
+	}
+
+	// The enemy's condition met at the end of the own activation is a defeat: nothing is scored and
+	// the end-of-mission scene tells why.
+	[Fact]
+	public void LosingTheTargetsToTheEnemyIsADefeatThatScoresNothing()
+	{
+		StartCampaignBattle("USA_C01", "TORLETRONEW2");
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		GameState gs = ToOwnActivation(world);
+		foreach (Unit u in gs.OwnArmy.Units.Take(3)) u.Square = null;
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Equal(PlayerSide.GERMAN, gs.Winner);
+		Assert.Equal(ReasonForVictory.VICTORY_CONDITION_REACHED, gs.ReasonForVictory);
+		EngineHost.RunSeconds(10);
+		Assert.Equal("EndMission", Application.loadedLevelName);
+		Assert.Equal(int.MinValue, CampaignManager.Instance.GetScenarioPoints());
+		string shown = NGUIDriver.Show();
+		Assert.Contains("lblTitle1: DEFEAT!", shown);
+		Assert.Contains("lblResult: The Enemy has reached his Primary objective!", shown);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static string Speech()
+	{
+		EngineHost.RunSeconds(5);
+		GameObject label = EngineHost.AllObjects.FirstOrDefault(g => g.name == "lblSpeech");
+		return label == null ? null : label.GetComponent<UILabel>().text;
+	}
+
+	// Job 17: the boot-camp tutorial: each step's messages appear in turn at the briefing and at
+	// the own order phase, a click advances them, the window closes when the step is done.
+	[Fact]
+	public void TheTutorialMessagesAppearAndAdvanceWithTheTurn()
+	{
+		StartCampaignBattle("USA_C00", "USA_C00_1");
+		GAME_WORLD world = BattleTests.StartBattle("USA_C00_1");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.Equal("Welcome to boot camp, soldier!", Speech());
+		Assert.True(NGUIDriver.Click("sprBackMessage"));
+		Assert.Equal("Your units wait for your orders at the bottom of the board.", Speech());
+		Assert.True(NGUIDriver.Click("sprBackMessage"));
+		Assert.Null(Speech());
+		Assert.Null(gs.CurrentTutorialItem);
+
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.Equal("Each order star lets one unit act.", Speech());
+		Assert.DoesNotContain("btnAuto", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("sprBackMessage"));
+		Assert.Equal("Place your orders, then activate the units.", Speech());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	static bool Active(string name) { return EngineHost.AllObjects.Any(g => g.name == name); }
+
+	// Job 16: the phase banner names the phase; its help shows the turn sequence with the current
+	// step marked (orders, then activation) and closes again.
+	[Fact]
+	public void ThePhaseBannerAndItsTurnSequenceHelpFollowThePhase()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		EngineHost.RunSeconds(1);
+		Assert.Contains("lblTitle_US: ORDER PHASE", NGUIDriver.Show());
+		Assert.False(Active("Panel_TurnSequence"));
+		Assert.True(NGUIDriver.Click("btnHelp"));
+		Assert.True(Active("sprArrow1"));
+		Assert.False(Active("sprArrow2"));
+		Assert.True(NGUIDriver.Click("btnClose"));
+		Assert.False(Active("Panel_TurnSequence"));
+
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		EngineHost.RunSeconds(1);
+		Assert.Contains("lblTitle_US: ACTIVATION PHASE", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btnHelp"));
+		Assert.False(Active("sprArrow1"));
+		Assert.True(Active("sprArrow2"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 16: the unit info window, opened as a right click on a unit opens it (the state's context
+	// info), describes that unit, infantry or vehicle, and closes with its button.
+	[Fact]
+	public void TheUnitInfoWindowDescribesTheUnitClickedAndCloses()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		foreach (var shown in new[] { new[] { "US_INF_RIFLEMEN", "A squad of Riflemen.", "INFANTRY" }, new[] { "US_SHERMAN", "M4 Sherman medium tank.", "TANK" } })
+		{
+			cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == shown[0]);
+			world.CIM.GameStateBasic.CurrentState.Event_RMB(new System.Collections.Hashtable { { Settings.TAG_UNIT, unit.gameObject } }, new System.Collections.Hashtable());
+			Assert.Contains("lblName: " + shown[1], NGUIDriver.Show());
+			Assert.Contains("lblType: " + shown[2], NGUIDriver.Show());
+			// Infantry shows its front and back sides, a tank one picture.
+			Assert.Equal(shown[2] == "INFANTRY", Active("tex_Side2"));
+			Assert.Equal(shown[2] == "TANK", Active("tex_SideTank"));
+		}
+		Assert.True(NGUIDriver.Click("btnClose"));
+		Assert.False(Active("lblName"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+}
