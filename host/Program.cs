@@ -82,5 +82,19 @@ static class Program
 		Console.Out.WriteLine("scene " + Application.loadedLevelName + ", t=" + Time.time.ToString("F2", CultureInfo.InvariantCulture));
 		Console.Out.Write(NGUIDriver.Show());
 		foreach (string label in GUI.Labels) Console.Out.WriteLine("gui label: " + label);
+		// What the main camera sees: each object with a collider that a tap at its screen point picks, by the name of
+		// its top object (for "tap NAME"), with that point and the screen span of its collider (for "tap X Y", "drag").
+		Camera cam = UnityEngine.Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
+		if (cam == null) return;
+		foreach (Collider col in UnityEngine.Object.FindObjectsOfType<Collider>())
+		{
+			Vector3 p = cam.WorldToScreenPoint(col.transform.position);
+			RaycastHit hit;
+			if (!col.enabled || p.z <= 0 || p.x < 0 || p.y < 0 || p.x > Screen.width || p.y > Screen.height) continue;
+			if (!Physics.Raycast(cam.ScreenPointToRay(p), out hit) || hit.collider != col) continue;
+			Vector3 a = cam.WorldToScreenPoint(col.bounds.min), b = cam.WorldToScreenPoint(col.bounds.max);
+			Console.Out.WriteLine(string.Format(CultureInfo.InvariantCulture, "board {0} at {1:F0} {2:F0} (x {3:F0}..{4:F0}, y {5:F0}..{6:F0})", col.transform.root.name, p.x, p.y,
+				Math.Min(a.x, b.x), Math.Max(a.x, b.x), Math.Min(a.y, b.y), Math.Max(a.y, b.y)));
+		}
 	}
 }

@@ -14,7 +14,8 @@ public static class SceneTable
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
 	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it (a
 	// "UISlider(Type.Method)" likewise its onChange);
-	// "Parent/A,B" makes one object per name, "Name#TAG" tags the object, "Name!" is saved inactive;
+	// "Parent/A,B" makes one object per name, "Name#TAG" tags the object, "Name!" is saved inactive, "Name?" is a
+	// placeholder (a prefab or scene object that also has whatever else the code asks of it);
 	// "@field" in a root's list makes that object the one the inspector fields of that name point to;
 	// "field=value" sets what the scene file set: "layer=14", "position=[x,y,z]", "rotation=[x,y,z]" on the object, else
 	// the field or property of its component that has it, object fields as paths of the table's objects ("A,B" for an
@@ -71,8 +72,13 @@ public static class SceneTable
 		{ "FieldMain", new[] {
 			new[] { "GameArea", "vNguiWindowsManager" },
 			new[] { "GameArea/GAME_WORLD", "UnityEngine.AudioSource", "UnityEngine.AudioSource", "GAME_INTERFACE", "GAME_WORLD", "fsmGameStateBasic_GameArea", "cInput", "vEffectsManager", "vEffectsManagerFire", "vEffectsManagerAssault", "vInfantrySimulator", "vInfantrySimulatorAI", "vTankSimulator", "vTankSimulatorAI" },
-			new[] { "CameraRig" },
+			new[] { "CameraRig", "position=[0,120,0]", "rotation=[90,0,0]" },
 			new[] { "CameraRig/Main Camera#MainCamera", "UnityEngine.Camera", "cCamera", "CamTest", "vMapManager" },
+			new[] { "CameraRig/Main Camera/goPREFAB_MAP?", "UnityEngine.BoxCollider", "layer=8", "size={'x':110,'y':0,'z':110}" },
+			new[] { "CameraRig/Main Camera/PREFAB_UNIT_1?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },
+			new[] { "CameraRig/Main Camera/PREFAB_TANK_1?,PREFAB_JEEP_1?" },
+			new[] { "CameraRig/Main Camera/PREFAB_TANK_1/PREFAB_TANK_1_0?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },
+			new[] { "CameraRig/Main Camera/PREFAB_JEEP_1/PREFAB_JEEP_1_0?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },
 			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera" },
 			new[] { "Camera2D/Panel_Phase", "UIPanel", "TweenPosition", "vWinPhase" },
 			new[] { "Camera2D/Panel_Phase/lblTitle_GER,lblTitle_US,lblSubTitle,lblContinue", "UILabel" },
@@ -149,7 +155,7 @@ public static class SceneTable
 			new[] { "Camera2D/Panel_FireButtons/Panel_BlastFireIndirect", "UIPanel", "TweenPosition" },
 			new[] { "Camera2D/Panel_FireButtons/Panel_Sfondo/Sfondo", "UITexture" },
 			new[] { "Camera2D/Panel_FireButtons/Panel_Sfondo/Background", "UISprite" },
-			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire/btnMod1,btnMod2", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
+			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire/btnMod1,btnMod2", "UISprite", "UIButton(vWinFireButtons.Button_Click)", "scriptButtonFireType", "scriptSpriteAssetType" },
 			new[] { "Camera2D/Panel_FireButtons/Panel_ModsDuringFire/sprPlus,button_highMod1,button_highMod2", "UISprite" },
 			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/sprArrow,Background_Blast", "UISprite" },
 			new[] { "Camera2D/Panel_FireButtons/Panel_BlastTargets/btn_CancelBlast", "UISprite", "UIButton(vWinFireButtons.Button_Click)" },
@@ -201,25 +207,40 @@ public static class SceneTable
 			new[] { "Camera2D/Panel_Info_Unit/sprWeaponShared3/lblDescr,lblA1,lblA2,lblA3", "UILabel" },
 			new[] { "Camera2D/Panel_Info_Unit/sprWeaponShared3/sprAvailable", "UISprite" },
 			new[] { "Camera2D/Panel_Info_Unit/sprWeaponShared3/sprAvailable/lblNumber", "UILabel" },
-			new[] { "Camera2D/Panel_Info_Unit_Weapon", "UIPanel", "vWinInfo_Unit_Weapon" },
+			new[] { "Camera2D/Panel_Info_Unit_Weapon", "UIPanel", "TweenScale", "vWinInfo_Unit_Weapon" },
 			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase" },
 			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/sprBackWeapon,sprWeapon1,sprWTrait1,sprWTrait2,sprWTrait3,sprAvailable", "UISprite" },
 			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Weapon.Button_Click)" },
 			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/sprBackWeapon/lblType", "UILabel" },
 			new[] { "Camera2D/Panel_Info_Unit_Weapon/goBase/lblMessageBottom", "UILabel" },
-			new[] { "Camera2D/Panel_Info_Unit_Ability", "UIPanel", "vWinInfo_Unit_Ability" },
+			new[] { "Camera2D/Panel_Info_Unit_Ability", "UIPanel", "TweenScale", "vWinInfo_Unit_Ability" },
 			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase" },
 			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/sprBackWeapon,sprAbility,sprAvailable", "UISprite" },
 			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Ability.Button_Click)" },
 			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/sprBackWeapon/lblType", "UILabel" },
 			new[] { "Camera2D/Panel_Info_Unit_Ability/goBase/lblMessageBottom,lblMainDescr", "UILabel" },
-			new[] { "Camera2D/Panel_Info_Unit_Consumable", "UIPanel", "vWinInfo_Unit_Consumable" },
+			new[] { "Camera2D/Panel_Info_Unit_Consumable", "UIPanel", "TweenScale", "vWinInfo_Unit_Consumable" },
 			new[] { "Camera2D/Panel_Info_Unit_Consumable/sprBackWeapon,sprWeapon1,sprWTrait1,sprWTrait2,sprWTrait3,sprAvailable", "UISprite" },
 			new[] { "Camera2D/Panel_Info_Unit_Consumable/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Consumable.Button_Click)" },
 			new[] { "Camera2D/Panel_Info_Unit_Consumable/sprBackWeapon/lblType", "UILabel" },
 			new[] { "Camera2D/Panel_Info_Unit_Consumable/lblMessageBottom", "UILabel" },
-			new[] { "Camera2D/Panel_Info_Unit_Square", "UIPanel", "vWinInfo_Unit_Square" },
-			new[] { "Camera2D/Panel_Info_Building", "UIPanel", "vWinInfo_Building" },
+			new[] { "Camera2D/Panel_Info_Unit_Square", "UIPanel", "TweenScale", "vWinInfo_Unit_Square" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/sprBackArea,sprSquare,sprWTrait1,sprWTrait2,sprWTrait3,sprWTrait4", "UISprite" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/btnClose", "UISprite", "UIButton(vWinInfo_Unit_Square.Button_Click)" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/lblDescr,lblDescr2", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/sprWTrait1/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/sprWTrait2/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/sprWTrait3/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Unit_Square/sprWTrait4/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Building", "UIPanel", "TweenScale", "vWinInfo_Building" },
+			new[] { "Camera2D/Panel_Info_Building/sprBackArea,sprWTrait1", "UISprite" },
+			new[] { "Camera2D/Panel_Info_Building/sprBuilding,sprWTrait2,sprWTrait3,sprWTrait4", "UITexture" },
+			new[] { "Camera2D/Panel_Info_Building/btnClose", "UISprite", "UIButton(vWinInfo_Building.Button_Click)" },
+			new[] { "Camera2D/Panel_Info_Building/lblDescr,lblDescr2", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Building/sprWTrait1/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Building/sprWTrait2/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Building/sprWTrait3/Label", "UILabel" },
+			new[] { "Camera2D/Panel_Info_Building/sprWTrait4/Label", "UILabel" },
 			new[] { "Camera2D/Panel_Tutorial_INF", "UIPanel", "vWinTutorial_INF" },
 			new[] { "Camera2D/Panel_Tutorial_INF/sprArrow1,sprArrow2,sprArrow3,sprArrow4,sprArrow5,sprArrow6", "UISprite", "TweenPosition" },
 			new[] { "Camera2D/Panel_Tutorial_INF/sprBack,sprUnit", "UISprite" },
@@ -863,8 +884,8 @@ public static class SceneTable
 			int slash = tagged[0].LastIndexOf('/');
 			foreach (string name in tagged[0].Substring(slash + 1).Split(','))
 			{
-				var go = new GameObject(name.TrimEnd('!'));
-				if (name.EndsWith("!")) go.SetActive(false);
+				var go = name.Contains("?") ? EngineHost.Placeholder(name.TrimEnd('!', '?')) : new GameObject(name.TrimEnd('!', '?'));
+				if (name.Contains("!")) go.SetActive(false);
 				if (tagged.Length > 1) go.tag = tagged[1];
 				go.transform.parent = slash >= 0 ? made[tagged[0].Substring(0, slash)].transform : holder.transform;
 				foreach (string entry in root.Skip(1))
@@ -881,7 +902,7 @@ public static class SceneTable
 						if ((c is UIButton || c is UIProgressBar || c is UIToggle || c is UIPopupList) && entry != typeName) clicks.Add(new KeyValuePair<Component, string>(c, entry.Substring(typeName.Length + 1).TrimEnd(')')));
 					}
 				}
-				made.Add(tagged[0].Substring(0, slash + 1) + name.TrimEnd('!'), go);
+				made.Add(tagged[0].Substring(0, slash + 1) + name.TrimEnd('!', '?'), go);
 			}
 		}
 		foreach (string[] root in roots)
@@ -890,7 +911,7 @@ public static class SceneTable
 				string[] tagged = root[0].Split('#');
 				int slash = tagged[0].LastIndexOf('/');
 				foreach (string name in tagged[0].Substring(slash + 1).Split(','))
-					SetValue(made[tagged[0].Substring(0, slash + 1) + name.TrimEnd('!')], entry, made);
+					SetValue(made[tagged[0].Substring(0, slash + 1) + name.TrimEnd('!', '?')], entry, made);
 			}
 		foreach (Component c in added) FillInspectorFields(c, c.transform, 0, added);
 		// "UIButton(Type.Method)": the button's onClick calls Method of the scene's Type component, as the scene file sets it.

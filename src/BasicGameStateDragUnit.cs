@@ -81,7 +81,10 @@ public class BasicGameStateDragUnit : FSMState {
 			PutBack();
 		} else {
 			move.DoAction(true);
-			if (unit.unit.UnitType == UnitType.INFANTRY) {
+			if (unit.unit.Square == null) {
+				// Lost on the way to opportunity fire: the piece stays where it was.
+				PutBack();
+			} else if (unit.unit.UnitType == UnitType.INFANTRY) {
 				// The piece stands on its new square; a ghost replays the walk.
 				unit.PlaceInSquare(false);
 				Parent.CIM.EffectsManager.StartInfantrySimulationNew(move, unit);

@@ -115,6 +115,36 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// The rules behind the end: a wreck counts as eliminated; at the last turn the default winner
+	// takes a battle nobody won, without one both sides lose; the end of turn's undo reopens the game.
+	[Fact]
+	public void WrecksCountAsEliminatedAndTheLastTurnEndsTheGame()
+	{
+		GameState gs = new Scenario { Src = "TORLETRONEW2" }.GameState;
+		Unit[] germans = gs.Armies[0].Units.ToArray();
+		germans[0].Square = null;
+		germans[1].Square = null;
+		germans[3].CurrentSide = germans[3].BackSide;
+		Assert.True(germans[3].CurrentSide.IsWreck);
+		new EndTurnAction(gs).DoAction(false);
+		Assert.Equal(PlayerSide.ALLIES, gs.Winner);
+		Assert.Equal(ReasonForVictory.VICTORY_CONDITION_REACHED, gs.ReasonForVictory);
+
+		foreach (PlayerSide? byDefault in new PlayerSide?[] { PlayerSide.GERMAN, null })
+		{
+			gs = new Scenario { Src = "TORLETRONEW2" }.GameState;
+			gs.TurnCount = gs.LastTurn;
+			gs.DefaultWinner = byDefault;
+			EndTurnAction end = new EndTurnAction(gs);
+			end.DoAction(false);
+			Assert.True(gs.IsGameOver);
+			Assert.Equal(byDefault, gs.Winner);
+			Assert.Equal(byDefault == null ? ReasonForVictory.DOUBLE_DEFEAT : ReasonForVictory.VICTORY_CONDITION_NOT_REACHED, gs.ReasonForVictory);
+			end.UndoAction(false);
+			Assert.False(gs.IsGameOver);
+		}
+	}
+
 	static string Speech()
 	{
 		EngineHost.RunSeconds(5);
@@ -158,6 +188,7 @@ public class BattleEndTests : IDisposable
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
 		EngineHost.RunSeconds(1);
 		Assert.Contains("lblTitle_US: ORDER PHASE", NGUIDriver.Show());
+		Assert.Contains("lblSubTitle: Orders - turn 1", NGUIDriver.Show());
 		Assert.False(Active("Panel_TurnSequence"));
 		Assert.True(NGUIDriver.Click("btnHelp"));
 		Assert.True(Active("sprArrow1"));
@@ -170,6 +201,7 @@ public class BattleEndTests : IDisposable
 		BattleTests.RunUntil(world, "BasicGameStateActive");
 		EngineHost.RunSeconds(1);
 		Assert.Contains("lblTitle_US: ACTIVATION PHASE", NGUIDriver.Show());
+		Assert.Contains("lblSubTitle: Activation ", NGUIDriver.Show());
 		Assert.True(NGUIDriver.Click("btnHelp"));
 		Assert.False(Active("sprArrow1"));
 		Assert.True(Active("sprArrow2"));
@@ -196,6 +228,38 @@ public class BattleEndTests : IDisposable
 		}
 		Assert.True(NGUIDriver.Click("btnClose"));
 		Assert.False(Active("lblName"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 16: a double click on the active unit's fire button opens that weapon's info window.
+	[Fact]
+	public void TheWeaponInfoWindowOpensFromTheFireButton()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		ToOwnActivation(world);
+		EngineHost.RunSeconds(1);
+		GameObject.Find("btnFire1").SendMessage("OnDoubleClick");
+		string shown = NGUIDriver.Show();
+		Assert.Contains("lblDescr: Machinegun", shown);
+		Assert.Contains("lblMessageBottom: This weapon has no special abilities", shown);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 16: a right click on an empty square opens the square info window with its terrain; it
+	// closes with its button.
+	[Fact]
+	public void TheSquareInfoWindowDescribesTheSquareUnderThePointer()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Camera camera = GameObject.FindWithTag("MainCamera").GetComponent<Camera>();
+		EngineHost.MousePosition = camera.WorldToScreenPoint(world.GAME_Scenario.MapManager.GetWorldPosition_Square(0, 0));
+		world.CIM.GameStateBasic.CurrentState.Event_RMB(new System.Collections.Hashtable(), new System.Collections.Hashtable());
+		Assert.Contains("lblDescr: CLEAR", NGUIDriver.Show());
+		Assert.Contains("lblDescr2: Square clear.", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("Panel_Info_Unit_Square/btnClose"));
+		Assert.DoesNotContain("lblDescr2", NGUIDriver.Show());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }

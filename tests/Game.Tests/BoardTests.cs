@@ -1,0 +1,108 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Taps and drags on the battle board, through the main camera, the touch stand-in and the game's own cInput.
+public class BoardTests
+{
+	static Vector3 ScreenPoint(GAME_WORLD world, MapSquare sq)
+	{
+		return Camera.main.WorldToScreenPoint(world.GAME_Scenario.MapManager.GetWorldPosition_Square(sq.Position.Micro_y, sq.Position.Micro_x));
+	}
+
+	static void DragTo(GAME_WORLD world, cGameUnit unit, MapSquare sq)
+	{
+		Vector3 a = Camera.main.WorldToScreenPoint(unit.transform.position), b = ScreenPoint(world, sq);
+		TouchDriver.Drag(a.x, a.y, b.x, b.y);
+	}
+
+	[Fact]
+	public void ADeployedUnitLandsOnAFreeDeploymentSquareAndIsRefusedElsewhere()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW1");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		EngineHost.RunSeconds(1.5f);
+		cGameUnit john = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_HERO_JOHN");
+		MapSquare start = john.unit.Square;
+
+		MapSquare outside = gs.Squares.First(s => !gs.OwnArmy.DeploymentSquares.Contains(s) && world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null);
+		DragTo(world, john, outside);
+		Assert.Equal(start, john.unit.Square);
+		Assert.Equal("BasicGameStateDeploy", State(world));
+
+		MapSquare free = gs.OwnArmy.DeploymentSquares.First(s => s != start && world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null);
+		DragTo(world, john, free);
+		Assert.Equal(free, john.unit.Square);
+		Assert.Equal(DeploymentActionValidation.OK, new DeploymentAction(gs.OwnArmy).IsValid);
+	}
+
+	// Every open move here draws the enemy's opportunity fire, so the mover ends on the offered square or is shot on the way.
+	[Fact]
+	public void TheActiveUnitDraggedOntoAnOfferedSquareMovesAndElsewhereStays()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
+		EngineHost.RunSeconds(1);
+		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		MapSquare start = unit.unit.Square;
+		var moves = unit.GetPossibleMoves();
+
+		MapSquare notOffered = gs.Squares.First(s => s != start && !moves.Any(m => m.Destination == s) && world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null);
+		DragTo(world, unit, notOffered);
+		Assert.Equal(start, unit.unit.Square);
+		Assert.Equal("BasicGameStateActive", State(world));
+
+		MovementAction offered = moves.First();
+		DragTo(world, unit, offered.Destination);
+		Assert.NotEqual(start, unit.unit.Square);
+		Assert.True(unit.unit.Square == offered.Destination || unit.unit.IsDestroyed);
+		Assert.Equal("BasicGameStateActive", State(world));
+	}
+
+	// A press held on an enemy brings up the sight; released on an enemy the weapon reaches, the fire box opens and
+	// its die fires the shot; released on a friend, nothing is fired.
+	[Fact]
+	public void TheSightReleasedOnAReachableEnemyOpensTheFireBoxWhoseDieFiresTheShot()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
+		EngineHost.RunSeconds(1);
+		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First();
+		cGameUnit target = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.Target, false);
+		Vector3 t = Camera.main.WorldToScreenPoint(target.transform.position), own = Camera.main.WorldToScreenPoint(unit.transform.position);
+
+		TouchDriver.Drag(t.x, t.y, own.x, own.y);
+		Assert.Equal("BasicGameStateActive", State(world));
+		Assert.False(unit.unit.HasFired);
+
+		TouchDriver.Drag(t.x, t.y, t.x, t.y);
+		Assert.Equal("BasicGameStateFireBox", State(world));
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnDice"));
+		EngineHost.RunSeconds(3);
+		ShootingAction fired = (ShootingAction)world.GAME_Model.arrExecutedActions.Last();
+		Assert.Equal(unit.unit, fired.Shooter);
+		Assert.Equal(offered.Target, fired.Target);
+		Assert.True(unit.unit.HasFired);
+		Assert.Equal("BasicGameStateCombatAnimation", State(world));
+		// The result shows when the fire animation ends; then a tap goes on.
+		for (int i = 0; i < 20 && State(world) != "BasicGameStateActive"; i++) { EngineHost.RunSeconds(1); TouchDriver.Tap(640, 360); }
+		Assert.Equal("BasicGameStateActive", State(world));
+	}
+
+	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
+}
