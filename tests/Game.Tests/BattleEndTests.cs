@@ -176,6 +176,22 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Outside any mode there is nothing to abandon; the options return to the main menu.
+	[Fact]
+	public void OutsideAModeTheOptionsOnlyReturnToTheMainMenu()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		ToOwnActivation(world);
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.True(NGUIDriver.Click("btnAbandon"));
+		EngineHost.Frame();
+		Assert.Equal("FieldMain", Application.loadedLevelName);
+		Assert.Equal("BasicGameStateMenuOptions", world.CIM.GameStateBasic.CurrentState.GetType().Name);
+		Assert.True(NGUIDriver.Click("btnReturnMainMenu"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+	}
+
 	static bool Active(string name) { return EngineHost.AllObjects.Any(g => g.name == name); }
 
 	// Job 16: the phase banner names the phase; its help shows the turn sequence with the current
