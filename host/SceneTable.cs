@@ -73,6 +73,8 @@ public static class SceneTable
 			new[] { "GameArea", "vNguiWindowsManager" },
 			new[] { "GameArea/GAME_WORLD", "UnityEngine.AudioSource", "UnityEngine.AudioSource", "GAME_INTERFACE", "GAME_WORLD", "fsmGameStateBasic_GameArea", "cInput", "vEffectsManager", "vEffectsManagerFire", "vEffectsManagerAssault", "vInfantrySimulator", "vInfantrySimulatorAI", "vTankSimulator", "vTankSimulatorAI" },
 			new[] { "CameraRig", "position=[0,120,0]", "rotation=[90,0,0]" },
+			new[] { "GO_EFFECTS?" },
+			new[] { "GO_EFFECTS/MAP_AREAINSIDE_GRENADETARGET?,MAP_AREAINSIDE_SMOKETARGET?", "AnimateRotateObject", "UnityEngine.BoxCollider", "layer=12", "size={'x':12,'y':12,'z':0}" },
 			new[] { "CameraRig/Main Camera#MainCamera", "UnityEngine.Camera", "cCamera", "CamTest", "vMapManager" },
 			new[] { "CameraRig/Main Camera/goPREFAB_MAP?", "UnityEngine.BoxCollider", "layer=8", "size={'x':110,'y':0,'z':110}" },
 			new[] { "CameraRig/Main Camera/PREFAB_UNIT_1?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },

@@ -10,7 +10,7 @@ public class BoardTests
 		return Camera.main.WorldToScreenPoint(world.GAME_Scenario.MapManager.GetWorldPosition_Square(sq.Position.Micro_y, sq.Position.Micro_x));
 	}
 
-	static void DragTo(GAME_WORLD world, cGameUnit unit, MapSquare sq)
+	internal static void DragTo(GAME_WORLD world, cGameUnit unit, MapSquare sq)
 	{
 		Vector3 a = Camera.main.WorldToScreenPoint(unit.transform.position), b = ScreenPoint(world, sq);
 		TouchDriver.Drag(a.x, a.y, b.x, b.y);

@@ -1,0 +1,105 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Area fire and assault on the battle board, by taps, drags and clicks, as BoardTests does for move and fire.
+public class BoardCombatTests
+{
+	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
+
+	// The Riflemen take order 1 (a tap on them in the order phase), the rest is auto-assigned; the Germans play first.
+	static cGameUnit RiflemenActive(GAME_WORLD world)
+	{
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_INF_RIFLEMEN");
+		Vector3 p = Camera.main.WorldToScreenPoint(riflemen.transform.position);
+		TouchDriver.Tap(p.x, p.y);
+		Assert.Equal(0, riflemen.unit.Order);
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		EngineHost.RunSeconds(1);
+		for (int i = 0; i < 600 && !riflemen.isSelectable(); i++) EngineHost.RunFrames(1);
+		return riflemen;
+	}
+
+	static void TapUntilActive(GAME_WORLD world)
+	{
+		for (int i = 0; i < 20 && State(world) != "BasicGameStateActive"; i++) { EngineHost.RunSeconds(1); TouchDriver.Tap(640, 360); }
+		Assert.Equal("BasicGameStateActive", State(world));
+	}
+
+	// The rifle grenade button, a press held on an enemy, the sight released on a blast area around it: the fire box
+	// opens, its die rolls every shot of the area, and each target ends as its shot decided.
+	[Fact]
+	public void ARifleGrenadeAimedAtABlastAreaHitsEveryUnitInIt()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		cGameUnit riflemen = RiflemenActive(world);
+		Vector3 own = Camera.main.WorldToScreenPoint(riflemen.transform.position);
+		TouchDriver.Tap(own.x, own.y);
+		EngineHost.RunSeconds(0.5f);
+		scriptButtonFireType grenade = Object.FindObjectsOfType<scriptButtonFireType>().Single(b => b.Weapon != null && b.Weapon.Name == "RifleGrenade");
+		Assert.True(NGUIDriver.Click(grenade.name));
+
+		cGameUnit grenadiers = world.EnemyArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "GE_INF_GRENADIERS");
+		AnimateRotateObject area = Object.FindObjectsOfType<AnimateRotateObject>()
+			.Where(m => m.gameObject.layer == 12 && m.areashoot != null && m.areashoot.ActualBlastArea.ShootingActions.Any(s => s.Target == grenadiers.unit))
+			.OrderBy(m => Camera.main.WorldToScreenPoint(m.transform.position).y).First();
+		Vector3 t = Camera.main.WorldToScreenPoint(grenadiers.transform.position), at = Camera.main.WorldToScreenPoint(area.transform.position);
+		TouchDriver.Drag(t.x, t.y, at.x, at.y);
+		Assert.Equal("BasicGameStateFireBoxBlast", State(world));
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnDice"));
+		TapUntilActive(world);
+
+		AreaShootingAction fired = (AreaShootingAction)world.GAME_Model.arrExecutedActions.Last();
+		Assert.Equal(riflemen.unit, fired.Shooter);
+		Assert.Equal("RifleGrenade", fired.Weapon.Name);
+		Assert.Contains(fired.ActualBlastArea.ShootingActions, s => s.Target == grenadiers.unit);
+		foreach (ShootingAction shot in fired.ActualBlastArea.ShootingActions)
+		{
+			Assert.True(shot.AttackerDiceRolls.HasLastRoll);
+			Assert.Equal(shot.Consequence_TargetSquare, shot.Target.Square);
+			if (shot.Target.Square != null) Assert.Equal(shot.Consequence_TargetSide, shot.Target.CurrentSide);
+			Assert.Equal(shot.Consequence_TargetSuppressedCount, shot.Target.SuppressedCount);
+		}
+		Assert.True(riflemen.unit.HasFired);
+	}
+
+	// Dragged onto an enemy, the Riflemen assault it. Across open ground the Panzer's opportunity fire stops them on the
+	// way; from where they stopped, next to the enemy, the fire box's die settles the assault and its result is applied.
+	[Fact]
+	public void TheRiflemenDraggedOntoAnEnemyAssaultItAndTheResultIsApplied()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		cGameUnit riflemen = RiflemenActive(world);
+		AssaultAction done = null;
+		cGameUnit defender = null;
+		for (int round = 0; round < 2 && done == null; round++)
+		{
+			for (int i = 0; i < 600 && !riflemen.isSelectable(); i++) EngineHost.RunFrames(1);
+			AssaultAction offered = riflemen.GetPossibleAssaults().First();
+			Assert.Equal(round == 0, offered.Consequence_OpportunityFireEvent != null);
+			defender = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.defender, false);
+			int before = world.GAME_Model.arrExecutedActions.Count;
+			BoardTests.DragTo(world, riflemen, defender.unit.Square);
+			Assert.Equal("BasicGameStateAssault", State(world));
+			EngineHost.RunSeconds(5);
+			Assert.True(NGUIDriver.Click("btnDice"));
+			TapUntilActive(world);
+			done = world.GAME_Model.arrExecutedActions.Skip(before).OfType<AssaultAction>().SingleOrDefault();
+		}
+
+		Assert.NotNull(done);
+		Assert.Equal(riflemen.unit, done.Subject);
+		Assert.Equal(defender.unit, done.defender);
+		Assert.True(done.AttackerDiceRolls.HasLastRoll && done.DefenderDiceRolls.HasLastRoll);
+		Assert.Equal(done.Consequence_AttackerSquare, riflemen.unit.Square);
+		Assert.Equal(done.Consequence_DefenderSquare, defender.unit.Square);
+		if (riflemen.unit.Square != null) Assert.Equal(done.Consequence_AttackerSide, riflemen.unit.CurrentSide);
+		if (defender.unit.Square != null) Assert.Equal(done.Consequence_DefenderSide, defender.unit.CurrentSide);
+		Assert.True(riflemen.unit.HasAssaulted);
+	}
+}
