@@ -102,7 +102,7 @@ public class GAME_MODEL
             {
                 lastActionForUndo = null;
             }
-            else if (action.GetNextOpportunityAction() != null) // opportunity fire should be launched
+            else if (action.GetNextOpportunityAction() != null || action.BaseOpportunityAction != null) // opportunity fire should be launched, or was
             {
                 lastActionForUndo = null;
             }
