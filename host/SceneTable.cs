@@ -14,7 +14,7 @@ public static class SceneTable
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
 	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it (a
 	// "UISlider(Type.Method)" likewise its onChange);
-	// "Parent/A,B" makes one object per name, "Name#TAG" tags the object, "Name!" is saved inactive, "Name?" is a
+	// "Parent/A,B" makes one object per name ("P1,P2/A" the same child under each parent), "Name#TAG" tags the object, "Name!" is saved inactive, "Name?" is a
 	// placeholder (a prefab or scene object that also has whatever else the code asks of it);
 	// "@field" in a root's list makes that object the one the inspector fields of that name point to;
 	// "field=value" sets what the scene file set: "layer=14", "position=[x,y,z]", "rotation=[x,y,z]" on the object, else
@@ -467,27 +467,9 @@ public static class SceneTable
 			new[] { "UI Root/Panel_EndMission/lblTitle1,lblTitle2,lblResult,lblKillsTOT,lblKillsNum1,lblKillsNum2,lblKillsNum3,lblKillsNum4", "UILabel" },
 			new[] { "UI Root/Panel_EndMission/lblPointsTOT", "UILabel", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7", "UIWidget" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
 			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
 		{ "PlayOnline", new[] {
 			new[] { "PanelMPBar", "PanelMPBar" },
@@ -836,33 +818,29 @@ public static class SceneTable
 			new[] { "UI Root/Panel_EndMission/lblTitle1,lblTitle2,lblResult,lblKillsTOT,lblKillsNum1,lblKillsNum2,lblKillsNum3,lblKillsNum4", "UILabel" },
 			new[] { "UI Root/Panel_EndMission/lblPointsTOT", "UILabel", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7", "UIWidget" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints2/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints3/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints4/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints5/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints6/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
+			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
 			new[] { "UI Root/Panel_EndMission/winRanking", "vWinRanking", "TweenPosition", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/winRanking/texRank", "UITexture" },
 			new[] { "UI Root/Panel_EndMission/winRanking/lblRankName,lblRankPoints,lblRankPointsNext,lblName,lblRank", "UILabel" },
 			new[] { "UI Root/Panel_EndMission/winRanking/sprBackRank", "UISprite" },
 			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
 	};
+
+	// "A/B1,B2/C" stands for the rows "A/B1/C" and "A/B2/C": the same children under each of several parents.
+	static IEnumerable<string[]> Expand(string[] row)
+	{
+		string[] parts = row[0].Split('/');
+		int i = Array.FindIndex(parts, 0, parts.Length - 1, p => p.Contains(","));
+		if (i < 0) return new[] { row };
+		return parts[i].Split(',').SelectMany(one =>
+		{
+			string[] copy = (string[])row.Clone();
+			copy[0] = string.Join("/", parts.Take(i).Concat(new[] { one }).Concat(parts.Skip(i + 1)));
+			return Expand(copy);
+		});
+	}
 
 	public static void Build(string scene)
 	{
@@ -872,6 +850,7 @@ public static class SceneTable
 			Console.Out.WriteLine("host: scene '" + scene + "' is not in the scene table");
 			return;
 		}
+		roots = roots.SelectMany(Expand).ToArray();
 		// Everything is made under one inactive holder, so that all objects are active when the first Awake runs, as
 		// in a loaded scene; Start runs in the order of the table.
 		FieldObjects.Clear();
