@@ -11,6 +11,17 @@ public static class SceneTable
 	// Build order (Application.LoadLevel(int) counts in it).
 	public static readonly string[] Order = { "LevelZero", "MainMenu", "InfoUnits", "FieldMain" };
 
+	// The message window the game's WinMessage finds in the scenes that ask for confirmations.
+	static readonly string[][] MessageWindow = {
+		new[] { "_PanelWinMessage", "UIPanel" },
+		new[] { "_PanelWinMessage/winMessage!", "UIWidget", "WinMessage" },
+		new[] { "_PanelWinMessage/winMessage/lblMessage,lblMessageWithBtn,lblTitle", "UILabel" },
+		new[] { "_PanelWinMessage/winMessage/sprMsgBtnClose,sprBtnOk,sprBtnYes,sprBtnNo", "UISprite", "UIButton(WinMessage.Button_Click)" },
+		new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
+		new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" } };
+
+	static string[][] Scene(params string[][][] parts) { return parts.SelectMany(p => p).ToArray(); }
+
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
 	// "UIButton(MenuStart2.Button_US)" is a button whose onClick calls that method, as the scene file sets it (a
 	// "UISlider(Type.Method)" likewise its onChange);
@@ -316,7 +327,7 @@ public static class SceneTable
 			new[] { "Atlases" },
 			new[] { "Atlases/RecruitGERAtlas,RecruitUSAAtlas,CounterGERAtlas,CounterUSAAtlas,UnitGERAtlas,UnitUSAAtlas,UnitGERAtlas_back,UnitUSAAtlas_back", "UIAtlas" },
 		} },
-		{ "Campaign", new[] {
+		{ "Campaign", Scene(new[] {
 			new[] { "PanelCampaignsRoot", "PanelCampaignsRoot" },
 			new[] { "PanelCampaignsRoot/PanelCampaigns", "UIPanel", "PanelCampaigns2" },
 			new[] { "PanelCampaignsRoot/PanelCampaigns/gridScrCampaigns", "UIGrid" },
@@ -331,18 +342,14 @@ public static class SceneTable
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog", "UIPanel", "PanelCampaignsDialog" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/texLeftCharacter,texRightCharacter", "UITexture", "TweenPosition" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtDialog", "UILabel", "TypewriterEffect" },
-			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtName,lblClickToContinue", "UILabel" },
-			new[] { "_PanelWinMessage", "UIPanel" },
-			new[] { "_PanelWinMessage/winMessage!", "UIWidget", "WinMessage" },
-			new[] { "_PanelWinMessage/winMessage/lblMessage,lblMessageWithBtn,lblTitle", "UILabel" },
-			new[] { "_PanelWinMessage/winMessage/sprMsgBtnClose,sprBtnOk,sprBtnYes,sprBtnNo", "UISprite", "UIButton(WinMessage.Button_Click)" },
-			new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
-			new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" },
+			new[] { "PanelCampaignsRoot/PanelCampaignsDialog/txtName,lblClickToContinue", "UILabel" } },
+			MessageWindow,
+			new[] {
 			new[] { "PanelCampaignBar", "UIPanel" },
 			new[] { "PanelCampaignBar/sprBar", "UITexture" },
 			new[] { "PanelCampaignBar/sprBtnPlay,sprBtnPlayScenario,sprBtnBuy,sprBtnTutorial,sprBtnBack,sprBtnSkip,sprBtnHelp,sprBtnResignScenario", "UISprite", "UIButton" },
 			new[] { "PanelCampaignBar/sprBtnPrize", "UISprite", "UIButton(PanelCampaignsDetail.Button_Click)" },
-			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" } } },
+			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" } }) },
 		{ "EndCampaign", new[] {
 			new[] { "Panel_EndCampaign", "UIPanel", "vWinEndCampaign" },
 			new[] { "Panel_EndCampaign/Panel_Back", "UIPanel" },
@@ -471,7 +478,7 @@ public static class SceneTable
 			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
 			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
-		{ "PlayOnline", new[] {
+		{ "PlayOnline", Scene(new[] {
 			new[] { "PanelMPBar", "PanelMPBar" },
 			new[] { "PanelMPBar/PrefabMapPreviewer", "MapPreviewer" },
 			new[] { "PanelMPBar/sprBtnMyGames,sprBtnChallenges,sprBtnNewChallenge", "UISprite", "UIButton(PanelMPBar.Button_Click)", "UIToggle" },
@@ -492,14 +499,9 @@ public static class SceneTable
 			new[] { "PanelMPBar/armyPoints/lblArmyPoints0,lblArmyPoints1", "UILabel" },
 			new[] { "PreviewerCamera", "UnityEngine.Camera" },
 			new[] { "PreviewerCamera/MapPreviewerContainer" },
-			new[] { "GameSwitcherManager", "GameSwitcherManager" },
-			new[] { "_PanelWinMessage", "UIPanel" },
-			new[] { "_PanelWinMessage/winMessage!", "UIWidget", "WinMessage" },
-			new[] { "_PanelWinMessage/winMessage/lblMessage,lblMessageWithBtn,lblTitle", "UILabel" },
-			new[] { "_PanelWinMessage/winMessage/sprMsgBtnClose,sprBtnOk,sprBtnYes,sprBtnNo", "UISprite", "UIButton(WinMessage.Button_Click)" },
-			new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
-			new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" } } },
-		{ "MpPurchase", new[] {
+			new[] { "GameSwitcherManager", "GameSwitcherManager" } },
+			MessageWindow) },
+		{ "MpPurchase", Scene(new[] {
 			new[] { "PanelPurchase", "PanelPurchase" },
 			new[] { "PanelPurchase/audioSource", "UnityEngine.AudioSource" },
 			new[] { "PanelPurchase/sprTopBar" },
@@ -518,13 +520,8 @@ public static class SceneTable
 			new[] { "PanelPurchase/grdOrders", "UIGrid" },
 			new[] { "MpPurchase", "MpPurchase" },
 			new[] { "Atlases" },
-			new[] { "Atlases/RecruitGERAtlas,RecruitUSAAtlas,CounterGERAtlas,CounterUSAAtlas,UnitGERAtlas,UnitUSAAtlas,UnitGERAtlas_back,UnitUSAAtlas_back", "UIAtlas" },
-			new[] { "_PanelWinMessage", "UIPanel" },
-			new[] { "_PanelWinMessage/winMessage!", "UIWidget", "WinMessage" },
-			new[] { "_PanelWinMessage/winMessage/lblMessage,lblMessageWithBtn,lblTitle", "UILabel" },
-			new[] { "_PanelWinMessage/winMessage/sprMsgBtnClose,sprBtnOk,sprBtnYes,sprBtnNo", "UISprite", "UIButton(WinMessage.Button_Click)" },
-			new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
-			new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" } } },
+			new[] { "Atlases/RecruitGERAtlas,RecruitUSAAtlas,CounterGERAtlas,CounterUSAAtlas,UnitGERAtlas,UnitUSAAtlas,UnitGERAtlas_back,UnitUSAAtlas_back", "UIAtlas" } },
+			MessageWindow) },
 		{ "ScenarioEditorFinalUser", new[] {
 			new[] { "Editor", "ScenarioCreator", "GameState_Manager", "ControllerManager", "cInputEditor", "EffectManagerEditor" },
 			new[] { "Prefabs!" },
