@@ -21,15 +21,6 @@ public class BattleEndTests : IDisposable
 		CampaignManager.Instance.PlayingScenario = new Scenario { Src = scenario };
 	}
 
-	static GameState ToOwnActivation(GAME_WORLD world)
-	{
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		BattleTests.RunUntil(world, "BasicGameStateActive");
-		return world.GAME_Model.gameState;
-	}
 
 	// Job 14: the victory condition is met at the end of an activation, the game's own check ends the
 	// battle, the end-of-mission scene shows the result and leads back to the campaign.
@@ -38,7 +29,7 @@ public class BattleEndTests : IDisposable
 	{
 		StartCampaignBattle("USA_C01", "TORLETRONEW2");
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		GameState gs = ToOwnActivation(world);
+		GameState gs = BattleTests.ToOwnActivation(world);
 		// Three of the four German targets were shot off the board, as a kill leaves them.
 		foreach (Unit u in gs.EnemyArmy.Units.Take(3)) u.Square = null;
 
@@ -67,7 +58,7 @@ public class BattleEndTests : IDisposable
 	{
 		StartCampaignBattle("USA_C01", "TORLETRONEW2");
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		ToOwnActivation(world);
+		BattleTests.ToOwnActivation(world);
 		Assert.True(NGUIDriver.Click("btnMenu"));
 		Assert.Equal("BasicGameStateMenuOptions", world.CIM.GameStateBasic.CurrentState.GetType().Name);
 		Assert.True(NGUIDriver.Click("btnClose"));
@@ -82,7 +73,7 @@ public class BattleEndTests : IDisposable
 		Assert.Equal(Phase.ORDER, gs.Phase);
 		Assert.Equal(1, gs.TurnCount);
 
-		ToOwnActivation(Settings.GAMEWORLD);
+		BattleTests.ToOwnActivation(Settings.GAMEWORLD);
 		Assert.True(NGUIDriver.Click("btnMenu"));
 		Assert.True(CampaignManager.Instance.SaveProgress());
 		Assert.True(PlayerPrefs.HasKey(CampaignManager.ScenarioPrefix + "TORLETRONEW2"));
@@ -100,7 +91,7 @@ public class BattleEndTests : IDisposable
 	{
 		StartCampaignBattle("USA_C01", "TORLETRONEW2");
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		GameState gs = ToOwnActivation(world);
+		GameState gs = BattleTests.ToOwnActivation(world);
 		foreach (Unit u in gs.OwnArmy.Units.Take(3)) u.Square = null;
 
 		Assert.True(NGUIDriver.Click("btn_BACK"));
@@ -181,7 +172,7 @@ public class BattleEndTests : IDisposable
 	public void OutsideAModeTheOptionsOnlyReturnToTheMainMenu()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		ToOwnActivation(world);
+		BattleTests.ToOwnActivation(world);
 		Assert.True(NGUIDriver.Click("btnMenu"));
 		Assert.True(NGUIDriver.Click("btnAbandon"));
 		EngineHost.Frame();
@@ -252,7 +243,7 @@ public class BattleEndTests : IDisposable
 	public void TheWeaponInfoWindowOpensFromTheFireButton()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		ToOwnActivation(world);
+		BattleTests.ToOwnActivation(world);
 		EngineHost.RunSeconds(1);
 		GameObject.Find("btnFire1").SendMessage("OnDoubleClick");
 		string shown = NGUIDriver.Show();

@@ -16,6 +16,17 @@ public class BattleTests
 		return Settings.GAMEWORLD;
 	}
 
+	// Mission info, automatic orders and the computer's activation: the player's first own activation.
+	internal static GameState ToOwnActivation(GAME_WORLD world)
+	{
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		RunUntil(world, "BasicGameStateActive");
+		return world.GAME_Model.gameState;
+	}
+
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
 
 	// Runs frames until the machine is in that state; the computer thinks on its own thread, in real time.
@@ -111,12 +122,7 @@ public class BattleTests
 	public void EndingTheOwnActivationHandsTheNextOneToTheComputer()
 	{
 		GAME_WORLD world = StartBattle("TORLETRONEW2");
-		GameState gs = world.GAME_Model.gameState;
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		RunUntil(world, "BasicGameStateActive");
+		GameState gs = ToOwnActivation(world);
 		int activation = gs.ActivationCount;
 
 		Assert.True(NGUIDriver.Click("btn_BACK"));

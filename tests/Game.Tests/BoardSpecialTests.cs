@@ -8,14 +8,7 @@ public class BoardSpecialTests
 	static GAME_WORLD Activation(out cGameUnit unit)
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		BattleTests.RunUntil(world, "BasicGameStateActive");
-		unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
-		EngineHost.RunSeconds(1);
-		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		unit = BoardTests.FirstActiveInfantry(world);
 		return world;
 	}
 

@@ -10,6 +10,16 @@ public class BoardTests
 		return Camera.main.WorldToScreenPoint(world.GAME_Scenario.MapManager.GetWorldPosition_Square(sq.Position.Micro_y, sq.Position.Micro_x));
 	}
 
+	// The player's first own infantry unit able to act, once the board lets it be picked.
+	internal static cGameUnit FirstActiveInfantry(GAME_WORLD world)
+	{
+		BattleTests.ToOwnActivation(world);
+		cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
+		EngineHost.RunSeconds(1);
+		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		return unit;
+	}
+
 	internal static void DragTo(GAME_WORLD world, cGameUnit unit, MapSquare sq)
 	{
 		Vector3 a = Camera.main.WorldToScreenPoint(unit.transform.position), b = ScreenPoint(world, sq);
@@ -44,14 +54,7 @@ public class BoardTests
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		GameState gs = world.GAME_Model.gameState;
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		BattleTests.RunUntil(world, "BasicGameStateActive");
-		cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
-		EngineHost.RunSeconds(1);
-		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		cGameUnit unit = FirstActiveInfantry(world);
 		MapSquare start = unit.unit.Square;
 		var moves = unit.GetPossibleMoves();
 
@@ -73,14 +76,7 @@ public class BoardTests
 	public void TheSightReleasedOnAReachableEnemyOpensTheFireBoxWhoseDieFiresTheShot()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		BattleTests.RunUntil(world, "BasicGameStateActive");
-		cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().First(u => u.isActivable() && u.unit.UnitType == UnitType.INFANTRY);
-		EngineHost.RunSeconds(1);
-		for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+		cGameUnit unit = FirstActiveInfantry(world);
 		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First();
 		cGameUnit target = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.Target, false);
 		Vector3 t = Camera.main.WorldToScreenPoint(target.transform.position), own = Camera.main.WorldToScreenPoint(unit.transform.position);

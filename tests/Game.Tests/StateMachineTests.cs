@@ -13,11 +13,7 @@ public class StateMachineTests
 	{
 		world = BattleTests.StartBattle("TORLETRONEW2");
 		fsm = world.CIM.GameStateBasic;
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		Assert.True(NGUIDriver.Click("btnAuto"));
-		Assert.True(NGUIDriver.Click("btnProceed"));
-		BattleTests.RunUntil(world, "BasicGameStateActive");
+		BattleTests.ToOwnActivation(world);
 		active = fsm.CurrentState;
 	}
 
