@@ -20,6 +20,16 @@ public static class SceneTable
 		new[] { "_PanelWinMessage/winMessage/sprSpinningIndicator", "UISprite" },
 		new[] { "_PanelWinMessage/winMessage/txtInput", "UIInput" } };
 
+	// The rows the two end-of-mission screens share: backgrounds, titles and the seven point rows.
+	static readonly string[][] EndMissionPanel = {
+		new[] { "UI Root/Panel_EndMission/sprBack1,sprBack2,sprBack3,sprBack4,sprBack5,sprBackOverlay,sprCharacter,sprCharacterShadow,sprStar,sprFlag1,sprFlag2,sprIconsBGLabelTOT", "UISprite" },
+		new[] { "UI Root/Panel_EndMission/lblTitle1,lblTitle2,lblResult,lblKillsTOT,lblKillsNum1,lblKillsNum2,lblKillsNum3,lblKillsNum4", "UILabel" },
+		new[] { "UI Root/Panel_EndMission/lblPointsTOT", "UILabel", "UnityEngine.AudioSource" },
+		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7", "UIWidget" },
+		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
+		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
+		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" } };
+
 	static string[][] Scene(params string[][][] parts) { return parts.SelectMany(p => p).ToArray(); }
 
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
@@ -463,21 +473,16 @@ public static class SceneTable
 			new[] { "sprBtnBack,sprBtnRestart,sprBtnUndo,sprBtnRedo,sprBtnPlay,btnShowArmy,btnHideArmy,dhItems", "UISprite", "UIButton(PanelPurchaseStory.Button_Click)" },
 			new[] { "Atlases" },
 			new[] { "Atlases/RecruitUSAAtlas,RecruitGERAtlas,CounterUSAAtlas,CounterGERAtlas,UnitUSAAtlas,UnitGERAtlas,UnitUSAAtlas_back,UnitGERAtlas_back", "UIAtlas" } } },
-		{ "EndMissionStory", new[] {
+		{ "EndMissionStory", Scene(new[] {
 			new[] { "Main Camera#MainCamera", "UnityEngine.Camera", "UnityEngine.AudioSource", "MenuEndMissionStory" },
 			new[] { "UI Root" },
 			new[] { "UI Root/Panel_Back", "UIPanel" },
 			new[] { "UI Root/Panel_Back/TextureBackGER,TextureBackALL", "UITexture", "TweenColor" },
 			new[] { "UI Root/Panel_EndMission", "UIPanel", "TweenPosition", "vWinEndGameStory" },
-			new[] { "UI Root/Panel_EndMission/sprBack1,sprBack2,sprBack3,sprBack4,sprBack5,sprBackOverlay,sprCharacter,sprCharacterShadow,sprStar,sprFlag1,sprFlag2,sprIconsBGLabelTOT", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/btn_BACK", "UISprite", "UIButton(vWinEndGameStory.Button_Click)" },
-			new[] { "UI Root/Panel_EndMission/lblTitle1,lblTitle2,lblResult,lblKillsTOT,lblKillsNum1,lblKillsNum2,lblKillsNum3,lblKillsNum4", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/lblPointsTOT", "UILabel", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7", "UIWidget" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
-			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
+			new[] { "UI Root/Panel_EndMission/btn_BACK", "UISprite", "UIButton(vWinEndGameStory.Button_Click)" } },
+			EndMissionPanel,
+			new[] {
+			new[] { "sprHighscore,sprLevelUp", "UISprite" } }) },
 		{ "PlayOnline", Scene(new[] {
 			new[] { "PanelMPBar", "PanelMPBar" },
 			new[] { "PanelMPBar/PrefabMapPreviewer", "MapPreviewer" },
@@ -804,25 +809,20 @@ public static class SceneTable
 			new[] { "UI/missionInfoPanel/btnMenu", "UIButton(MissionInfoPanelHandler.OnMenuButton)" },
 			new[] { "UI/AreaSelectHandler", "AreaSelectHandler" },
 		} },
-		{ "EndMission", new[] {
+		{ "EndMission", Scene(new[] {
 			new[] { "Main Camera#MainCamera", "UnityEngine.Camera", "UnityEngine.AudioSource", "MenuEndMission" },
 			new[] { "UI Root" },
 			new[] { "UI Root/Panel_Back", "UIPanel" },
 			new[] { "UI Root/Panel_Back/TextureBack", "UITexture", "TweenColor" },
 			new[] { "UI Root/Panel_EndMission", "UIPanel", "TweenPosition", "vWinEndGame" },
-			new[] { "UI Root/Panel_EndMission/sprBack1,sprBack2,sprBack3,sprBack4,sprBack5,sprBackOverlay,sprCharacter,sprCharacterShadow,sprStar,sprFlag1,sprFlag2,sprIconsBGLabelTOT", "UISprite" },
-			new[] { "UI Root/Panel_EndMission/btn_BACK", "UISprite", "UIButton(vWinEndGame.Button_Click)" },
-			new[] { "UI Root/Panel_EndMission/lblTitle1,lblTitle2,lblResult,lblKillsTOT,lblKillsNum1,lblKillsNum2,lblKillsNum3,lblKillsNum4", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/lblPointsTOT", "UILabel", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7", "UIWidget" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblKills1,lblKillsNum1", "UILabel" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
-			new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" },
+			new[] { "UI Root/Panel_EndMission/btn_BACK", "UISprite", "UIButton(vWinEndGame.Button_Click)" } },
+			EndMissionPanel,
+			new[] {
 			new[] { "UI Root/Panel_EndMission/winRanking", "vWinRanking", "TweenPosition", "UnityEngine.AudioSource" },
 			new[] { "UI Root/Panel_EndMission/winRanking/texRank", "UITexture" },
 			new[] { "UI Root/Panel_EndMission/winRanking/lblRankName,lblRankPoints,lblRankPointsNext,lblName,lblRank", "UILabel" },
 			new[] { "UI Root/Panel_EndMission/winRanking/sprBackRank", "UISprite" },
-			new[] { "sprHighscore,sprLevelUp", "UISprite" } } },
+			new[] { "sprHighscore,sprLevelUp", "UISprite" } }) },
 	};
 
 	// "A/B1,B2/C" stands for the rows "A/B1/C" and "A/B2/C": the same children under each of several parents.
