@@ -20,7 +20,7 @@ static class Program
 		EngineHost.SceneNames.AddRange(SceneTable.Order);
 		EngineHost.BuildScene = SceneTable.Build;
 		MultiplayerManager.Instance.BaseHref = PbemServer.Start();
-		Application.LoadLevel(scene);
+		SceneTable.Start(scene);
 		EngineHost.Frame();
 
 		string line;

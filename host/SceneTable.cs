@@ -839,6 +839,17 @@ public static class SceneTable
 		});
 	}
 
+	// The start: a scene other than LevelZero first gets LevelZero's objects, kept across loads as LevelZero keeps them.
+	public static void Start(string scene)
+	{
+		if (scene != "LevelZero")
+		{
+			Build("LevelZero");
+			foreach (string[] row in Scenes["LevelZero"]) UnityEngine.Object.DontDestroyOnLoad(GameObject.Find(row[0]));
+		}
+		Application.LoadLevel(scene);
+	}
+
 	public static void Build(string scene)
 	{
 		string[][] roots;

@@ -235,7 +235,7 @@ public class MovementAction : PlayerAction
                 {
                     foreach (Unit unit in possibleOpportunityFirers) {
                         foreach (UnitWeapon weapon in unit.UsableWeapons.Where(x => !x.IgnoreOpportunityFire)) {
-                            ShootingAction shootingAction = weapon.GetShootingEnumerator(unit).GetShootingActionForTarget(MovingUnit, checkContext: false);
+                            ShootingAction shootingAction = weapon.GetShootingEnumerator(unit).GetShootingActionForTarget(MovingUnit, checkContext: true);
                             if (shootingAction != null) UnityEngine.Debug.Log("I have " + shootingAction.Consequence_Probability + "% of probability");
                             if (shootingAction != null && shootingAction.Consequence_Probability >= GetOpportunityThresholdForUnit(unit)) possibleShots.Add(shootingAction);
                         }

@@ -14,7 +14,7 @@ static class Play
 		EngineHost.SceneNames.Clear();
 		EngineHost.SceneNames.AddRange(SceneTable.Order);
 		EngineHost.BuildScene = SceneTable.Build;
-		Application.LoadLevel(scene);
+		SceneTable.Start(scene);
 		EngineHost.Frame();
 	}
 }
