@@ -440,4 +440,10 @@ public class PlayerAction : XmlGameEntity
 		Consequence_PickedItemEvents.Add(itemEvent);
 	}
 	#endregion
+
+	// Actions name the flags by what they mean for an action.
+	public override void AddChild(XmlGameEntity child, bool registerAction = false, bool parentalAction = false)
+	{
+		base.AddChild(child, registerAction, parentalAction);
+	}
 }

@@ -27,8 +27,8 @@ public class Scenario : XmlGameEntity
                 this.gameState = children.Find(x => x is GameState) as GameState;
                 if (this.gameState == null)
                 {
-                    this.AddChild(new GameState(), false, false);
-                    this.gameState = children.Find(x => x is GameState) as GameState;
+                    this.gameState = new GameState();
+                    this.AddChild(this.gameState, false, false);
                 }
             }
             return this.gameState;

@@ -6,8 +6,8 @@ using System.Xml;
 public class ShootingAction : PlayerAction {
 	public ShootingAction() {
 		// These names must match the lookups in AttackerDiceRolls and DamageMarkerDiceRolls.
-		AddChild(new DiceRollList { Name = "ATTACKER" }, false, false);
-		AddChild(new DiceRollList { Name = "DAMAGEMARKER" }, false, false);
+		AddChild(new DiceRollList { Name = "ATTACKER" }, registerAction: false, parentalAction: false);
+		AddChild(new DiceRollList { Name = "DAMAGEMARKER" }, registerAction: false, parentalAction: false);
 	}
 
 	private static HashSet<string> xmlChildTags = new HashSet<string>(new string[] { "DICEROLLLIST", "DICEROLL" });

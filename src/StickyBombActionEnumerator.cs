@@ -58,6 +58,7 @@ public class StickyBombActionEnumerator : ActionEnumerator <StickyBombAction>
 			Unit unit = link.destination.Unit;
 			if (unit != null
 				&& !unit.IsDestroyed
+				&& unit.UnitType != UnitType.BUNKER
 				&& unit.PlayerSide != Bomber.PlayerSide
 				&& !targets.Contains(unit))
 			{

@@ -5,5 +5,6 @@ public enum UnitType
 {
     INFANTRY,
     VEHICLE,
-    TANK
+    TANK,
+    BUNKER
 }

@@ -99,9 +99,9 @@ public static class Unibiller
     }
 
     // Only a test's own call may mark an item bought; no start or setting calls this.
-    public static void MarkBoughtForTest(string id)
+    public static void SetBoughtForTest(string id, bool bought)
     {
         lock (purchaseCounts)
-            purchaseCounts[id] = GetPurchaseCount(id) + 1;
+            purchaseCounts[id] = bought ? 1 : 0;
     }
 }

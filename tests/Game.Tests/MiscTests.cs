@@ -141,7 +141,7 @@ public class MiscTests
 		Frames(0.5f);
 
 		Assert.Equal("The Crossroads", Child(store, "lblPreviewTitle").GetComponent<UILabel>().text);
-		Assert.Equal(0, Unibiller.GetPurchaseCount("hon.pack.crossroads"));
+		Assert.Equal(0, Unibiller.GetPurchaseCount("pack.crossroads"));
 		foreach (Transform cell in packs)
 		{
 			Assert.True(Child(cell, "sprBtnBuyItem").gameObject.activeSelf);

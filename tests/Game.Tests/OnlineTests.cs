@@ -160,15 +160,22 @@ public class OnlineTests
 	}
 
 	// The store stand-in answers unpaid: a pack campaign stays to buy, also after the purchase the
-	// store screen starts, while the base game's campaign is open.
+	// store screen starts, while the base game's campaign is open; a pack the store has sold opens.
 	[Fact]
-	public void PackCampaignsStayLockedBecauseTheStoreAnswersUnpaid()
+	public void PackCampaignsStayLockedUntilTheStoreHasSoldThePack()
 	{
 		Campaign pack = XmlGameEntity.GetAllFromRepository<Campaign>(false, false).Single(c => c.Name == "USA_C01");
 		Campaign baseGame = XmlGameEntity.GetAllFromRepository<Campaign>(false, false).Single(c => c.Name == "USA_C00");
+		string id = XmlGameEntity.GetAllFromRepository<PurchaseItem>().Single(p => p.Code == pack.Pack).PurchaseId;
 
-		Unibiller.initiatePurchase(XmlGameEntity.GetAllFromRepository<PurchaseItem>().Single(p => p.Code == pack.Pack).PurchaseId);
+		Unibiller.initiatePurchase(id);
 		Assert.Equal(Campaign.CampaignState.BUY_TO_UNLOCK, pack.Status);
 		Assert.Equal(Campaign.CampaignState.UNLOCKED, baseGame.Status);
+		try
+		{
+			Unibiller.SetBoughtForTest(id, true);
+			Assert.Equal(Campaign.CampaignState.UNLOCKED, pack.Status);
+		}
+		finally { Unibiller.SetBoughtForTest(id, false); }
 	}
 }
