@@ -148,9 +148,9 @@ public class EliminateUnitHandler : MonoBehaviour
         foreach (int r in cond.Turns)
         {
             print("CHECK INDEX IS " + r);
-            // Turns entries are read here as 1-based round numbers, so round 1 maps to box 0.
-            roundCheckboxes[r - 1].value = true;
-            UILabel l = roundCheckboxes[r - 1].GetComponentInChildren<UILabel>();
+            // Turns entries are the boxes' 0-based indexes, as OnOkButton saves them.
+            roundCheckboxes[r].value = true;
+            UILabel l = roundCheckboxes[r].GetComponentInChildren<UILabel>();
             l.color = new Color(0.5f, 1f, 0.1f);
 
         }

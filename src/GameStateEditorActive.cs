@@ -5,7 +5,9 @@ using System.Collections;
 /// The editor's idle state. A tap on a placed piece (building, unit or item) lifts it and opens
 /// its tool panel; a tap on a map tile lights it and opens the tile's tool panel. A unit card of
 /// an open deploy list, pulled out with a rightward swipe, is dragged over the map with a green
-/// (free square) or red preview and placed where it is dropped.
+/// (free square) or red preview and placed where it is dropped. A building card of the building
+/// list is dragged the same way and built where it is dropped; a tile card of the map list dropped
+/// on a map tile puts that tile in its place.
 /// </summary>
 public class GameStateEditorActive : FSMStateEditor {
 
@@ -13,6 +15,7 @@ public class GameStateEditorActive : FSMStateEditor {
 	public GameState_Manager Parent;
 
 	private SelectableUnit draggedCard;
+	private DraggableMapItem draggedMapCard;
 	private bool overMap;
 	private bool isPosRight;
 	private Vector2 lastPos;
@@ -29,6 +32,11 @@ public class GameStateEditorActive : FSMStateEditor {
 		{
 			Map3dManager.instance.TurnOffUnit(false, Vector2.zero);
 			draggedCard = null;
+		}
+		if (draggedMapCard != null)
+		{
+			Map3dManager.instance.TurnOffBuilding(false, Vector2.zero);
+			draggedMapCard = null;
 		}
 	}
 
@@ -78,7 +86,7 @@ public class GameStateEditorActive : FSMStateEditor {
 
 		// As in the item states, a card is taken only on a rightward swipe, so the list can still
 		// scroll the other ways.
-		if (draggedCard == null && g.swipe == EasyTouch.SwipeType.Right)
+		if (draggedCard == null && draggedMapCard == null && g.swipe == EasyTouch.SwipeType.Right)
 		{
 			RaycastHit uiHit;
 			if (Physics.Raycast(Camera.allCameras[0].ScreenPointToRay(g.startPosition), out uiHit))
@@ -89,13 +97,33 @@ public class GameStateEditorActive : FSMStateEditor {
 					draggedCard = card;
 					overMap = false;
 				}
+				DraggableMapItem mapCard = uiHit.collider.GetComponent<DraggableMapItem>();
+				if (mapCard != null && (IsInPanel(mapCard.transform, MenuManager.instance.mapPanel) || IsInPanel(mapCard.transform, MenuManager.instance.buildingPanel)))
+				{
+					draggedMapCard = mapCard;
+					overMap = false;
+				}
 			}
+		}
+
+		Vector2 pos;
+		if (draggedMapCard != null)
+		{
+			// A building follows the finger as a green (free squares) or red preview; a tile is
+			// only dropped.
+			if (IsInPanel(draggedMapCard.transform, MenuManager.instance.buildingPanel) && GameState_Manager.RaycastMap(g.position, out pos))
+			{
+				isPosRight = CanBuild(draggedMapCard.size, (int)pos.x, (int)pos.y);
+				lastPos = pos;
+				overMap = true;
+				Map3dManager.instance.TurnOnBuilding(draggedMapCard.size, (int)pos.x, (int)pos.y, draggedMapCard.GetComponent<UISprite>().spriteName, isPosRight);
+			}
+			return;
 		}
 
 		if (draggedCard == null)
 			return;
 
-		Vector2 pos;
 		if (GameState_Manager.RaycastMap(g.position, out pos))
 		{
 			Unit unit = draggedCard.unitReference;
@@ -108,6 +136,13 @@ public class GameStateEditorActive : FSMStateEditor {
 
 	public override void Event_DragEnd(Hashtable obj3D, Hashtable obj2D, Gesture g)
 	{
+		if (draggedMapCard != null)
+		{
+			DropMapCard(g);
+			draggedMapCard = null;
+			overMap = false;
+			return;
+		}
 		if (draggedCard == null)
 			return;
 
@@ -125,6 +160,54 @@ public class GameStateEditorActive : FSMStateEditor {
 		}
 		draggedCard = null;
 		overMap = false;
+	}
+
+	private void DropMapCard(Gesture g)
+	{
+		string src = draggedMapCard.GetComponent<UISprite>().spriteName;
+		if (IsInPanel(draggedMapCard.transform, MenuManager.instance.buildingPanel))
+		{
+			MapBuilding build = Map3dManager.instance.TurnOffBuilding(overMap && isPosRight, lastPos);
+			if (build != null)
+				ScenarioCreator.instance.CreateBuilding(build, lastPos);
+			return;
+		}
+		RaycastHit hit;
+		if (Physics.Raycast(Camera.main.ScreenPointToRay(g.position), out hit, 100f, 1 << 14) && hit.collider.tag == "Map3D")
+		{
+			GridManager grid = hit.collider.GetComponent<GridManager>();
+			if (grid != null)
+				grid.ChangeTile(src);
+		}
+	}
+
+	private static bool IsInPanel(Transform card, GameObject panel)
+	{
+		for (Transform t = card; t != null; t = t.parent)
+		{
+			if (t == panel.transform)
+				return panel.activeSelf;
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// A building may stand where each square of its footprint is a map square that holds no
+	/// other building and no unit.
+	/// </summary>
+	private bool CanBuild(Vector2 size, int microX, int microY)
+	{
+		GameState gs = ScenarioCreator.instance.editorScenario.GameState;
+		for (int dx = 0; dx < size.x; dx++)
+		{
+			for (int dy = 0; dy < size.y; dy++)
+			{
+				MapSquare sq = gs.GetMapSquareAt(MapPoint.FromMicro(microX + 2 * dx, microY + 2 * dy));
+				if (sq == null || sq.Building != null || gs.Units.Exists(u => u.Square == sq))
+					return false;
+			}
+		}
+		return true;
 	}
 
 	private bool IsInDeployList(SelectableUnit card)

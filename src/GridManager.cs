@@ -64,6 +64,19 @@ public class GridManager : MonoBehaviour {
 		EffectManagerEditor.instance.PlayEffect(EffectEnum.MapDrop, transform.position);
 	}
 
+	/// <summary>
+	/// Puts the map tile named src in this tile's place in the scenario's map, in the same rotation.
+	/// </summary>
+	public void ChangeTile(string src)
+	{
+		int index = System.Array.IndexOf(ScenarioCreator.instance.mapTiles, GetMapTile());
+		if (index < 0)
+			return;
+		ScenarioCreator.instance.ChangeMap(index, offset, src, rotation);
+		Map3dManager.instance.SetMapTiles(ScenarioCreator.instance.mapTiles);
+		EffectManagerEditor.instance.PlayEffect(EffectEnum.MapDrop, transform.position);
+	}
+
 	public void HighLight(bool b)
 	{
 		if (b)

@@ -151,12 +151,11 @@ public class SurvivePanelHandler : MonoBehaviour {
             UILabel la = roundCheckboxes[i].GetComponentInChildren<UILabel>();
             la.color = new Color(1f, 1f, 1f);
         }
-        // Stored turn numbers are used here as 1-based box positions: turn 1 ticks the first box.
-        // A value below 1 or above the box count throws.
+        // Stored turns are the boxes' 0-based indexes, as OnOkButton saves them.
         foreach(int i in cond.Turns) {
             print("CHECK INDEX IS " + i);
-            roundCheckboxes[i - 1].value = true;
-            UILabel la = roundCheckboxes[i - 1].GetComponentInChildren<UILabel>();
+            roundCheckboxes[i].value = true;
+            UILabel la = roundCheckboxes[i].GetComponentInChildren<UILabel>();
             la.color = new Color(0.5f, 1f, 0.1f);
         }
 

@@ -349,9 +349,11 @@ namespace UnityEngine
 			if (v != null && v.GetType().IsGenericType && v.GetType().GetGenericTypeDefinition() == typeof(List<>))
 			{
 				IList list = (IList)Activator.CreateInstance(v.GetType(), v);
-				for (int i = 0; i < list.Count; i++) if (list[i] is Object) list[i] = Remap(list[i], map);
+				for (int i = 0; i < list.Count; i++) if (list[i] is Object || list[i] is EventDelegate) list[i] = Remap(list[i], map);
 				return list;
 			}
+			// NGUI's delegates are serialized with the clone's own target, as Unity copies a prefab.
+			if (v is EventDelegate) return ((EventDelegate)v).Remapped(o => (Object)Remap(o, map));
 			return v;
 		}
 
