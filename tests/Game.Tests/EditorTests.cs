@@ -24,12 +24,13 @@ public class EditorTests
 
 	static GameState Edited { get { return ScenarioCreator.instance.editorScenario.GameState; } }
 
-	// Start panel: single player, 6 rounds, German side, a 2x2 map.
-	static void NewScenario()
+	// Start panel: single player, 6 rounds, German (or Allies) side, a 2x2 map.
+	static void NewScenario(bool allies = false)
 	{
 		Play.Start("ScenarioEditorFinalUser");
 		EngineHost.RunSeconds(1);
 		Click("btnOK");
+		if (allies) Click("chkAllies");
 		Type("roundSlider", "0.5");
 		Click("size4");
 		Click("btnCreate");
@@ -412,6 +413,134 @@ public class EditorTests
 		Assert.Equal("GE_OPT_ORDER", slot.RecruitmentOption.Src);
 		Assert.Contains(Edited.Armies[0].FindAll<RecruitmentOption>(null, null, true), o => o.Src == "GE_OPT_ORDER");
 		Assert.Single(MenuManager.instance.optionBoxPanelSide1.GetComponentsInChildren<BoughtOption>());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Start panel: the side boxes hold one choice, so ticking Allies makes the Allies the scenario's own side; a
+	// side picked in one popup leaves the other popup's list.
+	[Fact]
+	public void AlliesTickedOnTheStartPanelOwnTheNewScenario()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("btnOK");
+		Type("side1", "ENGLAND");
+		Assert.Equal(new[] { "USA", "GERMANY" }, StartPanelHandler.instance.side2.items);
+		Click("chkAllies");
+		Assert.Contains("toggle chkGerman: off", NGUIDriver.Show());
+		Click("size4");
+		Click("btnCreate");
+
+		Assert.Equal(PlayerSide.ALLIES, Edited.OwnSide);
+		Assert.Equal(PlayerSide.GERMAN, Edited.DefaultWinner);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Step 0: a tile card of the map list dropped on a map tile puts that tile there; a house card of the building
+	// list dropped on the map builds the house on the squares under it.
+	[Fact]
+	public void MapAndBuildingCardsDroppedOnTheMapChangeATileAndBuildAHouse()
+	{
+		NewScenario(true);
+		Click("btnMap");
+		TouchDriver.Drag(471, 443, tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Assert.Equal("B1", ScenarioCreator.instance.mapTiles[0].Src);
+		Assert.Contains(Edited.Map.FindAll<MapTile>(), t => t.Src == "B1");
+
+		Click("btnBuild");
+		EngineHost.RunSeconds(1);
+		TouchDriver.Drag(cardX, 443, 700, 340);
+		EngineHost.RunSeconds(2);
+		MapBuilding house = Edited.Map.FindAll<MapBuilding>().Single();
+		Assert.Equal("HOUSE_A", house.Src);
+		Assert.Same(house, Edited.GetMapSquareAt(MapPoint.FromMicro(18, 10)).Building);
+		Assert.Same(house, Object.FindObjectsOfType<PositionableBuilding>().Single().buildingReference);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Step 1: the tile in the Allies box selected by its button opens the option counters; a counter picked and
+	// tapped onto the tile's fourth area fills that slot.
+	[Fact]
+	public void OptionCounterPutOnASlotOfTheSelectedRecruitTile()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("chkMultiplayer");
+		Click("btnOK");
+		Click("size4");
+		Click("btnCreate");
+		Click("btnForward");
+		Click("btnRecTile2_1");
+		Click("recruitCard(Clone)0/sprite");
+		Click("selectButton");
+		Assert.True(MenuManager.instance.counterPanel.activeSelf);
+		Click("counterCard(Clone)6/sprite");
+		TouchDriver.Tap("area4");
+		EngineHost.RunSeconds(1);
+
+		RecruitmentTile tile = Edited.Armies[1].RecruitmentTiles.Single(t => t.VisibleInEditor);
+		Assert.Equal("US_RECRUT_VETERAN", tile.RecruitmentSlots[3].RecruitmentOption.Src);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Points per unit, step 3: the area panel paints squares for the side picked on it; closed, they are the
+	// Allies army's deployment areas.
+	[Fact]
+	public void AreaPanelPaintsTheAlliesDeploymentAreas()
+	{
+		Play.Start("ScenarioEditorFinalUser");
+		EngineHost.RunSeconds(1);
+		Click("chkMultiplayer");
+		Click("btnOK");
+		Click("chkMultiPoints");
+		Click("size4");
+		Click("btnCreate");
+		Click("btnForward");
+		Click("btnArea");
+		Click("btnAlliesArea");
+		TouchDriver.Drag(606, 386, 746, 386);
+		EngineHost.RunSeconds(1);
+		Click("btnCloseArea");
+
+		Assert.Equal(10, Edited.Armies[1].DeploymentAreas.Length);
+		Assert.Empty(Edited.Armies[0].DeploymentAreas);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Step 5: the points panel's OK makes one points condition a side, each the side's victory at the last turn.
+	[Fact]
+	public void PointsPanelMakesAPointsConditionForEachSide()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		Click("btnForward");
+		Type("conditionType", "POINTS");
+		Click("btnOkPoints");
+
+		Assert.Equal(new[] { PlayerSide.GERMAN, PlayerSide.ALLIES }, Edited.ConditionSet.Conditions.Select(c => c.PlayerSide));
+		Assert.All(Edited.ConditionSet.Conditions, c => Assert.Equal(ConditionAction.POINTS, c.Action));
+		Assert.All(Edited.ConditionSet.Conditions, c => Assert.Equal(c.PlayerSide, c.Consequences.Single(x => x.Action == ConsequenceAction.VICTORY).PlayerSide));
+		Click("btnForward");
+		Assert.True(MenuManager.instance.missionInfoPanel.activeSelf);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// A survive condition reopened from the event list shows the turns it was saved with and keeps them.
+	[Fact]
+	public void ReeditedSurviveConditionKeepsItsTurns()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		Click("btnForward");
+		Type("conditionType", "SURVIVE");
+		Click("turn1");
+		Click("btnOkSurvive");
+		Assert.Equal(new[] { 0, 5 }, Edited.ConditionSet.Conditions.Single().Turns);
+		Click("btnEvent0");
+		Click("btnOkSurvive");
+
+		Assert.Equal(new[] { 0, 5 }, Edited.ConditionSet.Conditions.Single().Turns);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 }
