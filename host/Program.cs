@@ -38,8 +38,8 @@ static class Program
 					else Console.Out.WriteLine("error: wait SECONDS");
 					break;
 				case "key":
-					if (w.Length == 2 && Enum.TryParse(w[1], true, out key)) { EngineHost.PressKey(key); EngineHost.Frame(); }
-					else Console.Out.WriteLine("error: key KEYCODE (e.g. key Escape)");
+					if (w.Length >= 2 && w.Skip(1).All(k => Enum.TryParse(k, true, out key))) { foreach (string k in w.Skip(1)) EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true)); EngineHost.Frame(); }
+					else Console.Out.WriteLine("error: key KEYCODE ... (held in the same frame, e.g. key Escape, key LeftControl R)");
 					break;
 				case "scene":
 					if (w.Length == 2) { Application.LoadLevel(w[1]); EngineHost.Frame(); }

@@ -40,11 +40,11 @@ public static class SceneTable
 	// "@field" in a root's list makes that object the one the inspector fields of that name point to;
 	// "field=value" sets what the scene file set: "layer=14", "position=[x,y,z]", "rotation=[x,y,z]" on the object, else
 	// the field or property of its component that has it, object fields as paths of the table's objects ("A,B" for an
-	// array), other values as JSON ("[0,1.5]", "'text'"); "UIToggle(Type.Method)", "UIPopupList(Type.Method)": onChange)
+	// array), a TextAsset as its Resources path, other values as JSON ("[0,1.5]", "'text'"); "UIToggle(Type.Method)", "UIPopupList(Type.Method)": onChange)
 	public static readonly Dictionary<string, string[][]> Scenes = new Dictionary<string, string[][]>
 	{
 		{ "LevelZero", new[] { new[] { "GameEnvironment", "GameEnvironment" }, new[] { "ThreadManager", "ThreadManager" }, new[] { "CrashReporter", "CrashReporter" } } },
-		{ "MainMenu", new[] {
+		{ "MainMenu", Scene(new[] {
 			new[] { "MainMenu", "MenuStart", "cGameUnitSound", "UnityEngine.AudioSource" },
 			new[] { "MainMenu/Panel_Welcome", "UIPanel", "TweenPosition", "UnityEngine.AudioSource" },
 			new[] { "MainMenu/Panel_Welcome/btnCampaign,btnTutorial,btnMultiplayer,btnSkirmish,btnBack,btnUSA,btnGER", "UIButton(MenuStart.PlayMenu_Click)" },
@@ -82,14 +82,15 @@ public static class SceneTable
 			new[] { "MainMenu/Panel_Options/lblRankPointsNext", "UILabel" },
 			new[] { "MainMenu/Panel_Options/txtName", "UISprite", "UIInput" },
 			new[] { "MainMenu/Panel_Options/sprBackRank", "UISprite" },
-			new[] { "MainMenu/Panel_Options/sprLangPopup", "UISprite", "UIPopupList" },
+			new[] { "MainMenu/Panel_Options/sprLangPopup", "UISprite", "UIPopupList(vWinMainOptions.OnChangeLang)", "items=['English','Deutsch','Français']" },
 			new[] { "MainMenu/Panel_Options/sprLangFlag", "UISprite" },
 			new[] { "MainMenu/Panel_Options/lblDescr1", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr2", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr3", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr4", "UILabel" },
 			new[] { "MainMenu/Panel_Options/lblDescr5", "UILabel" },
-			new[] { "MainMenu/Panel_Options/lblDescr6", "UILabel" } } },
+			new[] { "MainMenu/Panel_Options/lblDescr6", "UILabel" } },
+			MessageWindow) },
 		{ "FieldMain", new[] {
 			new[] { "GameArea", "vNguiWindowsManager" },
 			new[] { "GameArea/GAME_WORLD", "UnityEngine.AudioSource", "UnityEngine.AudioSource", "GAME_INTERFACE", "GAME_WORLD", "fsmGameStateBasic_GameArea", "cInput", "vEffectsManager", "vEffectsManagerFire", "vEffectsManagerAssault", "vInfantrySimulator", "vInfantrySimulatorAI", "vTankSimulator", "vTankSimulatorAI" },
@@ -414,24 +415,30 @@ public static class SceneTable
 			new[] { "winLeaderboard/scrCampaigns,scrScores,scrScenarios", "UIScrollView" },
 			new[] { "winLeaderboard/scrCampaigns/gridScrCampaigns", "UIGrid" },
 			new[] { "winLeaderboard/scrScores/gridScrScores", "UIGrid" },
-			new[] { "winLeaderboard/scrScenarios/scenarioCellAll,scenarioCell1,scenarioCell2,scenarioCell3,scenarioCell4,scenarioCell5,scenarioCell6", "UIToggle", "UIButton(WinLeaderboard.FetchScores)" },
+			new[] { "winLeaderboard/scrScenarios/scenarioCellAll,scenarioCell1,scenarioCell2,scenarioCell3,scenarioCell4,scenarioCell5,scenarioCell6", "UIToggle", "UIButton(WinLeaderboard.FetchScores)", "group=2" },
 			new[] { "winLeaderboard/yourScoreCell", "UIWidget" },
 			new[] { "winLeaderboard/lblLoadingScores", "UILabel" },
 			new[] { "winLeaderboard/btnCloseLeaderboard", "UISprite", "UIButton(WinLeaderboard.Hide)" } } },
-		{ "Store", new[] {
+		{ "Store", Scene(new[] {
 			new[] { "PanelStore", "PanelStore", "UnibillerInitializer" },
 			new[] { "PanelStore/sprBtnBack,sprBtnRestorePurchases", "UISprite", "UIButton(PanelStore.Button_Click)" },
 			new[] { "PanelStore/scrPurchaseItems,scrScreenshots", "UIScrollView" },
 			new[] { "PanelStore/scrPurchaseItems/gridScrPurchaseItems", "UIGrid" },
 			new[] { "PanelStore/scrScreenshots/gridScrScreenshots", "UIGrid" },
 			new[] { "PanelStore/lblCannotConnect,lblPreviewTitle,lblPreviewMainText", "UILabel" },
-			new[] { "PanelStore/sprPreviewImage", "UITexture" },
-			new[] { "_PanelWinMessage" },
-			new[] { "_PanelWinMessage/winMessage!", "WinMessage" } } },
+			new[] { "PanelStore/sprPreviewImage", "UITexture" } },
+			MessageWindow) },
 		{ "InfoUnits", new[] {
-			new[] { "Camera#MainCamera", "UnityEngine.Camera", "cInputEditor" },
+			new[] { "Camera#MainCamera", "UnityEngine.Camera", "cInputEditor", "orthographic=true", "orthographicSize=360", "position=[0,0,-100]" },
 			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera" },
 			new[] { "InfoUnits", "InfoUnitsPanelHandler" },
+			new[] { "InfoUnits/unitListPanelGER", "UnitListPanelManager", "side='GER'", "GameAsset=XML/MAPS/UNIT_EDITOR", "itemName='UNIT'", "attributeName='SPRITE'", "item=Prefabs/unitCard", "position=[-820,84,0]" },
+			new[] { "InfoUnits/unitListPanelUSA!", "UnitListPanelManager", "side='USA'", "GameAsset=XML/MAPS/UNIT_EDITOR", "itemName='UNIT'", "attributeName='SPRITE'", "item=Prefabs/unitCard", "position=[-820,84,0]" },
+			new[] { "InfoUnits/unitListPanelENG!", "UnitListPanelManager", "side='ENG'", "GameAsset=XML/MAPS/UNIT_EDITOR", "itemName='UNIT'", "attributeName='SPRITE'", "item=Prefabs/unitCard", "position=[-820,84,0]" },
+			new[] { "InfoUnits/unitListPanelGER,unitListPanelUSA,unitListPanelENG/itemList", "UIGrid", "cellWidth=80" },
+			new[] { "Prefabs", "position=[0,5000,0]" },
+			new[] { "Prefabs/unitCard" },
+			new[] { "Prefabs/unitCard/sprite#UnitItem", "UISprite", "SelectableUnit", "UnityEngine.BoxCollider" },
 			new[] { "InfoUnits/btnGER", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonGER)" },
 			new[] { "InfoUnits/btnUSA", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonUSA)" },
 			new[] { "InfoUnits/btnENG", "UISprite", "UIButton(InfoUnitsPanelHandler.OnButtonENG)" },
@@ -938,7 +945,8 @@ public static class SceneTable
 			Type t = f != null ? f.FieldType : p.PropertyType, e = t.IsArray ? t.GetElementType() : t;
 			Func<string, object> obj = path => e == typeof(GameObject) ? made[path] : (object)made[path].GetComponent(e);
 			object set;
-			if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) set = Newtonsoft.Json.JsonConvert.DeserializeObject(value, t);
+			if (typeof(TextAsset).IsAssignableFrom(e)) set = Resources.Load(value, t);
+			else if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) set = Newtonsoft.Json.JsonConvert.DeserializeObject(value, t);
 			else if (!t.IsArray) set = obj(value);
 			else
 			{

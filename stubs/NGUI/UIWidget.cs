@@ -1,6 +1,8 @@
 // Stand-in for NGUI's widgets: UIWidget (colour, size, depth, anchors), UILabel, UISprite,
 // UITexture, and the sprite atlas types UIAtlas and UISpriteData. Nothing is drawn; the
-// widgets keep the values the game sets and reads.
+// widgets keep the values the game sets and reads. As the game's UI plug-in does, a label
+// passes the text it is given through the game's LabelTranslator.Translate unless its
+// IgnoreTranslation is set (found by name: the game's assembly builds on this one).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -62,7 +64,9 @@ public class UIDrawCall
 
 public class UILabel : UIWidget
 {
-	public string text = "";
+	static readonly System.Reflection.MethodInfo translate = System.Type.GetType("LabelTranslator, Game")?.GetMethod("Translate");
+	string m_text = "";
+	public string text { get { return m_text; } set { m_text = IgnoreTranslation || translate == null ? value : (string)translate.Invoke(null, new object[] { value, null, null, null }); } }
 	public Color effectColor = Color.black;
 	public int fontSize = 16;
 	// Fonts are art, which the stand-in has none of: a label keeps a blank one, as a scene's label always has a font.

@@ -50,7 +50,7 @@ public class MenuTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Esc asks before quitting: the confirmation with Yes/No shows and the game goes on.
+	// Esc asks before quitting: the confirmation with Yes/No shows, No closes it and the game goes on, Yes quits.
 	[Fact]
 	public void EscapeAsksForQuitConfirmation()
 	{
@@ -66,7 +66,15 @@ public class MenuTests
 		Assert.True(question.activeInHierarchy);
 		Assert.Equal("Are you sure you want to quit to desktop?", question.GetComponent<UILabel>().text);
 		Assert.True(GameObject.Find("sprBtnYes").activeInHierarchy);
-		Assert.True(GameObject.Find("sprBtnNo").activeInHierarchy);
+		Assert.True(NGUIDriver.Click("sprBtnNo"));
+		Assert.False(question.activeInHierarchy);
+		Assert.False(EngineHost.QuitRequested);
+
+		EngineHost.PressKey(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.True(NGUIDriver.Click("sprBtnYes"));
+		EngineHost.Frame();
+		Assert.True(EngineHost.QuitRequested);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -105,7 +113,7 @@ public class MenuTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The language picked in the options is the labels column loaded: the window shows its texts, and a
+	// The language picked from the options' list is the labels column loaded: the window shows its texts, and a
 	// label that language leaves empty falls back to English.
 	[Fact]
 	public void PickedLanguageLoadsItsLabels()
@@ -115,7 +123,7 @@ public class MenuTests
 		{
 			Assert.True(NGUIDriver.Click("btnOptions"));
 			EngineHost.Frame();
-			Assert.True(NGUIDriver.Type("sprLangPopup", "Deutsch"));
+			Assert.True(NGUIDriver.Type("sprLangPopup", GameObject.Find("sprLangPopup").GetComponent<UIPopupList>().items[1]));
 			Assert.True(NGUIDriver.Click("Panel_Options/btnOK"));
 			for (int i = 0; i < 3; i++) EngineHost.Frame();
 			Assert.True(NGUIDriver.Click("btnOptions"));

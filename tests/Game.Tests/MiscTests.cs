@@ -121,6 +121,31 @@ public class MiscTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// The points the score sync uploads are listed per campaign (the sum of its scenarios) and per scenario.
+	[Fact]
+	public void LeaderboardListsTheSyncedPointsPerCampaignAndPerScenario()
+	{
+		Play.Start("Leaderboard");
+		ParseStore.Clear();
+		CampaignManager.Instance.SetScenarioPoints("TORLETRO1", 700);
+		CampaignManager.Instance.SetScenarioPoints("TORLETRO2", 900);
+		ScoreManager.Window.ParseUserObject = null;
+		ScoreManager.Window.LoginLastId = "anna";
+		ScoreManager.Window.SynchronizeCurrentUser();
+		Stopwatch clock = Stopwatch.StartNew();
+		while (Reports("Score") < 3 && clock.ElapsedMilliseconds < 10000) Frames(0.1f);
+		Assert.True(NGUIDriver.Click("btnLeaderboard"));
+		Frames(0.5f);
+		Transform grid = Object.FindObjectOfType<WinLeaderboard>().GetGameObjectChild("gridScrScores").transform;
+		foreach (var pick in new[] { new[] { "GER_C00", "1,600" }, new[] { "scenarioCell2", "900" } })
+		{
+			Assert.True(NGUIDriver.Click(pick[0]));
+			while (grid.childCount == 0 && clock.ElapsedMilliseconds < 10000) Frames(0.1f);
+			Assert.Equal(pick[1], Child(Assert.Single(grid.Cast<Transform>()), "lblScore").GetComponent<UILabel>().text);
+		}
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// The store lists the packs at their prices; buying asks the store, which answers unpaid, and a restore finds
 	// nothing, so every pack stays for sale.
 	[Fact]
@@ -162,8 +187,8 @@ public class MiscTests
 		Assert.Equal(1, PanelStore.StartingPurchaseItem);
 	}
 
-	// The encyclopedia opens on the German list with Hanz's sheet; the book lists the rules topics, and a topic
-	// shows its tips, one highlighted at a time, cycling until one is picked by hand.
+	// The encyclopedia opens on the German list with Hanz's sheet, a tapped unit shows its own sheet; the book lists
+	// the rules topics, and a topic shows its tips (translated), one highlighted at a time, cycling until one is picked by hand.
 	[Fact]
 	public void EncyclopediaShowsHanzThenTheRulesTopicsAndTheirTips()
 	{
@@ -177,6 +202,11 @@ public class MiscTests
 		Assert.Equal("INFANTRY", Child(sheet, "lblType").GetComponent<UILabel>().text);
 		Assert.Equal("Wounded Side", Child(sheet, "lblSideBack").GetComponent<UILabel>().text);
 		Assert.Equal("Rifles", Child(sheet, "sprWeapon1/lblDescr").GetComponent<UILabel>().text);
+		foreach (var card in new[] { new[] { "unitCard(Clone)0", "Ludwig, a veteran Feldwebel." }, new[] { "unitCard(Clone)2", "A squad of Grenadiers." } })
+		{
+			TouchDriver.Tap(card[0]);
+			Assert.Equal(card[1], Child(sheet, "lblName").GetComponent<UILabel>().text);
+		}
 
 		Assert.True(NGUIDriver.Click("btnBOOK"));
 		Frames(1);
@@ -188,7 +218,7 @@ public class MiscTests
 		vWinInfoRules rules = Object.FindObjectOfType<vWinInfoRules>();
 		Assert.Equal("Firing", Child(rules, "Background/Title/Descr").GetComponent<UILabel>().text);
 		Assert.Equal(new[] { true, true, true, false }, Enumerable.Range(1, 4).Select(i => Child(rules, "widInfo" + i).gameObject.activeSelf));
-		Assert.Equal("TOPIC_Firing_3", Child(rules, "widInfo3/lblInfo").GetComponent<UILabel>().text);
+		Assert.Equal("If the total reaches the target's defense the target is hit.", Child(rules, "widInfo3/lblInfo").GetComponent<UILabel>().text);
 		Assert.True(Child(rules, "widInfo1/sprInfoBackActive").gameObject.activeSelf);
 		Frames(2.2f);
 		Assert.True(Child(rules, "widInfo2/sprInfoBackActive").gameObject.activeSelf);
@@ -253,25 +283,23 @@ public class MiscTests
 		return ParseObject.GetQuery(className).FindAsync().Result.Count();
 	}
 
-	// From the start, errors go to Parse with the player and the scene, Parse's own connection errors are not
-	// reported, and a run sends at most four; Ctrl+R sends a manual report and says so when it is saved.
+	// In any scene started, logged errors and exceptions go to Parse with the player and the scene, Parse's own
+	// connection errors are not reported, and a run sends at most four; Ctrl+R sends a manual report and says so when it is saved.
 	[Fact]
 	public void ErrorsAreReportedToParseAtMostFourTimesAndAManualReportIsConfirmed()
 	{
-		CrashReporter.IsRegistered = false;
+		CrashReporter.IsRegistered = false; // static, set by the previous tests' starts
 		CrashReporter.ReportedMessages = 0;
-		Play.Start("LevelZero");
+		Play.Start("Skirmish");
 		ParseStore.Clear();
-		EngineHost.Frame();
-		Assert.Equal("MainMenu", Application.loadedLevelName);
 		CrashReporter.ReportedMessages = 0;
 
 		Debug.LogError("SSL connection timeout at api.parse.com");
-		Debug.LogError("boom");
+		Debug.LogException(new System.Exception("boom"));
 		Stopwatch clock = Stopwatch.StartNew();
 		while (Reports("CrashReport8") < 1 && clock.ElapsedMilliseconds < 10000) Thread.Sleep(10);
 		ParseObject report = ParseObject.GetQuery("CrashReport8").FindAsync().Result.Single();
-		Assert.Equal("boom", report.Get<string>("condition"));
+		Assert.Contains("boom", report.Get<string>("condition"));
 		Assert.Equal("Anonymous", report.Get<string>("sender"));
 		Assert.Equal(CrashReporter.Version, report.Get<int>("betaVersion"));
 

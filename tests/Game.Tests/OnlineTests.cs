@@ -68,11 +68,9 @@ public class OnlineTests
 	[Fact]
 	public void ScoresTheGameUploadsComeBackOnItsLeaderboard()
 	{
-		// No scene of the game is needed: an empty one, with the two objects the game's scenes hold.
 		Play.Start("Leaderboard");
 		ParseStore.Clear();
-		new GameObject("ThreadManager").AddComponent<ThreadManager>();
-		LeaderboardHook hook = new GameObject("LeaderboardHook").AddComponent<LeaderboardHook>();
+		LeaderboardHook hook = LeaderboardHook.FindWindow();
 		EngineHost.RunFrames(1);
 		PanelQuickMenu.SetSkirmishWin(0, 0, 3);
 		PanelQuickMenu.SetSkirmishWin(1, 0, 2);
