@@ -42,8 +42,11 @@ namespace UnityEngine
 			}
 			foreach (GameObject g in s_objects) if (g.name == name && g.activeInHierarchy) return g;
 			// A live component's own type name (or "_" and it) is a name its code gives its object at
-			// run time, not a scene object: missing, it is missing, as in Unity.
-			if (Live().Any(m => m.GetType().Name == name.TrimStart('_'))) return null;
+			// run time, not a scene object: missing, it is missing, as in Unity. So is the name of a
+			// class that makes its own object on first use (a static property of its own type, such as
+			// ScoreManager.Window, which keeps what it makes across loads).
+			Type own = FindType(name.TrimStart('_'));
+			if (Live().Any(m => m.GetType().Name == name.TrimStart('_')) || own != null && own.GetProperties(BindingFlags.Static | BindingFlags.Public).Any(p => p.PropertyType == own)) return null;
 			return new GameObject(name) { m_placeholder = true };
 		}
 

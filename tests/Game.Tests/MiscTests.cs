@@ -121,11 +121,12 @@ public class MiscTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The points the score sync uploads are listed per campaign (the sum of its scenarios) and per scenario.
+	// The points the main menu's score sync uploads are listed per campaign (the sum of its scenarios) and per
+	// scenario, with the player's row marked (the synced Parse user is kept across the load).
 	[Fact]
 	public void LeaderboardListsTheSyncedPointsPerCampaignAndPerScenario()
 	{
-		Play.Start("Leaderboard");
+		Play.Start("MainMenu");
 		ParseStore.Clear();
 		CampaignManager.Instance.SetScenarioPoints("TORLETRO1", 700);
 		CampaignManager.Instance.SetScenarioPoints("TORLETRO2", 900);
@@ -134,6 +135,8 @@ public class MiscTests
 		ScoreManager.Window.SynchronizeCurrentUser();
 		Stopwatch clock = Stopwatch.StartNew();
 		while (Reports("Score") < 3 && clock.ElapsedMilliseconds < 10000) Frames(0.1f);
+		Assert.True(NGUIDriver.Click("btnRanking"));
+		Frames(1);
 		Assert.True(NGUIDriver.Click("btnLeaderboard"));
 		Frames(0.5f);
 		Transform grid = Object.FindObjectOfType<WinLeaderboard>().GetGameObjectChild("gridScrScores").transform;
@@ -141,7 +144,9 @@ public class MiscTests
 		{
 			Assert.True(NGUIDriver.Click(pick[0]));
 			while (grid.childCount == 0 && clock.ElapsedMilliseconds < 10000) Frames(0.1f);
-			Assert.Equal(pick[1], Child(Assert.Single(grid.Cast<Transform>()), "lblScore").GetComponent<UILabel>().text);
+			Transform row = Assert.Single(grid.Cast<Transform>());
+			Assert.Equal(pick[1], Child(row, "lblScore").GetComponent<UILabel>().text);
+			Assert.True(Child(row, "sprBackgroundSel").gameObject.activeSelf);
 		}
 		Assert.Empty(EngineHost.Exceptions);
 	}
