@@ -19,6 +19,7 @@ static class Program
 		}
 		EngineHost.SceneNames.AddRange(SceneTable.Order);
 		EngineHost.BuildScene = SceneTable.Build;
+		EngineHost.BuildPrefab = SceneTable.BuildPrefab;
 		MultiplayerManager.Instance.BaseHref = PbemServer.Start();
 		SceneTable.Start(scene);
 		EngineHost.Frame();

@@ -825,6 +825,33 @@ public static class SceneTable
 			new[] { "sprHighscore,sprLevelUp", "UISprite" } }) },
 	};
 
+	// The prefabs the code loads by name (Resources.Load) that are not in src/Resources: rows as a scene's, the first
+	// the prefab itself; an object field may name another of them ("PrefabGameCell=GameCell").
+	public static readonly Dictionary<string, string[][]> Prefabs = new Dictionary<string, string[][]>
+	{
+		{ "GameSwitcher", new[] {
+			new[] { "GameSwitcher", "GameSwitcher", "UnityEngine.AudioSource", "PrefabGameCell=GameCell" },
+			new[] { "GameSwitcher/Anchor" },
+			new[] { "GameSwitcher/Anchor/Window", "UIWidget" },
+			new[] { "GameSwitcher/Anchor/Window/btnShow", "UISprite", "UIButton(GameSwitcher.OnClickTab)" },
+			new[] { "GameSwitcher/Anchor/Window/btnShow/Label", "UILabel" },
+			new[] { "GameSwitcher/Anchor/Window/btnClose", "UISprite", "UIButton(GameSwitcher.OnClickClose)" },
+			new[] { "GameSwitcher/Anchor/Window/games" },
+			new[] { "GameSwitcher/Anchor/Window/games/scrGames", "UIScrollView" },
+			new[] { "GameSwitcher/Anchor/Window/games/scrGames/tblGames", "UITable" },
+			new[] { "GameSwitcher/Anchor/Window/noGamesContainer" },
+			new[] { "GameSwitcher/Anchor/Window/noGamesContainer/btnNewChallenge", "UISprite", "UIButton(GameSwitcher.OpenSceneNewChallenge)" },
+			new[] { "GameSwitcher/Anchor/Window/noGamesContainer/btnChallenges", "UISprite", "UIButton(GameSwitcher.OpenSceneChallenges)" } } },
+		{ "GameCell", new[] {
+			new[] { "GameCell", "UIWidget" },
+			new[] { "GameCell/sprTitle", "UISprite" },
+			new[] { "GameCell/sprTitle/lblTitle", "UILabel" },
+			new[] { "GameCell/lblTurn,lblOpponent", "UILabel" },
+			new[] { "GameCell/sprIconTurnSide1,sprIconTurnSide2", "UISprite" },
+			new[] { "GameCell/texIcon", "UITexture" },
+			new[] { "GameCell/sprBtnPlayGame", "UISprite", "UIButton" } } },
+	};
+
 	// "A/B1,B2/C" stands for the rows "A/B1/C" and "A/B2/C": the same children under each of several parents.
 	static IEnumerable<string[]> Expand(string[] row)
 	{
@@ -858,6 +885,25 @@ public static class SceneTable
 			Console.Out.WriteLine("host: scene '" + scene + "' is not in the scene table");
 			return;
 		}
+		GameObject holder = Build(scene, roots);
+		holder.SetActive(true);
+		foreach (Transform root in holder.transform.Cast<Transform>().ToList()) root.parent = null;
+		UnityEngine.Object.DestroyImmediate(holder);
+	}
+
+	// A prefab of the table (Resources.Load asks for it by name), built as a scene's objects are, out of the scene.
+	public static GameObject BuildPrefab(string name)
+	{
+		string[][] rows;
+		if (!Prefabs.TryGetValue(name, out rows)) return null;
+		GameObject holder = Build(name, rows);
+		GameObject prefab = EngineHost.KeepAsPrefab(holder.transform.GetChild(0).gameObject);
+		UnityEngine.Object.DestroyImmediate(holder);
+		return prefab;
+	}
+
+	static GameObject Build(string scene, string[][] roots)
+	{
 		roots = roots.SelectMany(Expand).ToArray();
 		// Everything is made under one inactive holder, so that all objects are active when the first Awake runs, as
 		// in a loaded scene; Start runs in the order of the table.
@@ -914,9 +960,7 @@ public static class SceneTable
 			if (target == null) Console.Out.WriteLine("host: no " + tm[0] + " in scene '" + scene + "' for button " + click.Key.name);
 			else ((List<EventDelegate>)click.Key.GetType().GetField(click.Key is UIButton ? "onClick" : "onChange").GetValue(click.Key)).Add(new EventDelegate((MonoBehaviour)target, tm[1]));
 		}
-		holder.SetActive(true);
-		foreach (Transform root in holder.transform.Cast<Transform>().ToList()) root.parent = null;
-		UnityEngine.Object.DestroyImmediate(holder);
+		return holder;
 	}
 
 	static void SetValue(GameObject go, string entry, Dictionary<string, GameObject> made)
@@ -936,7 +980,7 @@ public static class SceneTable
 			PropertyInfo p = f == null ? c.GetType().GetProperty(key) : null;
 			if (f == null && (p == null || !p.CanWrite)) continue;
 			Type t = f != null ? f.FieldType : p.PropertyType, e = t.IsArray ? t.GetElementType() : t;
-			Func<string, object> obj = path => e == typeof(GameObject) ? made[path] : (object)made[path].GetComponent(e);
+			Func<string, object> obj = path => e == typeof(GameObject) ? (made.ContainsKey(path) ? made[path] : Resources.Load<GameObject>(path)) : (object)made[path].GetComponent(e);
 			object set;
 			if (e != typeof(GameObject) && !typeof(Component).IsAssignableFrom(e)) set = Newtonsoft.Json.JsonConvert.DeserializeObject(value, t);
 			else if (!t.IsArray) set = obj(value);

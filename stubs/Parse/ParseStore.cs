@@ -19,6 +19,15 @@ namespace Parse
             new Dictionary<string, KeyValuePair<string, string>>();
         static int nextId;
 
+        // The app's own data, there before any client saves: its Config row, with the lowest
+        // online (multiplayer) version of the game it lets play.
+        static readonly Dictionary<string, object> Config = new Dictionary<string, object> { { "MPVersion", 101 } };
+
+        static ParseStore()
+        {
+            Clear();
+        }
+
         internal sealed class Pointer
         {
             public string ClassName;
@@ -32,6 +41,7 @@ namespace Parse
                 classes.Clear();
                 users.Clear();
                 ParseUser.CurrentUser = null;
+                classes["Config"] = new Dictionary<string, Dictionary<string, object>> { { "config", new Dictionary<string, object>(Config) } };
             }
         }
 

@@ -24,7 +24,6 @@ public static class PbemServer
     public const int WrongChallengePassword = 5;
     public const int NotYourTurn = 7;
     public const int UnknownGame = 8;
-    public const int MissingLogin = 10;
     public const int UnknownSerial = 11;
     public const int OwnChallenge = 12;
     public const int GameIsOver = 13;
@@ -243,7 +242,7 @@ public static class PbemServer
     {
         string login = Get(q, "login"), password = Get(q, "password");
         if (string.IsNullOrEmpty(login) || string.IsNullOrEmpty(password))
-            return Error(MissingLogin, "register_ipad.php", "login and password are required");
+            return Error(WrongLogin, "register_ipad.php", "login and password are required");
         if (accounts.ContainsKey(login))
             return Error(LoginTaken, "register_ipad.php", "login already registered");
         var account = new Account { Login = login, Password = password, Email = Get(q, "email"), Serial = "PBEM-" + (++lastSerial).ToString("D8", CultureInfo.InvariantCulture) };

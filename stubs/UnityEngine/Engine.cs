@@ -27,6 +27,12 @@ namespace UnityEngine
 
 		// ---------- registry ----------
 		internal static void Register(GameObject go) { s_objects.Add(go); }
+		internal static void MakeAsset(GameObject go)
+		{
+			go.m_isAsset = true;
+			s_objects.Remove(go);
+			foreach (Transform t in go.m_transform.m_children) MakeAsset(t.m_gameObject);
+		}
 		internal static List<GameObject> Scene() { return s_objects.Where(g => !g.m_destroyed).ToList(); }
 		internal static List<Transform> Roots() { return s_objects.Where(g => !g.m_destroyed && g.m_transform.m_parent == null).Select(g => g.m_transform).ToList(); }
 

@@ -28,6 +28,16 @@ namespace UnityEngine
 		public static string ResourcesFolder { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		/// <summary>Called with the level name after Application.LoadLevel has cleared the old scene.</summary>
 		public static Action<string> BuildScene;
+		/// <summary>Called by Resources.Load with the name of a prefab that is not in the Resources folder: the host's prefab, or null for a blank placeholder.</summary>
+		public static Func<string, GameObject> BuildPrefab;
+		/// <summary>Takes an object tree the host built out of the scene as a prefab asset: detached, never awake or updated.</summary>
+		public static GameObject KeepAsPrefab(GameObject root)
+		{
+			if (root.m_transform.m_parent != null) root.m_transform.m_parent.m_children.Remove(root.m_transform);
+			root.m_transform.m_parent = null;
+			Engine.MakeAsset(root);
+			return root;
+		}
 		/// <summary>Level names in build order, for Application.LoadLevel(int) and loadedLevel.</summary>
 		public static List<string> SceneNames { get; } = new List<string>();
 		/// <summary>Set by Application.Quit.</summary>

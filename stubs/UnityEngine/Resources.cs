@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.Resources: data files (xml, csv, txt, json, bytes) are read from EngineHost.ResourcesFolder;
-// art that is not there comes back as a blank object of the asked type.
+// art that is not there comes back as a blank object of the asked type (a prefab: the host's, if it has one).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,7 +73,7 @@ namespace UnityEngine
 			}
 			else if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{
-				var prefab = new GameObject(LastName(path), true) { m_placeholder = true };
+				var prefab = (EngineHost.BuildPrefab == null ? null : EngineHost.BuildPrefab(LastName(path))) ?? new GameObject(LastName(path), true) { m_placeholder = true };
 				o = type == typeof(GameObject) ? (Object)prefab : prefab.GetComponent(type);
 			}
 			else if (typeof(Object).IsAssignableFrom(type) && !type.IsAbstract)

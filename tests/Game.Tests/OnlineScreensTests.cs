@@ -15,6 +15,7 @@ public class OnlineScreensTests
 	static MultiplayerManager Connect()
 	{
 		PbemServer.Reset();
+		ParseStore.Clear();
 		MultiplayerManager mm = MultiplayerManager.Instance;
 		mm.BaseHref = PbemServer.Start();
 		mm.IsAuthenticated = false;
@@ -88,21 +89,26 @@ public class OnlineScreensTests
 		return condition();
 	}
 
-	static bool Shown(string name) { return EngineHost.AllObjects.Any(g => g.name == name); }
+	static bool Shown(string path) { return Found(path).Length > 0; }
 
 	static string Label(string path) { return At(path).GetComponent<UILabel>().text; }
 
 	// The active object whose path ends with that one.
 	static GameObject At(string path)
 	{
-		GameObject[] found = EngineHost.AllObjects.Where(g =>
+		GameObject[] found = Found(path);
+		Assert.True(found.Length == 1, "no single " + path + "\n" + NGUIDriver.Show());
+		return found[0];
+	}
+
+	static GameObject[] Found(string path)
+	{
+		return EngineHost.AllObjects.Where(g =>
 		{
 			string p = g.name;
 			for (Transform t = g.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
 			return ("/" + p).EndsWith("/" + path);
 		}).ToArray();
-		Assert.True(found.Length == 1, "no single " + path + "\n" + NGUIDriver.Show());
-		return found[0];
 	}
 
 	// The lobby of the player logged in; its refresh button (two seconds after the last request)
@@ -138,7 +144,7 @@ public class OnlineScreensTests
 		OpenLobby("bert", "gridScrChallenges");
 		Click("sprBtnChallenges");
 		Click("sprBtnAcceptChallenge");
-		Assert.True(Until(() => Shown("sprBtnPlayGame") || Shown("lblWaiting")));
+		Assert.True(Until(() => Shown("gridScrMyGames/1/sprBtnPlayGame") || Shown("lblWaiting")));
 	}
 
 	// (The login panel stores the login in the player's preferences, which Play.Start makes anew.)
@@ -235,7 +241,7 @@ public class OnlineScreensTests
 		MapPreviewer preview = GameObject.Find("MapPreviewerContainer").GetComponentInChildren<MapPreviewer>();
 		Assert.NotEmpty(preview.Tiles);
 		Click("sprBtnAcceptChallenge");
-		Assert.True(Until(() => Shown("sprBtnPlayGame")));
+		Assert.True(Until(() => Shown("gridScrMyGames/1/sprBtnPlayGame")));
 		Assert.Equal("anna", Label("gridScrMyGames/1/lblOpponent"));
 		Assert.False(Shown("lblWaiting"));
 		Assert.Equal(1, ServerGames().Single().Players.Single(p => p.Name == "bert").Side);
@@ -243,7 +249,7 @@ public class OnlineScreensTests
 		OpenLobby("anna", "gridScrMyGames");
 		Assert.Equal("bert", Label("gridScrMyGames/1/lblOpponent"));
 		Assert.True(Shown("lblWaiting"));
-		Assert.False(Shown("sprBtnPlayGame"));
+		Assert.False(Shown("gridScrMyGames/1/sprBtnPlayGame"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -295,7 +301,7 @@ public class OnlineScreensTests
 		ChallengeAccepted("1");
 		Click("sprBtnResignGame");
 		Click("sprBtnOk");
-		Assert.False(Shown("sprBtnPlayGame"));
+		Assert.False(Shown("gridScrMyGames/1/sprBtnPlayGame"));
 		Assert.True(Until(() => !mm.IsUploadingInstance));
 
 		LogIn("anna");
@@ -322,7 +328,7 @@ public class OnlineScreensTests
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("0");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
 		EngineHost.Frame();
 		Assert.Equal(PlayerSide.GERMAN, mm.PlayingScenario.GameState.OwnSide);
@@ -338,7 +344,7 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 
 		OpenLobby("anna", "gridScrMyGames");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
 		EngineHost.Frame();
 		GameState bought = mm.PlayingScenario.GameState;
@@ -352,7 +358,7 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 
 		OpenLobby("bert", "gridScrMyGames");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => SMTransition.LastLoadedLevel == "FieldMain"));
 		Assert.Equal(Phase.DEPLOY, mm.PlayingScenario.GameState.Phase);
 		Assert.Equal(PlayerSide.GERMAN, mm.PlayingScenario.GameState.OwnSide);
@@ -362,8 +368,7 @@ public class OnlineScreensTests
 	// The online version the service's config names (Parse) is checked on the main thread.
 	static void OnlineVersion(int version)
 	{
-		ParseStore.Clear();
-		var config = new ParseObject("Config");
+		ParseObject config = ParseObject.GetQuery("Config").FirstAsync().Result;
 		config["MPVersion"] = version;
 		config.SaveAsync().Wait();
 	}
@@ -377,7 +382,6 @@ public class OnlineScreensTests
 		OnlineVersion(CrashReporter.Version + 1);
 		Account("anna");
 		OpenLobbyEmpty("anna");
-		new GameObject("ThreadManager").AddComponent<ThreadManager>();
 		Assert.True(Until(() => Shown("winMessage")));
 		Assert.Equal("A new version of the game is available. Please, upgrade it to play in Multiplayer mode.", Label("winMessage/lblMessage"));
 		Assert.Equal(CrashReporter.Version + 1, PlayerPrefs.GetInt("lastMPVersion", 0));
@@ -391,7 +395,6 @@ public class OnlineScreensTests
 	public void OutsideTheLobbyTheSwitcherKeepsTheGamesWaitingForThePlayer()
 	{
 		Connect();
-		OnlineVersion(CrashReporter.Version);
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("0");
@@ -401,7 +404,6 @@ public class OnlineScreensTests
 		Click("ToggleSide2");
 		Click("sprBtnIssueChallenge");
 		OpenLobby("bert", "gridScrChallenges");
-		new GameObject("ThreadManager").AddComponent<ThreadManager>();
 		Click("sprBtnChallenges");
 		Click("sprBtnAcceptChallenge");
 		Assert.True(Until(() => Cells("gridScrMyGames") == 2));
@@ -423,7 +425,7 @@ public class OnlineScreensTests
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("1");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
 		EngineHost.RunSeconds(2);
 		Click("btn_OK_MISSION");

@@ -14,6 +14,7 @@ static class Play
 		EngineHost.SceneNames.Clear();
 		EngineHost.SceneNames.AddRange(SceneTable.Order);
 		EngineHost.BuildScene = SceneTable.Build;
+		EngineHost.BuildPrefab = SceneTable.BuildPrefab;
 		SceneTable.Start(scene);
 		EngineHost.Frame();
 	}
