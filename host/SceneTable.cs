@@ -125,6 +125,7 @@ public static class SceneTable
 			new[] { "Camera2D/Panel_Chat/btnClose", "UISprite", "UIButton(vChatWindow.Button_Click)" },
 			new[] { "Camera2D/Panel_Chat/Phrases" },
 			new[] { "Camera2D/Panel_Chat/Phrases/btnPhrase_1,btnPhrase_2,btnPhrase_3,btnPhrase_4,btnPhrase_5,btnPhrase_6,btnPhrase_7,btnPhrase_8", "UISprite", "UIButton(vChatWindow.Button_Click)" },
+			new[] { "ParseWindow", "vParseWindow" },
 			new[] { "Camera2D/Panel_BoxRight/sprUnit,sprJobDone", "UISprite" },
 			new[] { "Camera2D/Panel_BoxRight/lblUnitName", "UILabel" },
 			new[] { "Camera2D/Panel_Messages", "UIPanel", "vWinMessages" },

@@ -102,7 +102,7 @@ public class vBoxRight : vNguiWindow
 			}
 			else
 			{
-				wm.EndTurn_Click();
+				EndTurn();
 			}
 		}
 		else if (go.name == "btnMenu")
@@ -126,7 +126,17 @@ public class vBoxRight : vNguiWindow
 
 	public void callback_ConfirmEndSupply()
 	{
+		EndTurn();
+	}
+
+	// Against the computer EndTurn_Click goes on to the agent itself; online the agent is entered
+	// here, and it hands the ended turn to the wait state, which uploads it.
+	void EndTurn()
+	{
 		game_world.CIM.NguiWindowsManager.EndTurn_Click();
+		fsmGameStateBasic_GameArea fsm = game_world.CIM.GameStateBasic;
+		if (!Settings.PlayAgaistAI)
+			fsm.GoToState(fsm.S_BasicGameStateSpottedEvent, fsm.S_BasicGameStateAgent);
 	}
 
 	public void callback_CancelEndSupply()

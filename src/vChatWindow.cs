@@ -3,8 +3,8 @@ using System.Collections.Generic;
 
 /// <summary>
 /// The battle's chat panel (one in the scene, reached through Window). It lists the chat messages
-/// the game state carries (sender and text); in compose mode it also shows the phrase buttons,
-/// each of which sends its phrase code to the opponent. Close hides it.
+/// the game state carries (sender and text) and, unless shown read-only, the phrase buttons, each
+/// of which sends its phrase code to the opponent. Close hides it.
 /// </summary>
 public class vChatWindow : MonoBehaviour
 {
@@ -39,12 +39,12 @@ public class vChatWindow : MonoBehaviour
 		}
 	}
 
-	public void Show(bool compose)
+	public void Show(bool readOnly)
 	{
 		SetVisible(true);
 		IsShown = true;
 		if (goPhrases != null)
-			goPhrases.SetActive(compose);
+			goPhrases.SetActive(!readOnly);
 
 		if (lblMessages != null) {
 			string text = string.Empty;

@@ -24,6 +24,32 @@ public class vParseWindow : MonoBehaviour
         }
     }
 
+    // While listening, asks every interval seconds (the first time at once) for the newest chat
+    // message of this game that the opponent sent after the last one shown, and shows it.
+    void Update()
+    {
+        if (currentQueryTask != null && currentQueryTask.IsCompleted)
+        {
+            // A failed query is one that found no newer message.
+            if (currentQueryTask.Exception == null)
+            {
+                lastChatItemDate = currentQueryTask.Result.CreatedAt;
+                checkedChatCount++;
+                ListenMessages(currentQueryTask.Result.Get<int>("message"));
+            }
+            currentQueryTask = null;
+        }
+        if (!mustListenChatMessages || currentQueryTask != null || (!isFirstCheck && Time.time - lastChatCheckTime < interval))
+            return;
+        isFirstCheck = false;
+        lastChatCheckTime = Time.time;
+        MultiplayerManager mm = MultiplayerManager.Instance;
+        ParseQuery<ParseObject> query = ParseObject.GetQuery("ChatMessages").WhereEqualTo("game", mm.PlayingGamesList.InstanceID.ToString()).WhereNotEqualTo("sender", mm.OwnName);
+        if (lastChatItemDate.HasValue)
+            query = query.WhereGreaterThan("createdAt", lastChatItemDate.Value);
+        currentQueryTask = query.OrderByDescending("createdAt").FirstAsync();
+    }
+
     public void ListenMessages(int message)
     {
         Debug.Log("****** RECEIVED CHAT *****************");

@@ -19,6 +19,7 @@ namespace Parse
 
         public string ClassName { get; private set; }
         public string ObjectId { get; internal set; }
+        public DateTime? CreatedAt { get; internal set; }
         public ParseACL ACL { get; set; }
 
         public object this[string key]

@@ -35,9 +35,22 @@ namespace Parse
             return With(q => q.filters.Add(o => o.ContainsKey(key) && Same(o[key], value)));
         }
 
+        public ParseQuery<T> WhereNotEqualTo(string key, object value)
+        {
+            return With(q => q.filters.Add(o => !o.ContainsKey(key) || !Same(o[key], value)));
+        }
+
         public ParseQuery<T> WhereGreaterThan(string key, object value)
         {
-            return With(q => q.filters.Add(o => o.ContainsKey(key) && Compare(o[key], value) > 0));
+            return With(q => q.filters.Add(o => Value(o, key) != null && Compare(Value(o, key), value) > 0));
+        }
+
+        // A field, or the creation date under the service's key "createdAt".
+        static object Value(ParseObject o, string key)
+        {
+            if (key == "createdAt")
+                return o.CreatedAt;
+            return o.ContainsKey(key) ? o[key] : null;
         }
 
         public ParseQuery<T> WhereExists(string key)
@@ -69,7 +82,7 @@ namespace Parse
         {
             IEnumerable<ParseObject> rows = Matches();
             if (orderKey != null)
-                rows = rows.OrderByDescending(o => o.ContainsKey(orderKey) ? o[orderKey] : null, Comparer<object>.Create(Compare));
+                rows = rows.OrderByDescending(o => Value(o, orderKey), Comparer<object>.Create(Compare));
             if (limit.HasValue)
                 rows = rows.Take(limit.Value);
             return rows.Cast<T>().ToList();
@@ -119,6 +132,8 @@ namespace Parse
                 return (a == null ? 0 : 1) - (b == null ? 0 : 1);
             if (IsNumber(a) && IsNumber(b))
                 return Convert.ToDouble(a, CultureInfo.InvariantCulture).CompareTo(Convert.ToDouble(b, CultureInfo.InvariantCulture));
+            if (a is DateTime && b is DateTime)
+                return ((DateTime)a).CompareTo((DateTime)b);
             return string.CompareOrdinal(a.ToString(), b.ToString());
         }
     }

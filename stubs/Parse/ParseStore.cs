@@ -18,6 +18,9 @@ namespace Parse
         static readonly Dictionary<string, KeyValuePair<string, string>> users =
             new Dictionary<string, KeyValuePair<string, string>>();
         static int nextId;
+        // className/objectId -> creation date (kept apart from the fields, as the service does)
+        static readonly Dictionary<string, DateTime> created = new Dictionary<string, DateTime>();
+        static DateTime lastCreated;
 
         // The app's own data, there before any client saves: its Config row, with the lowest
         // online (multiplayer) version of the game it lets play.
@@ -40,6 +43,7 @@ namespace Parse
             {
                 classes.Clear();
                 users.Clear();
+                created.Clear();
                 ParseUser.CurrentUser = null;
                 classes["Config"] = new Dictionary<string, Dictionary<string, object>> { { "config", new Dictionary<string, object>(Config) } };
             }
@@ -66,7 +70,12 @@ namespace Parse
                     }
                 }
                 if (obj.ObjectId == null)
+                {
                     obj.ObjectId = (++nextId).ToString("x10", CultureInfo.InvariantCulture);
+                    // Each object is created later than the one before, so "newer than" is never a tie.
+                    lastCreated = DateTime.UtcNow > lastCreated ? DateTime.UtcNow : lastCreated.AddTicks(1);
+                    obj.CreatedAt = created[obj.ClassName + "/" + obj.ObjectId] = lastCreated;
+                }
                 Dictionary<string, Dictionary<string, object>> table;
                 if (!classes.TryGetValue(obj.ClassName, out table))
                     classes[obj.ClassName] = table = new Dictionary<string, Dictionary<string, object>>();
@@ -114,6 +123,9 @@ namespace Parse
         {
             var obj = className == ParseUser.UserClassName ? new ParseUser() : new ParseObject(className);
             obj.ObjectId = objectId;
+            DateTime date;
+            if (created.TryGetValue(className + "/" + objectId, out date))
+                obj.CreatedAt = date;
             Dictionary<string, Dictionary<string, object>> table;
             Dictionary<string, object> fields;
             if (!classes.TryGetValue(className, out table) || !table.TryGetValue(objectId, out fields))

@@ -318,9 +318,28 @@ public class OnlineScreensTests
 		return EngineHost.AllObjects.Single(g => g.transform.parent != null && g.transform.parent.name == "tblSideBar" && g.name.EndsWith("-" + tile)).name;
 	}
 
+	// The player of the game opens its battle (scene FieldMain) and reads the mission info.
+	static void Battle()
+	{
+		Click("gridScrMyGames/1/sprBtnPlayGame");
+		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
+		EngineHost.RunSeconds(2);
+		Click("btn_OK_MISSION");
+		EngineHost.RunSeconds(2);
+	}
+
+	// The end of the deployment is uploaded, and the other player opens the lobby.
+	static void EndDeploymentFor(string login)
+	{
+		Click("btn_BACK");
+		Assert.True(Until(() => ServerGames().Single().TurnPlayer == login));
+		OpenLobby(login, "gridScrMyGames");
+	}
+
 	// An online game starts with both players buying their armies in turn (scene MpPurchase): each
 	// purchase is uploaded and hands the turn over, an army without orders is refused, and once
-	// both have bought, the player of the initiative side opens the battle.
+	// both have bought, the player of the initiative side opens the battle; the opponent is the
+	// other player, who downloads the uploaded deployment and deploys in turn.
 	[Fact]
 	public void PurchaseTurnsAreUploadedAndHandTheGameOverUntilTheBattle()
 	{
@@ -358,11 +377,17 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 
 		OpenLobby("bert", "gridScrMyGames");
-		Click("gridScrMyGames/1/sprBtnPlayGame");
-		Assert.True(Until(() => SMTransition.LastLoadedLevel == "FieldMain"));
+		Battle();
 		Assert.Equal(Phase.DEPLOY, mm.PlayingScenario.GameState.Phase);
 		Assert.Equal(PlayerSide.GERMAN, mm.PlayingScenario.GameState.OwnSide);
 		Assert.Equal(2, mm.PlayingScenario.GameState.Armies.Count(a => a.HasPurchased));
+		EndDeploymentFor("anna");
+		Battle();
+		fsmGameStateBasic_GameArea fsm = Settings.GAMEWORLD.CIM.GameStateBasic;
+		Assert.Same(fsm.S_BasicGameStateDeploy, fsm.CurrentState);
+		Assert.Equal(PlayerSide.ALLIES, mm.PlayingScenario.GameState.OwnSide);
+		Assert.All(mm.PlayingScenario.GameState.Armies[0].Units, u => Assert.NotNull(u.Square));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// The online version the service's config names (Parse) is checked on the main thread.
@@ -389,10 +414,11 @@ public class OnlineScreensTests
 		Assert.True(Until(() => Application.loadedLevelName == "LevelZero" || Application.loadedLevelName == "MainMenu", 5));
 	}
 
-	// Outside the lobby the switcher's manager asks for the games every ten seconds and keeps the
-	// ones waiting for the player that the player has not opened yet.
+	// Outside the lobby the switcher's manager asks for the games every ten seconds; in a battle the
+	// switcher lists the player's other game waiting for them, and asks before leaving an
+	// unfinished turn.
 	[Fact]
-	public void OutsideTheLobbyTheSwitcherKeepsTheGamesWaitingForThePlayer()
+	public void InABattleTheSwitcherListsTheOtherGameAndWarnsOfTheUnfinishedTurn()
 	{
 		Connect();
 		Account("anna");
@@ -407,37 +433,36 @@ public class OnlineScreensTests
 		Click("sprBtnChallenges");
 		Click("sprBtnAcceptChallenge");
 		Assert.True(Until(() => Cells("gridScrMyGames") == 2));
-		Click("gridScrMyGames/1/sprBtnPlayGame");
-		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
+		Click("gridScrMyGames/2/sprBtnPlayGame");
+		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
 		Assert.True(Until(() => GameSwitcherManager.Manager.IsOutdated == false));
 
 		EngineHost.RunSeconds(10);
-		Assert.True(Until(() => GameSwitcherManager.Manager.games != null && GameSwitcherManager.Manager.games.Count == 1));
-		Assert.Equal("Online: The House", GameSwitcherManager.Manager.games.Single().GameName);
+		Assert.True(Until(() => Shown("tblGames/1/sprBtnPlayGame")));
+		Assert.Equal("Online: Recruit and Hold", Label("tblGames/1/sprTitle/lblTitle"));
+		Click("tblGames/1/sprBtnPlayGame");
+		Assert.Equal("Incomplete Turn!", Label("winMessage/lblTitle"));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// In the battle of an online game the chat button opens the chat panel with the game's chat
-	// messages, and its close button hides it again.
+	// In the battle of an online game the chat button opens the chat with its phrases; a phrase
+	// sent by one player shows on the other's phase banner in their battle.
 	[Fact]
-	public void InTheOnlineBattleTheChatButtonOpensTheChat()
+	public void APhraseSentInTheBattleShowsOnTheOpponentsBanner()
 	{
 		Connect();
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("1");
-		Click("gridScrMyGames/1/sprBtnPlayGame");
-		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
-		EngineHost.RunSeconds(2);
-		Click("btn_OK_MISSION");
-		EngineHost.RunSeconds(2);
+		Battle();
 		Assert.False(Shown("lblMessages"));
-
 		Click("btnChat");
-		Assert.True(vChatWindow.IsShown);
-		Assert.True(Shown("lblMessages"));
 		Assert.Equal("", Label("Panel_Chat/lblMessages"));
-		Click("Panel_Chat/btnClose");
+		Click("btnPhrase_1");
 		Assert.False(vChatWindow.IsShown);
-		Assert.False(Shown("lblMessages"));
+		EndDeploymentFor("anna");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
+		Assert.True(Until(() => Shown("lblMsgChat") && Label("lblMsgChat") == "Good luck!"));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
