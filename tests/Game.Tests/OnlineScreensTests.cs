@@ -180,7 +180,7 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The panel shows the server's refusal and the menu stays; a stored login is tried quietly at
+	// The panel shows the server's refusals (an empty registration too) and the menu stays; a stored login is tried quietly at
 	// the start, so the multiplayer button then opens the lobby straight away.
 	[Fact]
 	public void LoginPanelShowsRefusalsAndAStoredLoginOpensTheLobbyWithoutIt()
@@ -203,6 +203,10 @@ public class OnlineScreensTests
 		Click("btnRegister");
 		Assert.True(Until(() => Label("lblMessage") != ""));
 		Assert.Equal("This user name is already taken.", Label("lblMessage"));
+		NGUIDriver.Type("inputLogin", "");
+		Click("btnRegister");
+		Assert.True(Until(() => Label("lblMessage") != ""));
+		Assert.Equal("Wrong user name or password.", Label("lblMessage"));
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.True(string.IsNullOrEmpty(ScoreManager.Window.LoginLastId));
 
