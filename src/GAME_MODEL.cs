@@ -24,7 +24,6 @@ public class GAME_MODEL
     {
         scenario = null;
         scenario = MultiplayerManager.Instance.PlayingScenario ?? PanelQuickMenu.Scenario ?? CampaignManager.Instance.PlayingScenario ?? new Scenario { Src = scenarioName };
-        Settings.PlayAgaistAI = MultiplayerManager.Instance.PlayingScenario == null;
         Debug.Log("****** START SCENARIO: " + scenario.ToXmlString());
 
         this.gameState = scenario.GameState;

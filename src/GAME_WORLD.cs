@@ -112,6 +112,7 @@ public class GAME_WORLD : MonoBehaviour {
         UnityEngine.Random.seed = (int)Time.time;
 		GAME_Scenario = new GAME_SCENARIO(this);
 		
+		Settings.PlayAgaistAI = MultiplayerManager.Instance.PlayingScenario == null;
 		// Resuming from undo takes precedence over the saved-game flag. Without either, the named
 		// scenario starts fresh.
 		if (Settings.SCENARIO_LOADFROMUNDO)
