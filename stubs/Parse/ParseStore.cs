@@ -1,5 +1,5 @@
 // Stands in for the Parse cloud back end: an in-process store that keeps saved objects per class
-// and answers the queries of the Parse stand-in (ParseObject, ParseQuery, ParseUser).
+// and answers the queries of the Parse stand-in (ParseObject, ParseQuery, ParseUser); it holds the app's own Config row.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
