@@ -15,6 +15,7 @@ public class OnlineScreensTests
 	static MultiplayerManager Connect()
 	{
 		PbemServer.Reset();
+		ParseStore.Clear();
 		MultiplayerManager mm = MultiplayerManager.Instance;
 		mm.BaseHref = PbemServer.Start();
 		mm.IsAuthenticated = false;
@@ -88,21 +89,26 @@ public class OnlineScreensTests
 		return condition();
 	}
 
-	static bool Shown(string name) { return EngineHost.AllObjects.Any(g => g.name == name); }
+	static bool Shown(string path) { return Found(path).Length > 0; }
 
 	static string Label(string path) { return At(path).GetComponent<UILabel>().text; }
 
 	// The active object whose path ends with that one.
 	static GameObject At(string path)
 	{
-		GameObject[] found = EngineHost.AllObjects.Where(g =>
+		GameObject[] found = Found(path);
+		Assert.True(found.Length == 1, "no single " + path + "\n" + NGUIDriver.Show());
+		return found[0];
+	}
+
+	static GameObject[] Found(string path)
+	{
+		return EngineHost.AllObjects.Where(g =>
 		{
 			string p = g.name;
 			for (Transform t = g.transform.parent; t != null; t = t.parent) p = t.name + "/" + p;
 			return ("/" + p).EndsWith("/" + path);
 		}).ToArray();
-		Assert.True(found.Length == 1, "no single " + path + "\n" + NGUIDriver.Show());
-		return found[0];
 	}
 
 	// The lobby of the player logged in; its refresh button (two seconds after the last request)
@@ -138,7 +144,7 @@ public class OnlineScreensTests
 		OpenLobby("bert", "gridScrChallenges");
 		Click("sprBtnChallenges");
 		Click("sprBtnAcceptChallenge");
-		Assert.True(Until(() => Shown("sprBtnPlayGame") || Shown("lblWaiting")));
+		Assert.True(Until(() => Shown("gridScrMyGames/1/sprBtnPlayGame") || Shown("lblWaiting")));
 	}
 
 	// (The login panel stores the login in the player's preferences, which Play.Start makes anew.)
@@ -174,7 +180,7 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// The panel shows the server's refusal and the menu stays; a stored login is tried quietly at
+	// The panel shows the server's refusals (an empty registration too) and the menu stays; a stored login is tried quietly at
 	// the start, so the multiplayer button then opens the lobby straight away.
 	[Fact]
 	public void LoginPanelShowsRefusalsAndAStoredLoginOpensTheLobbyWithoutIt()
@@ -197,6 +203,10 @@ public class OnlineScreensTests
 		Click("btnRegister");
 		Assert.True(Until(() => Label("lblMessage") != ""));
 		Assert.Equal("This user name is already taken.", Label("lblMessage"));
+		NGUIDriver.Type("inputLogin", "");
+		Click("btnRegister");
+		Assert.True(Until(() => Label("lblMessage") != ""));
+		Assert.Equal("Wrong user name or password.", Label("lblMessage"));
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.True(string.IsNullOrEmpty(ScoreManager.Window.LoginLastId));
 
@@ -235,7 +245,7 @@ public class OnlineScreensTests
 		MapPreviewer preview = GameObject.Find("MapPreviewerContainer").GetComponentInChildren<MapPreviewer>();
 		Assert.NotEmpty(preview.Tiles);
 		Click("sprBtnAcceptChallenge");
-		Assert.True(Until(() => Shown("sprBtnPlayGame")));
+		Assert.True(Until(() => Shown("gridScrMyGames/1/sprBtnPlayGame")));
 		Assert.Equal("anna", Label("gridScrMyGames/1/lblOpponent"));
 		Assert.False(Shown("lblWaiting"));
 		Assert.Equal(1, ServerGames().Single().Players.Single(p => p.Name == "bert").Side);
@@ -243,7 +253,7 @@ public class OnlineScreensTests
 		OpenLobby("anna", "gridScrMyGames");
 		Assert.Equal("bert", Label("gridScrMyGames/1/lblOpponent"));
 		Assert.True(Shown("lblWaiting"));
-		Assert.False(Shown("sprBtnPlayGame"));
+		Assert.False(Shown("gridScrMyGames/1/sprBtnPlayGame"));
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
@@ -295,7 +305,7 @@ public class OnlineScreensTests
 		ChallengeAccepted("1");
 		Click("sprBtnResignGame");
 		Click("sprBtnOk");
-		Assert.False(Shown("sprBtnPlayGame"));
+		Assert.False(Shown("gridScrMyGames/1/sprBtnPlayGame"));
 		Assert.True(Until(() => !mm.IsUploadingInstance));
 
 		LogIn("anna");
@@ -312,9 +322,28 @@ public class OnlineScreensTests
 		return EngineHost.AllObjects.Single(g => g.transform.parent != null && g.transform.parent.name == "tblSideBar" && g.name.EndsWith("-" + tile)).name;
 	}
 
+	// The player of the game opens its battle (scene FieldMain) and reads the mission info.
+	static void Battle()
+	{
+		Click("gridScrMyGames/1/sprBtnPlayGame");
+		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
+		EngineHost.RunSeconds(2);
+		Click("btn_OK_MISSION");
+		EngineHost.RunSeconds(2);
+	}
+
+	// The end of the deployment is uploaded, and the other player opens the lobby.
+	static void EndDeploymentFor(string login)
+	{
+		Click("btn_BACK");
+		Assert.True(Until(() => ServerGames().Single().TurnPlayer == login));
+		OpenLobby(login, "gridScrMyGames");
+	}
+
 	// An online game starts with both players buying their armies in turn (scene MpPurchase): each
 	// purchase is uploaded and hands the turn over, an army without orders is refused, and once
-	// both have bought, the player of the initiative side opens the battle.
+	// both have bought, the player of the initiative side opens the battle; the opponent is the
+	// other player, who downloads the uploaded deployment and deploys in turn.
 	[Fact]
 	public void PurchaseTurnsAreUploadedAndHandTheGameOverUntilTheBattle()
 	{
@@ -322,7 +351,7 @@ public class OnlineScreensTests
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("0");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
 		EngineHost.Frame();
 		Assert.Equal(PlayerSide.GERMAN, mm.PlayingScenario.GameState.OwnSide);
@@ -338,7 +367,7 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 
 		OpenLobby("anna", "gridScrMyGames");
-		Click("sprBtnPlayGame");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
 		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
 		EngineHost.Frame();
 		GameState bought = mm.PlayingScenario.GameState;
@@ -352,18 +381,23 @@ public class OnlineScreensTests
 		Assert.Empty(EngineHost.Exceptions);
 
 		OpenLobby("bert", "gridScrMyGames");
-		Click("sprBtnPlayGame");
-		Assert.True(Until(() => SMTransition.LastLoadedLevel == "FieldMain"));
+		Battle();
 		Assert.Equal(Phase.DEPLOY, mm.PlayingScenario.GameState.Phase);
 		Assert.Equal(PlayerSide.GERMAN, mm.PlayingScenario.GameState.OwnSide);
 		Assert.Equal(2, mm.PlayingScenario.GameState.Armies.Count(a => a.HasPurchased));
+		EndDeploymentFor("anna");
+		Battle();
+		fsmGameStateBasic_GameArea fsm = Settings.GAMEWORLD.CIM.GameStateBasic;
+		Assert.Same(fsm.S_BasicGameStateDeploy, fsm.CurrentState);
+		Assert.Equal(PlayerSide.ALLIES, mm.PlayingScenario.GameState.OwnSide);
+		Assert.All(mm.PlayingScenario.GameState.Armies[0].Units, u => Assert.NotNull(u.Square));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// The online version the service's config names (Parse) is checked on the main thread.
 	static void OnlineVersion(int version)
 	{
-		ParseStore.Clear();
-		var config = new ParseObject("Config");
+		ParseObject config = ParseObject.GetQuery("Config").FirstAsync().Result;
 		config["MPVersion"] = version;
 		config.SaveAsync().Wait();
 	}
@@ -377,7 +411,6 @@ public class OnlineScreensTests
 		OnlineVersion(CrashReporter.Version + 1);
 		Account("anna");
 		OpenLobbyEmpty("anna");
-		new GameObject("ThreadManager").AddComponent<ThreadManager>();
 		Assert.True(Until(() => Shown("winMessage")));
 		Assert.Equal("A new version of the game is available. Please, upgrade it to play in Multiplayer mode.", Label("winMessage/lblMessage"));
 		Assert.Equal(CrashReporter.Version + 1, PlayerPrefs.GetInt("lastMPVersion", 0));
@@ -385,13 +418,13 @@ public class OnlineScreensTests
 		Assert.True(Until(() => Application.loadedLevelName == "LevelZero" || Application.loadedLevelName == "MainMenu", 5));
 	}
 
-	// Outside the lobby the switcher's manager asks for the games every ten seconds and keeps the
-	// ones waiting for the player that the player has not opened yet.
+	// Outside the lobby the switcher's manager asks for the games every ten seconds; in a battle the
+	// switcher lists the player's other game waiting for them, and asks before leaving an
+	// unfinished turn.
 	[Fact]
-	public void OutsideTheLobbyTheSwitcherKeepsTheGamesWaitingForThePlayer()
+	public void InABattleTheSwitcherListsTheOtherGameAndWarnsOfTheUnfinishedTurn()
 	{
 		Connect();
-		OnlineVersion(CrashReporter.Version);
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("0");
@@ -401,41 +434,39 @@ public class OnlineScreensTests
 		Click("ToggleSide2");
 		Click("sprBtnIssueChallenge");
 		OpenLobby("bert", "gridScrChallenges");
-		new GameObject("ThreadManager").AddComponent<ThreadManager>();
 		Click("sprBtnChallenges");
 		Click("sprBtnAcceptChallenge");
 		Assert.True(Until(() => Cells("gridScrMyGames") == 2));
-		Click("gridScrMyGames/1/sprBtnPlayGame");
-		Assert.True(Until(() => Application.loadedLevelName == "MpPurchase"));
+		Click("gridScrMyGames/2/sprBtnPlayGame");
+		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
 		Assert.True(Until(() => GameSwitcherManager.Manager.IsOutdated == false));
 
 		EngineHost.RunSeconds(10);
-		Assert.True(Until(() => GameSwitcherManager.Manager.games != null && GameSwitcherManager.Manager.games.Count == 1));
-		Assert.Equal("Online: The House", GameSwitcherManager.Manager.games.Single().GameName);
+		Assert.True(Until(() => Shown("tblGames/1/sprBtnPlayGame")));
+		Assert.Equal("Online: Recruit and Hold", Label("tblGames/1/sprTitle/lblTitle"));
+		Click("tblGames/1/sprBtnPlayGame");
+		Assert.Equal("Incomplete Turn!", Label("winMessage/lblTitle"));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// In the battle of an online game the chat button opens the chat panel with the game's chat
-	// messages, and its close button hides it again.
+	// In the battle of an online game the chat button opens the chat with its phrases; a phrase
+	// sent by one player shows on the other's phase banner in their battle.
 	[Fact]
-	public void InTheOnlineBattleTheChatButtonOpensTheChat()
+	public void APhraseSentInTheBattleShowsOnTheOpponentsBanner()
 	{
 		Connect();
 		Account("anna");
 		Account("bert");
 		ChallengeAccepted("1");
-		Click("sprBtnPlayGame");
-		Assert.True(Until(() => Application.loadedLevelName == "FieldMain"));
-		EngineHost.RunSeconds(2);
-		Click("btn_OK_MISSION");
-		EngineHost.RunSeconds(2);
+		Battle();
 		Assert.False(Shown("lblMessages"));
-
 		Click("btnChat");
-		Assert.True(vChatWindow.IsShown);
-		Assert.True(Shown("lblMessages"));
 		Assert.Equal("", Label("Panel_Chat/lblMessages"));
-		Click("Panel_Chat/btnClose");
+		Click("btnPhrase_1");
 		Assert.False(vChatWindow.IsShown);
-		Assert.False(Shown("lblMessages"));
+		EndDeploymentFor("anna");
+		Click("gridScrMyGames/1/sprBtnPlayGame");
+		Assert.True(Until(() => Shown("lblMsgChat") && Label("lblMsgChat") == "Good luck!"));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }
