@@ -206,7 +206,8 @@ public class BasicGameStateOpponentMoves : FSMState
 
 	
 	/// <summary>
-	/// The save backup is taken only when no opponent record is left in the queue.
+	/// The save backup is taken only when no opponent record is left in the queue; a campaign
+	/// battle is then saved from it, so it can be continued from the campaign screen.
 	/// </summary>
 	private void Proceed()
 	{
@@ -214,8 +215,11 @@ public class BasicGameStateOpponentMoves : FSMState
 
 		Debug.Log("END OPPONENT MOVES");
 		
-		if (gs.ActionsQueue.Actions.FindAll(x => x.PlayerSide != gs.OwnSide).Count <= 0)
+		if (gs.ActionsQueue.Actions.FindAll(x => x.PlayerSide != gs.OwnSide).Count <= 0) {
 			gs.DoBackup();
+			if (!gs.IsGameOver && Parent.CIM.game_world.GAME_Model.scenario == CampaignManager.Instance.PlayingScenario)
+				CampaignManager.Instance.SaveProgress();
+		}
 		
 		// Go to PlayerMoves
 		Parent.GoToState(Parent.S_BasicGameStateAgent);

@@ -79,21 +79,34 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// A battle left half-way is resumed from its save; resigning (confirmed in the message box)
-	// drops the save so the scenario starts over.
+	// Job 18: a battle left after the computer's turn (in-game options, main menu) was saved as it
+	// went and is continued at that turn; resigning (confirmed in the message box) drops the save.
 	[Fact]
 	public void AHalfPlayedScenarioIsResumedAndResigningStartsItOver()
 	{
-		StartCampaign("GER");
+		// The first launch clears the preferences once; the Steam check then ends it, and the
+		// program is started again at the campaign (and again after the return to the menu).
+		Play.Start("MainMenu");
+		EngineHost.QuitRequested = false;
 		CampaignManager cm = CampaignManager.Instance;
-		cm.PlayingCampaign = new Campaign { Src = "GER_C00" };
-		cm.PlayingScenario = new Scenario { Src = "TORLETRO1" };
-		cm.StartNewScenario();
-		// The battle keeps its state as of its last backup, which is what a save writes.
-		cm.PlayingScenario.GameState.TurnCount = 4;
-		cm.PlayingScenario.GameState.DoBackup();
-		Assert.True(cm.SaveProgress());
-
+		cm.Nationality = "GER";
+		Application.LoadLevel("Campaign");
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
+		EngineHost.RunSeconds(2f);
+		Assert.True(NGUIDriver.Click("sprBtnSkip"));
+		EngineHost.RunSeconds(1f);
+		GameState gs = BattleTests.ToOwnActivation(Settings.GAMEWORLD);
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.True(NGUIDriver.Click("btnReturnMainMenu"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		EngineHost.QuitRequested = false;
+		cm.Nationality = "GER";
+		Application.LoadLevel("Campaign");
+		EngineHost.RunSeconds(0.6f);
 		Assert.True(NGUIDriver.Click("sprBtnPlay"));
 		EngineHost.RunSeconds(0.6f);
 		Assert.Equal("Continue Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
@@ -101,7 +114,8 @@ public class CampaignTests : System.IDisposable
 		Assert.True(NGUIDriver.Click("sprBtnNo"));
 		Assert.NotNull(cm.GetSavedScenario("TORLETRO1"));
 		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
-		Assert.Equal(4, cm.PlayingScenario.GameState.TurnCount);
+		Assert.Equal(Phase.ACTIVATION, cm.PlayingScenario.GameState.Phase);
+		Assert.Equal(gs.TurnCount, cm.PlayingScenario.GameState.TurnCount);
 
 		EngineHost.RunSeconds(2f);
 		Assert.True(NGUIDriver.Click("sprBtnBack"));
