@@ -117,7 +117,7 @@ public class PanelCampaignsDialogStory : UISmartPanel {
 	
 	public void GoToLevel() {
 		SMSceneManager SceneManager = GameEnvironment.Instance.SceneManager;
-		SceneManager.LoadLevel("FieldMain", "Transitions/SMFadeTransition");
+		SceneManager.LoadLevel(CampaignManager.Instance.PlayingScenario.GameState.Phase == Phase.PURCHASE ? "RecruitmentTileStory" : "FieldMain", "Transitions/SMFadeTransition");
 	}
 	
 	#endregion

@@ -232,7 +232,7 @@ public class CampaignTests : System.IDisposable
 	}
 
 	// Job 19: the story campaign screen shows the saved story, and Play goes through the opening
-	// dialog to the battle of its current scenario.
+	// dialog to the recruitment, whose army (a platoon, its slots filled from the pool) reaches the battle.
 	[Fact]
 	public void PlayingTheUsStoryCampaignGoesThroughItsDialogToTheBattle()
 	{
@@ -252,11 +252,23 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.True(NGUIDriver.Click("sprBtnSkip"));
 		EngineHost.Frame();
+		Assert.Equal("RecruitmentTileStory", Application.loadedLevelName);
+
+		string slot = "SCENARIO/GAMESTATE[0]/ARMY[1]/RECRUITMENT_TILE[0]/RECRUITMENT_SLOT";
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.True(NGUIDriver.Click(slot + "[0]"));
+		Assert.Single(EngineHost.AllObjects, g => g.name == "D0B1C0015-US_OPT_INF");
+		Assert.True(NGUIDriver.Click("D0B1C0015-US_OPT_INF"));
+		Assert.True(NGUIDriver.Click(slot + "[2]"));
+		Assert.True(NGUIDriver.Click("D0B1C0040-US_OPT_TANK"));
+		Assert.Equal("115", Label("lblGoldAmount"));
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(1f);
 
 		Assert.Equal("FieldMain", Application.loadedLevelName);
-		Assert.Equal("USA_S", CampaignManager.Instance.PlayingCampaign.Name);
 		Assert.Equal("USA_S_1", CampaignManager.Instance.PlayingScenario.Name);
-		Assert.True(CampaignManager.Instance.PlayingScenario.IsStoryMode);
+		Assert.Equal(new[] { "US_INF_RIFLEMEN", "US_SHERMAN" }, Settings.GAMEWORLD.GAME_Model.gameState.OwnArmy.Units.Select(u => u.Name).OrderBy(n => n));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// Story saves: a loss keeps the gold as last points and wipes the saved story, a win of the last
