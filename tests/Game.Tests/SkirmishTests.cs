@@ -77,6 +77,28 @@ public class SkirmishTests : IDisposable
 		Assert.Equal(1, PanelQuickMenu.MapIndex);
 	}
 
+	// Job 20: on the second map the computer deploys its army in its rows (its infantry only on cover)
+	// and the battle goes on to the orders.
+	[Fact]
+	public void OnTheOrchardTheComputerDeploysAndTheBattleGoesOnToTheOrders()
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.True(NGUIDriver.Click("arrow1"));
+		EngineHost.RunSeconds(2);
+		PlayChosenMap();
+		EngineHost.RunSeconds(1);
+		GAME_WORLD world = Settings.GAMEWORLD;
+		GameState gs = world.GAME_Model.gameState;
+		Assert.Equal("The Orchard", gs.Map.Name);
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.All(gs.EnemyArmy.Units, u => Assert.Contains(u.Square, gs.EnemyArmy.DeploymentSquares));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	[Fact]
 	public void TheNextWidthOpensOnlyWhenEveryMapOfTheWidthBeforeIsWon()
 	{
