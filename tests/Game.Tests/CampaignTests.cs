@@ -79,21 +79,34 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// A battle left half-way is resumed from its save; resigning (confirmed in the message box)
-	// drops the save so the scenario starts over.
+	// Job 18: a battle left after the computer's turn (in-game options, main menu) was saved as it
+	// went and is continued at that turn; resigning (confirmed in the message box) drops the save.
 	[Fact]
 	public void AHalfPlayedScenarioIsResumedAndResigningStartsItOver()
 	{
-		StartCampaign("GER");
+		// The first launch clears the preferences once; the Steam check then ends it, and the
+		// program is started again at the campaign (and again after the return to the menu).
+		Play.Start("MainMenu");
+		EngineHost.QuitRequested = false;
 		CampaignManager cm = CampaignManager.Instance;
-		cm.PlayingCampaign = new Campaign { Src = "GER_C00" };
-		cm.PlayingScenario = new Scenario { Src = "TORLETRO1" };
-		cm.StartNewScenario();
-		// The battle keeps its state as of its last backup, which is what a save writes.
-		cm.PlayingScenario.GameState.TurnCount = 4;
-		cm.PlayingScenario.GameState.DoBackup();
-		Assert.True(cm.SaveProgress());
-
+		cm.Nationality = "GER";
+		Application.LoadLevel("Campaign");
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(0.6f);
+		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
+		EngineHost.RunSeconds(2f);
+		Assert.True(NGUIDriver.Click("sprBtnSkip"));
+		EngineHost.RunSeconds(1f);
+		GameState gs = BattleTests.ToOwnActivation(Settings.GAMEWORLD);
+		Assert.True(NGUIDriver.Click("btnMenu"));
+		Assert.True(NGUIDriver.Click("btnReturnMainMenu"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		EngineHost.QuitRequested = false;
+		cm.Nationality = "GER";
+		Application.LoadLevel("Campaign");
+		EngineHost.RunSeconds(0.6f);
 		Assert.True(NGUIDriver.Click("sprBtnPlay"));
 		EngineHost.RunSeconds(0.6f);
 		Assert.Equal("Continue Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
@@ -101,7 +114,8 @@ public class CampaignTests : System.IDisposable
 		Assert.True(NGUIDriver.Click("sprBtnNo"));
 		Assert.NotNull(cm.GetSavedScenario("TORLETRO1"));
 		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
-		Assert.Equal(4, cm.PlayingScenario.GameState.TurnCount);
+		Assert.Equal(Phase.ACTIVATION, cm.PlayingScenario.GameState.Phase);
+		Assert.Equal(gs.TurnCount, cm.PlayingScenario.GameState.TurnCount);
 
 		EngineHost.RunSeconds(2f);
 		Assert.True(NGUIDriver.Click("sprBtnBack"));
@@ -218,7 +232,7 @@ public class CampaignTests : System.IDisposable
 	}
 
 	// Job 19: the story campaign screen shows the saved story, and Play goes through the opening
-	// dialog to the battle of its current scenario.
+	// dialog to the recruitment, whose army (a platoon, its slots filled from the pool) reaches the battle.
 	[Fact]
 	public void PlayingTheUsStoryCampaignGoesThroughItsDialogToTheBattle()
 	{
@@ -238,11 +252,23 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 		Assert.True(NGUIDriver.Click("sprBtnSkip"));
 		EngineHost.Frame();
+		Assert.Equal("RecruitmentTileStory", Application.loadedLevelName);
+
+		string slot = "SCENARIO/GAMESTATE[0]/ARMY[1]/RECRUITMENT_TILE[0]/RECRUITMENT_SLOT";
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.True(NGUIDriver.Click(slot + "[0]"));
+		Assert.Single(EngineHost.AllObjects, g => g.name == "D0B1C0015-US_OPT_INF");
+		Assert.True(NGUIDriver.Click("D0B1C0015-US_OPT_INF"));
+		Assert.True(NGUIDriver.Click(slot + "[2]"));
+		Assert.True(NGUIDriver.Click("D0B1C0040-US_OPT_TANK"));
+		Assert.Equal("115", Label("lblGoldAmount"));
+		Assert.True(NGUIDriver.Click("sprBtnPlay"));
+		EngineHost.RunSeconds(1f);
 
 		Assert.Equal("FieldMain", Application.loadedLevelName);
-		Assert.Equal("USA_S", CampaignManager.Instance.PlayingCampaign.Name);
 		Assert.Equal("USA_S_1", CampaignManager.Instance.PlayingScenario.Name);
-		Assert.True(CampaignManager.Instance.PlayingScenario.IsStoryMode);
+		Assert.Equal(new[] { "US_INF_RIFLEMEN", "US_SHERMAN" }, Settings.GAMEWORLD.GAME_Model.gameState.OwnArmy.Units.Select(u => u.Name).OrderBy(n => n));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// Story saves: a loss keeps the gold as last points and wipes the saved story, a win of the last
