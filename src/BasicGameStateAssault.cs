@@ -108,6 +108,8 @@ public class BasicGameStateAssault : FSMState {
 			// The player rolls from the fire box.
 			Setup();
 		} else if (guiState == eAssaultGUIState.AssaultRollDice) {
+			// The roll the dice show is the one the action applies.
+			assaultAction.RollDice();
 			WinDiceCamera.LaunchAssault(assaultAction);
 		} else if (guiState == eAssaultGUIState.AssaultAskForReroll) {
 			CheckCombatResults();
