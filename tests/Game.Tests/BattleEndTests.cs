@@ -22,16 +22,18 @@ public class BattleEndTests : IDisposable
 	}
 
 
-	// Job 14: the victory condition is met at the end of an activation, the game's own check ends the
-	// battle, the end-of-mission scene shows the result and leads back to the campaign.
+	// Job 14: the victory condition (TORLETRONEW4: occupy the square two ahead of the hidden Rangers) is met by
+	// their move, the game's own check at the end of the activation ends the battle, the end-of-mission scene
+	// shows the result and leads back to the campaign.
 	[Fact]
-	public void EliminatingTheTargetsWinsAndTheEndOfMissionSceneShowsTheVictory()
+	public void OccupyingTheCornerWinsAndTheEndOfMissionSceneShowsTheVictory()
 	{
-		StartCampaignBattle("USA_C01", "TORLETRONEW2");
-		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		GameState gs = BattleTests.ToOwnActivation(world);
-		// Three of the four German targets were shot off the board, as a kill leaves them.
-		foreach (Unit u in gs.EnemyArmy.Units.Take(3)) u.Square = null;
+		StartCampaignBattle("USA_C01", "TORLETRONEW4");
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		GameState gs = world.GAME_Model.gameState;
+		cGameUnit rangers = BoardCombatTests.FirstToAct(world, "US_RANGERS");
+		BoardTests.DragTo(world, rangers, gs.GetMapSquareAt(new MapPoint(0, 4)));
+		EngineHost.RunSeconds(4);
 
 		Assert.True(NGUIDriver.Click("btn_BACK"));
 		Assert.Equal(PlayerSide.ALLIES, gs.Winner);

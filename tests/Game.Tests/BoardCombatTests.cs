@@ -8,11 +8,14 @@ public class BoardCombatTests
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
 
 	// The Riflemen take order 1 (a tap on them in the order phase), the rest is auto-assigned; the Germans play first.
-	static cGameUnit RiflemenActive(GAME_WORLD world)
+	static cGameUnit RiflemenActive(GAME_WORLD world) { return FirstToAct(world, "US_INF_RIFLEMEN"); }
+
+	// The own unit of that name takes order 1, the rest is auto-assigned; it is returned in its activation.
+	internal static cGameUnit FirstToAct(GAME_WORLD world, string name)
 	{
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
-		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_INF_RIFLEMEN");
+		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == name);
 		Vector3 p = Camera.main.WorldToScreenPoint(riflemen.transform.position);
 		TouchDriver.Tap(p.x, p.y);
 		Assert.Equal(0, riflemen.unit.Order);
@@ -24,7 +27,7 @@ public class BoardCombatTests
 		return riflemen;
 	}
 
-	static void TapUntilActive(GAME_WORLD world)
+	internal static void TapUntilActive(GAME_WORLD world)
 	{
 		for (int i = 0; i < 20 && State(world) != "BasicGameStateActive"; i++) { EngineHost.RunSeconds(1); TouchDriver.Tap(640, 360); }
 		Assert.Equal("BasicGameStateActive", State(world));
@@ -101,5 +104,26 @@ public class BoardCombatTests
 		if (riflemen.unit.Square != null) Assert.Equal(done.Consequence_AttackerSide, riflemen.unit.CurrentSide);
 		if (defender.unit.Square != null) Assert.Equal(done.Consequence_DefenderSide, defender.unit.CurrentSide);
 		Assert.True(riflemen.unit.HasAssaulted);
+	}
+
+	// TORLETRONEW4: from next to the Grenadiers the Riflemen's assault draws no fire; the dice roll before the dice
+	// camera shows them, the fight is played to its end (the defender fires its last weapon) and its result applied.
+	[Fact]
+	public void AnAssaultFromNextToTheEnemyShowsTheRollItAppliesAndEnds()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		cGameUnit riflemen = FirstToAct(world, "US_INF_RIFLEMEN");
+		AssaultAction offered = riflemen.GetPossibleAssaults().First(a => a.defender.Name == "GE_INF_GRENADIERS");
+		BoardTests.DragTo(world, riflemen, offered.defender.Square);
+		Assert.Equal("BasicGameStateAssault", State(world));
+		EngineHost.RunSeconds(8);
+		Assert.True(NGUIDriver.Click("btnDice"));
+		TapUntilActive(world);
+
+		AssaultAction done = world.GAME_Model.arrExecutedActions.OfType<AssaultAction>().Single();
+		Assert.True(done.AttackerDiceRolls.HasLastRoll && done.DefenderDiceRolls.HasLastRoll);
+		Assert.Equal(done.Consequence_AttackerSide, riflemen.unit.CurrentSide);
+		Assert.Equal(done.Consequence_DefenderSide, offered.defender.CurrentSide);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 }

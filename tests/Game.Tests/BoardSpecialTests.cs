@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Undo and the special actions on the battle board, through drags and the fire buttons (TORLETRONEW2, own first activation).
+// Undo and the special actions on the battle board, through drags and the fire buttons (TORLETRONEW2 and 4, own first activation).
 public class BoardSpecialTests
 {
 	static GAME_WORLD Activation(out cGameUnit unit)
@@ -12,19 +12,25 @@ public class BoardSpecialTests
 		return world;
 	}
 
+	// TORLETRONEW4: the unit of that name has the player's first activation.
+	static cGameUnit Special(out GAME_WORLD world, string name)
+	{
+		world = BattleTests.StartBattle("TORLETRONEW4");
+		return BoardCombatTests.FirstToAct(world, name);
+	}
+
+	// The Rangers start hidden in ambush: their move draws no fire and is undone once; so is showing them (the ambush button).
 	[Fact]
 	public void UndoPutsTheMovedUnitBackOnceAndOnlyOnce()
 	{
-		cGameUnit unit;
-		GAME_WORLD world = Activation(out unit);
-		// Enemies that have had their activations fire no opportunity fire.
-		foreach (Unit u in world.GAME_Model.gameState.EnemyArmy.Units) u.IsActivated = true;
-		MapSquare start = unit.unit.Square;
+		GAME_WORLD world;
+		cGameUnit unit = Special(out world, "US_RANGERS");
+		Assert.True(unit.unit.IsAmbushed);
+		MapSquare start = unit.unit.Square, to = world.GAME_Model.gameState.GetMapSquareAt(new MapPoint(0, 5));
 		Vector3 at = unit.transform.position;
-		MovementAction offered = unit.GetPossibleMoves().First();
-		BoardTests.DragTo(world, unit, offered.Destination);
+		BoardTests.DragTo(world, unit, to);
 		EngineHost.RunSeconds(4);
-		Assert.Equal(offered.Destination, unit.unit.Square);
+		Assert.Equal(to, unit.unit.Square);
 		Assert.NotEqual(at, unit.transform.position);
 
 		Assert.True(NGUIDriver.Click("btnUNDO"));
@@ -34,6 +40,79 @@ public class BoardSpecialTests
 		Assert.Equal(at, unit.transform.position);
 		Assert.Equal("BasicGameStateActive", world.CIM.GameStateBasic.CurrentState.GetType().Name);
 		Assert.False(NGUIDriver.Click("btnUNDO"));
+
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		Assert.False(unit.unit.IsAmbushed);
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnUNDO"));
+		Assert.True(unit.unit.IsAmbushed);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The tripod button sets the machine gun up (its other side); the undo takes it down again.
+	[Fact]
+	public void TheTripodIsSetUpFromItsButtonAndUndone()
+	{
+		GAME_WORLD world;
+		cGameUnit team = Special(out world, "US_M1917_TEAM");
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		Assert.Equal(true, team.unit.CurrentSide.Tripod);
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnUNDO"));
+		Assert.Equal(false, team.unit.CurrentSide.Tripod);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// On watch (the opportunity fire button) the BAR squad may still fire on the enemy's moves after its activation.
+	[Fact]
+	public void OnWatchTheBarSquadKeepsItsOpportunityFireAfterItsActivation()
+	{
+		GAME_WORLD world;
+		cGameUnit bar = Special(out world, "US_BAR_SQUAD");
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.True(bar.unit.IsActivated);
+		Assert.True(bar.unit.HasOpportunityFire);
+	}
+
+	// The sticky bomb button, a press on the Panzer next to the Engineers and the confirmation put the bomb on it.
+	[Fact]
+	public void TheEngineersStickABombOnTheTankNextToThem()
+	{
+		GAME_WORLD world;
+		cGameUnit engineers = Special(out world, "US_ENGINEERS");
+		cGameUnit tank = world.EnemyArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "GE_PANZER_IV");
+		Assert.True(NGUIDriver.Click("btnFire1"));
+		Vector3 t = Camera.main.WorldToScreenPoint(tank.transform.position);
+		TouchDriver.Drag(t.x, t.y, t.x, t.y);
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnConfirmSticky"));
+		EngineHost.RunSeconds(3);
+		Assert.Contains(engineers.unit, tank.unit.StickyBombers);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// The Sherman's cannon, aimed from an enemy onto the house, rolls its DESTRUCTION dice against the house.
+	[Fact]
+	public void TheShermansCannonFiresItsDestructionAtTheHouse()
+	{
+		GAME_WORLD world;
+		cGameUnit sherman = Special(out world, "US_SHERMAN");
+		BuildingDestructionAction offered = sherman.unit.UsableWeapons[0].GetBuildingDestructionEnumerator(sherman.unit).EnumerateAsList(true).Single();
+		Vector3 e = Camera.main.WorldToScreenPoint(world.EnemyArmy.Units.Cast<cGameUnit>().First().transform.position);
+		Vector3 h = BoardTests.ScreenPoint(world, offered.TargetSquare);
+		Assert.True(NGUIDriver.Click("btnFire1"));
+		TouchDriver.Drag(e.x, e.y, h.x, h.y);
+		Assert.Equal("BasicGameStateFireBox", world.CIM.GameStateBasic.CurrentState.GetType().Name);
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnDice"));
+		BoardCombatTests.TapUntilActive(world);
+
+		BuildingDestructionAction fired = (BuildingDestructionAction)world.GAME_Model.arrExecutedActions.Last();
+		Assert.Same(offered.Target, fired.Target);
+		Assert.Equal(fired.Consequence_TargetDamage, fired.Target.Damage);
+		Assert.True(sherman.unit.HasFired);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]

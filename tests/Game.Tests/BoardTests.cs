@@ -5,7 +5,7 @@ using Xunit;
 // Taps and drags on the battle board, through the main camera, the touch stand-in and the game's own cInput.
 public class BoardTests
 {
-	static Vector3 ScreenPoint(GAME_WORLD world, MapSquare sq)
+	internal static Vector3 ScreenPoint(GAME_WORLD world, MapSquare sq)
 	{
 		return Camera.main.WorldToScreenPoint(world.GAME_Scenario.MapManager.GetWorldPosition_Square(sq.Position.Micro_y, sq.Position.Micro_x));
 	}
