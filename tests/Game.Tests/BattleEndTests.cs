@@ -87,14 +87,16 @@ public class BattleEndTests : IDisposable
 	}
 
 	// The enemy's condition met at the end of the own activation is a defeat: nothing is scored and
-	// the end-of-mission scene tells why.
+	// the end-of-mission scene tells why (TORLETRONEW4: the BAR squad leaves the post the Germans must not find held).
 	[Fact]
-	public void LosingTheTargetsToTheEnemyIsADefeatThatScoresNothing()
+	public void LeavingThePostToTheEnemyIsADefeatThatScoresNothing()
 	{
-		StartCampaignBattle("USA_C01", "TORLETRONEW2");
-		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
-		GameState gs = BattleTests.ToOwnActivation(world);
-		foreach (Unit u in gs.OwnArmy.Units.Take(3)) u.Square = null;
+		StartCampaignBattle("USA_C01", "TORLETRONEW4");
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		GameState gs = world.GAME_Model.gameState;
+		cGameUnit bar = BoardCombatTests.FirstToAct(world, "US_BAR_SQUAD");
+		BoardTests.DragTo(world, bar, bar.GetPossibleMoves().First().Destination);
+		EngineHost.RunSeconds(4);
 
 		Assert.True(NGUIDriver.Click("btn_BACK"));
 		Assert.Equal(PlayerSide.GERMAN, gs.Winner);
