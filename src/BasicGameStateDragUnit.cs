@@ -18,6 +18,7 @@ public class BasicGameStateDragUnit : FSMState {
 	private Vector3 startPosition;
 	private MapSquare dropSquare;
 	private bool dropped;
+	private MovementAction opportunityMove;
 
 	public override void OnEnter() {
 		Parent.GoToState(Parent.S_BasicGameStateActive, eStateActive_EnterAction.RESELECT_SAMEUNIT);
@@ -28,6 +29,7 @@ public class BasicGameStateDragUnit : FSMState {
 		CameraCanDrag = false;
 		dropped = false;
 		dropSquare = null;
+		opportunityMove = null;
 		unit = ((GameObject)userData).GetComponent<cGameUnit>();
 		unit.StartDrag();
 		Parent.CIM.DraggingObject = unit;
@@ -69,33 +71,86 @@ public class BasicGameStateDragUnit : FSMState {
 		Parent.CIM.DraggingObject = null;
 
 		AssaultAction assault = dropSquare == null ? null : assaults.Find(x => x.defender != null && x.defender.Square == dropSquare);
-		if (assault != null) {
+		if (assault != null && assault.GetNextOpportunityAction() == null) {
 			PutBack();
 			cGameUnit defender = Parent.CIM.game_world.GAME_Scenario.GetUnitByUnitInBothArmies(assault.defender, false);
 			Parent.GoToState(Parent.S_BasicGameStateAssault, new cAssaultParameter(unit, defender, assault));
 			return;
 		}
 
-		MovementAction move = ChooseMove();
+		// An assault that draws opportunity fire plays only the fire, as AssaultAction.DoAction does.
+		MovementAction move = assault ?? ChooseMove();
 		if (move == null) {
 			PutBack();
+		} else if (move.GetNextOpportunityAction() != null) {
+			// The move is played in its parts: the enemy's shot in the computer's fire box, the rest
+			// once it pops back here (OnEnterFromPop).
+			opportunityMove = move;
+			PutBack();
+			StartCoroutine(PlayOpportunityActions());
+			return;
 		} else {
 			move.DoAction(true);
 			if (unit.unit.Square == null) {
-				// Lost on the way to opportunity fire: the piece stays where it was.
+				// Lost on the way: the piece stays where it was.
 				PutBack();
-			} else if (unit.unit.UnitType == UnitType.INFANTRY) {
-				// The piece stands on its new square; a ghost replays the walk.
-				unit.PlaceInSquare(false);
-				Parent.CIM.EffectsManager.StartInfantrySimulationNew(move, unit);
 			} else {
-				// Vehicles drive from where they were.
-				unit.EndDrag();
-				unit.DraggableObject.transform.position = startPosition;
-				Parent.CIM.EffectsManager.scriptTankSimulatorAI.AddUnit(unit, move);
+				ShowMove(move);
 			}
 		}
 		Parent.GoToState(Parent.S_BasicGameStateActive, eStateActive_EnterAction.RESELECT_SAMEUNIT);
+	}
+
+	/// <summary>
+	/// Infantry stands on its new square while a ghost replays the walk; vehicles drive from where
+	/// they were. Returns how long the vehicle's drive takes.
+	/// </summary>
+	float ShowMove(MovementAction move) {
+		if (unit.unit.UnitType == UnitType.INFANTRY) {
+			unit.PlaceInSquare(false);
+			Parent.CIM.EffectsManager.StartInfantrySimulationNew(move, unit);
+			return 0f;
+		}
+		unit.EndDrag();
+		unit.DraggableObject.transform.position = startPosition;
+		return Parent.CIM.EffectsManager.scriptTankSimulatorAI.AddUnit(unit, move);
+	}
+
+	/// <summary>
+	/// The parts of a move that drew opportunity fire, as MovementAction.DoAction plays them, each
+	/// registered: the moves are shown, the shot goes to the computer's fire box with its dice.
+	/// </summary>
+	IEnumerator PlayOpportunityActions() {
+		for (PlayerAction next = opportunityMove.GetNextOpportunityAction(); next != null && !unit.unit.IsDestroyed; next = opportunityMove.GetNextOpportunityAction()) {
+			ShootingAction shot = next as ShootingAction;
+			if (shot != null) {
+				cGameUnit shooter = Parent.CIM.game_world.GAME_Scenario.GetUnitByUnitInBothArmies(shot.Shooter, false);
+				// Rolled before the box shows the dice, as the computer's own shots come rolled.
+				shot.RollDice();
+				if (shot.MustRollDamageMarkerDice)
+					shot.RollDamageMarkerDice();
+				Parent.CIM.NguiWindowsManager.WinMessages.DisplayOppFire(true);
+				Parent.PushState(Parent.S_BasicGameStateFireBoxAI, new cWinFireButtonsParameter(shooter, unit, shot, true));
+				yield break;
+			}
+			next.DoAction(true);
+			if (next is MovementAction) {
+				float time = ShowMove((MovementAction)next);
+				yield return new WaitForSeconds(time + 0.3f);
+				unit.PlaceInSquare(false);
+				startPosition = unit.DraggableObject.transform.position;
+			}
+		}
+		// A piece shot down was taken off (or left as a wreck) by the fire animation.
+		opportunityMove = null;
+		Parent.GoToState(Parent.S_BasicGameStateActive, eStateActive_EnterAction.RESELECT_SAMEUNIT);
+	}
+
+	/// <summary>Back from the opportunity fire: the rest of the move.</summary>
+	public override void OnEnterFromPop(FSMState state_pushed) {
+		Debug.Log(string.Format("{0}: Entering From Pop", this));
+		if (opportunityMove != null)
+			StartCoroutine(PlayOpportunityActions());
 	}
 
 	/// <summary>

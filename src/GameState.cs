@@ -357,7 +357,7 @@ public class GameState : XmlGameEntity
 	}
 
 	public MapEntity GetMapEntityAt(int micro_x, int micro_y) {
-		return foremostEntities [micro_x, micro_y];
+		return Map.Contains (micro_x, micro_y) ? foremostEntities [micro_x, micro_y] : null;
 	}
 
 

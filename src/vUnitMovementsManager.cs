@@ -30,12 +30,12 @@ public class vUnitMovementsManager {
 		return AllMoves().OfType<AssaultAction>().ToList();
 	}
 
-	/// <summary>Deploy squares of the unit's army that it can stand on.</summary>
+	/// <summary>Deploy squares of the unit's army where it can be deployed with its facing (all its squares).</summary>
 	public List<MapSquare> GetPossibleDestinationsForDeploy() {
 		MapSquare[] squares = unit.Army.DeploymentSquares;
 		if (squares == null)
 			return new List<MapSquare>();
-		return squares.Where(x => x != null && x.CanBeCrossedBy(unit)).ToList();
+		return squares.Where(x => x != null && unit.CanBeDeployedAt(x, unit.Direction)).ToList();
 	}
 
 	public List<ShootingAction> GetShootingActions() {

@@ -68,20 +68,36 @@ public class BoardCombatTests
 		Assert.True(riflemen.unit.HasFired);
 	}
 
-	// Dragged onto an enemy, the Riflemen assault it. Across open ground the Panzer's opportunity fire stops them on the
-	// way; from where they stopped, next to the enemy, the fire box's die settles the assault and its result is applied.
+	// Dragged onto an enemy across open ground, the Riflemen draw the Panzer's opportunity fire: only the fire is played,
+	// in the computer's fire box, and no assault dice are offered.
+	[Fact]
+	public void AnAssaultThatDrawsOpportunityFirePlaysOnlyTheFire()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
+		cGameUnit riflemen = RiflemenActive(world);
+		AssaultAction offered = riflemen.GetPossibleAssaults().First();
+		Assert.NotNull(offered.Consequence_OpportunityFireEvent);
+		int before = world.GAME_Model.arrExecutedActions.Count;
+		BoardTests.DragTo(world, riflemen, offered.defender.Square);
+		BattleTests.RunUntil(world, "BasicGameStateFireBoxAI");
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		Assert.Empty(world.GAME_Model.arrExecutedActions.Skip(before).OfType<AssaultAction>());
+		Assert.Equal(riflemen.unit, world.GAME_Model.arrExecutedActions.Skip(before).OfType<ShootingAction>().Single().Target);
+	}
+
+	// Dragged onto an enemy that cannot fire on them (the enemies have had their activations), the Riflemen assault it:
+	// the fire box's die settles the assault and its result is applied.
 	[Fact]
 	public void TheRiflemenDraggedOntoAnEnemyAssaultItAndTheResultIsApplied()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		cGameUnit riflemen = RiflemenActive(world);
+		foreach (Unit u in world.GAME_Model.gameState.EnemyArmy.Units) u.IsActivated = true;
 		AssaultAction done = null;
 		cGameUnit defender = null;
-		for (int round = 0; round < 2 && done == null; round++)
 		{
-			for (int i = 0; i < 600 && !riflemen.isSelectable(); i++) EngineHost.RunFrames(1);
 			AssaultAction offered = riflemen.GetPossibleAssaults().First();
-			Assert.Equal(round == 0, offered.Consequence_OpportunityFireEvent != null);
+			Assert.Null(offered.Consequence_OpportunityFireEvent);
 			defender = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.defender, false);
 			int before = world.GAME_Model.arrExecutedActions.Count;
 			BoardTests.DragTo(world, riflemen, defender.unit.Square);

@@ -44,6 +44,10 @@ public class BoardSpecialTests
 		int done = world.GAME_Model.arrExecutedActions.Count;
 		MovementAction offered = unit.GetPossibleMoves().First();
 		BoardTests.DragTo(world, unit, offered.Destination);
+		// The shot is played in the computer's fire box, under the opportunity fire message.
+		BattleTests.RunUntil(world, "BasicGameStateFireBoxAI");
+		Assert.Contains("lblMsgOpportunityFireEnemy", NGUIDriver.Show());
+		BattleTests.RunUntil(world, "BasicGameStateActive");
 		ShootingAction shot = world.GAME_Model.arrExecutedActions.Skip(done).OfType<ShootingAction>().Single();
 		Assert.Equal(unit.unit, shot.Target);
 		Assert.Equal(PlayerSide.GERMAN, shot.Shooter.PlayerSide);

@@ -65,6 +65,7 @@ public class BoardTests
 
 		MovementAction offered = moves.First();
 		DragTo(world, unit, offered.Destination);
+		BattleTests.RunUntil(world, "BasicGameStateActive");
 		Assert.NotEqual(start, unit.unit.Square);
 		Assert.True(unit.unit.Square == offered.Destination || unit.unit.IsDestroyed);
 		Assert.Equal("BasicGameStateActive", State(world));
