@@ -130,4 +130,28 @@ public class BattleTests
 		Assert.Equal(activation + 1, gs.ActivationCount);
 		Assert.Equal("BasicGameStateAgent", State(world));
 	}
+
+	// The own activations ended one by one lead to the supply phase; ending it with units left asks first.
+	[Fact]
+	public void EndingTheSupplyWithUnitsLeftAsksAndOnlyOkStartsTheNextTurn()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW2");
+		GameState gs = ToOwnActivation(world);
+		Stopwatch clock = Stopwatch.StartNew();
+		while (gs.Phase != Phase.SUPPLY && clock.Elapsed < TimeSpan.FromSeconds(90))
+		{
+			if (State(world) == "BasicGameStateActive" && gs.TurnSide == gs.OwnSide) NGUIDriver.Click("btn_BACK");
+			EngineHost.RunFrames(1);
+			Thread.Sleep(2);
+		}
+		RunUntil(world, "BasicGameStateActive");
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Contains("can still act", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btn_CANCEL"));
+		Assert.Equal(Phase.SUPPLY, gs.Phase);
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.True(NGUIDriver.Click("btn_OK"));
+		EngineHost.RunFrames(2);
+		Assert.Equal(2, gs.TurnCount);
+	}
 }
