@@ -102,6 +102,7 @@ public static class SceneTable
 			new[] { "CameraRig/Main Camera/PREFAB_TANK_1?,PREFAB_JEEP_1?" },
 			new[] { "CameraRig/Main Camera/PREFAB_TANK_1/PREFAB_TANK_1_0?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },
 			new[] { "CameraRig/Main Camera/PREFAB_JEEP_1/PREFAB_JEEP_1_0?#Unit", "UnityEngine.BoxCollider", "size={'x':12,'y':2,'z':12}" },
+			new[] { "CameraRig/Main Camera/PREFAB_TANK_1,PREFAB_JEEP_1/TANK_TURRET?", "UnityEngine.SpriteRenderer", "sprite={}" },
 			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera" },
 			new[] { "Camera2D/Panel_Phase", "UIPanel", "TweenPosition", "vWinPhase" },
 			new[] { "Camera2D/Panel_Phase/lblTitle_GER,lblTitle_US,lblSubTitle,lblContinue", "UILabel" },

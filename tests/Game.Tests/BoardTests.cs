@@ -72,13 +72,14 @@ public class BoardTests
 	}
 
 	// A press held on an enemy brings up the sight; released on an enemy the weapon reaches, the fire box opens and
-	// its die fires the shot; released on a friend, nothing is fired.
+	// its die fires the shot; released on a friend, nothing is fired. The enemy is the 1-square gun, whose turret the
+	// result box shows.
 	[Fact]
 	public void TheSightReleasedOnAReachableEnemyOpensTheFireBoxWhoseDieFiresTheShot()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		cGameUnit unit = FirstActiveInfantry(world);
-		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First();
+		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First(s => s.Target.UnitType == UnitType.VEHICLE && s.Target.Length == 1);
 		cGameUnit target = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.Target, false);
 		Vector3 t = Camera.main.WorldToScreenPoint(target.transform.position), own = Camera.main.WorldToScreenPoint(unit.transform.position);
 
