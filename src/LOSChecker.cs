@@ -128,7 +128,7 @@ public class LOSChecker {
         // In interspace mode the target covers a 2x2 block of points; reaching any of them ends
         // the trace, with Hit only when that point is a square with no unit.
         if (IsInterspace && x >= this.targetPositionX && y >= this.targetPositionY && x <= this.targetPositionX+1 && y <= this.targetPositionY+1) { //in interspace the target is 4 points
-            Debug.Log(x.ToString() + " " + y.ToString() + " " + GameState.GetMapEntityAt(x, y).ToString());
+            Debug.Log(x.ToString() + " " + y.ToString() + " " + GameState.GetMapEntityAt(x, y));
             MapSquare mp = GameState.GetMapEntityAt(x, y) as MapSquare;
             this.Hit = !IsInterspace || (mp != null && mp.Unit == null);
             mustContinue = false;

@@ -94,6 +94,7 @@ public class BattleTests
 
 		Assert.True(NGUIDriver.Click("btnAuto"));
 		Assert.Equal(OrderActionValidation.OK, new OrderAction(gs, PlayerSide.ALLIES).IsValid);
+		Assert.Contains("lblMessageFade: All orders are placed.", NGUIDriver.Show());
 		Assert.Contains(gs.OwnArmy.Units, u => u.Order != null);
 		Assert.True(NGUIDriver.Click("btnProceed"));
 		EngineHost.RunFrames(2);
@@ -131,14 +132,16 @@ public class BattleTests
 		Assert.Equal("BasicGameStateAgent", State(world));
 	}
 
-	// The own activations ended one by one lead to the supply phase; ending it with units left asks first.
+	// The own activations ended one by one lead to the supply phase (the enemies have had their activations, so the
+	// computer passes); ending it with units left asks first, Cancel stays in supply and OK starts the next turn.
 	[Fact]
 	public void EndingTheSupplyWithUnitsLeftAsksAndOnlyOkStartsTheNextTurn()
 	{
 		GAME_WORLD world = StartBattle("TORLETRONEW2");
 		GameState gs = ToOwnActivation(world);
+		foreach (Unit u in gs.EnemyArmy.Units) u.IsActivated = true;
 		Stopwatch clock = Stopwatch.StartNew();
-		while (gs.Phase != Phase.SUPPLY && clock.Elapsed < TimeSpan.FromSeconds(90))
+		while (gs.Phase != Phase.SUPPLY && clock.Elapsed < TimeSpan.FromSeconds(60))
 		{
 			if (State(world) == "BasicGameStateActive" && gs.TurnSide == gs.OwnSide) NGUIDriver.Click("btn_BACK");
 			EngineHost.RunFrames(1);
@@ -151,7 +154,7 @@ public class BattleTests
 		Assert.Equal(Phase.SUPPLY, gs.Phase);
 		Assert.True(NGUIDriver.Click("btn_BACK"));
 		Assert.True(NGUIDriver.Click("btn_OK"));
-		EngineHost.RunFrames(2);
+		RunUntil(world, "BasicGameStateOrders");
 		Assert.Equal(2, gs.TurnCount);
 	}
 }

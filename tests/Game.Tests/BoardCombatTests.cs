@@ -118,4 +118,17 @@ public class BoardCombatTests
 		if (defender.unit.Square != null) Assert.Equal(done.Consequence_DefenderSide, defender.unit.CurrentSide);
 		Assert.True(riflemen.unit.HasAssaulted);
 	}
+
+	// Ludwig, a hero, dragged onto an enemy that cannot fire on him: the assault box shows his assault bonus (+2).
+	[Fact]
+	public void TheHeroDraggedOntoAnEnemyGetsTheAssaultBoxWithItsBonus()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRO1");
+		cGameUnit ludwig = BoardTests.FirstActiveInfantry(world);
+		foreach (Unit u in world.GAME_Model.gameState.EnemyArmy.Units) u.IsActivated = true;
+		BoardTests.DragTo(world, ludwig, ludwig.GetPossibleAssaults().First().defender.Square);
+		Assert.Equal("BasicGameStateAssault", State(world));
+		EngineHost.RunSeconds(5);
+		Assert.Contains("down_label_2: +2", NGUIDriver.Show());
+	}
 }

@@ -46,6 +46,12 @@ public class BoardTests
 		DragTo(world, john, free);
 		Assert.Equal(free, john.unit.Square);
 		Assert.Equal(DeploymentActionValidation.OK, new DeploymentAction(gs.OwnArmy).IsValid);
+
+		// On the last row the Sherman's rear square would be off the map: it stays where it was.
+		cGameUnit sherman = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_SHERMAN");
+		start = sherman.unit.Square;
+		DragTo(world, sherman, gs.OwnArmy.DeploymentSquares.Where(s => world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null).OrderBy(s => s.Position.Micro_y).Last());
+		Assert.Equal(start, sherman.unit.Square);
 	}
 
 	// Every open move here draws the enemy's opportunity fire, so the mover ends on the offered square or is shot on the way.

@@ -15,6 +15,7 @@ public class OnlineScreensTests
 	static MultiplayerManager Connect()
 	{
 		PbemServer.Reset();
+		ParseStore.Clear();
 		MultiplayerManager mm = MultiplayerManager.Instance;
 		mm.BaseHref = PbemServer.Start();
 		mm.IsAuthenticated = false;

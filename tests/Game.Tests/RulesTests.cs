@@ -91,6 +91,18 @@ public class RulesTests
 		Assert.Same(At(gs, 9, 3).Building, los.BuildingHit);
 	}
 
+	// A rifle grenade thrown from the right-hand column traces sight past the map's edge, where there is nothing.
+	[Fact]
+	public void AreaFireFromTheRightHandColumnIsOfferedPastTheEdge()
+	{
+		GAME_MODEL model;
+		GameState gs = Activation(out model, alliesHaveActed: false);
+		Unit rifles = Get(gs, "US_INF_RIFLEMEN");
+		rifles.Square = At(gs, 13, 4);
+		Get(gs, "GE_INF_GRENADIERS").Square = At(gs, 12, 6);
+		Assert.NotEmpty(rifles.UsableWeapons.Single(w => w.IsAreaWeapon).GetAreaShootingEnumerator(rifles).EnumerateAsList());
+	}
+
 	[Fact]
 	public void ClearShotTurnsTheTargetAndItsUndoTurnsItBack()
 	{
