@@ -7,7 +7,8 @@ using System.Collections.Generic;
 /// The player drags one of his units (entered with its GameObject). The piece follows the pointer
 /// over the map with its move and assault squares lit. Dropped on an assault target it starts the
 /// assault; dropped on a square it can move to, the move is done and replayed by the move
-/// simulators; anywhere else the piece goes back. Then play returns to the active state.
+/// simulators; anywhere else the piece goes back. A move or assault that draws opportunity fire is
+/// played in its parts, the shot in the computer's fire box. Then play returns to the active state.
 /// </summary>
 [Serializable]
 public class BasicGameStateDragUnit : FSMState {
