@@ -71,39 +71,21 @@ public class BoardCombatTests
 		Assert.True(riflemen.unit.HasFired);
 	}
 
-	// Dragged onto an enemy, the Riflemen assault it. Across open ground the Panzer's opportunity fire stops them on the
-	// way; from where they stopped, next to the enemy, the fire box's die settles the assault and its result is applied.
+	// Dragged onto an enemy across open ground, the Riflemen draw the Panzer's opportunity fire: only the fire is played,
+	// in the computer's fire box, and no assault dice are offered.
 	[Fact]
-	public void TheRiflemenDraggedOntoAnEnemyAssaultItAndTheResultIsApplied()
+	public void AnAssaultThatDrawsOpportunityFirePlaysOnlyTheFire()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		cGameUnit riflemen = RiflemenActive(world);
-		AssaultAction done = null;
-		cGameUnit defender = null;
-		for (int round = 0; round < 2 && done == null; round++)
-		{
-			for (int i = 0; i < 600 && !riflemen.isSelectable(); i++) EngineHost.RunFrames(1);
-			AssaultAction offered = riflemen.GetPossibleAssaults().First();
-			Assert.Equal(round == 0, offered.Consequence_OpportunityFireEvent != null);
-			defender = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.defender, false);
-			int before = world.GAME_Model.arrExecutedActions.Count;
-			BoardTests.DragTo(world, riflemen, defender.unit.Square);
-			Assert.Equal("BasicGameStateAssault", State(world));
-			EngineHost.RunSeconds(5);
-			Assert.True(NGUIDriver.Click("btnDice"));
-			TapUntilActive(world);
-			done = world.GAME_Model.arrExecutedActions.Skip(before).OfType<AssaultAction>().SingleOrDefault();
-		}
-
-		Assert.NotNull(done);
-		Assert.Equal(riflemen.unit, done.Subject);
-		Assert.Equal(defender.unit, done.defender);
-		Assert.True(done.AttackerDiceRolls.HasLastRoll && done.DefenderDiceRolls.HasLastRoll);
-		Assert.Equal(done.Consequence_AttackerSquare, riflemen.unit.Square);
-		Assert.Equal(done.Consequence_DefenderSquare, defender.unit.Square);
-		if (riflemen.unit.Square != null) Assert.Equal(done.Consequence_AttackerSide, riflemen.unit.CurrentSide);
-		if (defender.unit.Square != null) Assert.Equal(done.Consequence_DefenderSide, defender.unit.CurrentSide);
-		Assert.True(riflemen.unit.HasAssaulted);
+		AssaultAction offered = riflemen.GetPossibleAssaults().First();
+		Assert.NotNull(offered.Consequence_OpportunityFireEvent);
+		int before = world.GAME_Model.arrExecutedActions.Count;
+		BoardTests.DragTo(world, riflemen, offered.defender.Square);
+		BattleTests.RunUntil(world, "BasicGameStateFireBoxAI");
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		Assert.Empty(world.GAME_Model.arrExecutedActions.Skip(before).OfType<AssaultAction>());
+		Assert.Equal(riflemen.unit, world.GAME_Model.arrExecutedActions.Skip(before).OfType<ShootingAction>().Single().Target);
 	}
 
 	// TORLETRONEW4: from next to the Grenadiers the Riflemen's assault draws no fire; the dice roll before the dice
@@ -125,5 +107,18 @@ public class BoardCombatTests
 		Assert.Equal(done.Consequence_AttackerSide, riflemen.unit.CurrentSide);
 		Assert.Equal(done.Consequence_DefenderSide, offered.defender.CurrentSide);
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Ludwig, a hero, dragged onto an enemy that cannot fire on him: the assault box shows his assault bonus (+2).
+	[Fact]
+	public void TheHeroDraggedOntoAnEnemyGetsTheAssaultBoxWithItsBonus()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRO1");
+		cGameUnit ludwig = BoardTests.FirstActiveInfantry(world);
+		foreach (Unit u in world.GAME_Model.gameState.EnemyArmy.Units) u.IsActivated = true;
+		BoardTests.DragTo(world, ludwig, ludwig.GetPossibleAssaults().First().defender.Square);
+		Assert.Equal("BasicGameStateAssault", State(world));
+		EngineHost.RunSeconds(5);
+		Assert.Contains("down_label_2: +2", NGUIDriver.Show());
 	}
 }

@@ -46,6 +46,12 @@ public class BoardTests
 		DragTo(world, john, free);
 		Assert.Equal(free, john.unit.Square);
 		Assert.Equal(DeploymentActionValidation.OK, new DeploymentAction(gs.OwnArmy).IsValid);
+
+		// On the last row the Sherman's rear square would be off the map: it stays where it was.
+		cGameUnit sherman = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_SHERMAN");
+		start = sherman.unit.Square;
+		DragTo(world, sherman, gs.OwnArmy.DeploymentSquares.Where(s => world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null).OrderBy(s => s.Position.Micro_y).Last());
+		Assert.Equal(start, sherman.unit.Square);
 	}
 
 	// Every open move here draws the enemy's opportunity fire, so the mover ends on the offered square or is shot on the way.
@@ -65,19 +71,21 @@ public class BoardTests
 
 		MovementAction offered = moves.First();
 		DragTo(world, unit, offered.Destination);
+		BattleTests.RunUntil(world, "BasicGameStateActive");
 		Assert.NotEqual(start, unit.unit.Square);
 		Assert.True(unit.unit.Square == offered.Destination || unit.unit.IsDestroyed);
 		Assert.Equal("BasicGameStateActive", State(world));
 	}
 
 	// A press held on an enemy brings up the sight; released on an enemy the weapon reaches, the fire box opens and
-	// its die fires the shot; released on a friend, nothing is fired.
+	// its die fires the shot; released on a friend, nothing is fired. The enemy is the 1-square gun, whose turret the
+	// result box shows.
 	[Fact]
 	public void TheSightReleasedOnAReachableEnemyOpensTheFireBoxWhoseDieFiresTheShot()
 	{
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		cGameUnit unit = FirstActiveInfantry(world);
-		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First();
+		ShootingAction offered = unit.unit.UsableWeapons[0].GetShootingEnumerator(unit.unit).EnumerateAsList(true).First(s => s.Target.UnitType == UnitType.VEHICLE && s.Target.Length == 1);
 		cGameUnit target = world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.Target, false);
 		Vector3 t = Camera.main.WorldToScreenPoint(target.transform.position), own = Camera.main.WorldToScreenPoint(unit.transform.position);
 
