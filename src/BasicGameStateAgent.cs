@@ -87,6 +87,9 @@ public class BasicGameStateAgent : FSMState {
 		if (!waitingForAI || ai.IsThinking)
 			return;
 		waitingForAI = false;
+		// The tutorial steps the AI played are marked on its copy; the player's game state marks them too.
+		List<TutorialItem> played = ai.GameState.FindAll<TutorialItem>(), own = gs.FindAll<TutorialItem>();
+		for (int i = 0; i < own.Count && i < played.Count; i++) own[i].IsReached |= played[i].IsReached;
 
 		int copied = 0;
 		if (ai.ActionQueue != null) {

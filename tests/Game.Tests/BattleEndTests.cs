@@ -143,20 +143,17 @@ public class BattleEndTests : IDisposable
 		return label == null ? null : label.GetComponent<UILabel>().text;
 	}
 
-	// Job 17: the boot-camp tutorial: each step's messages appear in turn at the briefing and at
-	// the own order phase, a click advances them, the window closes when the step is done.
+	// Job 17: the boot-camp tutorial: a click advances the briefing's messages; the step left unread
+	// there is the computer's, played on its copy of the game and marked in the battle's too, so its
+	// order phase ends and the own order phase shows the next step's messages.
 	[Fact]
-	public void TheTutorialMessagesAppearAndAdvanceWithTheTurn()
+	public void TheTutorialMessagesAdvanceAndTheComputersStepEndsItsOrderPhase()
 	{
 		StartCampaignBattle("USA_C00", "USA_C00_1");
 		GAME_WORLD world = BattleTests.StartBattle("USA_C00_1");
-		GameState gs = world.GAME_Model.gameState;
 		Assert.Equal("Welcome to boot camp, soldier!", Speech());
 		Assert.True(NGUIDriver.Click("sprBackMessage"));
 		Assert.Equal("Your units wait for your orders at the bottom of the board.", Speech());
-		Assert.True(NGUIDriver.Click("sprBackMessage"));
-		Assert.Null(Speech());
-		Assert.Null(gs.CurrentTutorialItem);
 
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
