@@ -419,16 +419,15 @@ public class AIPlayer
             priority += 1;
         }
         priority *= 10;
-        // Fire and assault table entries never exceed 1, so only a value from targetValueMatrix
-        // (100 and up) can pass 50. Its integer part then becomes the dominant digits of the
-        // priority.
+        // Three digits are reserved for the target attack value, below the flags above. Fire and
+        // assault table entries never exceed 1, so only a value from targetValueMatrix (100 and
+        // up) can pass 50.
+        priority *= 1000;
         if (a.Value > 50)
         {
             priority += (int)a.Value;
         }
-        // Three digits are reserved for the target attack value, and the truncation discards any
-        // fraction before the flag digits are appended.
-        priority *= 1000;
+        // The truncation discards any fraction before the flag digits are appended.
         priority = (int)priority;
         if (a.Value > this.OrderPriority_FireAtSight_Threshold)
         {

@@ -164,6 +164,17 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Job 13: the computer gives its orders to its hero (a personal order) before a unit with a good
+	// target, or its order action is invalid and its turn never ends (the boot camp's second turn).
+	[Fact]
+	public void TheComputerRanksItsHerosPersonalOrderAboveAGoodTarget()
+	{
+		AIPlayer ai = new AIPlayer { PlayerSide = PlayerSide.GERMAN, GameState = new Scenario { Src = "USA_C00_1" }.GameState };
+		var units = ai.GameState.Armies[0].Units;
+		double mg = ai.EvaluateUnitOrderSelectionPriority(units[2], new ActionValue { Value = 900 });
+		Assert.True(ai.EvaluateUnitOrderSelectionPriority(units[0], new ActionValue()) > mg);
+	}
+
 	// Outside any mode there is nothing to abandon; the options return to the main menu.
 	[Fact]
 	public void OutsideAModeTheOptionsOnlyReturnToTheMainMenu()
