@@ -147,20 +147,17 @@ public class BattleEndTests : IDisposable
 		return label == null ? null : label.GetComponent<UILabel>().text;
 	}
 
-	// Job 17: the boot-camp tutorial: each step's messages appear in turn at the briefing and at
-	// the own order phase, a click advances them, the window closes when the step is done.
+	// Job 17: the boot-camp tutorial: a click advances the briefing's messages; the step left unread
+	// there is the computer's, played on its copy of the game and marked in the battle's too, so its
+	// order phase ends and the own order phase shows the next step's messages.
 	[Fact]
-	public void TheTutorialMessagesAppearAndAdvanceWithTheTurn()
+	public void TheTutorialMessagesAdvanceAndTheComputersStepEndsItsOrderPhase()
 	{
 		StartCampaignBattle("USA_C00", "USA_C00_1");
 		GAME_WORLD world = BattleTests.StartBattle("USA_C00_1");
-		GameState gs = world.GAME_Model.gameState;
 		Assert.Equal("Welcome to boot camp, soldier!", Speech());
 		Assert.True(NGUIDriver.Click("sprBackMessage"));
 		Assert.Equal("Your units wait for your orders at the bottom of the board.", Speech());
-		Assert.True(NGUIDriver.Click("sprBackMessage"));
-		Assert.Null(Speech());
-		Assert.Null(gs.CurrentTutorialItem);
 
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
@@ -169,6 +166,17 @@ public class BattleEndTests : IDisposable
 		Assert.True(NGUIDriver.Click("sprBackMessage"));
 		Assert.Equal("Place your orders, then activate the units.", Speech());
 		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Job 13: the computer gives its orders to its hero (a personal order) before a unit with a good
+	// target, or its order action is invalid and its turn never ends (the boot camp's second turn).
+	[Fact]
+	public void TheComputerRanksItsHerosPersonalOrderAboveAGoodTarget()
+	{
+		AIPlayer ai = new AIPlayer { PlayerSide = PlayerSide.GERMAN, GameState = new Scenario { Src = "USA_C00_1" }.GameState };
+		var units = ai.GameState.Armies[0].Units;
+		double mg = ai.EvaluateUnitOrderSelectionPriority(units[2], new ActionValue { Value = 900 });
+		Assert.True(ai.EvaluateUnitOrderSelectionPriority(units[0], new ActionValue()) > mg);
 	}
 
 	// Outside any mode there is nothing to abandon; the options return to the main menu.
