@@ -87,7 +87,8 @@ public class BattleEndTests : IDisposable
 	}
 
 	// The enemy's condition met at the end of the own activation is a defeat: nothing is scored and
-	// the end-of-mission scene tells why (TORLETRONEW4: the BAR squad leaves the post the Germans must not find held).
+	// the end-of-mission scene tells why (TORLETRONEW4: the BAR squad leaves the post the Germans must not find held,
+	// into the house, out of the enemy's sight).
 	[Fact]
 	public void LeavingThePostToTheEnemyIsADefeatThatScoresNothing()
 	{
@@ -95,7 +96,7 @@ public class BattleEndTests : IDisposable
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
 		GameState gs = world.GAME_Model.gameState;
 		cGameUnit bar = BoardCombatTests.FirstToAct(world, "US_BAR_SQUAD");
-		BoardTests.DragTo(world, bar, bar.GetPossibleMoves().First().Destination);
+		BoardTests.DragTo(world, bar, gs.GetMapSquareAt(new MapPoint(4, 4)));
 		EngineHost.RunSeconds(4);
 
 		Assert.True(NGUIDriver.Click("btn_BACK"));

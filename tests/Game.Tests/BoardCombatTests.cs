@@ -88,7 +88,7 @@ public class BoardCombatTests
 		Assert.Equal(riflemen.unit, world.GAME_Model.arrExecutedActions.Skip(before).OfType<ShootingAction>().Single().Target);
 	}
 
-	// TORLETRONEW4: from next to the Grenadiers the Riflemen's assault draws no fire; the dice roll before the dice
+	// TORLETRONEW4: from the house next to the Grenadiers the Riflemen's assault draws no fire (its walls hide them); the dice roll before the dice
 	// camera shows them, the fight is played to its end (the defender fires its last weapon) and its result applied.
 	[Fact]
 	public void AnAssaultFromNextToTheEnemyShowsTheRollItAppliesAndEnds()
