@@ -78,7 +78,6 @@ public class UIScrollView : MonoBehaviour
 
 public class UIDragScrollView : MonoBehaviour
 {
-	public UIScrollView scrollView;
 
 	// A press or release reaches the scroll view; without rendering there is nothing to drag.
 	void OnPress(bool pressed) { }

@@ -90,18 +90,6 @@ public static class PbemServer
         }
     }
 
-    public static void Stop()
-    {
-        lock (gate)
-        {
-            if (listener == null)
-                return;
-            listener.Close();
-            listener = null;
-            baseUrl = null;
-        }
-    }
-
     public static void Reset()
     {
         lock (gate)

@@ -41,29 +41,14 @@ namespace UnityEngine
 		internal static string s_loadedLevelName = "";
 		internal static int s_loadedLevel = -1;
 		public static string loadedLevelName { get { return s_loadedLevelName; } }
-		public static int loadedLevel { get { return s_loadedLevel; } }
 		public static bool isLoadingLevel { get { return Engine.s_pendingLevel != null; } }
-		public static int levelCount { get { return EngineHost.SceneNames.Count; } }
 		public static void LoadLevel(string name) { Engine.s_pendingLevel = name; }
 		public static void LoadLevel(int index) { LoadLevel(EngineHost.SceneNames[index]); }
-		public static AsyncOperation LoadLevelAsync(string name) { LoadLevel(name); return new AsyncOperation(); }
-		public static AsyncOperation LoadLevelAsync(int index) { LoadLevel(index); return new AsyncOperation(); }
 
 		public static void Quit() { EngineHost.QuitRequested = true; }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static bool isWebPlayer { get { return false; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string version { get { return "1.0"; } }
-		public static string unityVersion { get { return "4.6"; } }
-		public static string persistentDataPath { get { Directory.CreateDirectory(EngineHost.DataFolder); return EngineHost.DataFolder; } }
-		public static string temporaryCachePath { get { return Path.GetTempPath(); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static string streamingAssetsPath { get { return Path.Combine(AppContext.BaseDirectory, "StreamingAssets"); } }
-		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
 
 		public static SystemLanguage systemLanguage
 		{

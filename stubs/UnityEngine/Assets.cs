@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; } = 1;
 		public virtual int height { get; set; } = 1;
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7 }
@@ -24,14 +22,9 @@ namespace UnityEngine
 		public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = color; }
 		public Color32[] GetPixels32() { return (Color32[])m_pixels.Clone(); }
 		public void SetPixels32(Color32[] colors) { System.Array.Copy(colors, m_pixels, System.Math.Min(colors.Length, m_pixels.Length)); }
-		public Color[] GetPixels() { var r = new Color[m_pixels.Length]; for (int i = 0; i < r.Length; i++) r[i] = m_pixels[i]; return r; }
-		public void SetPixels(Color[] colors) { for (int i = 0; i < colors.Length && i < m_pixels.Length; i++) m_pixels[i] = colors[i]; }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
 	public partial class Shader : Object
 	{
@@ -41,52 +34,36 @@ namespace UnityEngine
 	public partial class Material : Object
 	{
 		public Material() { }
-		public Material(Shader shader) { this.shader = shader; }
-		public Material(Material source)
-		{
-			name = source.name; shader = source.shader; color = source.color; mainTexture = source.mainTexture;
-			mainTextureOffset = source.mainTextureOffset; mainTextureScale = source.mainTextureScale;
-		}
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
 		public Vector2 mainTextureOffset { get; set; }
 		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-		public int renderQueue { get; set; }
 		readonly System.Collections.Generic.Dictionary<string, object> m_props = new System.Collections.Generic.Dictionary<string, object>();
 		public void SetFloat(string propertyName, float value) { m_props[propertyName] = value; }
-		public float GetFloat(string propertyName) { object v; return m_props.TryGetValue(propertyName, out v) && v is float ? (float)v : 0f; }
 		public void SetColor(string propertyName, Color value) { if (propertyName == "_Color") color = value; else m_props[propertyName] = value; }
-		public Color GetColor(string propertyName) { object v; return propertyName == "_Color" ? color : m_props.TryGetValue(propertyName, out v) && v is Color ? (Color)v : default(Color); }
-		public void SetTexture(string propertyName, Texture value) { if (propertyName == "_MainTex") mainTexture = value; else m_props[propertyName] = value; }
-		public Texture GetTexture(string propertyName) { object v; return propertyName == "_MainTex" ? mainTexture : m_props.TryGetValue(propertyName, out v) ? v as Texture : null; }
 		public void SetTextureOffset(string propertyName, Vector2 offset) { if (propertyName == "_MainTex") mainTextureOffset = offset; else m_props[propertyName + "_ST.offset"] = offset; }
 		public void SetTextureScale(string propertyName, Vector2 scale) { if (propertyName == "_MainTex") mainTextureScale = scale; else m_props[propertyName + "_ST.scale"] = scale; }
-		public bool HasProperty(string propertyName) { return m_props.ContainsKey(propertyName); }
 	}
 
 	public enum SpriteMeshType { FullRect = 0, Tight = 1 }
 
 	public partial class Sprite : Object
 	{
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return Create(texture, rect, pivot, 100f); }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) { return new Sprite { texture = texture, rect = rect, pivot = pivot, pixelsPerUnit = pixelsPerUnit }; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) { return Create(texture, rect, pivot, pixelsPerUnit); }
 		public Vector2 pivot { get; set; }
 		public float pixelsPerUnit { get; set; } = 100f;
 		public Rect rect { get; set; }
 		public Texture2D texture { get; set; }
-		public Bounds bounds { get; set; }
 	}
 
 	public partial class AudioClip : Object
 	{
-		public float length { get; set; }
 	}
 
 	public partial class Font : Object
 	{
-		public Material material { get; set; }
 	}
 
 	public partial class Mesh : Object
@@ -94,15 +71,6 @@ namespace UnityEngine
 		public Vector3[] vertices { get; set; } = new Vector3[0];
 		public int[] triangles { get; set; } = new int[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
-		public Bounds bounds { get; set; }
 		public void Clear() { vertices = new Vector3[0]; triangles = new int[0]; uv = new Vector2[0]; }
-		public void RecalculateBounds()
-		{
-			if (vertices.Length == 0) { bounds = new Bounds(); return; }
-			var b = new Bounds(vertices[0], Vector3.zero);
-			foreach (Vector3 v in vertices) b.Encapsulate(v);
-			bounds = b;
-		}
-		public void RecalculateNormals() { }
 	}
 }

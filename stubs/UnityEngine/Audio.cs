@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
 		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public float time { get; set; }
 		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
@@ -27,16 +26,11 @@ namespace UnityEngine
 		public void PlayOneShot(AudioClip c) { Record(c); }
 		public void PlayOneShot(AudioClip c, float volumeScale) { Record(c); }
 		public void Stop() { m_playing = false; }
-		public void Pause() { m_playing = false; }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position) { Record(c); }
-		public static void PlayClipAtPoint(AudioClip c, Vector3 position, float volume) { Record(c); }
 	}
 
 	public enum AudioRolloffMode { Logarithmic = 0, Linear = 1, Custom = 2 }
 
 	public partial class AudioListener : Behaviour
 	{
-		public static float volume { get; set; } = 1f;
-		public static bool pause { get; set; }
 	}
 }

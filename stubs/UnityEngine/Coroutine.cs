@@ -28,20 +28,4 @@ namespace UnityEngine
 
 	public sealed partial class WaitForEndOfFrame : YieldInstruction { }
 	public sealed partial class WaitForFixedUpdate : YieldInstruction { }
-
-	public abstract partial class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-
-	public partial class AsyncOperation : YieldInstruction
-	{
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
-	}
 }

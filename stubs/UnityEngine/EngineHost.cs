@@ -46,7 +46,6 @@ namespace UnityEngine
 		public static List<Exception> Exceptions { get; } = new List<Exception>();
 
 		public const float FrameTime = Time.Step;
-		public static int FrameCount { get { return Engine.s_frame; } }
 
 		/// <summary>One frame: Start, FixedUpdate, Update, Invoke, coroutines, LateUpdate, OnGUI, end of frame, Destroy, level load.</summary>
 		public static void Frame() { Engine.Frame(); }

@@ -8,11 +8,7 @@ namespace UnityEngine
 
 	public partial struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -73,22 +69,11 @@ namespace UnityEngine
 		public static bool GetKey(KeyCode key) { return s_held.Contains(key); }
 		public static bool GetKey(string name) { return GetKey(Code(name)); }
 		public static bool GetKeyDown(KeyCode key) { return s_down.Contains(key); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(Code(name)); }
 		public static bool GetKeyUp(KeyCode key) { return s_up.Contains(key); }
-		public static bool GetKeyUp(string name) { return GetKeyUp(Code(name)); }
-		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
-		public static bool GetButton(string name) { return false; }
-		public static bool GetButtonDown(string name) { return false; }
-		public static bool GetButtonUp(string name) { return false; }
 		public static bool anyKey { get { return s_held.Count > 0; } }
-		public static bool anyKeyDown { get { return s_down.Count > 0; } }
-		public static string inputString { get { return ""; } }
 		public static Vector3 mousePosition { get { return s_mouse; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-		public static bool mousePresent { get { return true; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
 
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 		public static float GetAxisRaw(string axisName)
@@ -101,12 +86,5 @@ namespace UnityEngine
 			}
 		}
 		public static void ResetInputAxes() { s_held.Clear(); s_down.Clear(); s_up.Clear(); }
-
-		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
-		public static Touch GetTouch(int index) { throw new ArgumentOutOfRangeException("index", "Index out of bounds."); }
-		public static bool multiTouchEnabled { get; set; } = true;
-		public static bool simulateMouseWithTouches { get; set; } = true;
-		public static bool touchSupported { get { return false; } }
 	}
 }

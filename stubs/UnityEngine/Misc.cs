@@ -8,9 +8,6 @@ namespace UnityEngine
 	{
 		public static string operatingSystem { get { return Environment.OSVersion.VersionString; } }
 		public static string deviceModel { get { return "PC"; } }
-		public static string deviceUniqueIdentifier { get { return Environment.MachineName; } }
-		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public static partial class QualitySettings
@@ -18,8 +15,6 @@ namespace UnityEngine
 		static readonly string[] s_names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		static int s_level = 3;
 		public static string[] names { get { return (string[])s_names.Clone(); } }
-		public static int GetQualityLevel() { return s_level; }
-		public static void SetQualityLevel(int index) { SetQualityLevel(index, true); }
 		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { s_level = Mathf.Clamp(index, 0, s_names.Length - 1); }
 	}
 
@@ -27,19 +22,13 @@ namespace UnityEngine
 	{
 		public UnityException() { }
 		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception inner) : base(message, inner) { }
 	}
 
-	public enum TextAnchor { UpperLeft = 0, UpperCenter = 1, UpperRight = 2, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5, LowerLeft = 6, LowerCenter = 7, LowerRight = 8 }
 
 	public partial class TextMesh : Component
 	{
 		public string text { get; set; } = "";
 		public Color color { get; set; } = Color.white;
-		public Font font { get; set; }
-		public int fontSize { get; set; }
-		public float characterSize { get; set; } = 1f;
-		public TextAnchor anchor { get; set; }
 	}
 
 	// Plays nothing; remembers which clip was last started.
@@ -47,23 +36,16 @@ namespace UnityEngine
 	{
 		string m_playing;
 		public AnimationClip clip { get; set; }
-		public bool playAutomatically { get; set; } = true;
-		public bool isPlaying { get { return m_playing != null; } }
 		public bool Play() { m_playing = clip != null ? clip.name : ""; return true; }
 		public bool Play(string animation) { m_playing = animation; return true; }
-		public bool IsPlaying(string name) { return m_playing == name; }
-		public void Stop() { m_playing = null; }
-		public void Stop(string name) { if (m_playing == name) m_playing = null; }
 	}
 
 	public partial class AnimationClip : Object
 	{
-		public float length { get; set; }
 	}
 
 	public partial class Component
 	{
-		public Animation animation { get { return GetComponent<Animation>(); } }
 	}
 
 	public sealed partial class GameObject
@@ -81,23 +63,13 @@ namespace UnityEngine
 	}
 
 	public enum EventType { MouseDown = 0, MouseUp = 1, MouseMove = 2, MouseDrag = 3, KeyDown = 4, KeyUp = 5, ScrollWheel = 6, Repaint = 7, Layout = 8 }
-	public enum EventModifiers { None = 0, Shift = 1, Control = 2, Alt = 4, Command = 8 }
 
 	public sealed partial class Event
 	{
 		internal static Event s_current;
 		public static Event current { get { return s_current; } set { s_current = value; } }
 		public EventType type { get; set; }
-		public KeyCode keyCode { get; set; }
-		public char character { get; set; }
 		public Vector2 mousePosition { get; set; }
 		public int button { get; set; }
-		public EventModifiers modifiers { get; set; }
-		public bool shift { get { return (modifiers & EventModifiers.Shift) != 0; } }
-		public bool control { get { return (modifiers & EventModifiers.Control) != 0; } }
-		public bool alt { get { return (modifiers & EventModifiers.Alt) != 0; } }
-		public bool isKey { get { return type == EventType.KeyDown || type == EventType.KeyUp; } }
-		public bool isMouse { get { return type <= EventType.MouseDrag; } }
-		public void Use() { }
 	}
 }

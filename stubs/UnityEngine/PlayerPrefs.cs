@@ -6,11 +6,6 @@ using Newtonsoft.Json;
 
 namespace UnityEngine
 {
-	public class PlayerPrefsException : Exception
-	{
-		public PlayerPrefsException(string message) : base(message) { }
-	}
-
 	public static partial class PlayerPrefs
 	{
 		class Store
@@ -44,12 +39,9 @@ namespace UnityEngine
 		static void Remove(string key) { Data.Ints.Remove(key); Data.Floats.Remove(key); Data.Strings.Remove(key); }
 
 		public static void SetInt(string key, int value) { Remove(key); Data.Ints[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); Data.Floats[key] = value; Save(); }
 		public static void SetString(string key, string value) { Remove(key); Data.Strings[key] = value ?? ""; Save(); }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { int v; return Data.Ints.TryGetValue(key, out v) ? v : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { float v; return Data.Floats.TryGetValue(key, out v) ? v : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { string v; return Data.Strings.TryGetValue(key, out v) ? v : defaultValue; }
 		public static bool HasKey(string key) { return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key); }

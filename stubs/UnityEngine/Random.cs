@@ -7,7 +7,6 @@ namespace UnityEngine
 		static System.Random s_rng = new System.Random(0);
 
 		public static int seed { get { return s_seed; } set { s_seed = value; s_rng = new System.Random(value); } }
-		public static void InitState(int value) { seed = value; }
 		public static float value { get { return (float)s_rng.NextDouble(); } }
 		public static float Range(float min, float max) { return min + (float)s_rng.NextDouble() * (max - min); }
 		public static int Range(int min, int max) { return max <= min ? min : s_rng.Next(min, max); }
@@ -22,18 +21,6 @@ namespace UnityEngine
 				}
 			}
 		}
-		public static Vector3 insideUnitSphere
-		{
-			get
-			{
-				while (true)
-				{
-					var v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f));
-					if (v.sqrMagnitude <= 1f) return v;
-				}
-			}
-		}
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
 		public static Quaternion rotation { get { return Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f)); } }
 		internal static void Reset() { seed = 0; }
 	}

@@ -87,7 +87,6 @@ namespace UnityEngine
 		}
 
 		public static T[] LoadAll<T>(string path) where T : Object { return LoadAll(path, typeof(T)).Cast<T>().ToArray(); }
-		public static Object[] LoadAll(string path) { return LoadAll(path, typeof(Object)); }
 		public static Object[] LoadAll(string path, Type type)
 		{
 			string dir = Path.Combine(EngineHost.ResourcesFolder, path.Trim('/'));
@@ -104,9 +103,6 @@ namespace UnityEngine
 			}
 			return list.ToArray();
 		}
-
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
-		public static void UnloadAsset(Object asset) { }
 	}
 
 	public partial class TextAsset : Object
@@ -114,7 +110,6 @@ namespace UnityEngine
 		readonly byte[] m_bytes;
 		public TextAsset() { m_bytes = new byte[0]; }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
-		public byte[] bytes { get { return m_bytes; } }
 		public string text
 		{
 			get

@@ -9,17 +9,8 @@ namespace UnityEngine
 
 		public static float time { get { return s_time; } }
 		public static float deltaTime { get { return s_delta; } }
-		public static float smoothDeltaTime { get { return s_delta; } }
-		public static float unscaledTime { get { return s_unscaled; } }
-		public static float unscaledDeltaTime { get { return Step; } }
 		public static float realtimeSinceStartup { get { return s_unscaled; } }
-		public static float timeSinceLevelLoad { get { return s_time - s_levelLoadTime; } }
-		public static float fixedTime { get { return s_time; } }
-		public static float fixedDeltaTime { get { return Step * timeScale; } set { } }
-		public static float maximumDeltaTime { get { return Step; } set { } }
 		public static float timeScale { get; set; } = 1f;
-		public static int frameCount { get { return Engine.s_frame; } }
-		public static int captureFramerate { get; set; }
 
 		internal static void Advance()
 		{
