@@ -24,11 +24,12 @@ public class BattleEndTests : IDisposable
 
 	// Job 14: the victory condition (TORLETRONEW4: occupy the square two ahead of the hidden Rangers) is met by
 	// their move, the game's own check at the end of the activation ends the battle, the end-of-mission scene
-	// shows the result and leads back to the campaign.
+	// shows the result and leads back to the campaign (ENG_C00, whose first scenario it is).
 	[Fact]
 	public void OccupyingTheCornerWinsAndTheEndOfMissionSceneShowsTheVictory()
 	{
-		StartCampaignBattle("USA_C01", "TORLETRONEW4");
+		StartCampaignBattle("ENG_C00", "TORLETRONEW4");
+		CampaignManager.Instance.Nationality = "ENG";
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
 		GameState gs = world.GAME_Model.gameState;
 		cGameUnit rangers = BoardCombatTests.FirstToAct(world, "US_RANGERS");
@@ -48,8 +49,12 @@ public class BattleEndTests : IDisposable
 		Assert.Contains("lblResult: Primary objective reached!", shown);
 		Assert.Contains("lblPointsTOT: " + gs.OwnArmy.TotalWinPoints.ToString("#,##0"), shown);
 		Assert.True(NGUIDriver.Click("btn_BACK"));
-		EngineHost.Frame();
+		EngineHost.RunSeconds(1);
+		// Job 18: the campaign screen shows the scenario's points and opens on the next one, unlocked.
 		Assert.Equal("Campaign", Application.loadedLevelName);
+		Assert.Equal(gs.OwnArmy.TotalWinPoints.ToString(), GameObject.Find("TORLETRONEW4").transform.Find("lblScenarioPoints").GetComponent<UILabel>().text);
+		Assert.Equal("The Crossroads", GameObject.Find("PanelCampaignsRoot/PanelCampaignsDetail/lblScenarioTitle").GetComponent<UILabel>().text);
+		Assert.False(GameObject.Find("TORLETRONEW2").transform.Find("sprLock").gameObject.activeSelf);
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
