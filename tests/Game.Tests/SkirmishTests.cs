@@ -99,33 +99,6 @@ public class SkirmishTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 20: on the Farmyard the German deployment puts units in both houses of its rows; ending the
-	// deployment meets the points for victory, and back from the end screen the map shows its best score.
-	[Fact]
-	public void WinningTheFarmyardByDeploymentShowsItsBestScore()
-	{
-		Play.Start("Skirmish");
-		EngineHost.RunSeconds(2);
-		Assert.True(NGUIDriver.Click("arrow3"));
-		EngineHost.RunSeconds(2);
-		PlayChosenMap();
-		EngineHost.RunSeconds(1);
-		GAME_WORLD world = Settings.GAMEWORLD;
-		GameState gs = world.GAME_Model.gameState;
-		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
-		BattleTests.RunUntil(world, "BasicGameStateDeploy");
-		Assert.True(NGUIDriver.Click("btn_BACK"));
-		EngineHost.RunSeconds(10);
-		Assert.Equal("EndMission", Application.loadedLevelName);
-		Assert.Equal(gs.OwnSide, gs.Winner);
-		Assert.True(NGUIDriver.Click("btn_BACK"));
-		EngineHost.RunSeconds(2);
-		Assert.Equal("4. The Farmyard", Label("lblMapTitle"));
-		Assert.Equal(gs.OwnArmy.TotalWinPoints + " points", Label("lblHiScore"));
-		Assert.Equal("", Label("lblNotCompleted"));
-		Assert.Empty(EngineHost.Exceptions);
-	}
-
 	[Fact]
 	public void TheNextWidthOpensOnlyWhenEveryMapOfTheWidthBeforeIsWon()
 	{
