@@ -99,6 +99,44 @@ public class SkirmishTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Job 20: the Farmyard's two houses in the middle rows are side objectives worth the win: the first
+	// activation's Grenadiers and hero moved into them win by play, and back on the menu the map shows its best score.
+	[Fact]
+	public void OnTheFarmyardUnitsMovedIntoBothHousesWinAndTheMapShowsItsBestScore()
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.True(NGUIDriver.Click("arrow3"));
+		EngineHost.RunSeconds(2);
+		PlayChosenMap();
+		EngineHost.RunSeconds(1);
+		GAME_WORLD world = Settings.GAMEWORLD;
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		BattleTests.ToOwnActivation(world);
+		Assert.Null(gs.Winner);
+		foreach (var move in new[] { ("GE_INF_GRENADIERS", 1), ("GE_HERO_LUDWIG", 4) })
+		{
+			cGameUnit unit = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == move.Item1);
+			EngineHost.RunSeconds(1);
+			for (int i = 0; i < 600 && !unit.isSelectable(); i++) EngineHost.RunFrames(1);
+			BoardTests.DragTo(world, unit, gs.GetMapSquareAt(new MapPoint(move.Item2, 4)));
+			EngineHost.RunSeconds(6);
+			BattleTests.RunUntil(world, "BasicGameStateActive");
+		}
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Equal(PlayerSide.GERMAN, gs.Winner);
+		EngineHost.RunSeconds(10);
+		Assert.Equal("EndMission", Application.loadedLevelName);
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.RunSeconds(2);
+		Assert.Equal("4. The Farmyard", Label("lblMapTitle"));
+		Assert.Equal(gs.OwnArmy.TotalWinPoints + " points", Label("lblHiScore"));
+		Assert.Equal("", Label("lblNotCompleted"));
+	}
+
 	[Fact]
 	public void TheNextWidthOpensOnlyWhenEveryMapOfTheWidthBeforeIsWon()
 	{
