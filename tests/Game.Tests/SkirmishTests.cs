@@ -77,18 +77,24 @@ public class SkirmishTests : IDisposable
 		Assert.Equal(1, PanelQuickMenu.MapIndex);
 	}
 
+	// The Skirmish screen's map picked by the named arrow button, played with the default armies.
+	static GAME_WORLD StartMapBattle(string arrow)
+	{
+		Play.Start("Skirmish");
+		EngineHost.RunSeconds(2);
+		Assert.True(NGUIDriver.Click(arrow));
+		EngineHost.RunSeconds(2);
+		PlayChosenMap();
+		EngineHost.RunSeconds(1);
+		return Settings.GAMEWORLD;
+	}
+
 	// Job 20: on the second map the computer deploys its army in its rows (its infantry only on cover)
 	// and the battle goes on to the orders.
 	[Fact]
 	public void OnTheOrchardTheComputerDeploysAndTheBattleGoesOnToTheOrders()
 	{
-		Play.Start("Skirmish");
-		EngineHost.RunSeconds(2);
-		Assert.True(NGUIDriver.Click("arrow1"));
-		EngineHost.RunSeconds(2);
-		PlayChosenMap();
-		EngineHost.RunSeconds(1);
-		GAME_WORLD world = Settings.GAMEWORLD;
+		GAME_WORLD world = StartMapBattle("arrow1");
 		GameState gs = world.GAME_Model.gameState;
 		Assert.Equal("The Orchard", gs.Map.Name);
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
@@ -104,13 +110,7 @@ public class SkirmishTests : IDisposable
 	[Fact]
 	public void OnTheFarmyardUnitsMovedIntoBothHousesWinAndTheMapShowsItsBestScore()
 	{
-		Play.Start("Skirmish");
-		EngineHost.RunSeconds(2);
-		Assert.True(NGUIDriver.Click("arrow3"));
-		EngineHost.RunSeconds(2);
-		PlayChosenMap();
-		EngineHost.RunSeconds(1);
-		GAME_WORLD world = Settings.GAMEWORLD;
+		GAME_WORLD world = StartMapBattle("arrow3");
 		GameState gs = world.GAME_Model.gameState;
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateDeploy");
