@@ -8,7 +8,8 @@ using System.Collections.Generic;
 /// over the map with its move and assault squares lit. Dropped on an assault target it starts the
 /// assault; dropped on a square it can move to, the move is done and replayed by the move
 /// simulators; anywhere else the piece goes back. A move or assault that draws opportunity fire is
-/// played in its parts, the shot in the computer's fire box. Then play returns to the active state.
+/// played in its parts, the shot in the computer's fire box, the assault in its own state. Then
+/// play returns to the active state.
 /// </summary>
 [Serializable]
 public class BasicGameStateDragUnit : FSMState {
@@ -79,7 +80,7 @@ public class BasicGameStateDragUnit : FSMState {
 			return;
 		}
 
-		// An assault that draws opportunity fire plays only the fire, as AssaultAction.DoAction does.
+		// An assault that draws opportunity fire is played in parts as a move is, the assault last.
 		MovementAction move = assault ?? ChooseMove();
 		if (move == null) {
 			PutBack();
@@ -132,6 +133,14 @@ public class BasicGameStateDragUnit : FSMState {
 					shot.RollDamageMarkerDice();
 				Parent.CIM.NguiWindowsManager.WinMessages.DisplayOppFire(true);
 				Parent.PushState(Parent.S_BasicGameStateFireBoxAI, new cWinFireButtonsParameter(shooter, unit, shot, true));
+				yield break;
+			}
+			AssaultAction assault = next as AssaultAction;
+			if (assault != null) {
+				// The unit lived through the fire: the assault is fought in its own window, with its dice.
+				opportunityMove = null;
+				cGameUnit defender = Parent.CIM.game_world.GAME_Scenario.GetUnitByUnitInBothArmies(assault.Defender, false);
+				Parent.GoToState(Parent.S_BasicGameStateAssault, new cAssaultParameter(unit, defender, assault));
 				yield break;
 			}
 			next.DoAction(true);

@@ -41,6 +41,9 @@ public class BasicGameStateFireBoxBlastAI : FSMState {
 			exiting = false;
 			FireGUIState = eFireGUIState.Starting;
 			pars = (cFireBlastParameter)userData;
+			// The fire buttons let go of the shot they showed last (a sticky bomb the player rolled would read its defender).
+			WinFireButtons.Setup_Inactive(pars.Attacker);
+			WinFireButtons.SetupInactiveMsg(false);
 
 			DrawMirinoToActualBlastArea();
 			WinDiceCamera.Setup();

@@ -213,7 +213,7 @@ public class BattleEndTests : IDisposable
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
 		EngineHost.RunSeconds(1);
 		Assert.Contains("lblTitle_US: ORDER PHASE", NGUIDriver.Show());
-		Assert.Contains("lblSubTitle: Orders - turn 1", NGUIDriver.Show());
+		Assert.Contains("lblSubTitle: Orders - before activation 1", NGUIDriver.Show());
 		Assert.False(Active("Panel_TurnSequence"));
 		Assert.True(NGUIDriver.Click("btnHelp"));
 		Assert.True(Active("sprArrow1"));

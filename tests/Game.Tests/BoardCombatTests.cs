@@ -109,6 +109,35 @@ public class BoardCombatTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// TORLETRONEW4: dragged onto the MG 42 two squares off, the Riflemen step next to it and draw its fire; alive, they
+	// fight the assault in its window with its dice, shot down they are gone. Either way the activation goes on.
+	[Fact]
+	public void AnAssaultThatDrawsFireEndsBackInTheActivation()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		cGameUnit riflemen = FirstToAct(world, "US_INF_RIFLEMEN");
+		AssaultAction offered = riflemen.GetPossibleAssaults().Single(a => a.defender.Name == "GE_MG42_TEAM");
+		Assert.NotNull(offered.Consequence_OpportunityFireEvent);
+		BoardTests.DragTo(world, riflemen, offered.defender.Square);
+		BattleTests.RunUntil(world, "BasicGameStateFireBoxAI");
+		for (int i = 0; i < 1800 && State(world) != "BasicGameStateAssault" && State(world) != "BasicGameStateActive"; i++) EngineHost.RunFrames(1);
+		if (riflemen.unit.IsDestroyed)
+		{
+			Assert.Equal("BasicGameStateActive", State(world));
+			Assert.False(riflemen.gameObject.activeSelf);
+		}
+		else
+		{
+			Assert.Equal("BasicGameStateAssault", State(world));
+			EngineHost.RunSeconds(8);
+			Assert.True(NGUIDriver.Click("btnDice"));
+			TapUntilActive(world);
+			Assert.True(world.GAME_Model.arrExecutedActions.OfType<AssaultAction>().Single().AttackerDiceRolls.HasLastRoll);
+		}
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// Ludwig, a hero, dragged onto an enemy that cannot fire on him: the assault box shows his assault bonus (+2).
 	[Fact]
 	public void TheHeroDraggedOntoAnEnemyGetsTheAssaultBoxWithItsBonus()
