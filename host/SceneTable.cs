@@ -30,6 +30,14 @@ public static class SceneTable
 		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/lblPoints1", "UILabel", "TweenRotation", "UnityEngine.AudioSource" },
 		new[] { "UI Root/Panel_EndMission/ContainerPoints1,ContainerPoints2,ContainerPoints3,ContainerPoints4,ContainerPoints5,ContainerPoints6,ContainerPoints7/sprIconKills1,sprIconBG1,sprIconsBGLabel1", "UISprite" } };
 
+	// The prize window (vWindow_ShowPrize) of the campaign screens and the end of a campaign, opened by their code.
+	static readonly string[][] PrizeWindow = {
+		new[] { "winPrize!", "UIPanel", "vWindow_ShowPrize" },
+		new[] { "winPrize/Container", "UIWidget", "TweenScale" },
+		new[] { "winPrize/Container/lblTitle,lblTitle2", "UILabel" },
+		new[] { "winPrize/Container/SpritePrize,SpriteCheck,SpritePrizeBack", "UISprite" },
+		new[] { "winPrize/Background", "UISprite", "UIButton(vWindow_ShowPrize.Button_Click)" } };
+
 	static string[][] Scene(params string[][][] parts) { return parts.SelectMany(p => p).ToArray(); }
 
 	// scene -> root objects: { object name, component type names ... } (the game's own, or stand-in types by full name;
@@ -349,7 +357,7 @@ public static class SceneTable
 			new[] { "Atlases/RecruitGERAtlas,RecruitUSAAtlas,CounterGERAtlas,CounterUSAAtlas,UnitGERAtlas,UnitUSAAtlas,UnitGERAtlas_back,UnitUSAAtlas_back", "UIAtlas" },
 		} },
 		{ "Campaign", Scene(new[] {
-			new[] { "PanelCampaignsRoot", "PanelCampaignsRoot" },
+			new[] { "PanelCampaignsRoot", "PanelCampaignsRoot", "barButtons=" },
 			new[] { "PanelCampaignsRoot/PanelCampaigns", "UIPanel", "PanelCampaigns2" },
 			new[] { "PanelCampaignsRoot/PanelCampaigns/gridScrCampaigns", "UIGrid" },
 			new[] { "PanelCampaignsRoot/PanelCampaigns/lblScenarioTitle,lblRanking,lblPoints,lblScenarioDescr,lblTitleCampaign", "UILabel" },
@@ -369,9 +377,10 @@ public static class SceneTable
 			new[] { "PanelCampaignBar", "UIPanel" },
 			new[] { "PanelCampaignBar/sprBar", "UITexture" },
 			new[] { "PanelCampaignBar/sprBtnPlay,sprBtnPlayScenario,sprBtnBuy,sprBtnTutorial,sprBtnBack,sprBtnSkip,sprBtnHelp,sprBtnResignScenario", "UISprite", "UIButton" },
+			new[] { "PanelCampaignBar/sprBtnPlayScenario,sprBtnBuy/Label", "UILabel" },
 			new[] { "PanelCampaignBar/sprBtnPrize", "UISprite", "UIButton(PanelCampaignsDetail.Button_Click)" },
-			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" } }) },
-		{ "EndCampaign", new[] {
+			new[] { "sprBackgroundGER,sprBackgroundUSA", "UISprite" } }, PrizeWindow) },
+		{ "EndCampaign", Scene(new[] {
 			new[] { "Panel_EndCampaign", "UIPanel", "vWinEndCampaign" },
 			new[] { "Panel_EndCampaign/Panel_Back", "UIPanel" },
 			new[] { "Panel_EndCampaign/Panel_Back/TextureBackGER,TextureBackALL", "UITexture" },
@@ -381,14 +390,9 @@ public static class SceneTable
 			new[] { "Panel_EndCampaign/lblScore/NGUI_Psys_sparks_FAST" },
 			new[] { "Panel_EndCampaign/texRibbon2/NGUI_Psys_sparks_FAST" },
 			new[] { "Panel_EndCampaign/texRibbon2/sprMiniRib", "UISprite" },
-			new[] { "Panel_EndCampaign/btn_BACK", "UISprite", "UIButton(vWinEndCampaign.Button_Click)" },
-			new[] { "winPrize", "UIPanel", "vWindow_ShowPrize" },
-			new[] { "winPrize/Container", "UIWidget", "TweenScale" },
-			new[] { "winPrize/Container/lblTitle,lblTitle2", "UILabel" },
-			new[] { "winPrize/Container/SpritePrize,SpriteCheck,SpritePrizeBack", "UISprite" },
-			new[] { "winPrize/Background", "UISprite", "UIButton(vWindow_ShowPrize.Button_Click)" } } },
-		{ "CampaignStory", new[] {
-			new[] { "PanelCampaignsRoot", "PanelCampaignsRootStory" },
+			new[] { "Panel_EndCampaign/btn_BACK", "UISprite", "UIButton(vWinEndCampaign.Button_Click)" } }, PrizeWindow) },
+		{ "CampaignStory", Scene(new[] {
+			new[] { "PanelCampaignsRoot", "PanelCampaignsRootStory", "barButtons=" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDetail", "UIPanel", "PanelCampaignsDetailStory" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/lblCampaignTitle,lblScenarioDescr,lblScenarioTitle,lblScenarioDuration,lblPrimaryObjective,lblSecondaryObjective,lblInitiative,lblBestScore,lblGoldAmount", "UILabel" },
 			new[] { "PanelCampaignsRoot/PanelCampaignsDetail/sprScenarioDetailBackBriefing,sprScenarioDetailBackMain,sprCampaignTitleBack,frameBestScore,frameDuration,framePrimary,frameSecondary,frameInitiative,sprHelmetNumber", "UISprite" },
@@ -408,7 +412,7 @@ public static class SceneTable
 			new[] { "winHelpCampaignOver!", "UIPanel", "vWindow_EndRogueLost" },
 			new[] { "winHelpCampaignOver/Container", "UIWidget", "TweenScale" },
 			new[] { "winHelpCampaignOver/Container/lblTitle,lblBody,lblScoreDescr,lblScoreNumer", "UILabel" },
-			new[] { "winHelpCampaignOver/Background", "UISprite", "UIButton(vWindow_EndRogueLost.Button_Click)" } } },
+			new[] { "winHelpCampaignOver/Background", "UISprite", "UIButton(vWindow_EndRogueLost.Button_Click)" } }, PrizeWindow) },
 		{ "Leaderboard", new[] {
 			new[] { "Panel_Leaderboard", "UIPanel", "vWinLeaderboard" },
 			new[] { "Panel_Leaderboard/CMP0,CMP1,CMP2,CMP3,CMP4", "UIWidget" },

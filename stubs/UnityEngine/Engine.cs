@@ -456,10 +456,6 @@ namespace UnityEngine
 			foreach (InvokeEntry e in s_invokes) if (e.owner == (object)owner && (name == null || e.name == name)) e.done = true;
 			s_invokes.RemoveAll(e => e.done);
 		}
-		internal static bool IsInvoking(MonoBehaviour owner, string name)
-		{
-			return s_invokes.Any(e => !e.done && e.owner == (object)owner && (name == null || e.name == name));
-		}
 		static void RunInvokes()
 		{
 			foreach (InvokeEntry e in s_invokes.ToArray())
