@@ -58,6 +58,45 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Job 18: the Boot Camp is the US campaign's last scenario: won (three Germans off the board, as an
+	// elimination leaves them), the end of the activation ends it, and Back on the end-mission window opens the
+	// end of the campaign, whose prize window opens only on its Back and closes to the main menu.
+	[Fact]
+	public void WinningACampaignsLastScenarioLeadsToTheEndOfTheCampaignAndItsPrize()
+	{
+		StartCampaignBattle("USA_C00", "USA_C00_1");
+		GAME_WORLD world = BattleTests.StartBattle("USA_C00_1");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		EngineHost.RunSeconds(5);
+		Assert.True(NGUIDriver.Click("sprBackMessage"));
+		EngineHost.RunSeconds(5);
+		Assert.True(NGUIDriver.Click("sprBackMessage"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		GameState gs = world.GAME_Model.gameState;
+		foreach (Unit german in gs.Armies[0].Units.Take(3)) german.Square = null;
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		Assert.Equal(PlayerSide.ALLIES, gs.Winner);
+		EngineHost.RunSeconds(10);
+		Assert.Equal("EndMission", Application.loadedLevelName);
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.RunSeconds(4);
+		Assert.Equal("EndCampaign", Application.loadedLevelName);
+		Assert.DoesNotContain("button Background", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		EngineHost.Frame();
+		Assert.Equal("US_TILE_PRIZE", GameObject.Find("SpritePrize").GetComponent<UISprite>().spriteName);
+		Assert.StartsWith("You won JOHN", GameObject.Find("lblTitle2").GetComponent<UILabel>().text);
+		Assert.True(NGUIDriver.Click("Background"));
+		EngineHost.Frame();
+		Assert.Equal("MainMenu", Application.loadedLevelName);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// Job 16: the in-game options over a campaign battle: close plays on, restart reloads the battle
 	// from its start, abandon drops the saved battle and goes back to the campaign.
 	[Fact]

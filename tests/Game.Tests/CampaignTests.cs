@@ -51,6 +51,12 @@ public class CampaignTests : System.IDisposable
 		Assert.Equal("Boot Camp", Label("lblCampaignTitle"));
 		Assert.Equal("6 Turns", Label("lblScenarioDuration"));
 		Assert.Equal("Play Scenario", GameObject.Find("sprBtnPlayScenario").transform.GetChild(0).GetComponent<UILabel>().text);
+		// The campaign's prize, shown by its button and closed by its background.
+		Assert.True(NGUIDriver.Click("sprBtnPrize"));
+		Assert.Equal("US_TILE_PRIZE", GameObject.Find("SpritePrize").GetComponent<UISprite>().spriteName);
+		Assert.True(NGUIDriver.Click("Background"));
+		EngineHost.RunSeconds(1.5f);
+		Assert.DoesNotContain("button Background", NGUIDriver.Show());
 
 		Assert.True(NGUIDriver.Click("sprBtnPlayScenario"));
 		EngineHost.RunSeconds(2f);
