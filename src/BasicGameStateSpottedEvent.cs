@@ -36,12 +36,24 @@ public class BasicGameStateSpottedEvent : FSMState {
 		if (lastCheckedAction > done.Count)
 			lastCheckedAction = 0;
 		for (int i = lastCheckedAction; i < done.Count; i++) {
+			PlaceItems(done[i]);
 			if (HasEvents(done[i]))
 				pending.Add(done[i]);
 		}
 		lastCheckedAction = done.Count;
 
 		ShowNext();
+	}
+
+	// The board catches up with the items the action moved: a picked-up item goes with its unit, and a used one (its
+	// condition took it off the map) leaves the board.
+	void PlaceItems(PlayerAction pa) {
+		if (pa == null || pa.Consequence_PickedItemEvents == null)
+			return;
+		foreach (PickedItemEvent ipe in pa.Consequence_PickedItemEvents) {
+			cGameItem gi = Parent.CIM.game_world.GAME_Scenario.GetItem(ipe.Item);
+			gi.AssignUnit(gi.owner);
+		}
 	}
 
 	bool HasEvents(PlayerAction pa) {

@@ -173,7 +173,10 @@ public class DeploymentAction : PlayerAction
             unit.CurrentSide = Sides[i] == 0 ? unit.FrontSide : unit.BackSide;
             unit.IsFixed = false;
         }
-        return base.DoAction(mustRegister);
+        bool done = base.DoAction(mustRegister);
+        // The event window takes its side from the action's Subject: the unit that picked up an item.
+        if (Consequence_PickedItemEvents != null) Subject = Consequence_PickedItemEvents[0].Unit;
+        return done;
     }
 
     /// <summary>

@@ -565,14 +565,14 @@ public class Unit : XmlGameEntity, Positionable
 
 	/// <summary>
 	/// The recruitment options bought on the unit's tile that its type may use, of the asked kinds;
-	/// used-up consumables and weapons are left out.
+	/// used-up consumables and weapons are left out, and so are locked options (a prize not won yet).
 	/// </summary>
 	public List<RecruitmentOption> GetUsableRecruitmentOptions(bool consumables, bool traits, bool weapons)
 	{
 		RecruitmentTile tile = FindAncestor<RecruitmentTile>();
 		if (tile == null)
 			return new List<RecruitmentOption>();
-		return tile.RecruitmentOptions.FindAll(x =>
+		return tile.RecruitmentOptions.FindAll(x => !x.IsLocked &&
 			((consumables && x.Type == RecruitmentOptionType.CONSUMABLE && x.Count > 0)
 			|| (traits && x.Type == RecruitmentOptionType.TRAIT)
 			|| (weapons && x.Type == RecruitmentOptionType.WEAPON && x.Count > 0))

@@ -15,6 +15,12 @@ public class BoardCombatTests
 	{
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		return OrderedFirst(world, name);
+	}
+
+	// FirstToAct from the order phase on.
+	internal static cGameUnit OrderedFirst(GAME_WORLD world, string name)
+	{
 		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == name);
 		Vector3 p = Camera.main.WorldToScreenPoint(riflemen.transform.position);
 		TouchDriver.Tap(p.x, p.y);

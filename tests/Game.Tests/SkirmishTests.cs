@@ -77,14 +77,17 @@ public class SkirmishTests : IDisposable
 		Assert.Equal(1, PanelQuickMenu.MapIndex);
 	}
 
-	// The Skirmish screen's map picked by the named arrow button, played with the default armies.
-	static GAME_WORLD StartMapBattle(string arrow)
+	// The Skirmish screen's map picked by the named arrow button (and side, when named), played with the default armies;
+	// setup may set the built battle's state before FieldMain loads it.
+	static GAME_WORLD StartMapBattle(string arrow, string side = null, Action<GameState> setup = null)
 	{
 		Play.Start("Skirmish");
 		EngineHost.RunSeconds(2);
 		Assert.True(NGUIDriver.Click(arrow));
+		if (side != null) Assert.True(NGUIDriver.Click(side));
 		EngineHost.RunSeconds(2);
 		PlayChosenMap();
+		if (setup != null) setup(PanelQuickMenu.Scenario.GameState);
 		EngineHost.RunSeconds(1);
 		return Settings.GAMEWORLD;
 	}
@@ -135,6 +138,96 @@ public class SkirmishTests : IDisposable
 		Assert.Equal("4. The Farmyard", Label("lblMapTitle"));
 		Assert.Equal(gs.OwnArmy.TotalWinPoints + " points", Label("lblHiScore"));
 		Assert.Equal("", Label("lblNotCompleted"));
+	}
+
+	// The Orchard as the Allies: the battle's item (drawn on a random square of the middle rows) is put on the square
+	// the test names, and the prize it unlocks (drawn from the side's prizes) is made the veteran, as StartNewGame makes it.
+	static GAME_WORLD StartOrchardWithTheItemAt(Func<GameState, MapSquare> square)
+	{
+		return StartMapBattle("arrow1", "SideContainer1/Checkmark", g =>
+		{
+			Consequence unlock = g.ConditionSet.Conditions.SelectMany(c => c.Consequences).Single(c => c.Action == ConsequenceAction.OPTIONS_UNLOCK);
+			RecruitmentOption prize = (RecruitmentOption)unlock.Actors[0], veteran = new RecruitmentOption { Src = "US_RECRUT_VETERAN", IsLocked = true };
+			RecruitmentSlot slot = prize.FindAncestor<RecruitmentSlot>();
+			slot.RemoveChild(prize);
+			slot.AddChild(veteran);
+			unlock.Actors = new XmlGameEntity[] { veteran };
+			g.Items.Single().Square = square(g);
+		});
+	}
+
+	// Jobs 16, 20: John's veteran is the prize of the item: not his before a unit picks the item up (here John, moving onto
+	// it), his after; a shot of his that misses (every roll does, under his suppression markers) offers the reroll, which
+	// is taken: the shot is rolled again, at the cost of the veteran.
+	[Fact]
+	public void TheItemUsedUnlocksTheVeteranWhoseRerollAMissOffersAndTakes()
+	{
+		GAME_WORLD world = StartOrchardWithTheItemAt(g =>
+		{
+			MapPoint john = g.OwnArmy.Units.Single(u => u.Name == "US_HERO_JOHN").Square.Position;
+			return g.GetMapSquareAt(new MapPoint(john.X, john.Y + 1));
+		});
+		GameState gs = world.GAME_Model.gameState;
+		cGameUnit john = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_HERO_JOHN");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		BoardCombatTests.OrderedFirst(world, "US_HERO_JOHN");
+		Assert.Null(john.GetVeteranOption());
+
+		foreach (Unit u in gs.EnemyArmy.Units) u.IsActivated = true;
+		BoardTests.DragTo(world, john, gs.Items.Single().Square);
+		BattleTests.RunUntil(world, "BasicGameStateSpottedEvent");
+		Assert.True(NGUIDriver.Click("btn_OK_EVENT"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		RecruitmentOption veteran = john.GetVeteranOption();
+		Assert.Equal("US_RECRUT_VETERAN", veteran.Name);
+
+		john.unit.SuppressedCount = 4;
+		ShootingAction offered = john.unit.UsableWeapons[0].GetShootingEnumerator(john.unit).EnumerateAsList(true).First();
+		Assert.True(offered.MinRollRequired > 6);
+		Vector3 t = Camera.main.WorldToScreenPoint(world.GAME_Scenario.GetUnitByUnitInBothArmies(offered.Target, false).transform.position);
+		TouchDriver.Drag(t.x, t.y, t.x, t.y);
+		BattleTests.RunUntil(world, "BasicGameStateFireBox");
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnDice"));
+		for (int i = 0; i < 20 && !NGUIDriver.Show().Contains("veteran(s) left"); i++) EngineHost.RunSeconds(1);
+		Assert.Contains("lblMessage: You have 1 veteran(s) left.\\nDo you want to reroll?", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btn_REROLL"));
+		BoardCombatTests.TapUntilActive(world);
+
+		ShootingAction fired = world.GAME_Model.arrExecutedActions.OfType<ShootingAction>().Last();
+		Assert.Equal(john.unit, fired.Shooter);
+		Assert.Equal(new XmlGameEntity[] { null, veteran }, fired.AttackerDiceRolls.DiceRolls.Select(r => r.ReasonForReroll));
+		Assert.Equal(0, veteran.Count);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
+	// Jobs 5, 20: the item on a free square of the Allies' deployment rows; the Riflemen deployed onto it pick it up when
+	// the deployment ends: the event window tells of the prize, the used item leaves the board and the orders follow.
+	[Fact]
+	public void AUnitDeployedOntoTheItemPicksItUpAndTheOrdersFollowTheEvent()
+	{
+		GAME_WORLD world = StartOrchardWithTheItemAt(g => g.OwnArmy.DeploymentSquares.First(s => g.GetUnitAt(s.Position) == null));
+		GameState gs = world.GAME_Model.gameState;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		EngineHost.RunSeconds(1.5f);
+		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.unit.Name == "US_INF_RIFLEMEN");
+		cGameItem item = world.GAME_Scenario.Items.Single();
+		BoardTests.DragTo(world, riflemen, item.item.Square);
+		Assert.Equal(item.item.Square, riflemen.unit.Square);
+		Assert.True(item.gameObject.activeSelf);
+
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		BattleTests.RunUntil(world, "BasicGameStateSpottedEvent");
+		Assert.Equal("Us recrut veteran", Label("lblTitleEvent"));
+		Assert.False(item.gameObject.activeSelf);
+		Assert.True(NGUIDriver.Click("btn_OK_EVENT"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.Equal(Phase.ORDER, gs.Phase);
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	[Fact]
