@@ -52,6 +52,8 @@ public class BasicGameStateFireBox : FSMState
         bSetupCompleted = false;
         parameters = (cWinFireButtonsParameter)userData;
         isAI = parameters.isAI;
+        // The combat animation's exit returns the camera here (ZoomInAfterFire).
+        Parent.CIM.cameraScript.scriptCamTest.SaveCameraPositionForFire();
 
         Debug.Log(string.Format("{0}: Entering With data", this));
 

@@ -79,7 +79,7 @@ public class BoardTests
 
 	// A press held on an enemy brings up the sight; released on an enemy the weapon reaches, the fire box opens and
 	// its die fires the shot; released on a friend, nothing is fired. The enemy is the 1-square gun, whose turret the
-	// result box shows.
+	// result box shows. Once the result is closed, the camera is back where it was before the fire.
 	[Fact]
 	public void TheSightReleasedOnAReachableEnemyOpensTheFireBoxWhoseDieFiresTheShot()
 	{
@@ -93,6 +93,7 @@ public class BoardTests
 		Assert.Equal("BasicGameStateActive", State(world));
 		Assert.False(unit.unit.HasFired);
 
+		Vector3 rig = Camera.main.transform.parent.position;
 		TouchDriver.Drag(t.x, t.y, t.x, t.y);
 		Assert.Equal("BasicGameStateFireBox", State(world));
 		EngineHost.RunSeconds(1);
@@ -106,6 +107,8 @@ public class BoardTests
 		// The result shows when the fire animation ends; then a tap goes on.
 		for (int i = 0; i < 20 && State(world) != "BasicGameStateActive"; i++) { EngineHost.RunSeconds(1); TouchDriver.Tap(640, 360); }
 		Assert.Equal("BasicGameStateActive", State(world));
+		EngineHost.RunSeconds(1);
+		Assert.True(Vector3.Distance(rig, Camera.main.transform.parent.position) < 0.01f);
 	}
 
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
