@@ -381,7 +381,7 @@ public class CampaignManager
         {
             if (gameState.IsGameOver)
             {
-                if (gameState.Winner.Value == gameState.OwnSide)
+                if (gameState.Winner == gameState.OwnSide)
                 {
                     // Store gold earned & new scenario
                     Army ownArmy = gameState.OwnArmy;
@@ -475,7 +475,7 @@ public class CampaignManager
         {
             // A finished scenario drops its mid-game save so it cannot be resumed.
             AbandonScenario(scenario);
-            if (gameState.Winner.Value == gameState.OwnSide)
+            if (gameState.Winner == gameState.OwnSide)
             {
                 // Store points
                 int newPoints = gameState.OwnArmy.TotalWinPoints;

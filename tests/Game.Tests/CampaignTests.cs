@@ -155,7 +155,7 @@ public class CampaignTests : System.IDisposable
 	}
 
 	// Winning stores points (kept only when beaten) and objectives, which unlock the next scenario;
-	// a loss stores nothing and the next scenario stays locked.
+	// a loss (or a double defeat) stores nothing and the next scenario stays locked.
 	[Fact]
 	public void AWinStoresPointsKeepsTheBestAndUnlocksTheNextScenario()
 	{
@@ -167,6 +167,12 @@ public class CampaignTests : System.IDisposable
 		Assert.False(cm.SaveProgress(Finish("TORLETRO1", false)));
 		Assert.Equal(int.MinValue, cm.GetScenarioPoints("TORLETRO1"));
 		Assert.Equal(-1, cm.GetCampaignLastCompletedScenario(campaign));
+		// Both sides lose at the last turn (no winner): saved as a loss too.
+		Scenario bothLost = Finish("TORLETRO1", false);
+		bothLost.GameState.Winner = null;
+		bothLost.GameState.ReasonForVictory = ReasonForVictory.DOUBLE_DEFEAT;
+		Assert.False(cm.SaveProgress(bothLost));
+		Assert.Equal(int.MinValue, cm.GetScenarioPoints("TORLETRO1"));
 		OpenDetailAndPick("TORLETRO2");
 		Assert.Equal("Counterattack", DetailTitle());
 		Assert.True(NGUIDriver.Click("sprBtnBack"));
