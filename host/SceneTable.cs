@@ -554,6 +554,7 @@ public static class SceneTable
 			MessageWindow) },
 		{ "ScenarioEditorFinalUser", new[] {
 			new[] { "Editor", "ScenarioCreator", "GameState_Manager", "ControllerManager", "cInputEditor", "EffectManagerEditor" },
+			new[] { "EasyTouch", "EasyTouch", "autoSelect=true" },
 			new[] { "Prefabs!" },
 			new[] { "Camera2D#CAMERA2D", "UnityEngine.Camera", "orthographic=true", "orthographicSize=360", "position=[0,5000,0]" },
 			new[] { "Main Camera#MainCamera", "UnityEngine.Camera", "CameraManager", "orthographic=true", "position=[0,10,0]", "rotation=[90,0,0]" },

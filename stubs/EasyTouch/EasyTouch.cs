@@ -1,9 +1,18 @@
 // Stand-in for the EasyTouch plug-in: the static gesture events the game subscribes to, and the
 // Gesture each one passes. Here the events are raised by TouchDriver (the host's taps and drags).
+// The scene's EasyTouch object carries the plug-in's settings; a scene without one has the defaults.
 using UnityEngine;
 
 public class EasyTouch : MonoBehaviour
 {
+	// Auto-select: a press on an object picks it, and a one-finger move from it is a drag; when off
+	// (the default) every one-finger move is a swipe.
+	public bool autoSelect;
+
+	internal static EasyTouch instance;
+
+	void Awake() { instance = this; }
+
 	public enum SwipeType { None, Left, Right, Up, Down }
 
 	public delegate void GestureHandler(Gesture gesture);
@@ -30,7 +39,7 @@ public class EasyTouch : MonoBehaviour
 	public static event GestureHandler On_Swipe2Fingers;
 	public static event GestureHandler On_SwipeEnd2Fingers;
 
-	internal enum Kind { TouchStart, TouchDown, TouchUp, SimpleTap, DragStart, Drag, DragEnd, SwipeStart, Swipe, SwipeEnd }
+	internal enum Kind { TouchStart, TouchDown, TouchUp, SimpleTap, DoubleTap, DragStart, Drag, DragEnd, SwipeStart, Swipe, SwipeEnd }
 
 	internal static void Raise(Kind kind, Gesture g)
 	{
@@ -41,6 +50,7 @@ public class EasyTouch : MonoBehaviour
 			case Kind.TouchDown: h = On_TouchDown; break;
 			case Kind.TouchUp: h = On_TouchUp; break;
 			case Kind.SimpleTap: h = On_SimpleTap; break;
+			case Kind.DoubleTap: h = On_DoubleTap; break;
 			case Kind.DragStart: h = On_DragStart; break;
 			case Kind.Drag: h = On_Drag; break;
 			case Kind.DragEnd: h = On_DragEnd; break;

@@ -8,6 +8,9 @@ using UnityEngine;
 public static class TouchDriver
 {
 	const int dragSteps = 10;
+	const float doubleTapTime = 0.3f;
+	static Vector2 lastTap;
+	static float lastTapTime = float.NegativeInfinity;
 
 	// Taps the screen point where the active object of that name is seen.
 	public static void Tap(string objectName)
@@ -20,26 +23,33 @@ public static class TouchDriver
 		Tap(p.x, p.y);
 	}
 
-	// TouchStart and TouchDown, one frame held, then TouchUp and SimpleTap, at one point.
+	// TouchStart and TouchDown, one frame held, then TouchUp and SimpleTap, at one point; a second
+	// tap on that point within the double-tap time then raises DoubleTap too.
 	public static void Tap(float x, float y)
 	{
 		Vector2 p = new Vector2(x, y);
+		float since = Time.realtimeSinceStartup - lastTapTime;
 		Press(p);
 		EasyTouch.Raise(EasyTouch.Kind.TouchStart, Make(p, p, Vector2.zero, 0f));
 		EasyTouch.Raise(EasyTouch.Kind.TouchDown, Make(p, p, Vector2.zero, 0f));
 		EngineHost.RunFrames(1);
 		EasyTouch.Raise(EasyTouch.Kind.TouchUp, Make(p, p, Vector2.zero, EngineHost.FrameTime));
 		EasyTouch.Raise(EasyTouch.Kind.SimpleTap, Make(p, p, Vector2.zero, EngineHost.FrameTime));
+		bool twice = p == lastTap && since >= 0f && since <= doubleTapTime;
+		if (twice) EasyTouch.Raise(EasyTouch.Kind.DoubleTap, Make(p, p, Vector2.zero, EngineHost.FrameTime));
+		lastTap = p;
+		lastTapTime = twice ? float.NegativeInfinity : Time.realtimeSinceStartup;
 	}
 
 	// A press at (x1,y1) held one frame, moved to (x2,y2) in even steps a frame apart, and
-	// released there. As in EasyTouch it is a drag when the press is on an object (a ray from
-	// the main camera, or from another camera such as the UI's, hits a collider), otherwise a swipe.
+	// released there. As in EasyTouch it is a drag when the scene's EasyTouch auto-selects and the
+	// press is on an object (a ray from the main camera, or from another camera such as the UI's,
+	// hits a collider), otherwise a swipe.
 	public static void Drag(float x1, float y1, float x2, float y2)
 	{
 		Vector2 a = new Vector2(x1, y1), b = new Vector2(x2, y2);
 		RaycastHit hit;
-		bool onObject = Physics.Raycast(Camera.main.ScreenPointToRay(a), out hit) || System.Array.Exists(Camera.allCameras, c => Physics.Raycast(c.ScreenPointToRay(a), out hit));
+		bool onObject = EasyTouch.instance != null && EasyTouch.instance.autoSelect && (Physics.Raycast(Camera.main.ScreenPointToRay(a), out hit) || System.Array.Exists(Camera.allCameras, c => Physics.Raycast(c.ScreenPointToRay(a), out hit)));
 		EasyTouch.Kind start = onObject ? EasyTouch.Kind.DragStart : EasyTouch.Kind.SwipeStart;
 		EasyTouch.Kind move = onObject ? EasyTouch.Kind.Drag : EasyTouch.Kind.Swipe;
 		EasyTouch.Kind end = onObject ? EasyTouch.Kind.DragEnd : EasyTouch.Kind.SwipeEnd;

@@ -111,5 +111,42 @@ public class BoardTests
 		Assert.True(Vector3.Distance(rig, Camera.main.transform.parent.position) < 0.01f);
 	}
 
+	// Job 36: a drag that starts on the map (a swipe, as FieldMain's input takes it) scrolls the board, in the order
+	// phase and in the activation phase.
+	[Fact]
+	public void ADragStartingOnTheMapScrollsTheBoard()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		DragOnTheMapScrolls(world);
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		BattleTests.RunUntil(world, "BasicGameStateActive");
+		DragOnTheMapScrolls(world);
+	}
+
+	static void DragOnTheMapScrolls(GAME_WORLD world)
+	{
+		EngineHost.RunSeconds(2);
+		MapSquare sq = world.GAME_Model.gameState.Squares.First(s => world.GAME_Scenario.GetUnitBySquareInBothArmies(s, true) == null && new Rect(0, 0, Screen.width, Screen.height).Contains(ScreenPoint(world, s)));
+		Vector3 a = ScreenPoint(world, sq);
+		TouchDriver.Drag(a.x, a.y, a.x, a.y + 150);
+		Assert.True(Vector3.Distance(a, ScreenPoint(world, sq)) > 50);
+	}
+
+	// Job 36: a double tap on a unit shows its info window.
+	[Fact]
+	public void ADoubleTapOnAUnitShowsItsInfoWindow()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		EngineHost.RunSeconds(1);
+		TouchDriver.Tap("GERMAN_GE_PAK40_0_3");
+		TouchDriver.Tap("GERMAN_GE_PAK40_0_3");
+		Assert.Contains("lblName: PaK 40 anti-tank gun.", NGUIDriver.Show());
+	}
+
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
 }
