@@ -42,6 +42,10 @@ static class Program
 					if (w.Length >= 2 && w.Skip(1).All(k => Enum.TryParse(k, true, out key))) { foreach (string k in w.Skip(1)) EngineHost.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), k, true)); EngineHost.Frame(); }
 					else Console.Out.WriteLine("error: key KEYCODE ... (held in the same frame, e.g. key Escape, key LeftControl R)");
 					break;
+				case "wheel":
+					if (w.Length == 2 && (w[1] == "up" || w[1] == "down")) { EngineHost.TurnWheel(w[1] == "up" ? 0.1f : -0.1f); EngineHost.Frame(); }
+					else Console.Out.WriteLine("error: wheel up|down (one notch of the mouse wheel)");
+					break;
 				case "scene":
 					if (w.Length == 2) { Application.LoadLevel(w[1]); EngineHost.Frame(); }
 					else Console.Out.WriteLine("error: scene NAME");
@@ -71,7 +75,7 @@ static class Program
 				case "quit":
 					return 0;
 				default:
-					Console.Out.WriteLine("error: unknown command '" + w[0] + "' (wait, click, tap, drag, key, type, show, scene, quit)");
+					Console.Out.WriteLine("error: unknown command '" + w[0] + "' (wait, click, tap, drag, key, wheel, type, show, scene, quit)");
 					break;
 			}
 		}

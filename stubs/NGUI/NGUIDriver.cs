@@ -1,6 +1,7 @@
 // Not NGUI API: the host's way to use the stand-in NGUI widgets (commands click, show, type).
 // A click goes to the object as NGUI's UICamera sends it: OnPress(true), OnPress(false), OnClick
-// (the UIButton there runs its onClick delegates), with UIButton.current set to the button.
+// (the UIButton there runs its onClick delegates), with UIButton.current set to the button; a second
+// click on the same object within the double-click time sends OnDoubleClick after its OnClick.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -10,6 +11,10 @@ using UnityEngine;
 
 public static class NGUIDriver
 {
+	const float DoubleClickTime = 0.3f;
+	static GameObject s_lastClicked;
+	static float s_lastClickTime;
+
 	// Finds the active object of that name (or path ending, "Panel/btnOk") that carries a UIButton
 	// or UIToggle, else a collider or an OnClick receiver, and clicks it. False if none.
 	public static bool Click(string name)
@@ -33,8 +38,10 @@ public static class NGUIDriver
 			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
 			target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
 			target.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+			if (target == s_lastClicked && Time.realtimeSinceStartup - s_lastClickTime < DoubleClickTime)
+				target.SendMessage("OnDoubleClick", SendMessageOptions.DontRequireReceiver);
 		}
-		finally { UIButton.current = null; }
+		finally { UIButton.current = null; s_lastClicked = target; s_lastClickTime = Time.realtimeSinceStartup; }
 		return true;
 	}
 

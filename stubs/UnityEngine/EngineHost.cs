@@ -59,6 +59,8 @@ namespace UnityEngine
 		public static void PressKey(KeyCode key) { Input.Press(key); }
 		/// <summary>Holds a mouse button (0 left, 1 right, 2 middle) down for the next frame.</summary>
 		public static void PressMouse(int button) { Input.Press(KeyCode.Mouse0 + button); }
+		/// <summary>Turns the mouse wheel for the next frame ("Mouse ScrollWheel" axis: up positive, 0.1 a notch).</summary>
+		public static void TurnWheel(float delta) { Input.s_wheelPending += delta; }
 		public static Vector3 MousePosition { get { return Input.s_mouse; } set { Input.s_mouse = value; } }
 
 		/// <summary>An empty object standing for one a scene would have held: GetComponent on it adds the component.</summary>

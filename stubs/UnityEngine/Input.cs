@@ -19,6 +19,8 @@ namespace UnityEngine
 		static HashSet<KeyCode> s_down = new HashSet<KeyCode>();
 		static HashSet<KeyCode> s_up = new HashSet<KeyCode>();
 		internal static Vector3 s_mouse;
+		internal static float s_wheelPending;
+		static float s_wheel;
 
 		internal static void Press(KeyCode k) { s_pending.Add(k); }
 		internal static void BeginFrame()
@@ -29,12 +31,15 @@ namespace UnityEngine
 			s_down.ExceptWith(s_held);
 			s_held = new HashSet<KeyCode>(s_pending);
 			s_pending.Clear();
+			s_wheel = s_wheelPending;
+			s_wheelPending = 0;
 		}
 		internal static void EndFrame() { }
 		internal static void Reset()
 		{
 			s_pending.Clear(); s_held.Clear(); s_down.Clear(); s_up.Clear();
 			s_mouse = Vector3.zero;
+			s_wheel = s_wheelPending = 0;
 		}
 
 		static KeyCode Code(string name)
@@ -82,6 +87,7 @@ namespace UnityEngine
 			{
 				case "Horizontal": return (GetKey(KeyCode.RightArrow) || GetKey(KeyCode.D) ? 1f : 0f) - (GetKey(KeyCode.LeftArrow) || GetKey(KeyCode.A) ? 1f : 0f);
 				case "Vertical": return (GetKey(KeyCode.UpArrow) || GetKey(KeyCode.W) ? 1f : 0f) - (GetKey(KeyCode.DownArrow) || GetKey(KeyCode.S) ? 1f : 0f);
+				case "Mouse ScrollWheel": return s_wheel;
 				default: return 0f;
 			}
 		}

@@ -302,7 +302,8 @@ public class BattleEndTests : IDisposable
 		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW2");
 		BattleTests.ToOwnActivation(world);
 		EngineHost.RunSeconds(1);
-		GameObject.Find("btnFire1").SendMessage("OnDoubleClick");
+		Assert.True(NGUIDriver.Click("btnFire1"));
+		Assert.True(NGUIDriver.Click("btnFire1"));
 		string shown = NGUIDriver.Show();
 		Assert.Contains("lblDescr: Machinegun", shown);
 		Assert.Contains("lblMessageBottom: This weapon has no special abilities", shown);

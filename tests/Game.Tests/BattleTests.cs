@@ -61,6 +61,26 @@ public class BattleTests
 		Assert.Contains("lblMBMessage2: Eliminate", shown);
 	}
 
+	// Job 36: a notch of the mouse wheel up zooms the camera in (two pieces stand further apart on the screen),
+	// down zooms it out.
+	[Fact]
+	public void TheMouseWheelZoomsTheBoardInAndOut()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW1");
+		cGameUnit[] units = world.OwnArmy.Units.Cast<cGameUnit>().Take(2).ToArray();
+		Func<float> apart = () => Vector3.Distance(Camera.main.WorldToScreenPoint(units[0].transform.position), Camera.main.WorldToScreenPoint(units[1].transform.position));
+		float start = apart();
+		EngineHost.TurnWheel(0.1f);
+		EngineHost.RunSeconds(1);
+		Assert.True(apart() > start);
+		foreach (float notch in new[] { -0.1f, -0.1f })
+		{
+			EngineHost.TurnWheel(notch);
+			EngineHost.RunSeconds(1);
+		}
+		Assert.True(apart() < start);
+	}
+
 	[Fact]
 	public void AfterTheComputerDeploysEndingTheOwnDeploymentLeadsToTheOrders()
 	{
