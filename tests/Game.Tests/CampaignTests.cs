@@ -332,12 +332,13 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 19: recruiting with gold in the story shop (refused when short, buy, undo, redo), then
-	// Play saves the story and asks for the battle.
+	// Job 19: recruiting with gold in the German story's shop (refused when short, buy, undo, redo, an option
+	// for a slot), then Play saves the story and asks for the battle (GER_S_1), where after the own deployment
+	// the computer (the Allies) deploys its infantry on its rows' cover and the orders follow.
 	[Fact]
 	public void TheStoryShopRecruitsWithGoldAndPlaySavesTheStoryForTheBattle()
 	{
-		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = "USA_S" };
+		CampaignManager.Instance.PlayingCampaign = new Campaign { Src = "GER_S" };
 		Play.Start("RecruitmentTileStory");
 		Assert.Equal("200", Label("lblGoldAmount"));
 		Assert.Equal("Mission 1", Label("lblRogueMissionNumber"));
@@ -345,28 +346,39 @@ public class CampaignTests : System.IDisposable
 		// Too little gold: the tile is refused.
 		Campaign campaign = CampaignManager.Instance.PlayingCampaign;
 		campaign.Gold = 20;
-		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-GE_TILE_PLATOON"));
 		Assert.Equal(20, campaign.Gold);
 		Assert.Empty(CampaignManager.Instance.PlayingScenario.GameState.OwnArmy.RecruitmentTiles);
 		campaign.Gold = 200;
 
-		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-US_TILE_PLATOON"));
+		Assert.True(NGUIDriver.Click("D0B1S0L0C0030-GE_TILE_PLATOON"));
 		Assert.Equal("170", Label("lblGoldAmount"));
 		Assert.True(NGUIDriver.Click("sprBtnUndo"));
 		Assert.Equal("200", Label("lblGoldAmount"));
 		Assert.True(NGUIDriver.Click("sprBtnRedo"));
 		Assert.Equal("170", Label("lblGoldAmount"));
+		Assert.True(NGUIDriver.Click("SCENARIO/GAMESTATE[0]/ARMY[0]/RECRUITMENT_TILE[0]/RECRUITMENT_SLOT[1]"));
+		Assert.True(NGUIDriver.Click("D0B1C0015-GE_OPT_INF"));
 		Assert.Empty(EngineHost.Exceptions);
 
 		Assert.True(NGUIDriver.Click("sprBtnPlay"));
 		EngineHost.Frame();
 		Assert.Equal("FieldMain", Application.loadedLevelName);
-		Campaign saved = CampaignManager.Instance.GetStoryModeCampaign("USA_S");
-		Assert.Equal(170, saved.Gold);
+		Campaign saved = CampaignManager.Instance.GetStoryModeCampaign("GER_S");
+		Assert.Equal(155, saved.Gold);
 		Assert.True(saved.HasBegun);
-		Scenario next = CampaignManager.Instance.GetStoryModeScenario("USA_S");
+		Scenario next = CampaignManager.Instance.GetStoryModeScenario("GER_S");
 		Assert.Equal(Phase.DEPLOY, next.GameState.Phase);
-		Assert.Contains(next.GameState.OwnArmy.RecruitmentTiles, x => x.Name == "US_TILE_PLATOON");
+		Assert.Contains(next.GameState.OwnArmy.RecruitmentTiles, x => x.Name == "GE_TILE_PLATOON");
+
+		EngineHost.RunSeconds(1f);
+		GAME_WORLD world = Settings.GAMEWORLD;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateDeploy");
+		Assert.True(NGUIDriver.Click("btn_BACK"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		Assert.All(world.GAME_Model.gameState.EnemyArmy.Units.Where(u => u.UnitType == UnitType.INFANTRY), u => Assert.True(u.Square.DefenseBonus > 0));
+		Assert.Empty(EngineHost.Exceptions);
 	}
 
 	// Job 19 end: a story battle won (the battle itself is FieldMain's) is scored in gold on the
