@@ -61,6 +61,7 @@ public class vWinInfo_Unit_Ability : vNguiWindow
             Panel.enabled = true;
             ShowPanel(true, Panel);
             sprBackWeapon.gameObject.SetActive(true);
+            btnClose.gameObject.SetActive(true);
 
             UpdateAbility(button);
 

@@ -84,6 +84,7 @@ public class vWinInfo_Unit_Weapon : vNguiWindow
 			
 			// Background weapon
 			sprBackWeapon.gameObject.SetActive(true);			
+			btnClose.gameObject.SetActive(true);
 
 			UpdateMainWeapon(u, w);
 

@@ -12,6 +12,9 @@ public static class TouchDriver
 	static Vector2 lastTap;
 	static float lastTapTime = float.NegativeInfinity;
 
+	// The engine's clock starts again with each game, so a tap of an earlier one is forgotten.
+	internal static void Reset() { lastTapTime = float.NegativeInfinity; }
+
 	// Taps the screen point where the active object of that name is seen.
 	public static void Tap(string objectName)
 	{

@@ -74,6 +74,7 @@ namespace UnityEngine
 		{
 			Engine.Reset();
 			Time.Reset();
+			global::TouchDriver.Reset();
 			Input.Reset();
 			Random.Reset();
 			Resources.Reset();

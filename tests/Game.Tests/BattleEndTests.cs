@@ -295,7 +295,8 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 16: a double click on the active unit's fire button opens that weapon's info window.
+	// Job 16: a double click on the active unit's fire button opens that weapon's info window; it
+	// closes with its button.
 	[Fact]
 	public void TheWeaponInfoWindowOpensFromTheFireButton()
 	{
@@ -307,6 +308,8 @@ public class BattleEndTests : IDisposable
 		string shown = NGUIDriver.Show();
 		Assert.Contains("lblDescr: Machinegun", shown);
 		Assert.Contains("lblMessageBottom: This weapon has no special abilities", shown);
+		Assert.True(NGUIDriver.Click("btnClose"));
+		Assert.DoesNotContain("lblDescr: Machinegun", NGUIDriver.Show());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 

@@ -63,6 +63,21 @@ public class BoardSpecialTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// A double click on the tripod button (the first click sets it up) shows the ability window in words; it closes with its button.
+	[Fact]
+	public void TheAbilityWindowDescribesTheTripodAndCloses()
+	{
+		GAME_WORLD world;
+		Special(out world, "US_M1917_TEAM");
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		EngineHost.Frame();
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		Assert.Contains("lblMessageBottom: The weapon is set up on its tripod.", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btnClose"));
+		Assert.DoesNotContain("lblDescr: TRIPOD", NGUIDriver.Show());
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// On watch (the opportunity fire button) the BAR squad may still fire on the enemy's moves after its activation.
 	[Fact]
 	public void OnWatchTheBarSquadKeepsItsOpportunityFireAfterItsActivation()
