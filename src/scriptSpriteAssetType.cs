@@ -39,9 +39,17 @@ public class scriptSpriteAssetType : MonoBehaviour
 			return;
 		vNguiWindowsManager wm = Settings.GAMEWORLD.CIM.NguiWindowsManager;
 		if (weapon != null)
-			((vWinInfo_Unit_Weapon)wm.GetWindow(vWinInfo_Unit_Weapon.Name)).ShowWeapon(weapon, unit);
+		{
+			vWinInfo_Unit_Weapon win = (vWinInfo_Unit_Weapon)wm.GetWindow(vWinInfo_Unit_Weapon.Name);
+			win.Reset();
+			win.ShowWeapon(weapon, unit);
+		}
 		else if (consumable != null)
-			((vWinInfo_Unit_Consumable)wm.GetWindow(vWinInfo_Unit_Consumable.Name)).ShowConsumable(consumable, unit);
+		{
+			vWinInfo_Unit_Consumable win = (vWinInfo_Unit_Consumable)wm.GetWindow(vWinInfo_Unit_Consumable.Name);
+			win.Reset();
+			win.ShowConsumable(consumable, unit);
+		}
 		else if (ability != eAbilities.NONE)
 			((vWinInfo_Unit_Ability)wm.GetWindow(vWinInfo_Unit_Ability.Name)).ShowAbility(ability, unit, gameObject);
 	}

@@ -296,7 +296,7 @@ public class BattleEndTests : IDisposable
 	}
 
 	// Job 16: a double click on the active unit's fire button opens that weapon's info window; it
-	// closes with its button.
+	// closes with its button and opens again.
 	[Fact]
 	public void TheWeaponInfoWindowOpensFromTheFireButton()
 	{
@@ -310,6 +310,9 @@ public class BattleEndTests : IDisposable
 		Assert.Contains("lblMessageBottom: This weapon has no special abilities", shown);
 		Assert.True(NGUIDriver.Click("btnClose"));
 		Assert.DoesNotContain("lblDescr: Machinegun", NGUIDriver.Show());
+		Assert.True(NGUIDriver.Click("btnFire1"));
+		Assert.True(NGUIDriver.Click("btnFire1"));
+		Assert.Contains("lblDescr: Machinegun", NGUIDriver.Show());
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
