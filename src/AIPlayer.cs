@@ -2135,6 +2135,7 @@ public class AIPlayer
             {
                 foreach (var w in unit.UsableWeapons)
                 {
+                    if (usableWeapon != null && w != usableWeapon) continue;
                     if (w.IgnoreDamageRoll) continue;
                     if (w.IsAreaWeapon)
                     {
