@@ -39,6 +39,7 @@ public class AmbushAction : PlayerAction {
 	/// </summary>
 	public UnitSide UnitSide_Before {get; private set;}
 	public Boolean UnitMustStop_Before {get; private set;}
+	public Boolean UnitHasMoved_Before {get; private set;}
 
 		public UnitSide Consequence_UnitSide {get; private set;}
 	public Boolean Consequence_CanDoAction { get; private set;}
@@ -48,6 +49,7 @@ public class AmbushAction : PlayerAction {
 		Subject = Unit;
 		UnitSide_Before = Unit.CurrentSide;
 		UnitMustStop_Before = Unit.MustStop;
+		UnitHasMoved_Before = Unit.HasMoved;
 		
 		// An ambush is allowed only for an intact unit that has not yet assaulted, fired, flipped
 		// or been activated, and only when no tutorial item is active.
@@ -91,6 +93,7 @@ public class AmbushAction : PlayerAction {
 		Unit.CurrentSide = UnitSide_Before;
 		Unit.HasFlipped = false;
 		Unit.MustStop = UnitMustStop_Before;
+		Unit.HasMoved = UnitHasMoved_Before;
 		return base.UndoAction (mustRegister);
 	}
 	
