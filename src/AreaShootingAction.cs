@@ -163,6 +163,12 @@ public class AreaShootingAction : PlayerAction {
 		if (DispersalDiceRolls != null)
 			DispersalDiceRolls.DoAction();
 		
+		prevWeaponHasFired = Weapon.HasFired;
+		prevShooterHasFired = Shooter.HasFired;
+		prevShooterHasFiredOnTheMove = Shooter.HasFiredOnTheMove;
+		prevShooterHasFiredWithConsumables = Shooter.HasFiredWithConsumables;
+		prevShooterMustStop = Shooter.MustStop;
+
 		foreach (var shootAct in ActualBlastArea.ShootingActions) {
 			// Once the shooter is destroyed, the remaining shots in the area are skipped.
 			if (Shooter.IsDestroyed) continue;
@@ -173,7 +179,10 @@ public class AreaShootingAction : PlayerAction {
 		}
 		if (Weapon.Smoke.HasValue)
 		{
-			foreach (var square in ActualBlastArea.Squares)
+			prevSmokeSquares = ActualBlastArea.Squares;
+			prevSmokeValues = prevSmokeSquares.Select(x => x.SmokeValues).ToList();
+			prevSmokeWeapons = prevSmokeSquares.Select(x => x.SmokeWeapons).ToList();
+			foreach (var square in prevSmokeSquares)
 				square.AddSmoke(Weapon);
 			Consequence_AreSmokesChanged = true;
 		}
@@ -197,12 +206,28 @@ public class AreaShootingAction : PlayerAction {
 		return base.DoAction (mustRegister);
 	}
 
+	private Boolean prevWeaponHasFired, prevShooterHasFired, prevShooterHasFiredOnTheMove, prevShooterHasFiredWithConsumables, prevShooterMustStop;
+	private List<MapSquare> prevSmokeSquares;
+	private List<int[]> prevSmokeValues;
+	private List<UnitWeapon[]> prevSmokeWeapons;
+
 	public override Boolean UndoAction (Boolean mustRegister)
 	{
 		DispersalDiceRolls.UndoAction();
 		foreach (var shootAct in ActualBlastArea.ShootingActions) {
 			shootAct.UndoAction(false);
 		}
+		// Restored after the shots, which each put back the flags they found.
+		Weapon.HasFired = prevWeaponHasFired;
+		Shooter.HasFired = prevShooterHasFired;
+		Shooter.HasFiredOnTheMove = prevShooterHasFiredOnTheMove;
+		Shooter.HasFiredWithConsumables = prevShooterHasFiredWithConsumables;
+		Shooter.MustStop = prevShooterMustStop;
+		if (prevSmokeSquares != null)
+			for (var i = 0; i < prevSmokeSquares.Count; i++) {
+				prevSmokeSquares[i].SmokeValues = prevSmokeValues[i];
+				prevSmokeSquares[i].SmokeWeapons = prevSmokeWeapons[i];
+			}
 		if (Weapon.RecruitmentOption != null)
 			Weapon.RecruitmentOption.Count++;
 		return base.UndoAction (mustRegister);
