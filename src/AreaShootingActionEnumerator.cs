@@ -59,11 +59,14 @@ public class AreaShootingActionEnumerator : ActionEnumerator<AreaShootingAction>
 		
 		foreach (var shootingSquare in Shooter.Squares)
 		{
-			shooterSquare = Shooter.Square;
+			shooterSquare = shootingSquare;
+			var stopped = false;
 			if (shooterSquare.Building == null || shooterSquare.Building.CanShootThru)
 			foreach (var enemyUnit in Shooter.EnemyArmy.Units)
 			{
-				GetAreaShootingActionsForTarget(enemyUnit, onFoundAction, checkContext);
+				GetAreaShootingActionsForTarget(enemyUnit, action => { stopped = !onFoundAction(action); return !stopped; }, checkContext);
+				if (stopped)
+					return;
 			}
 
 			if (Weapon.CanBeThrownInBuildings)
@@ -76,7 +79,7 @@ public class AreaShootingActionEnumerator : ActionEnumerator<AreaShootingAction>
 				EvaluatedBuildings.Add(building.Position);
 				if (!building.Squares.Any(x=>x.Unit != null && x.Unit != Shooter))
 					continue;
-				onFoundAction(new AreaShootingAction {
+				if (!onFoundAction(new AreaShootingAction {
 					Building = building,
 					Subject = Shooter,
 					Shooter = Shooter,
@@ -84,7 +87,8 @@ public class AreaShootingActionEnumerator : ActionEnumerator<AreaShootingAction>
 					IsDirectShot = true,
 					Weapon = Weapon,
 					Interspace = building.Position + new MapPoint(building.Width, building.Height, 0, 0) / 2
-				});
+				}))
+					return;
 			}
 		}
 	}
