@@ -431,7 +431,7 @@ public class AssaultAction : InfantryMovementAction
 
 		// The first retreat square is taken, which after sorting has the highest DefenseBonus.
 		// With no square available, the defender gets no square.
-		if (Consequence_AttackerSide != null && Consequence_DefenderSquare != null && !Consequence_DefenderSide.IsWreck && Consequence_DefenderMustRetreat)
+		if (Consequence_DefenderSide != null && Consequence_DefenderSquare != null && !Consequence_DefenderSide.IsWreck && Consequence_DefenderMustRetreat)
 		{
 			var squaresForRetreat = GetAllSquaresForRetreat(Defender);
 			Consequence_DefenderSquare = squaresForRetreat.Count > 0 ? squaresForRetreat[0] : null;
@@ -761,6 +761,7 @@ public class AssaultAction : InfantryMovementAction
 
 		AttackerDiceRolls.DoAction();
 		DefenderDiceRolls.DoAction();
+		DamageMarkerDiceRolls.DoAction();
 
 		// A null square is applied as given for a unit that leaves the map.
 		Attacker.Square = Consequence_AttackerSquare;
