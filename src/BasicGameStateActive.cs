@@ -134,9 +134,20 @@ public class BasicGameStateActive : FSMState
 				if(selectedWeapon == null)
 					SelectUnit(unit.gameObject);
 				
-				// This also overwrites the cached action lists used by highlighting and the aim
-				// states.
-				totalAttackActions = numCurrentAvailableCombats (unit);
+				// The count uses this unit's own weapon. When another unit is selected, its weapon,
+				// ability and cached action lists are put back afterwards. Otherwise this also
+				// overwrites the cached action lists used by highlighting and the aim states.
+				if (selected != null && selectedGameUnit != unit) {
+					GameObject keptSelected = selected;
+					UnitWeapon keptWeapon = selectedWeapon;
+					eAbilities keptAbility = selectedWeaponAbility;
+					selected = unit.gameObject;
+					SelectFirstBestWeapon(unit);
+					totalAttackActions = numCurrentAvailableCombats (unit);
+					selected = keptSelected;
+					SelectWeapon(keptWeapon, keptAbility);
+				} else
+					totalAttackActions = numCurrentAvailableCombats (unit);
 				bool unitHasMoved = unit.unit.HasMoved;
 				int movements = unit.unit.AvailableMovements;
 				
