@@ -218,6 +218,7 @@ public class BasicGameStateAssaultAI : FSMState {
 	
 	public override void Event_TouchStart (Hashtable obj3D, Hashtable obj2D, Gesture g) {
 		if (waitForTouchToExit) {
+			waitForTouchToExit = false;
 			CloseAction(true);
 		}
 	}
