@@ -447,7 +447,9 @@ public class BasicGameStateDeploy : FSMState {
 												// Selecting first makes sure the selected object
 												// passed to the drag state is this unit.
 												SelectUnit(u);
-												Parent.GoToState(Parent.S_BasicGameStateDragUnitDeploy, selected);
+												if (selected == u) {
+													Parent.GoToState(Parent.S_BasicGameStateDragUnitDeploy, selected);
+												}
 										}
 							}
 						}
