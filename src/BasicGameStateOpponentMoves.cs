@@ -268,6 +268,8 @@ public class BasicGameStateOpponentMoves : FSMState
 			timeLoop += Time.deltaTime;
 			if (timeLoop > 2)
 				loop = false;
+			
+			yield return null;
 		}
 			
 		if (ar != null)
@@ -507,7 +509,7 @@ public class BasicGameStateOpponentMoves : FSMState
 				// textures for the current side.
 				foreach (Unit u in gs.EnemyArmy.Units)
 				{
-					Debug.Log("DPLOYING " + u.Name + " SQUARE " + u.Square.Position.ToString());
+					Debug.Log("DPLOYING " + u.Name + " SQUARE " + (u.Square != null ? u.Square.Position.ToString() : "none"));
 					cGameUnit unit = Parent.CIM.game_world.GAME_Scenario.GetUnitByUnitInBothArmies(u, false);
 					
 					if (unit.unit.Square != null)
