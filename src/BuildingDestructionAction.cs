@@ -232,7 +232,7 @@ public class BuildingDestructionAction : PlayerAction
         // Firing always marks the shooter as having fired and as having to stop.
         Consequence_ShooterHasFired = true;
         Consequence_ShooterHasFiredOnTheMove = ShooterHasFiredOnTheMoveBefore;
-        Consequence_ShooterHasFiredWithConsumables = Consequence_ShooterHasFiredWithConsumables || Weapon.IsConsumable;
+        Consequence_ShooterHasFiredWithConsumables = ShooterHasFiredWithConsumablesBefore || Weapon.IsConsumable;
         Consequence_ShooterMustStop = true;
 
         Consequence_DiceCount = Weapon.Destruction;
@@ -319,7 +319,7 @@ public class BuildingDestructionAction : PlayerAction
 
             for (int i = 0; i < Units.Length; i++)
             {
-                Units[i].SuppressedCount += Consequence_UnitsSuppressedCount[i];
+                Units[i].SuppressedCount = Consequence_UnitsSuppressedCount[i];
             }
         }
 
