@@ -44,9 +44,12 @@ public class BuildingDestructionActionEnumerator : ActionEnumerator<BuildingDest
         if (!CanShoot(checkContext))
             return;
 
+        var stopped = false;
         foreach (var building in Shooter.GameState.Buildings)
         {
-            GetShootingActionForTarget(building, onFoundAction);
+            GetShootingActionForTarget(building, (action) => { if (onFoundAction(action)) return true; stopped = true; return false; });
+            if (stopped)
+                break;
         }
     }
 
