@@ -61,11 +61,11 @@ public class BuyUnitBoxHandler : MonoBehaviour {
 		sprite.spriteName = un.FrontSide.Texture_Editor;
 		sprite.MakePixelPerfect();
 		if(limitXSize != 0){
-			// Example: width 300 with scaleFactor 0.5 gives 150. With limitXSize 100 the scale is
-			// a uniform 100/300 ≈ 0.33.
+			// Example: width 300 with scaleFactor 0.5 gives 150. With limitXSize 100 the size is
+			// a uniform 300 * 100/300 = 100.
 			if(sprite.localSize.x * scaleFactor > limitXSize){
 				float tempScale = limitXSize/sprite.localSize.x;
-				sprite.transform.localScale = new Vector3(tempScale, tempScale, 1);
+				sprite.transform.localScale = new Vector3(sprite.localSize.x * tempScale, sprite.localSize.y * tempScale, 1);
 			}else
 				sprite.transform.localScale = new Vector3(sprite.localSize.x * scaleFactor , sprite.localSize.y * scaleFactor, 1);
 		}
@@ -150,7 +150,7 @@ public class BuyUnitBoxHandler : MonoBehaviour {
 		if(limitXSize != 0){
 			if(sprite.localSize.x * scaleFactor > limitXSize){
 				float tempScale = limitXSize/sprite.localSize.x;
-				sprite.transform.localScale = new Vector3(tempScale, tempScale, 1);
+				sprite.transform.localScale = new Vector3(sprite.localSize.x * tempScale, sprite.localSize.y * tempScale, 1);
 			}else
 				sprite.transform.localScale = new Vector3(sprite.localSize.x * scaleFactor , sprite.localSize.y * scaleFactor, 1);
 		}
