@@ -225,10 +225,9 @@ public class CamTest : MonoBehaviour {
                 break;
             }
             campos.y += 2;
-            // campos.y is added to the height in groundCamOffset, which Setup measures again on
-            // each call. When myCamera's parent is this rig, each step climbs further than the one
-            // before: 2, then 4, then 6.
-            GotoTargetImmediately(campos);
+            // Setup measures the current height again on each call, so passing a point 2 above the
+            // ground raises the rig by 2 per step, while campos.y counts the total climb.
+            GotoTargetImmediately(middlePos + Vector3.up * 2);
             yield return new WaitForEndOfFrame();
             attVisible = true;
             foreach(GameObject go in att.goVisibility) {
@@ -311,7 +310,7 @@ public class CamTest : MonoBehaviour {
         Vector3 campos = middlePos;
         int maxY = 200;
 
-        bool cubesVisible = CubesAreVisible(cgo);
+        bool cubesVisible = CubesAreVisible(cgo.GetRange(0, counter));
         bool attVisible = true;
         att.ShowVisibilityTokens(true);
         foreach (GameObject go in att.goVisibility)
@@ -346,7 +345,7 @@ public class CamTest : MonoBehaviour {
                 break;
             }
             campos.y += 2;
-            GotoTargetImmediately(campos);
+            GotoTargetImmediately(middlePos + Vector3.up * 2);
             yield return new WaitForEndOfFrame();
             attVisible = true;
             foreach (GameObject go in att.goVisibility)
@@ -358,7 +357,7 @@ public class CamTest : MonoBehaviour {
                 }
             }
             
-            cubesVisible = CubesAreVisible(cgo);
+            cubesVisible = CubesAreVisible(cgo.GetRange(0, counter));
 
         }
         att.ShowVisibilityTokens(false);
