@@ -221,7 +221,7 @@ public class Campaign : XmlGameEntity
         get
             {
             List<Scenario> scenarios = new List<Scenario>();
-            foreach ( XmlNode node in ScenarioNodes )
+            foreach ( XmlNode node in ScenarioNodes ?? new List<XmlNode>() )
                 {
                 Scenario sc = new Scenario();
                 sc.LoadFromXml( node, null, false, false );
