@@ -464,7 +464,7 @@ public class CampaignManager
             {
                 // For an unfinished story battle only the scenario snapshot is saved, not the
                 // campaign.
-                SaveStoryModeScenario(PlayingCampaign, PlayingScenario);
+                SaveStoryModeScenario(PlayingCampaign, scenario);
             }
             return ret;
         }
@@ -479,7 +479,7 @@ public class CampaignManager
             {
                 // Store points
                 int newPoints = gameState.OwnArmy.TotalWinPoints;
-                int oldPoints = this.GetScenarioPoints();
+                int oldPoints = this.GetScenarioPoints(scenario);
                 ret = newPoints > oldPoints;
                 if (ret)
                     this.SetScenarioPoints(scenario.Name, newPoints);
@@ -489,7 +489,7 @@ public class CampaignManager
                 var reachedObjectives = gameState.OwnArmy.ReachedSideObjectives;
                 // Unset objectives read -1, so the first win always passes this test. Later wins
                 // must reach at least as many side objectives.
-                int objectives = GetScenarioObjectives();
+                int objectives = GetScenarioObjectives(scenario);
                 if (reachedObjectives.Count() >= objectives)
                 {
                     // A scenario with no side objectives stores 1 so it still counts as fulfilled.
