@@ -316,6 +316,7 @@ public class ConsequencesPanelHandler : MonoBehaviour
 		{
 			tempConse = new Consequence();
 			tempConse.Action = ConsequenceAction.AGGRESSIVITY;
+			tempConse.Quantity = Mathf.RoundToInt(sliderAggress.value*100);
 			consequences.Add(tempConse);
 		}
 		if(checkboxList[8].value)
@@ -399,6 +400,8 @@ public class ConsequencesPanelHandler : MonoBehaviour
 			else if(cond.Action==ConsequenceAction.POINTS)
 			{
 				checkboxList[6].value = true;
+				sliderPoints.value = (float)cond.Quantity / 100f;
+				labelPoints.text = cond.Quantity.ToString();
 				if(cond.PlayerSide==PlayerSide.GERMAN)
 				{
 					print("IN SIDE GERMAN");
@@ -413,6 +416,8 @@ public class ConsequencesPanelHandler : MonoBehaviour
 			else if(cond.Action==ConsequenceAction.AGGRESSIVITY)
 			{
 				checkboxList[7].value = true;
+				sliderAggress.value = (float)cond.Quantity / 100f;
+				labelAggress.text = cond.Quantity.ToString();
 			}
 			else if(cond.Action==ConsequenceAction.VICTORY)
 			{
