@@ -148,7 +148,7 @@ public class DeploymentAction : PlayerAction
             // other.
             if (UndeployedUnits == null || UndeployedUnits.Count > 0)
                 return DeploymentActionValidation.UNDEPLOYED_UNITS;
-            if (MisplacedUnits == null || MisplacedUnits.Count > 0)
+            if (MisplacedUnits != null && MisplacedUnits.Count > 0)
                 return DeploymentActionValidation.MISPLACED_UNITS;
             return DeploymentActionValidation.OK;
         }
