@@ -292,6 +292,20 @@ public class GAME_INTERFACE : MonoBehaviour
 
     protected void OnDisable()
     {
+        MyInput.Event_SwipeStart -= new cInput.EVENT_SwipeStart(MyInput2Base_Event_DragStart);
+        MyInput.Event_SwipeEnd -= new cInput.EVENT_SwipeEnd(MyInput2Base_Event_DragEnd);
+        MyInput.Event_Swipe -= new cInput.EVENT_Swipe(MyInput2Base_Event_Drag);
+        MyInput.Event_TouchStart -= new cInput.EVENT_TouchStart(MyInput2Base_Event_TouchStart);
+        MyInput.Event_TouchDown -= new cInput.EVENT_TouchDown(MyInput3Base_Event_TouchDown);
+        MyInput.Event_TouchUp -= new cInput.EVENT_TouchUp(MyInput3Base_Event_TouchUp);
+        MyInput.Event_SimpleTap -= new cInput.EVENT_SimpleTap(MyInput2Base_Event_SimpleTap);
+        MyInput.Event_SwipeStart2Fingers -= new cInput.EVENT_SwipeStart2Fingers(MyInput2Base_Event_SwipeStart2Fingers);
+        MyInput.Event_Swipe2Fingers -= new cInput.EVENT_Swipe2Fingers(MyInput2Base_Event_Swipe2Fingers);
+        MyInput.Event_SwipeEnd2Fingers -= new cInput.EVENT_SwipeEnd2Fingers(MyInput2Base_Event_SwipeEnd2Fingers);
+        MyInput.Event_Cancel2Fingers -= new cInput.EVENT_Cancel2Fingers(MyInput2Base_Event_Cancel2Fingers);
+        MyInput.Event_DoubleTap -= new cInput.EVENT_DoubleTap(MyInput2Base_Event_DoubleTap);
+        MyInput.Event_RMB -= new cInput.EVENT_RightMouseClick(MyInput2Base_Event_RMB);
+        MyInput.Event_LMB -= new cInput.EVENT_LeftMouseClick(MyInput2Base_Event_LMB);
           
     }
 
