@@ -373,7 +373,10 @@ public class GameState : XmlGameEntity
 			}
 			return null;
 		}
-		var units = GetMapSquareAt (position).Units;
+		var square = GetMapSquareAt (position);
+		if (square == null)
+			return null;
+		var units = square.Units;
 		return (units.Count > 0 ? units [0] : null);
 	}
 
@@ -388,7 +391,10 @@ public class GameState : XmlGameEntity
 			}
 			return null;
 		}
-		var units = GetMapSquareAt (micro_x, micro_y).Units;
+		var square = GetMapSquareAt (micro_x, micro_y);
+		if (square == null)
+			return null;
+		var units = square.Units;
 		return (units.Count > 0 ? units [0] : null);
 	}
 
