@@ -196,7 +196,7 @@ public class GameSwitcher : MonoBehaviour {
 			TweenTo(positionForStatus[1], iTween.EaseType.easeOutCubic, 0.5f);
 			audioSource.PlayOneShot(audioOnClick);
 		} else {
-			this.transform.localPosition = positionForStatus[0];
+			window.transform.localPosition = positionForStatus[0];
 			TweenTo(positionForStatus[1], iTween.EaseType.spring, 1.0f);
             audioSource.PlayOneShot(audioOnStart);
 		}
@@ -214,8 +214,8 @@ public class GameSwitcher : MonoBehaviour {
     #endregion
 
     void UpdateGames() {
-		// The hash covers ChallengeIDs only, in order. A change to turn number or turn player
-		// alone does not rebuild the rows.
+		// The hash covers ChallengeIDs with turn number, turn player and turn side, in order. A
+		// change to any of them rebuilds the rows.
 		var hashBefore = GetGamesHash(games);
 		// The current match is excluded only when both PlayingScenario and PlayingGamesList are
 		// set.
@@ -287,9 +287,9 @@ public class GameSwitcher : MonoBehaviour {
 			return string.Empty;
 		}
 		if(games.Count == 1) {
-			return games[0].ChallengeID.ToString();
+			return games[0].ChallengeID + ":" + games[0].TurnNum + ":" + games[0].TurnPlayer + ":" + games[0].TurnSide;
 		}
-		return games.Select(x => x.ChallengeID.ToString()).Aggregate((a, b) => a + "," + b);
+		return games.Select(x => x.ChallengeID + ":" + x.TurnNum + ":" + x.TurnPlayer + ":" + x.TurnSide).Aggregate((a, b) => a + "," + b);
 	}
 	
 	/*
