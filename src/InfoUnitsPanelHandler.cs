@@ -247,6 +247,8 @@ public class InfoUnitsPanelHandler : MonoBehaviour
 				{
 					busy = true;
 					lastPanelOn = null;
+					Panel_Rules.GetComponent<vWinInfoRules>().Close();
+					unitListPanelBOOK.SetActive(false);
 					StartCoroutine(StopBusy());
 				}
 			}
