@@ -156,12 +156,12 @@ public class ItemListPanelHandler : MonoBehaviour
 			print(itemsToLoad[i].Name + ": NAME ");
 			objectTemp.itemReference = itemsToLoad[i];
 			// A limit of 0 disables clamping. Example: width 400, factor 0.5 gives 200; with a
-			// limit of 150 the scale becomes 150 / 400 = 0.375.
+			// limit of 150 the size becomes 400 * 150 / 400 = 150.
 			if (limitXSize != 0f && tempSprite.localSize.x * scaleFactor > limitXSize)
 			{
 				float scaleX = limitXSize / tempSprite.localSize.x;
 				float scaleY = scaleX;
-				tempSprite.transform.localScale = new Vector3(scaleX, scaleY, 1f);
+				tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleX, tempSprite.localSize.y * scaleY, 1f);
 			}
 			else
 			{
