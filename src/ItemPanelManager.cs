@@ -66,6 +66,9 @@ public class ItemPanelManager : MonoBehaviour {
 		int count = 0;
 		
 		for(int i=0; i<tagArray.Count; i++){
+			if(usedItems.Contains(tagArray.Item(i).Attributes[attributeName].Value)){
+				continue;
+			}
 			if(itemName=="MAPTILE" || itemName=="MAPBUILDING"){
 				tempItem = (GameObject) Instantiate(item, new Vector3(itemList.transform.position.x, itemList.transform.position.y, itemList.transform.position.z), Quaternion.identity);
 				tempItem.transform.parent = itemList.transform;
@@ -101,7 +104,7 @@ public class ItemPanelManager : MonoBehaviour {
 				tempLabel.text = tempSprite.spriteName;
 				// The label sits half the sprite height below the item's y, plus labelOffset; a
 				// 32-high sprite moves it 16 down.
-				tempLabel.transform.localPosition = new Vector3(items[i].transform.position.x + labelOffset.x, (items[count].transform.position.y + labelOffset.y) - (tempSprite.localSize.y/2), items[i].transform.position.z);
+				tempLabel.transform.localPosition = new Vector3(tempItem.transform.position.x + labelOffset.x, (items[count].transform.position.y + labelOffset.y) - (tempSprite.localSize.y/2), tempItem.transform.position.z);
 				
 				//ADD INFO ATTRIBUTE TO THE INFOPANEL
 				if(attributeName2=="WIDTH"){
@@ -115,13 +118,13 @@ public class ItemPanelManager : MonoBehaviour {
 					
 					// BroadcastMessage reaches the item and all its children, while SetCost below
 					// goes only to the item's own components.
-					items[i].gameObject.BroadcastMessage("SetSize",tempVec);
+					tempItem.gameObject.BroadcastMessage("SetSize",tempVec);
 				}
 				else if(attributeName2=="COST"){
 					int tempCost = int.Parse(tagArray.Item(i).Attributes[attributeName2].Value);
 					
-					items[i].SendMessage("SetCost",tempCost);	
-					items[i].SendMessage("SetName",tempSprite.spriteName);					
+					tempItem.SendMessage("SetCost",tempCost);	
+					tempItem.SendMessage("SetName",tempSprite.spriteName);					
 				}
 
 				XmlNodeList nodeArray = tagArray.Item(i).ChildNodes;
