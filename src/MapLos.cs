@@ -83,8 +83,8 @@ public class MapLink
         this.source = source;
         this.destination = destination;
         this.type = type;
-        // The delta runs from destination to source: source minus destination.
-        this.delta = this.source.Position - this.destination.Position;
+        // The delta runs from source to destination: destination minus source.
+        this.delta = this.destination.Position - this.source.Position;
     }
 
     public void LoadFromXml(System.Xml.XmlNode rootNode)
