@@ -686,6 +686,7 @@ public class MenuManager : MonoBehaviour {
             }
             else
             {
+                armyP.SetNationality("GER");
                 boxToOpen = recruitBoxPanelSide1;
                 boxToClose = recruitBoxPanelSide2;
                 SwapBoxes();
@@ -769,6 +770,7 @@ public class MenuManager : MonoBehaviour {
             }
             else
             {
+                armyP.SetNationality("GE2");
                 boxToOpen = recruitBoxPanelSide1;
                 boxToClose = recruitBoxPanelSide2;
                 SwapBoxes();
@@ -2118,6 +2120,7 @@ public class MenuManager : MonoBehaviour {
                 List<RecruitmentTile> recruitTilesFromRepo = XmlGameEntity.GetAllFromRepository<RecruitmentTile>(true, false);
                 List<RecruitmentTile> temp1 = recruitTilesFromRepo.FindAll(x=>x.PlayerSide == recHandler.panelSide);
                 temp1 = temp1.FindAll(x=> x.Nationality == recHandler.panelNation.ToString());
+                temp1 = temp1.FindAll(x => x.VisibleInEditor == true);
                 recHandler.LoadItems(temp1);
                 lastRecListPanel = null;
             }
@@ -2301,13 +2304,14 @@ public class MenuManager : MonoBehaviour {
     }
 
     /// <summary>
-    /// Slides a single panel out by 517 with no replacement. Only recruitList1_1Panel also closes
-    /// the recruit box.
+    /// Slides a single panel out by 517 with no replacement. Any recruit list also closes the
+    /// recruit box.
     /// </summary>
     void ClosePanel(GameObject actualP){
 		print ("IN CLOSE");
        
-		if(actualP == recruitList1_1Panel){
+		if(actualP == recruitList1_1Panel || actualP == recruitList1_2Panel || actualP == recruitList2_1Panel ||
+            actualP == recruitList2_2Panel){
             actualP.SendMessage("ClearItems");
 			if (recruitBoxPanelSide1.activeSelf) {
                 iTween.MoveTo(recruitBoxPanelSide1, iTween.Hash("position", (recruitBoxPanelSide1.transform.position) + new Vector3(289f, 854f, 100f), "islocal", true, "time", 1, "easetype", "easeOutQuad", "oncompletetarget", this.gameObject, "onComplete", "ClosePanelRecruit"));
