@@ -283,7 +283,7 @@ public class MovementAction : PlayerAction
             next = Consequence_OpportunityFireEvent;
         }
         if (OpportunityActionIndex == 2 && !MovingUnit.IsDestroyed) {
-            next = MovingUnit.MovementEnumerator.EnumerateAsList(true).Find(x => x.Destination == Destination && x.DirectionAfter == DirectionAfter);
+            next = MovingUnit.MovementEnumerator.EnumerateAsList(true).Find(x => x.Destination == Destination && (MovingUnit.Length == 1 || x.DirectionAfter == DirectionAfter));
         }
         // Returned actions are marked partial and linked to this one, so DoAction does not split
         // them again.
@@ -301,15 +301,14 @@ public class MovementAction : PlayerAction
     {
         this.Subject = MovingUnit;
         if (HasBeenDone) return false;
-        if (MovingUnit.HasAssaulted) return base.DoAction(mustRegister);
-        if (MovingUnit.IsDestroyed) return false;
-        sw.Start();
-        PlayerAction next;
-        
         // Captured only on the first run, so undo restores the original count.
         if (MovementsDoneBefore == null) MovementsDoneBefore = MovingUnit.MovementsDone;
         HasMovedBefore = MovingUnit.HasMoved;
         UnitSideBefore = MovingUnit.CurrentSide;
+        if (MovingUnit.HasAssaulted) return base.DoAction(mustRegister);
+        if (MovingUnit.IsDestroyed) return false;
+        sw.Start();
+        PlayerAction next;
         
         // When opportunity actions exist, the partial actions carry out the whole move and this
         // action returns without applying itself.
