@@ -170,7 +170,7 @@ public class MultiplayerManager
         this.FetchCookie();
 
         Auth packet = null;
-        if (errorCode != 0) {
+        if (errorCode == 0) {
             packet = JsonReader.Deserialize<Auth>(bodyText.Trim(new char[] {'[', ']'}));
         }
         if (packet == null) {
@@ -270,7 +270,7 @@ public class MultiplayerManager
 		issueChallengeParams.FileSize = challengeText.Length;
 		string[] serverResponse;
 		serverResponse = Regex.Split(CallServerFunction(ServerFunction.IssueChallenge, issueChallengeParams, challengeText), "\r\n|\r|\n");
-		ErrorCode = int.Parse(serverResponse[0]);
+		if (!int.TryParse(serverResponse[0], out ErrorCode)) ErrorCode = -1;
 		if (ErrorCode == 0) {
 			return true;
 		} else {
@@ -285,7 +285,8 @@ public class MultiplayerManager
 		if (challengeText != null) acceptChallengeParams.FileSize = challengeText.Length;
 		string[] serverResponse;
 		serverResponse = Regex.Split(CallServerFunction(ServerFunction.AcceptChallenge, acceptChallengeParams, challengeText), "\r\n|\r|\n");
-		AcceptChallengeErrorCode = ErrorCode = int.Parse(serverResponse[0]);
+		if (!int.TryParse(serverResponse[0], out ErrorCode)) ErrorCode = -1;
+		AcceptChallengeErrorCode = ErrorCode;
 		if (ErrorCode == 0) {
 			return true;
 		} else {
@@ -335,8 +336,8 @@ public class MultiplayerManager
         serverResponse = Regex.Split(fullServerResponse, "\r\n|\r|\n");
 
         IsDownloadingScenarioInstance = false;
-        ErrorCode = 0;
-        if (!int.TryParse(serverResponse[0], out ErrorCode))
+        ErrorCode = errorCode;
+        if (errorCode == 0 && !int.TryParse(serverResponse[0], out ErrorCode))
             this.DownloadedScenarioInstance = fullServerResponse;
     }
 
@@ -395,8 +396,8 @@ public class MultiplayerManager
         serverResponse = Regex.Split(fullServerResponse, "\r\n|\r|\n");
 
         this.IsDownloadingScenarioInstanceForSwitcher = false;
-        ErrorCode = 0;
-        if (!int.TryParse(serverResponse[0], out ErrorCode))
+        ErrorCode = errorCode;
+        if (errorCode == 0 && !int.TryParse(serverResponse[0], out ErrorCode))
             this.DownloadedScenarioInstanceForSwitcher = fullServerResponse;
     }
 
@@ -451,8 +452,6 @@ public class MultiplayerManager
 
     public string CallServerFunction(ServerFunction function, object parameters = null, string postData = null, ServerCallDelegate callback = null)
     {
-        client = new WebClient();
-        this.AddCookie();
 		
         string getParameters = parameters != null ? '?' + GenerateURLGET(parameters) : string.Empty;
 		
@@ -464,6 +463,8 @@ public class MultiplayerManager
 
 		// make sure there are no two HTTP requests at the same time or it would crash on the phone
 		lock (clientReading_lock) {
+			client = new WebClient();
+			this.AddCookie();
 			try {
 	            if (postData == null)
 	            {
@@ -489,7 +490,6 @@ public class MultiplayerManager
                 }
 				return serverResponse;
 			}
-        }
 
         Debug.Log("Thread " + Thread.CurrentThread.ManagedThreadId + "Received response: " + serverResponse);
 		
@@ -514,6 +514,7 @@ public class MultiplayerManager
         {
 			Debug.Log("Calling callback " + callback);
             callback(errorCode, serverBodyResponse, serverResponse);
+        }
         }
 		
         return serverResponse;
