@@ -38,12 +38,13 @@ public class OpportunityFireAction : PlayerAction
     public Unit Unit { get; private set; }
     public UnitSide UnitSide_Before { get; private set; }
     public bool UnitMustStop_Before { get; private set; }
+    public bool UnitHasMoved_Before { get; private set; }
     public UnitSide Consequence_UnitSide { get; private set; }
 
     public bool Consequence_CanDoAction { get; private set; }
 
     /// <summary>
-    /// Snapshots side and MustStop for undo; allowed only if the side offers opportunity fire and
+    /// Snapshots side, MustStop and HasMoved for undo; allowed only if the side offers opportunity fire and
     /// the unit has not yet acted.
     /// </summary>
     public void RecalculateConsequences()
@@ -52,6 +53,7 @@ public class OpportunityFireAction : PlayerAction
 
         UnitSide_Before = Unit.CurrentSide;
         UnitMustStop_Before = Unit.MustStop;
+        UnitHasMoved_Before = Unit.HasMoved;
 
         Consequence_CanDoAction = Unit.CurrentSide.OpportunityFire != null && !Unit.IsDestroyed
             && !Unit.IsNpc && !Unit.IsActivated && !Unit.HasAssaulted && !Unit.HasFired && !Unit.HasFlipped;
@@ -83,6 +85,7 @@ public class OpportunityFireAction : PlayerAction
         Unit.CurrentSide = UnitSide_Before;
         Unit.HasFlipped = false;
         Unit.MustStop = UnitMustStop_Before;
+        Unit.HasMoved = UnitHasMoved_Before;
 
         return base.UndoAction(mustRegister);
     }
