@@ -98,11 +98,11 @@ public class OrderAction : PlayerAction
 
 		// Arrays are sized from the orders the army has available. Units that already hold an
 		// order grow them when needed, so no existing assignment is dropped.
-		var regularOrders = new Unit[Army.GetOrders(true, true, false, false, false).Count];
+		var regularOrders = new Unit[Math.Min(Army.GetOrders(true, true, false, false, false).Count, MAX_ORDERS_COUNT)];
 		var specialOrders = new Unit[Army.GetOrders(false, false, true, false, false).Count];
 		// One extra bluff slot unless the game state ignores the base bluff order. For example, 1
 		// bluff order from the army plus the base one gives 2 slots.
-		var bluffOrders = new Unit[Army.GetOrders(false, false, false, true, false).Count + (GameState.IgnoreBaseBluffOrder ? 0 : 1)];
+		var bluffOrders = new Unit[Math.Min(Army.GetOrders(false, false, false, true, false).Count + (GameState.IgnoreBaseBluffOrder ? 0 : 1), MAX_BLUFF_ORDERS_COUNT)];
 
 		int nextBluff = 0;
 		int nextSpecial = 0;
