@@ -168,11 +168,14 @@ public class PanelCampaignsDialogStory : UISmartPanel {
 			return;
 		}
 		
-		// A line without a name needs a character already in that slot.
+		// A line without a name uses the character already in that slot, if any.
+		if (currentChar != null) {
 		txtName.text = currentChar.FullName;
 		txtName.color = new Color(currentChar.Color[0] / 255.0f, currentChar.Color[1] / 255.0f,  currentChar.Color[2] / 255.0f);
 		txtName.effectColor = new Color(currentChar.BorderColor[0] / 255.0f, currentChar.BorderColor[1] / 255.0f,
 													 currentChar.BorderColor[2] / 255.0f);
+		
+		}
 		
 		txtDialog.GetComponent<UILabel>().text = line.Sentence;
 		
