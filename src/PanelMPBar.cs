@@ -807,7 +807,8 @@ public class PanelMPBar : MonoBehaviour
 		get
 		{
 			if(selectedChallenge == null) { return null; }
-			return gridScrChallenges.transform.FindChild (selectedChallenge).GetComponent<UISprite>();
+			Transform cell = gridScrChallenges.transform.FindChild (selectedChallenge);
+			return cell != null ? cell.GetComponent<UISprite>() : null;
 		}
 	}
 
@@ -816,7 +817,8 @@ public class PanelMPBar : MonoBehaviour
         get
         {
             if (selectedGame == null) { return null; }
-            return gridScrMyGames.transform.FindChild(selectedGame).GetComponent<UISprite>();
+            Transform cell = gridScrMyGames.transform.FindChild(selectedGame);
+            return cell != null ? cell.GetComponent<UISprite>() : null;
         }
     }
 	
