@@ -151,9 +151,9 @@ public class PanelPurchase : MonoBehaviour
       // emptied so it ends with only its saved option, or none when the saved entry is null.
       army.RemoveAll();
 
-      // The backup's own lists become the live pools here.
-      recruitmentTiles = backup.RecruitmentTiles;
-      recruitmentOptions = backup.RecruitmentOptions;
+      // Copies of the backup's lists become the live pools, so later moves leave the backup intact.
+      recruitmentTiles = backup.RecruitmentTiles.ToList();
+      recruitmentOptions = backup.RecruitmentOptions.ToList();
       selectedSlot = backup.SelectedSlot;
 
       int count = 0;
@@ -1145,6 +1145,8 @@ public class PanelPurchase : MonoBehaviour
       if( button.name == "sprBtnRestart" )
       {
          // Restart rebuilds from the scenario and clears the UNDO history.
+         if( scenario != null && scenario.IsStoryMode )
+            UpdateCampaignRecruitment();
          Init();
       }
 
