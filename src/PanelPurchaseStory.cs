@@ -362,8 +362,8 @@ public class PanelPurchaseStory : MonoBehaviour {
 
     army.RemoveAll();
 
-    recruitmentTiles = backup.RecruitmentTiles;
-    recruitmentOptions = backup.RecruitmentOptions;
+    recruitmentTiles = backup.RecruitmentTiles.ToList();
+    recruitmentOptions = backup.RecruitmentOptions.ToList();
 
     selectedSlot = backup.SelectedSlot;
 
