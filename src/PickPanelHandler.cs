@@ -89,8 +89,8 @@ public class PickPanelHandler : MonoBehaviour
 				// the cap off.
 				if(sr.localSize.x * scaleFactor > limitYSize)
 				{
-					float newScale = limitYSize / sr.localSize.x  * scaleFactor ;
-					sr.transform.localScale = new Vector3(newScale,newScale,1);
+					float newScale = limitYSize / sr.localSize.x;
+					sr.transform.localScale = new Vector3(limitYSize,sr.localSize.y * newScale,1);
 				}else
 				{
 					sr.transform.localScale = new Vector3(sr.localSize.x * scaleFactor,sr.localSize.y * scaleFactor ,1);
