@@ -350,6 +350,7 @@ public class PointsHandler : MonoBehaviour
 	public void SetSide(PlayerSide atSide)
 	{
 		attackSide = atSide;
+		defendSide = atSide == PlayerSide.GERMAN ? PlayerSide.ALLIES : PlayerSide.GERMAN;
 	}
 	
 	/// <summary>
