@@ -474,7 +474,7 @@ public class PositionableBuilding : PositionableItem {
 			
 			// The new Rotation is written before CacheMap so the cached map holds the turned
 			// footprint. A refused turn leaves Rotation and the cache as they were.
-			buildingReference.Rotation = current3DRotation+1;
+			buildingReference.Rotation = (current3DRotation+1)%4;
 			
 			lastRightRot = buildingReference.Rotation;
 			
@@ -555,6 +555,7 @@ public class PositionableBuilding : PositionableItem {
 	public override void SetName(string n){
 		print ("IN SESEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEET NAME " + n);
 		itemName = n;
+		base.itemName = n;
 	}
 	public override void SetSize(Vector2 s)
 	{		
