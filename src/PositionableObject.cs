@@ -159,6 +159,7 @@ public class PositionableObject : PositionableItem {
 	public override void SetName(string n)
 	{
 		itemName = n;
+		base.itemName = n;
 	}
 	
 	public override void SetSize(Vector2 s)
