@@ -87,7 +87,7 @@ public class PositionableUnit : PositionableItem {
         // these methods silently ends the chain.
         if(itemBusy==false){
 			itemBusy = true;
-            // Non-square counters also shift ±0.07 on x and z while lifting, with the sign
+            // Non-square counters at even facings also shift ±0.07 on x and z while lifting, with the sign
             // alternating by facing. The 2x3 case uses the opposite signs to the wide case and is
             // reached only when size.x < size.y.
             if(size.x == size.y){
@@ -97,7 +97,11 @@ public class PositionableUnit : PositionableItem {
 					
         else if(size.x > size.y)
         {
-                if (rotat3D.DirectionValue == 0)
+                if (rotat3D.DirectionValue % 2 != 0)
+                {
+                    iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0, 0.1f, 0), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationItem", "time", 0.1f));
+                }
+                else if (rotat3D.DirectionValue == 0)
                 {
                     iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(-0.07f, 0.1f, -0.07f), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationItem", "time", 0.1f));
              
@@ -120,7 +124,11 @@ public class PositionableUnit : PositionableItem {
            }
         else if(size.x == 2f && size.y == 3f)
         {
-            if (rotat3D.DirectionValue == 0)
+            if (rotat3D.DirectionValue % 2 != 0)
+            {
+                iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0, 0.1f, 0), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationItem", "time", 0.1f));
+            }
+            else if (rotat3D.DirectionValue == 0)
             {
                 iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0.07f, 0.1f, 0.07f), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationItem", "time", 0.1f));
               
@@ -175,7 +183,11 @@ public class PositionableUnit : PositionableItem {
 
             else if (size.x > size.y)
             {
-                if (rotat3D.DirectionValue == 0)
+                if (rotat3D.DirectionValue % 2 != 0)
+                {
+                    iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0, 0.1f, 0), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationReverseItem", "time", 0.1f));
+                }
+                else if (rotat3D.DirectionValue == 0)
                 {
                     iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(-0.07f, 0.1f, -0.07f), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationReverseItem", "time", 0.1f));
                 }
@@ -194,7 +206,11 @@ public class PositionableUnit : PositionableItem {
             }
             else if (size.x == 2f && size.y == 3f)
             {
-                if (rotat3D.DirectionValue == 0)
+                if (rotat3D.DirectionValue % 2 != 0)
+                {
+                    iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0, 0.1f, 0), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationReverseItem", "time", 0.1f));
+                }
+                else if (rotat3D.DirectionValue == 0)
                 {
                     iTween.MoveTo(base.gameObject, iTween.Hash("position", base.transform.position + new Vector3(0.07f, 0.1f, 0.07f), "oncompletetarget", base.gameObject, "easetype", "linear", "oncomplete", "RotationReverseItem", "time", 0.1f));
                 }
@@ -248,9 +264,9 @@ public class PositionableUnit : PositionableItem {
 	}
 	void RotationDoneReverse()
 	{
-        // Rounded Euler y is always in [0, 360), so a -90 turn from 0 reads as 270. Only multiples
-        // of 90 are mapped; any other angle leaves rotat3D unchanged before the busy flag is
-        // cleared.
+        // Rounded Euler y is always in [0, 360), so a -90 turn from 0 reads as 270. Multiples
+        // of 90 are mapped directly; any other angle is mapped to the nearest 45-degree step
+        // before the busy flag is cleared.
         EffectManagerEditor.instance.PlayEffect(EffectEnum.BuildingDrop, base.transform.position);
         int calculatedDir = Mathf.RoundToInt(base.transform.rotation.eulerAngles.y);
 
@@ -267,6 +283,8 @@ public class PositionableUnit : PositionableItem {
         }
         else if (calculatedDir == 270)
             rotat3D = new Direction45(6);
+        else
+            rotat3D = new Direction45(Mathf.RoundToInt(calculatedDir / 45f) % 8);
         itemBusy = false;
 	}
 	
@@ -448,6 +466,7 @@ public class PositionableUnit : PositionableItem {
 	{
         print("IN SESEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEEET NAME " + n);
 		itemName = n;
+		base.itemName = n;
 	}	 
 	
 	
