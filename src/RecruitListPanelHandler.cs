@@ -93,9 +93,9 @@ public class RecruitListPanelHandler : MonoBehaviour
 			for(int i = 0 ; i < tiles.Count; i++)
 			{
 				print("LOAD TILE " + tiles[i].Name);
-				// This is a substring test. A used name that contains this tile's name hides the
-				// tile as well.
-				if(tiles[i].VisibleInEditor && !usedItems.Exists(n => n.Contains(tiles[i].Name))) // load only item visible in editor
+				// This is an exact name test. Only a used name equal to this tile's name hides the
+				// tile.
+				if(tiles[i].VisibleInEditor && !usedItems.Contains(tiles[i].Name)) // load only item visible in editor
 				{
 						tempItem = (GameObject)Instantiate(item,
 								itemList.transform.position,
