@@ -78,7 +78,7 @@ public class RecruitPanelHandler : MonoBehaviour
     // actualIndex before the add, so list position and tile ID stay the same.
     recruitTiles.Add(temp.GetComponent<RecruitTileHandler>());
     recruitTiles[actualIndex].SetOption(spriteName, side, actualIndex, cost, recAreas, panelSizeLimit, this);
-    ScenarioCreator.instance.AddRecruitTile(new RecruitmentTile());
+    ScenarioCreator.instance.AddRecruitTile(new RecruitmentTile(){Src = spriteName});
     UpdateRecruitPoint(ScenarioCreator.instance.editorScenario.GameState.Armies[(int)currentPanelSide].AvailablePoints);
     actualIndex ++;
   }
