@@ -118,12 +118,13 @@ public class RecruitmentTile : XmlGameEntity
 
 
     /// <summary>
-    /// Drops the slot and unit caches so the next read rescans the children.
+    /// Drops the slot, option and unit caches so the next read rescans the children.
     /// </summary>
     protected override void OnCache()
     {
         base.OnCache();
         recruitmentSlotsCache = null;
+        recruitmentOptionsCache = null;
         unitsCache = null;
     }
 }
