@@ -478,6 +478,8 @@ public class ScenarioCreator : MonoBehaviour {
 		{
 
 			print("MAP SQUARE IS NULL");
+
+			return null;
 		}
 
 		if(theBuilding != null)
@@ -490,6 +492,8 @@ public class ScenarioCreator : MonoBehaviour {
 		{
 
 			print("REF WAS NULL");
+
+			return null;
 		}
 
 		print("position NOT NULL " + mSquare.Position);
@@ -551,6 +555,8 @@ public class ScenarioCreator : MonoBehaviour {
 		{
 		
 			print("SQUARE NOT FOUND");
+
+			return null;
 			
 			
 		}
