@@ -136,7 +136,7 @@ public class SelectOptionPanelHandler : MonoBehaviour {
 			optionList.Add(go);
 
 			OptionSelectable op = go.GetComponentInChildren<OptionSelectable>();
-			op.optionSprite.spriteName = recOption.Name;
+			op.optionSprite.spriteName = recOption.Src;
 			if(recOption.PlayerSide == PlayerSide.GERMAN)
 			{
 				op.optionSprite.atlas = MenuManager.instance.GetAtlas(AtlasEnum.CounterGER);
