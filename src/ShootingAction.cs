@@ -280,7 +280,7 @@ public class ShootingAction : PlayerAction {
 	public int Consequence_Probability {
 		get {
 			if (Weapon.IsSniper)
-				return Math.Min(100, Math.Max(0, (int)(100f + (AttackerModifiersSum - 1 - 1) * (100f / 6f))));
+				return Math.Min(100, Math.Max(0, (int)(100f + (AttackerModifiersSum - 1 - 2) * (100f / 6f))));
 			else
 				return Math.Min(100, Math.Max(0, (int)((7 - DefenderModifiersSum + AttackerModifiersSum) * (100f / 6f))));
 		}
@@ -316,7 +316,7 @@ public class ShootingAction : PlayerAction {
 			|| FireOnTheMoveModifier == null || FireOnTheMoveModifier.Count == 0;
 		Consequence_ShooterHasFiredOnTheMove = ShooterHasFiredOnTheMoveBefore
 			|| FireOnTheMoveModifier != null && FireOnTheMoveModifier.Count > 0;
-		Consequence_ShooterHasFiredWithConsumables = Consequence_ShooterHasFiredWithConsumables || Weapon.IsConsumable;
+		Consequence_ShooterHasFiredWithConsumables = ShooterHasFiredWithConsumablesBefore || Weapon.IsConsumable;
 		Consequence_TargetStickyBombs = TargetStickyBombsBefore;
 		Consequence_TargetStickyBombers = TargetStickyBombersBefore;
 
@@ -452,6 +452,8 @@ public class ShootingAction : PlayerAction {
 		ShooterMustStopBefore = Shooter.MustStop;
 		ShooterSideBefore = Shooter.CurrentSide;
 		ShooterHasFiredWithConsumablesBefore = Shooter.HasFiredWithConsumables;
+		ShooterHasFiredBefore = Shooter.HasFired;
+		ShooterHasFiredOnTheMoveBefore = Shooter.HasFiredOnTheMove;
 		ShooterDirectionBefore = Shooter.Direction;
 
 		RecalculateConsequences();
@@ -527,6 +529,10 @@ public class ShootingAction : PlayerAction {
 		Target.CurrentSide = TargetSideBefore;
 		Target.Square = TargetSquareBefore;
 		Target.SuppressedCount = TargetSuppressedCountBefore;
+		if (Weapon.IsStickyBomb) {
+			Target.StickyBombs = TargetStickyBombsBefore;
+			Target.StickyBombers = TargetStickyBombersBefore;
+		}
 		foreach (var attackerModifier in AttackerModifiers) {
 			if (attackerModifier.IsEditable && attackerModifier.Count > 0 && attackerModifier.RecruitmentOption != null) {
 				attackerModifier.RecruitmentOption.Count += attackerModifier.Count;
