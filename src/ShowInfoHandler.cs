@@ -100,6 +100,7 @@ public class ShowInfoHandler : MonoBehaviour {
         foreach(Transform child in skillList.transform) {
             GameObject.Destroy(child.gameObject);
         }
+        skillList.transform.DetachChildren();
         nameLab.text = unitName;
         infoLab.text = info;
 

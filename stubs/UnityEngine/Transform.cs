@@ -92,6 +92,7 @@ namespace UnityEngine
 			bool now = go.activeInHierarchy;
 			if (was != now) { if (now) Engine.Activate(go); else Engine.Deactivate(go); }
 		}
+		public void DetachChildren() { foreach (Transform c in m_children.ToArray()) c.SetParent(null, true); }
 		public Transform root { get { Transform t = this; while (t.m_parent != null) t = t.m_parent; return t; } }
 		public int childCount { get { return m_children.Count; } }
 		public Transform GetChild(int index)
