@@ -47,6 +47,7 @@ public class StickyBombAction: PlayerAction
 	}
 
 	public UnitWeapon[] StickyBombsBefore { get; set; }
+	public Unit[] StickyBombersBefore { get; set; }
 	public bool MustStopBefore { get; set; }
 	public bool Consequence_MustStop { get; set; }
 
@@ -104,6 +105,7 @@ public class StickyBombAction: PlayerAction
 		var stickyBombs = Target.StickyBombs != null ? Target.StickyBombs.ToList() : new System.Collections.Generic.List<UnitWeapon>(1);
 		stickyBombs.Add(Weapon);
 
+		StickyBombersBefore = Target.StickyBombers;
 		var stickyBombers = Target.StickyBombers != null ? Target.StickyBombers.ToList() : new System.Collections.Generic.List<Unit>(1);
 		stickyBombers.Add(Bomber);
 
@@ -125,6 +127,7 @@ public class StickyBombAction: PlayerAction
 	public override bool UndoAction(bool mustRegister)
 	{
 		Target.StickyBombs = StickyBombsBefore;
+		Target.StickyBombers = StickyBombersBefore;
 		Bomber.MustStop = MustStopBefore;
 		if(Weapon.RecruitmentOption != null)
 		{
