@@ -39,12 +39,19 @@ public class ThreadManager : MonoBehaviour
                 Debug.Log("THREADMANAGER - Found New Task");
                 // Runs a snapshot of the list, so tasks added during the loop wait for a later
                 // frame. Each task is removed after it runs.
-                ThreadManagerTask[] ArrayTasks = Tasks.ToArray();
+                ThreadManagerTask[] ArrayTasks;
+                lock (tasksLock)
+                {
+                    ArrayTasks = Tasks.ToArray();
+                }
 
                 foreach (ThreadManagerTask task in ArrayTasks)
                 {
                     task();
-                    Tasks.Remove(task);
+                    lock (tasksLock)
+                    {
+                        Tasks.Remove(task);
+                    }
                 }
             }
         }
