@@ -143,13 +143,13 @@ public class UnitListPanelManager : MonoBehaviour
                 if (limitXSize != 0)
                 {
                     // The cap applies when the width scaled by scaleFactor is too wide. With width
-                    // 200, factor 0.5 and limit 80, 100 > 80, so both axes get 80 / 200 = 0.4 and
-                    // the aspect ratio is kept.
+                    // 200, factor 0.5 and limit 80, 100 > 80, so both axes get 80 / 200 = 0.4 of the
+                    // size and the aspect ratio is kept.
                     if (tempSprite.localSize.x * scaleFactor > limitXSize)
                     {
                         float f = limitXSize / tempSprite.localSize.x;
                         float g = f;
-                        tempSprite.transform.localScale = new Vector3(f, g, 1);
+                        tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
                     }
                     else tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleFactor, tempSprite.localSize.y * scaleFactor, 1);
                 }
@@ -273,7 +273,7 @@ public class UnitListPanelManager : MonoBehaviour
                         {
                             float f = limitXSize / tempSprite.localSize.x;
                             float g = f;
-                            tempSprite.transform.localScale = new Vector3(f, g, 1);
+                            tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
                         }
                         else tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleFactor, tempSprite.localSize.y * scaleFactor, 1);
                     }
@@ -367,7 +367,7 @@ public class UnitListPanelManager : MonoBehaviour
                 {
                     float f = limitXSize / tempSprite.localSize.x;
                     float g = f;
-                    tempSprite.transform.localScale = new Vector3(f, g, 1);
+                    tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
                 }
                 else tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleFactor, tempSprite.localSize.y * scaleFactor, 1);
             }
@@ -395,7 +395,7 @@ public class UnitListPanelManager : MonoBehaviour
 	/// <summary>
 	/// Purchase cards are linked through BuyableUnit, not SelectableUnit. Width is always fitted to
 	/// limitXSize with the same factor on both axes, whatever scaleFactor is. A 160 wide sprite
-	/// with a limit of 80 gets 0.5.
+	/// with a limit of 80 gets 0.5 of its size.
 	/// </summary>
 	public void LoadItemsToBuy(List<Unit> unitList){
 		
@@ -434,7 +434,7 @@ public class UnitListPanelManager : MonoBehaviour
 
             float f = limitXSize / tempSprite.localSize.x;
             float g = f;
-            tempSprite.transform.localScale = new Vector3(f, g, 1);
+            tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
             items.Add(tempItem);
 
             BuyableUnit bUnit = tempSprite.GetComponent<BuyableUnit>();
@@ -487,7 +487,7 @@ public class UnitListPanelManager : MonoBehaviour
                 {
                     float f = limitXSize / tempSprite.localSize.x;
                     float g = f;
-                    tempSprite.transform.localScale = new Vector3(f, g, 1);
+                    tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
                 }
                 else tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleFactor, tempSprite.localSize.y * scaleFactor, 1);
             }
@@ -555,7 +555,7 @@ public class UnitListPanelManager : MonoBehaviour
                 {
                     float f = limitXSize / tempSprite.localSize.x;
                     float g = f;
-                    tempSprite.transform.localScale = new Vector3(f, g, 1);
+                    tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * f, tempSprite.localSize.y * g, 1);
                 }
                 else tempSprite.transform.localScale = new Vector3(tempSprite.localSize.x * scaleFactor, tempSprite.localSize.y * scaleFactor, 1);
             }
