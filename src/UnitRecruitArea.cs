@@ -95,6 +95,10 @@ public class UnitRecruitArea : MonoBehaviour {
 			{
 				OnClearArea();
 			}
+			else
+			{
+				Destroy(tempCounter);
+			}
 			
 		}
 		
