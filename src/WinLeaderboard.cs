@@ -338,6 +338,7 @@ public class WinLeaderboard : UISmartPanel
 		transform.Find("sprBlackener").GetComponent<UISprite>().enabled = true;
 
 		TweenPosition posTween = GetComponent<TweenPosition>();
+		posTween.onFinished.Clear();
 		posTween.PlayForward();
 	}
 	
@@ -345,7 +346,7 @@ public class WinLeaderboard : UISmartPanel
 	{
 		TweenPosition posTween = GetComponent<TweenPosition>();
 		posTween.SetOnFinished(new EventDelegate(delegate() {
-			transform.Find("sprBlackener").GetComponent<UISprite>().enabled = true;
+			transform.Find("sprBlackener").GetComponent<UISprite>().enabled = false;
 		}));
 
 		posTween.PlayReverse();
