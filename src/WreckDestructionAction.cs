@@ -310,6 +310,8 @@ public class WreckDestructionAction : PlayerAction
         ShooterMustStopBefore = Shooter.MustStop;
         ShooterSideBefore = Shooter.CurrentSide;
         ShooterHasFiredWithConsumablesBefore = Shooter.HasFiredWithConsumables;
+        ShooterHasFiredBefore = Shooter.HasFired;
+        ShooterHasFiredOnTheMoveBefore = Shooter.HasFiredOnTheMove;
 
         //refresh all variables with the current game state info
         RecalculateConsequences();
@@ -357,6 +359,7 @@ public class WreckDestructionAction : PlayerAction
         Shooter.HasFiredWithConsumables = ShooterHasFiredWithConsumablesBefore;
 
         Target.CurrentSide = TargetSideBefore;
+        Target.CurrentSide.WreckDamage = TargetWreckDamageBefore;
         Target.Square = TargetSquareBefore;
         Target.SuppressedCount = TargetSuppressedCountBefore;
 
