@@ -57,9 +57,11 @@ public class WreckDestructionActionEnumerator : ActionEnumerator<WreckDestructio
         if (!this.CanShoot(checkContext)) return;
 
         // Every unit is tried, and the per-target checks filter for wrecks.
+        bool stopRequested = false;
         foreach (Unit wreck in Shooter.GameState.Units)
         {
-            GetShootingActionForTarget(wreck, onFoundAction);
+            GetShootingActionForTarget(wreck, (WreckDestructionAction foundAction) => { stopRequested = !onFoundAction(foundAction); return !stopRequested; });
+            if (stopRequested) break;
         }
     }
 
