@@ -71,7 +71,7 @@ public class cArmyLoader {
                     tmpArmy.Units.Add(gameUnit);
                     Settings.DebugLog("LOADED "+gameUnit.UNIT_NAME);
                     
-                    idx++;	
+                    tmp_scenario_unit_id++;	
                     
                     
             	}

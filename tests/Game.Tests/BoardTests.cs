@@ -143,8 +143,8 @@ public class BoardTests
 		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
 		BattleTests.RunUntil(world, "BasicGameStateOrders");
 		EngineHost.RunSeconds(1);
-		TouchDriver.Tap("GERMAN_GE_PAK40_0_3");
-		TouchDriver.Tap("GERMAN_GE_PAK40_0_3");
+		TouchDriver.Tap("GERMAN_GE_PAK40_2_3");
+		TouchDriver.Tap("GERMAN_GE_PAK40_2_3");
 		Assert.Contains("lblName: PaK 40 anti-tank gun.", NGUIDriver.Show());
 	}
 
