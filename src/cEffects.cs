@@ -45,9 +45,9 @@ public class cEffects : MonoBehaviour {
 				if (go.activeSelf)
 				    numActive++;
 			}
-			if (numActive<num) {
+			if (lst.Count<num) {
 				//Clone
-				CreateNewEffects(num-numActive,effectType,lst);
+				CreateNewEffects(num-lst.Count,effectType,lst);
 			}
 			GameObject[] tmp=new GameObject[num];
 			int idx=0;
