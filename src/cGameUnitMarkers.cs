@@ -8,6 +8,8 @@ using System.Collections.Generic;
 public class cGameUnitMarkers : MonoBehaviour {
     private const int MAX_MARKERS = 4;
     private GameObject[] SuppressedMarkers;
+    private Vector3[] restPositions;
+    private List<GameObject> pendingMarkers = new List<GameObject>();
     
 
     private cGameUnit Unit {
@@ -38,6 +40,11 @@ public class cGameUnitMarkers : MonoBehaviour {
     
     }
 
+    void OnEnable () {
+        if (pendingMarkers.Count > 0)
+            StartCoroutine(ShowNewMarkers(new List<GameObject>(pendingMarkers)));
+    }
+
     /// <summary>
     /// Must be called before any other marker method. All markers start hidden.
     /// </summary>
@@ -47,6 +54,9 @@ public class cGameUnitMarkers : MonoBehaviour {
         SuppressedMarkers[1] = transform.FindChild("MODEL_MARKER2").gameObject;
         SuppressedMarkers[2] = transform.FindChild("MODEL_MARKER3").gameObject;
         SuppressedMarkers[3] = transform.FindChild("MODEL_MARKER4").gameObject;
+        restPositions = new Vector3[MAX_MARKERS];
+        for (int k = 0; k < MAX_MARKERS; k++)
+            restPositions[k] = SuppressedMarkers[k].transform.localPosition;
         foreach (GameObject go in SuppressedMarkers)
             go.SetActive(false);
     }
@@ -61,8 +71,9 @@ public class cGameUnitMarkers : MonoBehaviour {
         List<GameObject> list = new List<GameObject>();
         int added = 0;
         for (int k = 0; k < MAX_MARKERS; k++) {
-            if (SuppressedMarkers[k].activeSelf == false) {
+            if (SuppressedMarkers[k].activeSelf == false && !pendingMarkers.Contains(SuppressedMarkers[k])) {
                 list.Add(SuppressedMarkers[k]);
+                pendingMarkers.Add(SuppressedMarkers[k]);
                 added++;
                 if (added == num)
                     break;
@@ -72,6 +83,7 @@ public class cGameUnitMarkers : MonoBehaviour {
     }
 
     public void RemoveAllSuppressionMarkers () {
+        pendingMarkers.Clear();
         for (int k = 0; k < MAX_MARKERS; k++)
             SuppressedMarkers[k].SetActive(false);
     }
@@ -82,10 +94,13 @@ public class cGameUnitMarkers : MonoBehaviour {
     /// </summary>
     private IEnumerator ShowNewMarkers (List<GameObject> list) {
         foreach (GameObject go in list) { 
-            Vector3 pos = go.transform.localPosition;
+            pendingMarkers.Remove(go);
+            Vector3 rest = restPositions[System.Array.IndexOf(SuppressedMarkers, go)];
+            Vector3 pos = rest;
             pos.y += 30;
             go.SetActive(true);
             iTween.Stop(go);
+            go.transform.localPosition = rest;
             iTween.MoveFrom(go, iTween.Hash(
                 "position", pos,
                 "time", 1.5f,
