@@ -98,7 +98,7 @@ public class cGameUnitSound : MonoBehaviour {
 
         // A nonzero pitchMod gives a random pitch within 1 ± pitchMod, so 0.3 gives 0.7 to 1.3.
         if( pitchMod == 0f)
-            audioSources[audioSourceIdx].pitch = 0f;
+            audioSources[audioSourceIdx].pitch = 1f;
         else
             audioSources[audioSourceIdx].pitch = Random.Range( 1f- pitchMod, 1f+ pitchMod); 
 
