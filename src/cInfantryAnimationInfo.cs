@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 public class cInfantryAnimationInfo { 
     public cAbility[] abilities;
@@ -80,15 +81,15 @@ public class cInfantryAnimationInfo {
     }
 
     /// <summary>
-    /// Each node supplies X and Z, and the height is fixed at 1.2. float.Parse uses the current
-    /// culture, so the decimal separator in the data must match it. A missing attribute throws.
+    /// Each node supplies X and Z, and the height is fixed at 1.2. float.Parse uses the invariant
+    /// culture, so the data must use a dot as decimal separator. A missing attribute throws.
     /// </summary>
     void setupMuzzleFlashPosFront(XmlNodeList nodes) {
         muzzleFlashPos_FRONT = new Vector3[nodes.Count];
         int count = 0;
         foreach (XmlNode node in nodes) {
-            float posX = float.Parse(node.Attributes["X"].Value.ToString());
-            float posZ = float.Parse(node.Attributes["Z"].Value.ToString());
+            float posX = float.Parse(node.Attributes["X"].Value.ToString(), CultureInfo.InvariantCulture);
+            float posZ = float.Parse(node.Attributes["Z"].Value.ToString(), CultureInfo.InvariantCulture);
             float posY = 1.2f;
             muzzleFlashPos_FRONT[count] = new Vector3(posX, posY, posZ);
             count++;
@@ -102,8 +103,8 @@ public class cInfantryAnimationInfo {
         muzzleFlashPos_BACK = new Vector3[nodes.Count];
         int count = 0;
         foreach (XmlNode node in nodes) {
-            float posX = float.Parse(node.Attributes["X"].Value.ToString());
-            float posZ = float.Parse(node.Attributes["Z"].Value.ToString());
+            float posX = float.Parse(node.Attributes["X"].Value.ToString(), CultureInfo.InvariantCulture);
+            float posZ = float.Parse(node.Attributes["Z"].Value.ToString(), CultureInfo.InvariantCulture);
             float posY = 1.2f;
             muzzleFlashPos_BACK[count] = new Vector3(posX, posY, posZ);
             count++;
