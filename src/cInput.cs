@@ -651,7 +651,7 @@ public class cInput : MonoBehaviour
 		}
 		else
 		{
-			mc.y = -Settings.ScreenHeightHalf;
+			mc.y = mc.y - Settings.ScreenHeightHalf;
 		}		
 
 		return mc;
