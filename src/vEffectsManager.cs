@@ -1703,15 +1703,18 @@ public class vEffectsManager : MonoBehaviour {
             {
                 x += v;
                 z += v;
+                angle = 135;
             }
             else if (i == 4)
             {
                 z += d;
+                angle = 180;
             }
             else if (i == 5)
             {
                 z += v;
                 x -= v;
+                angle = 225;
             }
             else if (i == 6)
             {
@@ -1722,6 +1725,7 @@ public class vEffectsManager : MonoBehaviour {
             {
                 z -= v;
                 x -= v;
+                angle = 315;
             }
 
             pos = new Vector3(startPos.x + x, 1.8f, startPos.z + z);
@@ -2477,8 +2481,8 @@ public class vEffectsManager : MonoBehaviour {
         float targetRecoilDistance = 0;
         GameObject eff_ground = null;
         string soundImpactName = string.Empty;
-        // Only DAMAGE, KILL and NOTHING set eff_ground; any other result leaves it null for the
-        // impact step.
+        // Only DAMAGE, KILL and NOTHING set eff_ground; any other result leaves it null and no
+        // impact is shown.
         if (result == eCombatResult.DAMAGE || result == eCombatResult.KILL)
         {
 
@@ -2578,7 +2582,7 @@ public class vEffectsManager : MonoBehaviour {
             sniperBullet.SetActive(false);
 
 
-            for (int i = 0; i < 1; i++)
+            for (int i = 0; i < 1 && eff_ground != null; i++)
             {
                 float rndX = UnityEngine.Random.Range(0.5f, 4f);
                 float rndZ = UnityEngine.Random.Range(0.2f, 4f);
