@@ -78,9 +78,9 @@ public class vEffectsManagerAssault :MonoBehaviour {
 		
 		int tagetPathMove=lstMoves.Count>2?lstMoves.Count-2:0;
 		
-		// The start point is the second-to-last path entry, so the path must hold at least two
-		// entries.
-		MapSquare sq=lstMoves[lstMoves.Count-2].Square;
+		// The start point is the second-to-last path entry, or the first entry when the path is
+		// shorter.
+		MapSquare sq=lstMoves[tagetPathMove].Square;
 
 		Vector3 posInThisSquare=mapManager.GetWorldPosition_Units(sq.Position.Micro_y,sq.Position.Micro_x,pars.Attacker.unit.UnitType);
 		
@@ -382,7 +382,7 @@ IEnumerator ApplyResultsAssault(cAssaultParameter pars)
 			//Caso B: difensore ha distrutto l'attaccante
 			else if (pars.assaultAction.Consequence_AttackerSide.IsWreck && pars.Result == eAssaultResult.DefenderWins)
 			{
-				Parent.ActivateWreckForVehicle(killer);
+				Parent.ActivateWreckForVehicle(target);
 			}
 		}
 		
