@@ -3624,6 +3624,7 @@ public class vEffectsManagerFire : MonoBehaviour {
 
         foreach (ShootingAction sa in pars.asa.ActualBlastArea.ShootingActions)
         {
+            SuppressionMarkers = 0;
             eCombatResult result = CheckCombatResult(sa);
             
             target = Settings.GAMEWORLD.GAME_Scenario.GetUnitByUnitInBothArmies(sa.target, false);
