@@ -135,7 +135,7 @@ public class vInfantrySimulator : MonoBehaviour
         Debug.Log("** CREATING GHOST   **");
         Debug.Log("***********************");
 
-        counter++;
+        int id = ++counter;
         AnimateUnit au = unit.GetComponent<AnimateUnit>();
         // The ghost is not created while the unit's own animation is running. The check polls
         // every 0.05 s.
@@ -148,15 +148,15 @@ public class vInfantrySimulator : MonoBehaviour
         // Units of the other side are cloned with the action's source square and the moving unit's
         // direction, own units from the action alone.
         if (unit.unit.PlayerSide != Settings.GAMEWORLD.GAME_Scenario.scenario.GameState.OwnSide)
-            Ghost = unit.GetGhostClone(counter, action.Source, action.MovingUnit.Direction.DirectionValue, action);
+            Ghost = unit.GetGhostClone(id, action.Source, action.MovingUnit.Direction.DirectionValue, action);
         else
-            Ghost = unit.GetGhostClone(counter, action);
+            Ghost = unit.GetGhostClone(id, action);
 
         // da futuri movimenti
         List<MovementData> moves = action.GetPath();
 
         // simulo lo spostamento?
-        vInfantrySimulatorData sd = new vInfantrySimulatorData(counter, Ghost, moves, action);
+        vInfantrySimulatorData sd = new vInfantrySimulatorData(id, Ghost, moves, action);
         SimulateMoveToDestination(sd);
     }
 
