@@ -112,6 +112,7 @@ public class vInfantrySimulatorAI : MonoBehaviour
 		Debug.Log("***********************");
 
 		counter++;
+		int id = counter;
 		AnimateUnit au = unit.GetComponent<AnimateUnit>();
 		// Items and units without AnimateUnit skip the wait.
 		while (!unit.isItem && au != null && au.isAnimating)
@@ -127,7 +128,7 @@ public class vInfantrySimulatorAI : MonoBehaviour
 		List<MovementData> moves = action.GetPath();
 
 		// simulo lo spostamento?
-		vInfantrySimulatorData sd = new vInfantrySimulatorData(counter, Ghost, moves, action);
+		vInfantrySimulatorData sd = new vInfantrySimulatorData(id, Ghost, moves, action);
 		SimulateMoveToDestination(sd);
 	}
 
