@@ -76,7 +76,7 @@ public class vWinEndCampaign : vNguiWindow
 
 		this.lblSUBTITLE.text = campaign.Description;
 		
-		if(campaign.Nationality.ToUpper() == "GER")
+		if(campaign.Nationality != null && campaign.Nationality.ToUpper() == "GER")
 		{
 			this.TextureBackGER.gameObject.SetActive(true);
 			this.TextureBackUSA.gameObject.SetActive(false);
