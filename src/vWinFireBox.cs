@@ -470,7 +470,7 @@ public class vWinFireBox : vNguiWindow
 
         }
 
-        DisplayAttMods(htAttMods);
+        DisplayAttMods(htAttMods, true);
 
         Hashtable htDefMods = new Hashtable();
         foreach (BonusModifier bm in this.assaultAction.DefenderModifiers)
@@ -981,6 +981,9 @@ public class vWinFireBox : vNguiWindow
             down_final_1 = up_label_final[0];
             down_final = down_mod_final;
             up_final_1 = down_label_final[1];
+
+            this.down_label_final[0].gameObject.SetActive(false);
+            this.up_label_final[1].gameObject.SetActive(false);
         }
         else
         {
@@ -988,6 +991,9 @@ public class vWinFireBox : vNguiWindow
             down_final_1 = down_label_final[0];
             down_final = up_mod_final;
             up_final_1 = up_label_final[1];
+
+            this.down_label_final[1].gameObject.SetActive(false);
+            this.up_label_final[0].gameObject.SetActive(false);
         }
         
         //FINAL FIRE ATT VALUE
@@ -1040,14 +1046,14 @@ public class vWinFireBox : vNguiWindow
         this.SetupUnitsTextures();
         this.StopModsAnimation();
 
-        Hashtable htAttMods = new Hashtable();
+        htAttMods = new Hashtable();
         int ammoTot = 0;
 
         //ATT
         htAttMods.Clear();
         
 
-        this.DisplayAttMods(htAttMods);
+        this.DisplayAttMods(htAttMods, true);
 
         //DEF
         Hashtable htDefMods = new Hashtable();
@@ -1067,6 +1073,9 @@ public class vWinFireBox : vNguiWindow
             down_final_1 = up_label_final[0];
             down_final = down_mod_final;
             up_final_1 = down_label_final[1];
+
+            this.down_label_final[0].gameObject.SetActive(false);
+            this.up_label_final[1].gameObject.SetActive(false);
         }
         else
         {
@@ -1074,6 +1083,9 @@ public class vWinFireBox : vNguiWindow
             down_final_1 = down_label_final[0];
             down_final = up_mod_final;
             up_final_1 = up_label_final[1];
+
+            this.down_label_final[1].gameObject.SetActive(false);
+            this.up_label_final[0].gameObject.SetActive(false);
         }
         
         //FINAL FIRE ATT VALUE
@@ -1146,7 +1158,15 @@ public class vWinFireBox : vNguiWindow
                 }
                 else if (bm_1.Type == BonusModifierType.LOS_TERRAIN)
                 {
-                    htAttMods.Add(eFireAttMods.OBSTACLES, bm_1.TotalValue);
+                    if (htAttMods.ContainsKey(eFireAttMods.OBSTACLES))
+                    {
+                        int tmp = System.Convert.ToInt32(htAttMods[eFireAttMods.OBSTACLES].ToString());
+                        htAttMods[eFireAttMods.OBSTACLES] = tmp + bm_1.TotalValue;
+                    }
+                    else
+                    {
+                        htAttMods.Add(eFireAttMods.OBSTACLES, bm_1.TotalValue);
+                    }
                 }
                 else if (bm_1.Type == BonusModifierType.SUPPRESSED_TOKEN)
                 {
