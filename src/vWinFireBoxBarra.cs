@@ -78,6 +78,8 @@ public class vWinFireBoxBarra : vNguiWindow
 		
 		private bool isAI;
 
+		private bool isRolling;
+
 		public bool setupOK;
 		
 		void Start ()
@@ -189,6 +191,8 @@ public class vWinFireBoxBarra : vNguiWindow
 				
 				fireUsedDescription = "Assault";
 				
+				isRolling = false;
+				
 				totAttack = 0;
 				
 				totDefense = 0;
@@ -248,6 +252,8 @@ public class vWinFireBoxBarra : vNguiWindow
 
 				
 				fireUsedDescription = string.Empty;
+				
+				isRolling = false;
 				
 				if (shoot.IsSuppressiveFire == true) {
 						fireUsedDescription = "Suppressive Fire";
@@ -732,6 +738,12 @@ public class vWinFireBoxBarra : vNguiWindow
 		
 		private IEnumerator RollDice (FSMState currentState)
 		{
+				
+				if (this.isRolling) {
+						yield break;
+				}
+				
+				this.isRolling = true;
 				
 				// Cancel is hidden as soon as the roll starts, so a roll cannot be cancelled part
 				// way through.
