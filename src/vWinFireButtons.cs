@@ -1197,7 +1197,10 @@ public class vWinFireButtons : vNguiWindow
         {
             this.HideAllButtons();
         }
-        ChangeSfondo(attacker.unit.PlayerSide);
+        if (attacker != null)
+        {
+            ChangeSfondo(attacker.unit.PlayerSide);
+        }
         this.SetupInactiveMsg(false);
         this.sfondo.gameObject.SetActive(true);
         if(Settings.GAMEWORLD.GAME_Model.lastActionForUndo != null  && !Settings.GAMEWORLD.GAME_Model.gameState.IsTutorial)
@@ -1791,8 +1794,8 @@ public class vWinFireButtons : vNguiWindow
             {
                 basetex = "BW_" + basetex;
             }
-            texture = basetex;
         }
+        texture = basetex;
         return texture;
     }
 
