@@ -589,13 +589,13 @@ public class vWinInfo_Unit : vNguiWindow
             lblSideFront.gameObject.SetActive(true);
             lblSideBack.gameObject.SetActive(true);
             
-            UISprite spr = lblSideFront.transform.FindChild("sprite").GetComponent<UISprite>();
+            UISprite spr = lblSideFront.transform.FindChild("Sprite").GetComponent<UISprite>();
             if (spr != null)
             {
                 spr.gameObject.SetActive(unit.unit.CurrentSide.IsFront);
             }
 
-            spr = lblSideBack.transform.FindChild("sprite").GetComponent<UISprite>();
+            spr = lblSideBack.transform.FindChild("Sprite").GetComponent<UISprite>();
             if (spr != null)
             {
                 spr.gameObject.SetActive(unit.unit.CurrentSide.IsBack);
