@@ -354,6 +354,8 @@ public class vWinOrders : vNguiWindow {
 			}
 		}
 
+		if (script.unit != null)
+			script.unit.unit.Order = null;
 		script.unit = unit;
 		// Numbered token n maps to Order n-1 (token 3 gives Order 2). A bluff token (-1) gives
 		// Order -1.
