@@ -34,6 +34,8 @@ public class vWinTutorialMessage : vNguiWindow
 	
 	private bool UpdateFingerPosition;
 	
+	private int guiStep;
+	
 	private Vector3 fingerPosStart = Vector3.zero;
 	private Vector3 fingerPosEnd = Vector3.zero;
 	private Vector3 fingerTargetPos = Vector3.zero;
@@ -438,7 +440,7 @@ public class vWinTutorialMessage : vNguiWindow
 			posTarget = Settings.GAMEWORLD.GAME_Scenario.MapManager.GetWorldPosition_Square(currentTutorialItem.Mirino_Unit2.Square.Position.Micro_y, currentTutorialItem.Mirino_Unit2.Square.Position.Micro_x); 
 			posshootingUnit = Settings.GAMEWORLD.GAME_Scenario.MapManager.GetWorldPosition_Square(msCurrent.Position.Micro_y, msCurrent.Position.Micro_x); 
 			Vector3 posOrigin = Settings.GAMEWORLD.GAME_Scenario.MapManager.GetWorldPosition_Square(msCurrent.Position.Micro_y, msCurrent.Position.Micro_x); 
-            Vector3 posstopLOS = Settings.GAMEWORLD.GAME_Scenario.MapManager.GetWorldPosition_Square(los_checker.LastCheckedSquare.Position.Micro_y, los_checker.LastCheckedSquare.Position.Micro_x); 
+            Vector3 posstopLOS = (los_checker.LastCheckedSquare != null) ? Settings.GAMEWORLD.GAME_Scenario.MapManager.GetWorldPosition_Square(los_checker.LastCheckedSquare.Position.Micro_y, los_checker.LastCheckedSquare.Position.Micro_x) : posTarget; 
 			Vector3 targetDir = posTarget - posOrigin;
             float angle = Vector3.Angle(targetDir, new Vector3(0,0,1));
 			
@@ -687,6 +689,7 @@ public class vWinTutorialMessage : vNguiWindow
 			goTargetGeneric.gameObject.SetActive(false);
 		}
 		
+		this.guiStep++;
 		this.UpdateFingerPosition = false;
 		this.sprIconTouch.gameObject.SetActive(false);
 		this.sprArrow.gameObject.SetActive(false);
@@ -698,8 +701,14 @@ public class vWinTutorialMessage : vNguiWindow
 	/// </summary>
 	IEnumerator routine_setSpritePosition_Late(eTutorialActionType at, Vector3 startPos, Vector3 endPos, cGameUnit gu, UnitWeapon w, eAbilities fireAbility=eAbilities.normalfire)
 	{
+		int step = this.guiStep;
 		//Loose the first time due to  LoopClamped.
 		yield return new WaitForSeconds (1.0f);
+		
+		if (step != this.guiStep)
+		{
+			yield break;
+		}
 
 		if (at == eTutorialActionType.ORDER)
 		{
