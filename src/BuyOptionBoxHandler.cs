@@ -62,11 +62,11 @@ public class BuyOptionBoxHandler : MonoBehaviour {
 		sprite.spriteName = opt.Name;
 		sprite.MakePixelPerfect();
 		// Example: width 300 with scaleFactor 0.5 gives 150. With limitXSize 100 that is over the
-		// cap, so the scale is a uniform 100/300 ≈ 0.33.
+		// cap, so the size is 300 * 100/300 = 100.
 		if(limitXSize != 0){
 			if(sprite.localSize.x * scaleFactor > limitXSize){
 				float tempScale = limitXSize/sprite.localSize.x;
-				sprite.transform.localScale = new Vector3(tempScale, tempScale, 1);
+				sprite.transform.localScale = new Vector3(sprite.localSize.x * tempScale, sprite.localSize.y * tempScale, 1);
 			}else
 				sprite.transform.localScale = new Vector3(sprite.localSize.x * scaleFactor , sprite.localSize.y * scaleFactor, 1);
 		}
@@ -164,7 +164,7 @@ public class BuyOptionBoxHandler : MonoBehaviour {
 		if(limitXSize != 0){
 			if(sprite.localSize.x * scaleFactor > limitXSize){
 				float tempScale = limitXSize/sprite.localSize.x;
-				sprite.transform.localScale = new Vector3(tempScale, tempScale, 1);
+				sprite.transform.localScale = new Vector3(sprite.localSize.x * tempScale, sprite.localSize.y * tempScale, 1);
 			}else
 				sprite.transform.localScale = new Vector3(sprite.localSize.x * scaleFactor , sprite.localSize.y * scaleFactor, 1);
 		}
