@@ -130,12 +130,12 @@ public class ArmyPanelHandler : MonoBehaviour {
 					sprite.spriteName = unitsArmy[i].FrontSide.Texture_Editor;
 					sprite.MakePixelPerfect();
 					// A limitYSize of 0 turns the cap off. Example: width 400 and scaleFactor 0.3
-					// give 120. With limitYSize 100 that is over the cap, so the scale is
-					// 100/400*0.3 = 0.075.
+					// give 120. With limitYSize 100 that is over the cap, so the size is
+					// 400 * 100/400 = 100.
 					if(limitYSize != 0){
 						if(sprite.localSize.x * scaleFactor > limitYSize){
-							float tempScale = (limitYSize/sprite.localSize.x) * scaleFactor;
-							sprite.transform.localScale = new Vector3(tempScale, tempScale, 1);
+							float tempScale = limitYSize/sprite.localSize.x;
+							sprite.transform.localScale = new Vector3(sprite.localSize.x * tempScale, sprite.localSize.y * tempScale, 1);
 						}
 						else
 						{
@@ -275,12 +275,12 @@ public class ArmyPanelHandler : MonoBehaviour {
 		infoSprite.MakePixelPerfect();
 
 		if(limitYSizeInfoSprite != 0){
-			// Example: height 500 with scaleFactorInfo 0.1 gives 50. With a limit of 40 the scale
-			// becomes 40/500 = 0.08.
+			// Example: height 500 with scaleFactorInfo 0.1 gives 50. With a limit of 40 the height
+			// becomes 500 * 40/500 = 40.
 			if(infoSprite.localSize.y * scaleFactorInfo > limitYSizeInfoSprite ){
 				float tempScale = (limitYSizeInfoSprite/infoSprite.localSize.y);
 				float tempScaleX = tempScale;
-				infoSprite.transform.localScale = new Vector3(tempScaleX, tempScale, 1);
+				infoSprite.transform.localScale = new Vector3(infoSprite.localSize.x * tempScaleX, infoSprite.localSize.y * tempScale, 1);
 			}else{
 				infoSprite.transform.localScale = new Vector3(infoSprite.transform.localScale.x * scaleFactorInfo , infoSprite.transform.localScale.y * scaleFactorInfo, 1);
 			}
