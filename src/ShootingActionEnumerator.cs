@@ -74,9 +74,11 @@ public class ShootingActionEnumerator : ActionEnumerator<ShootingAction>
 			return;
 		}
 
+		bool stopRequested = false;
 		foreach (var enemyUnit in Shooter.EnemyArmy.Units)
 		{
-			GetShootingActionForTarget(enemyUnit, onFoundAction);
+			GetShootingActionForTarget(enemyUnit, (action) => { stopRequested = !onFoundAction(action); return !stopRequested; });
+			if (stopRequested) break;
 		}
 		sw.Stop();
 	}
