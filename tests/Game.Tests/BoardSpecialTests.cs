@@ -49,6 +49,22 @@ public class BoardSpecialTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Showing the Rangers (the ambush button) before they move, then the undo: they are hidden again and yet to move.
+	[Fact]
+	public void UndoingTheAmbushButtonLeavesTheRangersYetToMove()
+	{
+		GAME_WORLD world;
+		cGameUnit unit = Special(out world, "US_RANGERS");
+		Assert.False(unit.unit.HasMoved);
+		Assert.True(NGUIDriver.Click("btnFire5"));
+		Assert.True(unit.unit.HasMoved);
+		EngineHost.RunSeconds(1);
+		Assert.True(NGUIDriver.Click("btnUNDO"));
+		Assert.True(unit.unit.IsAmbushed);
+		Assert.False(unit.unit.HasMoved);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// The tripod button sets the machine gun up (its other side); the undo takes it down again.
 	[Fact]
 	public void TheTripodIsSetUpFromItsButtonAndUndone()
