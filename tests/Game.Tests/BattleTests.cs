@@ -99,6 +99,25 @@ public class BattleTests
 		Assert.Contains("lblTitle_US: ORDER PHASE", NGUIDriver.Show());
 	}
 
+	// An army offering more than ten orders (three stars on each of the five units) gets the ten slots the rules allow.
+	[Fact]
+	public void AnArmyOfferingMoreThanTenOrdersCanStillEndTheOrderPhase()
+	{
+		GAME_WORLD world = StartBattle("TORLETRONEW2");
+		GameState gs = world.GAME_Model.gameState;
+		foreach (Unit u in gs.OwnArmy.Units)
+			u.CurrentSide.OrderStars = 3;
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		RunUntil(world, "BasicGameStateOrders");
+		Assert.Equal(OrderAction.MAX_ORDERS_COUNT, new OrderAction(gs, PlayerSide.ALLIES).Orders.Length);
+
+		Assert.True(NGUIDriver.Click("btnAuto"));
+		Assert.Equal(OrderActionValidation.OK, new OrderAction(gs, PlayerSide.ALLIES).IsValid);
+		Assert.True(NGUIDriver.Click("btnProceed"));
+		EngineHost.RunFrames(2);
+		Assert.Equal(Phase.ACTIVATION, gs.Phase);
+	}
+
 	[Fact]
 	public void OrdersAreRefusedUntilAssignedThenEndTheOrderPhase()
 	{
