@@ -148,5 +148,26 @@ public class BoardTests
 		Assert.Contains("lblName: PaK 40 anti-tank gun.", NGUIDriver.Show());
 	}
 
+	// A token that already holds a unit, given to another unit, takes the first unit's order away.
+	[Fact]
+	public void ATokenGivenToAnotherUnitClearsTheFirstUnitsOrder()
+	{
+		GAME_WORLD world = BattleTests.StartBattle("TORLETRONEW4");
+		Assert.True(NGUIDriver.Click("btn_OK_MISSION"));
+		BattleTests.RunUntil(world, "BasicGameStateOrders");
+		EngineHost.RunSeconds(1);
+		cGameUnit rangers = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.name == "ALLIES_US_RANGERS_0_11");
+		cGameUnit riflemen = world.OwnArmy.Units.Cast<cGameUnit>().Single(u => u.name == "ALLIES_US_INF_RIFLEMEN_1_12");
+		TouchDriver.Tap(rangers.name);
+		int? order = rangers.unit.Order;
+		Assert.NotNull(order);
+		scriptButtonOrderType token = world.CIM.NguiWindowsManager.GetWindow(vWinOrders.Name).GetComponentsInChildren<scriptButtonOrderType>().Single(t => t.unit == rangers);
+
+		// What a tap on the token, then on the Riflemen, hands the orders window.
+		((vWinOrders)world.CIM.NguiWindowsManager.GetWindow(vWinOrders.Name)).assignOrderToButton(token, riflemen);
+		Assert.Equal(order, riflemen.unit.Order);
+		Assert.Null(rangers.unit.Order);
+	}
+
 	static string State(GAME_WORLD world) { return world.CIM.GameStateBasic.CurrentState.GetType().Name; }
 }
