@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using System.Linq.Expressions;
 using System.Security;
 using System.Security.Permissions;
@@ -970,7 +971,7 @@ public class cGameUnit : cSelectableObject {
                 if (xmlNodeDimension != null)
                 {
                     string Zvalue = xmlNodeDimension.Attributes["Z"].Value.ToString();
-                    DIMENSION_Z = float.Parse(Zvalue);
+                    DIMENSION_Z = float.Parse(Zvalue, CultureInfo.InvariantCulture);
 
                     Vector3 sc = gameObject.transform.localScale;
                     sc.z = DIMENSION_Z;
@@ -979,8 +980,8 @@ public class cGameUnit : cSelectableObject {
 
                 XmlNode xmlNodeTurretPos = xmlUnitData.SelectSingleNode("//UNIT[@NAME='" + unit.Name + "']/TURRETLOCALPOS");
 
-                float xx = float.Parse(xmlNodeTurretPos.Attributes["X"].Value.ToString());
-                float zz = float.Parse(xmlNodeTurretPos.Attributes["Z"].Value.ToString());
+                float xx = float.Parse(xmlNodeTurretPos.Attributes["X"].Value.ToString(), CultureInfo.InvariantCulture);
+                float zz = float.Parse(xmlNodeTurretPos.Attributes["Z"].Value.ToString(), CultureInfo.InvariantCulture);
 
                 Vector3 pos = Tank_Turret.transform.localPosition;
                 pos.x = xx;
@@ -993,8 +994,8 @@ public class cGameUnit : cSelectableObject {
 
                 if (xmlNodeTurretSCALE != null)
                 {
-                    float scx = float.Parse(xmlNodeTurretSCALE.Attributes["SCALEX"].Value.ToString());
-                    float scy = float.Parse(xmlNodeTurretSCALE.Attributes["SCALEY"].Value.ToString());
+                    float scx = float.Parse(xmlNodeTurretSCALE.Attributes["SCALEX"].Value.ToString(), CultureInfo.InvariantCulture);
+                    float scy = float.Parse(xmlNodeTurretSCALE.Attributes["SCALEY"].Value.ToString(), CultureInfo.InvariantCulture);
 
                     Tank_Turret.transform.localScale = new Vector3(scx, scy, 1);
                 }
@@ -1003,8 +1004,8 @@ public class cGameUnit : cSelectableObject {
 
                 if (xmlNodeMG != null)
                 {
-                    xx = float.Parse(xmlNodeMG.Attributes["X"].Value.ToString());
-                     zz = float.Parse(xmlNodeMG.Attributes["Z"].Value.ToString());
+                    xx = float.Parse(xmlNodeMG.Attributes["X"].Value.ToString(), CultureInfo.InvariantCulture);
+                     zz = float.Parse(xmlNodeMG.Attributes["Z"].Value.ToString(), CultureInfo.InvariantCulture);
 
                     MG_LocalPosition = Tank_Turret.transform.localPosition;
                     MG_LocalPosition.x = xx;
@@ -1033,7 +1034,7 @@ public class cGameUnit : cSelectableObject {
             if (xmlNodeDimension != null)
             {
                 string Zvalue = xmlNodeDimension.Attributes["Z"].Value.ToString();
-                DIMENSION_Z = float.Parse(Zvalue);
+                DIMENSION_Z = float.Parse(Zvalue, CultureInfo.InvariantCulture);
 
                 Vector3 sc = gameObject.transform.localScale;
                 sc.z = DIMENSION_Z;
