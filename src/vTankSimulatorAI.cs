@@ -67,11 +67,12 @@ public class vTankSimulatorAI : MonoBehaviour
     private IEnumerator routine_AddUnit(cGameUnit unit, MovementAction action)
     {
         counter++;
+        int id = counter;
         AnimateUnit au = unit.GetComponent<AnimateUnit>();
         while (!unit.isItem && au != null && au.isAnimating)
             yield return new WaitForSeconds(0.05f);
 
-        vInfantrySimulatorData sd = new vInfantrySimulatorData(counter, unit, action.GetPath(), action);
+        vInfantrySimulatorData sd = new vInfantrySimulatorData(id, unit, action.GetPath(), action);
         htUnits.Add(sd.ID, sd);
         sd.TankMovementSimulationStarted = true;
     }
