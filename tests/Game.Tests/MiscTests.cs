@@ -151,6 +151,30 @@ public class MiscTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Closing the campaign board lifts its darkening overlay; opened again, the overlay stays on over the board.
+	[Fact]
+	public void ClosingTheLeaderboardLiftsTheBlackenerAndReopeningKeepsIt()
+	{
+		Play.Start("Leaderboard");
+		ParseStore.Clear();
+		ScoreManager.Window.ParseUserObject = SignUp("anna");
+		Frames(0.5f);
+
+		Assert.True(NGUIDriver.Click("btnLeaderboard"));
+		Frames(2);
+		UISprite blackener = Child(Object.FindObjectOfType<WinLeaderboard>(), "sprBlackener").GetComponent<UISprite>();
+		Assert.True(blackener.enabled);
+
+		Assert.True(NGUIDriver.Click("btnCloseLeaderboard"));
+		Frames(2);
+		Assert.False(blackener.enabled);
+
+		Assert.True(NGUIDriver.Click("btnLeaderboard"));
+		Frames(2);
+		Assert.True(blackener.enabled);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// The store lists the packs at their prices; buying asks the store, which answers unpaid, and a restore finds
 	// nothing, so every pack stays for sale.
 	[Fact]
