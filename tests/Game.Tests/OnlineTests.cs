@@ -157,6 +157,21 @@ public class OnlineTests
 		Assert.Equal("Wrong challenge password.", MultiplayerManager.GetServerMessageDescription(mm.AcceptChallengeErrorCode));
 	}
 
+	// A challenge issued while the server cannot be reached is refused with an error code, not a crash.
+	[Fact]
+	public void AChallengeIssuedWhileTheServerIsUnreachableIsRefused()
+	{
+		MultiplayerManager mm = Connect();
+		string server = mm.BaseHref;
+		mm.BaseHref = "http://127.0.0.1:1/";
+		try
+		{
+			Assert.False(mm.IssueChallenge(new IssueChallenge { GameName = "Hill 112", InitialTurnNum = 1, SidesNum = 2, PlayersNum = 2, ChallengerSide = 1, MiscData = "12$$$<Scenario />" }, "<Scenario />"));
+			Assert.NotEqual(0, mm.ErrorCode);
+		}
+		finally { mm.BaseHref = server; }
+	}
+
 	// The store stand-in answers unpaid: a pack campaign stays to buy, also after the purchase the
 	// store screen starts, while the base game's campaign is open; a pack the store has sold opens.
 	[Fact]
