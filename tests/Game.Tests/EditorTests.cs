@@ -164,6 +164,29 @@ public class EditorTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Step 4: the anti-tank gun's counter is longer than wide; a second rotate, from the odd facing the first one
+	// left, turns it another step, and a third one after that.
+	[Fact]
+	public void ToolPanelRotatesALongCounterAgainFromAnOddFacing()
+	{
+		NewScenario();
+		BuyAndDeploy(5);
+		Unit gun = Edited.Armies[0].Units.Single();
+		PositionableUnit shown = Object.FindObjectsOfType<PositionableUnit>().Single(p => p.unitReference == gun);
+		Assert.NotEqual(shown.size.x, shown.size.y);
+
+		TouchDriver.Tap(tile0X, mapY);
+		EngineHost.RunSeconds(1);
+		Click("rotateButton");
+		Assert.Equal(5, gun.Direction.DirectionValue);
+		Click("rotateButton");
+		Assert.Equal(6, gun.Direction.DirectionValue);
+		Click("rotateButton");
+		Assert.Equal(7, gun.Direction.DirectionValue);
+		Assert.False(shown.itemBusy);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// Step 0: a map tile tapped opens its tool panel; rotate turns the tile a quarter and puts a new tile in its
 	// place in the scenario's map.
 	[Fact]
