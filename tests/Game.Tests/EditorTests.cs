@@ -354,6 +354,24 @@ public class EditorTests
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
+	// Step 5: an aggressivity consequence keeps the amount set on its slider.
+	[Fact]
+	public void AggressivityConsequenceKeepsItsSliderAmount()
+	{
+		NewScenario();
+		BuyAndDeploy();
+		Click("btnForward");
+		Type("conditionType", "ELIMINATE");
+		Click("btnConsequences");
+		Click("checkE7");
+		Type("sliderAggress", "0.3");
+		Click("btnOkEliminate");
+
+		Consequence aggressivity = Edited.ConditionSet.Conditions.Single().Consequences.Single(c => c.Action == ConsequenceAction.AGGRESSIVITY);
+		Assert.Equal(30, aggressivity.Quantity);
+		Assert.Empty(EngineHost.Exceptions);
+	}
+
 	// Multiplayer: 300 recruit points a side; at step 1 a platoon tile picked from each side's tile list goes into
 	// that side's recruit box and army with its units, its cost off the side's points, and leaves the list.
 	[Fact]
