@@ -586,7 +586,7 @@ public class PanelMPBar : MonoBehaviour
         challengesList.result.Remove(challengeToDelete);
         UpdateChallengesList(challengesList);
 
-        multiplayerManager.CallServerFunction(ServerFunction.CancelChallenge, new nc<int>(challenge.ChallengeID));
+        multiplayerManager.CallServerFunction(ServerFunction.CancelChallenge, new CancelChallengeGETParameters<int>(challenge.ChallengeID));
         Refresh();
     }
 

@@ -1,10 +1,10 @@
 /// <summary>
 /// The one GET parameter of a challenge request (CallServerFunction sends each property as name=value).
 /// </summary>
-public class nc<T> {
+public class CancelChallengeGETParameters<T> {
 	public T ChallengeID { get; set; }
 
-	public nc(T challengeID) {
+	public CancelChallengeGETParameters(T challengeID) {
 		ChallengeID = challengeID;
 	}
 }
