@@ -22,7 +22,7 @@ public class BattleEndTests : IDisposable
 	}
 
 
-	// Job 14: the victory condition (TORLETRONEW4: occupy the square two ahead of the hidden Rangers) is met by
+	// The victory condition (TORLETRONEW4: occupy the square two ahead of the hidden Rangers) is met by
 	// their move, the game's own check at the end of the activation ends the battle, the end-of-mission scene
 	// shows the result and leads back to the campaign (ENG_C00, whose first scenario it is).
 	[Fact]
@@ -50,7 +50,7 @@ public class BattleEndTests : IDisposable
 		Assert.Contains("lblPointsTOT: " + gs.OwnArmy.TotalWinPoints.ToString("#,##0"), shown);
 		Assert.True(NGUIDriver.Click("btn_BACK"));
 		EngineHost.RunSeconds(1);
-		// Job 18: the campaign screen shows the scenario's points and opens on the next one, unlocked.
+		// The campaign screen shows the scenario's points and opens on the next one, unlocked.
 		Assert.Equal("Campaign", Application.loadedLevelName);
 		Assert.Equal(gs.OwnArmy.TotalWinPoints.ToString(), GameObject.Find("TORLETRONEW4").transform.Find("lblScenarioPoints").GetComponent<UILabel>().text);
 		Assert.Equal("The Crossroads", GameObject.Find("PanelCampaignsRoot/PanelCampaignsDetail/lblScenarioTitle").GetComponent<UILabel>().text);
@@ -58,7 +58,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 18: the Boot Camp is the US campaign's last scenario: won (three Germans off the board, as an
+	// The Boot Camp is the US campaign's last scenario: won (three Germans off the board, as an
 	// elimination leaves them), the end of the activation ends it, and Back on the end-mission window opens the
 	// end of the campaign, whose prize window opens only on its Back and closes to the main menu.
 	[Fact]
@@ -97,7 +97,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 16: the in-game options over a campaign battle: close plays on, restart reloads the battle
+	// The in-game options over a campaign battle: close plays on, restart reloads the battle
 	// from its start, abandon drops the saved battle and goes back to the campaign.
 	[Fact]
 	public void TheInGameOptionsCloseRestartAndAbandonACampaignBattle()
@@ -192,7 +192,7 @@ public class BattleEndTests : IDisposable
 		return label == null ? null : label.GetComponent<UILabel>().text;
 	}
 
-	// Job 17: the boot-camp tutorial: a click advances the briefing's messages; the step left unread
+	// The boot-camp tutorial: a click advances the briefing's messages; the step left unread
 	// there is the computer's, played on its copy of the game and marked in the battle's too, so its
 	// order phase ends and the own order phase shows the next step's messages.
 	[Fact]
@@ -213,7 +213,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 13: the computer gives its orders to its hero (a personal order) before a unit with a good
+	// The computer gives its orders to its hero (a personal order) before a unit with a good
 	// target, or its order action is invalid and its turn never ends (the boot camp's second turn).
 	[Fact]
 	public void TheComputerRanksItsHerosPersonalOrderAboveAGoodTarget()
@@ -242,7 +242,7 @@ public class BattleEndTests : IDisposable
 
 	static bool Active(string name) { return EngineHost.AllObjects.Any(g => g.name == name); }
 
-	// Job 16: the phase banner names the phase; its help shows the turn sequence with the current
+	// The phase banner names the phase; its help shows the turn sequence with the current
 	// step marked (orders, then activation) and closes again.
 	[Fact]
 	public void ThePhaseBannerAndItsTurnSequenceHelpFollowThePhase()
@@ -272,7 +272,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 16: the unit info window, opened as a right click on a unit opens it (the state's context
+	// The unit info window, opened as a right click on a unit opens it (the state's context
 	// info), describes that unit, infantry or vehicle, and closes with its button.
 	[Fact]
 	public void TheUnitInfoWindowDescribesTheUnitClickedAndCloses()
@@ -295,7 +295,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 16: a double click on the active unit's fire button opens that weapon's info window; it
+	// A double click on the active unit's fire button opens that weapon's info window; it
 	// closes with its button and opens again.
 	[Fact]
 	public void TheWeaponInfoWindowOpensFromTheFireButton()
@@ -316,7 +316,7 @@ public class BattleEndTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 16: a right click on an empty square opens the square info window with its terrain; it
+	// A right click on an empty square opens the square info window with its terrain; it
 	// closes with its button.
 	[Fact]
 	public void TheSquareInfoWindowDescribesTheSquareUnderThePointer()

@@ -61,7 +61,7 @@ public class BattleTests
 		Assert.Contains("lblMBMessage2: Eliminate", shown);
 	}
 
-	// Job 36: a notch of the mouse wheel up zooms the camera in (two pieces stand further apart on the screen),
+	// A notch of the mouse wheel up zooms the camera in (two pieces stand further apart on the screen),
 	// down zooms it out.
 	[Fact]
 	public void TheMouseWheelZoomsTheBoardInAndOut()

@@ -111,7 +111,7 @@ public class BoardTests
 		Assert.True(Vector3.Distance(rig, Camera.main.transform.parent.position) < 0.01f);
 	}
 
-	// Job 36: a drag that starts on the map (a swipe, as FieldMain's input takes it) scrolls the board, in the order
+	// A drag that starts on the map (a swipe, as FieldMain's input takes it) scrolls the board, in the order
 	// phase and in the activation phase.
 	[Fact]
 	public void ADragStartingOnTheMapScrollsTheBoard()
@@ -135,7 +135,7 @@ public class BoardTests
 		Assert.True(Vector3.Distance(a, ScreenPoint(world, sq)) > 50);
 	}
 
-	// Job 36: a double tap on a unit shows its info window.
+	// A double tap on a unit shows its info window.
 	[Fact]
 	public void ADoubleTapOnAUnitShowsItsInfoWindow()
 	{

@@ -37,7 +37,7 @@ public class CampaignTests : System.IDisposable
 		return EngineHost.AllObjects.Any(g => g.name == name && g.GetComponent<UIButton>() != null);
 	}
 
-	// Job 18: list -> campaign detail -> play scenario -> opening dialog -> skip asks for FieldMain
+	// List -> campaign detail -> play scenario -> opening dialog -> skip asks for FieldMain
 	// with the campaign's first scenario as the playing one.
 	[Fact]
 	public void PlayingTheFirstUsCampaignGoesThroughItsDialogToTheBattle()
@@ -85,7 +85,7 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 18: a battle left after the computer's turn (in-game options, main menu) was saved as it
+	// A battle left after the computer's turn (in-game options, main menu) was saved as it
 	// went and is continued at that turn; resigning (confirmed in the message box) drops the save.
 	[Fact]
 	public void AHalfPlayedScenarioIsResumedAndResigningStartsItOver()
@@ -204,7 +204,7 @@ public class CampaignTests : System.IDisposable
 		Utilities.soundManager = new SoundManager(snd.AddComponent<AudioSource>(), snd.AddComponent<AudioSource>());
 	}
 
-	// Job 18 end: the campaign's score and empty ribbon, then Back shows the won prize (checked as
+	// At the campaign's end: its score and empty ribbon, then Back shows the won prize (checked as
 	// the campaign is complete) and closing it returns to the main menu.
 	[Fact]
 	public void TheEndOfACampaignShowsItsScoreThenItsPrizeThenTheMainMenu()
@@ -243,7 +243,7 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 19: the story campaign screen shows the saved story, and Play goes through the opening
+	// The story campaign screen shows the saved story, and Play goes through the opening
 	// dialog to the recruitment, whose army (a platoon, its slots filled from the pool) reaches the battle.
 	[Fact]
 	public void PlayingTheUsStoryCampaignGoesThroughItsDialogToTheBattle()
@@ -332,7 +332,7 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 19: recruiting with gold in the German story's shop (refused when short, buy, undo, redo, an option
+	// Recruiting with gold in the German story's shop (refused when short, buy, undo, redo, an option
 	// for a slot), then Play saves the story and asks for the battle (GER_S_1), where after the own deployment
 	// the computer (the Allies) deploys its infantry on its rows' cover and the orders follow.
 	[Fact]
@@ -381,7 +381,7 @@ public class CampaignTests : System.IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 19 end: a story battle won (the battle itself is FieldMain's) is scored in gold on the
+	// A story battle won (the battle itself is FieldMain's) is scored in gold on the
 	// end-of-mission screen; winning the campaign's last scenario leads on to the campaign's end.
 	[Fact]
 	public void WinningTheLastStoryBattleShowsTheGoldThenTheCampaignEnd()

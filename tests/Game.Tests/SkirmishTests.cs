@@ -92,7 +92,7 @@ public class SkirmishTests : IDisposable
 		return Settings.GAMEWORLD;
 	}
 
-	// Job 20: on the second map the computer deploys its army in its rows (its infantry only on cover)
+	// On the second map the computer deploys its army in its rows (its infantry only on cover)
 	// and the battle goes on to the orders.
 	[Fact]
 	public void OnTheOrchardTheComputerDeploysAndTheBattleGoesOnToTheOrders()
@@ -108,7 +108,7 @@ public class SkirmishTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Job 20: the Farmyard's two houses in the middle rows are side objectives worth the win: the first
+	// The Farmyard's two houses in the middle rows are side objectives worth the win: the first
 	// activation's Grenadiers and hero moved into them win by play, and back on the menu the map shows its best score.
 	[Fact]
 	public void OnTheFarmyardUnitsMovedIntoBothHousesWinAndTheMapShowsItsBestScore()
@@ -156,7 +156,7 @@ public class SkirmishTests : IDisposable
 		});
 	}
 
-	// Jobs 16, 20: John's veteran is the prize of the item: not his before a unit picks the item up (here John, moving onto
+	// John's veteran is the prize of the item: not his before a unit picks the item up (here John, moving onto
 	// it), his after; a shot of his that misses (every roll does, under his suppression markers) offers the reroll, which
 	// is taken: the shot is rolled again, at the cost of the veteran.
 	[Fact]
@@ -204,7 +204,7 @@ public class SkirmishTests : IDisposable
 		Assert.Empty(EngineHost.Exceptions);
 	}
 
-	// Jobs 5, 20: the item on a free square of the Allies' deployment rows; the Riflemen deployed onto it pick it up when
+	// The item on a free square of the Allies' deployment rows; the Riflemen deployed onto it pick it up when
 	// the deployment ends: the event window tells of the prize, the used item leaves the board and the orders follow.
 	[Fact]
 	public void AUnitDeployedOntoTheItemPicksItUpAndTheOrdersFollowTheEvent()
