@@ -252,7 +252,7 @@ public class OrderAction : PlayerAction
 			{
 				if (u != null)
 				{
-					u.Order = -1;
+					u.Order = BLUFF_ORDER;
 				}
 			}
 		}
