@@ -42,7 +42,7 @@ public class vWinDiceCamera : vNguiWindow
         camera3D = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
         camera2D = GameObject.FindGameObjectWithTag("CAMERA2D").GetComponent<Camera>();
         htButtons = new Hashtable();
-        Panel = (UIPanel)transform.GetComponent<UIPanel>();
+        Panel = transform.GetComponent<UIPanel>();
 
         // Sized for six dice, so dice must hold no more than six entries.
         diceStartPos = new Vector3[6];

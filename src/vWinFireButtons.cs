@@ -141,13 +141,13 @@ public class vWinFireButtons : vNguiWindow
 
         this.htButtons = new Hashtable();
         this.Panel = transform.GetComponent<UIPanel>();
-        this.Panel_ModsDuringFire = (UIPanel)this.Panel.transform.FindChild("Panel_ModsDuringFire").GetComponent<UIPanel>();
-        this.Panel_BlastTargets = (UIPanel)this.Panel.transform.FindChild("Panel_BlastTargets").GetComponent<UIPanel>();
-        this.Panel_Sfondo = (UIPanel)this.Panel.transform.FindChild("Panel_Sfondo").GetComponent<UIPanel>();
-        this.Panel_CombatResult = (UIPanel)this.Panel.transform.FindChild("Panel_CombatResult").GetComponent<UIPanel>();
-        this.Panel_DamageMarkers = (UIPanel)this.Panel.transform.FindChild("Panel_DamageMarkers").GetComponent<UIPanel>();
-        this.Panel_Sniper = (UIPanel)this.Panel.transform.FindChild("Panel_Sniper").GetComponent<UIPanel>();
-        this.Panel_BlastFireIndirect = (UIPanel)this.Panel.transform.FindChild("Panel_BlastFireIndirect").GetComponent<UIPanel>();
+        this.Panel_ModsDuringFire = this.Panel.transform.FindChild("Panel_ModsDuringFire").GetComponent<UIPanel>();
+        this.Panel_BlastTargets = this.Panel.transform.FindChild("Panel_BlastTargets").GetComponent<UIPanel>();
+        this.Panel_Sfondo = this.Panel.transform.FindChild("Panel_Sfondo").GetComponent<UIPanel>();
+        this.Panel_CombatResult = this.Panel.transform.FindChild("Panel_CombatResult").GetComponent<UIPanel>();
+        this.Panel_DamageMarkers = this.Panel.transform.FindChild("Panel_DamageMarkers").GetComponent<UIPanel>();
+        this.Panel_Sniper = this.Panel.transform.FindChild("Panel_Sniper").GetComponent<UIPanel>();
+        this.Panel_BlastFireIndirect = this.Panel.transform.FindChild("Panel_BlastFireIndirect").GetComponent<UIPanel>();
         // SetupAll needs the sub-panels found above, and HideAllButtons below needs the widgets
         // that SetupAll fetches.
         this.SetupAll();        

@@ -67,11 +67,11 @@ public class vWinPhase : vNguiWindow
 
     void Start()
     {
-        camera3D = (Camera)GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
-        camera2D = (Camera)GameObject.FindGameObjectWithTag("CAMERA2D").GetComponent<Camera>();
+        camera3D = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+        camera2D = GameObject.FindGameObjectWithTag("CAMERA2D").GetComponent<Camera>();
 
         htButtons = new Hashtable();
-        Panel = (UIPanel)transform.GetComponent<UIPanel>();
+        Panel = transform.GetComponent<UIPanel>();
         Panel_TurnSequence = transform.FindChild("Panel_TurnSequence").GetComponent<UIPanel>();
         SetupButtons();
         HideAllButtons();

@@ -16,9 +16,9 @@ public class vWinReroll : vNguiWindow {
     private FSMState callingState;
 
     void Start() {
-        Panel = (UIPanel)transform.GetComponent<UIPanel>();
-        camera2D = (Camera)GameObject.FindGameObjectWithTag("CAMERA2D").GetComponent<Camera>();
-        camera3D = (Camera)GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
+        Panel = transform.GetComponent<UIPanel>();
+        camera2D = GameObject.FindGameObjectWithTag("CAMERA2D").GetComponent<Camera>();
+        camera3D = GameObject.FindGameObjectWithTag("MainCamera").GetComponent<Camera>();
 
         lblTitle = getLabel("lblTitle");
         lblMessage = getLabel("lblMessage");

@@ -20,7 +20,7 @@ public class vWinRogueStart : vNguiWindow
     
     void Start()
     {
-        Panel = (UIPanel)transform.GetComponent<UIPanel>();
+        Panel = transform.GetComponent<UIPanel>();
 
         // All sprites are looked up under the "winRogueStart" child, which must exist.
         GameObject ParentWin = transform.FindChild("winRogueStart").gameObject;
