@@ -684,7 +684,7 @@ public class cGameUnit : cSelectableObject {
             {
                 if (orderNumber >= 0)
                 {
-                    int orderint = (int)orderNumber.Value;
+                    int orderint = orderNumber.Value;
 
                     string ordin = (orderint + 1).ToString("00");
 
@@ -733,7 +733,7 @@ public class cGameUnit : cSelectableObject {
         }
         else
         {
-            int orderint = (int)orderNumber.Value;            
+            int orderint = orderNumber.Value;            
             unit.Order = orderint;
 
             string orderpath = null;
