@@ -42,17 +42,14 @@ public class AnimateBlast : MonoBehaviour
             {
                 this.amount = this.amount;
             }
-            float num = this.endValue - this.startValue;
-            float num2 = num * this.amount;
-            float num3 = this.startValue + num2;
-            base.gameObject.transform.localScale = this.baseScale * num3;
+            base.gameObject.transform.localScale = this.baseScale * (this.startValue + (this.endValue - this.startValue) * this.amount);
         }
         else
         {
             this.amount = 0f;
-            float num4 = this.endValue;
+            float oldEndValue = this.endValue;
             this.endValue = this.startValue;
-            this.startValue = num4;
+            this.startValue = oldEndValue;
         }
     }
 }
