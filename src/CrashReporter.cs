@@ -12,6 +12,7 @@ public class CrashReporter : MonoBehaviour
 
     public static bool IsRegistered;
     public static int ReportedMessages;
+    public static bool IsSendingManualReport;
 
     public static int Version = 101;
     // Use this for initialization
@@ -32,7 +33,7 @@ public class CrashReporter : MonoBehaviour
     void OnGUI ()
     {
 
-        // GetKey stays true while the keys are held, so this fires repeatedly. The counter set by
+        // GetKey stays true while the keys are held, so this fires repeatedly. The flag set by
         // a manual report blocks the repeats until the save finishes.
         if (Input.GetKey (KeyCode.R) && (Input.GetKey (KeyCode.LeftControl) || Input.GetKey (KeyCode.RightControl))) {
             SendManualReport ();
@@ -61,8 +62,8 @@ public class CrashReporter : MonoBehaviour
             // never throws.
             try {
                 // The counter rises before the check, so counts 1 to 4 are sent and the fifth and
-                // later calls return early.
-                if (++ReportedMessages >= 5) {
+                // later calls return early. A manual report is refused only while another is sending.
+                if (manualReport ? IsSendingManualReport : ++ReportedMessages >= 5) {
                     return;
                 }
 
@@ -70,6 +71,7 @@ public class CrashReporter : MonoBehaviour
                     // A manual report fills the counter until its save completes and resets it to
                     // 0.
                     ReportedMessages = 5;
+                    IsSendingManualReport = true;
                 }
 
                 ParseObject po = new ParseObject (manualReport ? "CrashReportManual" : "CrashReport8");
@@ -114,9 +116,11 @@ public class CrashReporter : MonoBehaviour
                             if (isDone) {
                                 WinMessage.Show("Your report has been sent. Thank you for your help!", true, false, null, null, null, "Heroes of Normandie", false);
                                 ReportedMessages = 0;
+                                IsSendingManualReport = false;
                             } else {
                                 WinMessage.Show("Cannot send your report. Plase check your Internet connection and try again.", true, false, null, null, null, "Heroes of Normandie", false);
                                 ReportedMessages = 0;
+                                IsSendingManualReport = false;
                             }
                         });
                     });
@@ -124,6 +128,10 @@ public class CrashReporter : MonoBehaviour
                     po.SaveAsync();
                 }
             } catch {
+                if (manualReport) {
+                    ReportedMessages = 0;
+                    IsSendingManualReport = false;
+                }
             }
         }
     }

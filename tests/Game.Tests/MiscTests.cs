@@ -313,7 +313,7 @@ public class MiscTests
 	}
 
 	// In any scene started, logged errors and exceptions go to Parse with the player and the scene, Parse's own
-	// connection errors are not reported, and a run sends at most four; Ctrl+R sends a manual report and says so when it is saved.
+	// connection errors are not reported, and a run sends at most four; Ctrl+R, even after those four, sends a manual report and says so when it is saved.
 	[Fact]
 	public void ErrorsAreReportedToParseAtMostFourTimesAndAManualReportIsConfirmed()
 	{
@@ -336,7 +336,6 @@ public class MiscTests
 		Thread.Sleep(200);
 		Assert.Equal(4, Reports("CrashReport8"));
 
-		CrashReporter.ReportedMessages = 0;
 		EngineHost.PressKey(KeyCode.LeftControl);
 		EngineHost.PressKey(KeyCode.R);
 		EngineHost.Frame();
