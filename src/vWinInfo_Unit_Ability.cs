@@ -258,7 +258,16 @@ public class AbilityInfo
         {
             Name = "AMMO";
 
-            isON = u.unit.CurrentSide.Tripod.HasValue ? (bool)u.unit.CurrentSide.Tripod : true;
+            // As for fire on the move, the option is ON while this shot uses some of it.
+            isON = true;
+            if (button != null)
+            {
+                scriptButtonFireType bti = button.GetComponent<scriptButtonFireType>();
+                if (bti != null)
+                {
+                    isON = bti.optionNumberConsumed > 0;
+                }
+            }
 
             MainDescr = "AMMO_INFO";
 
