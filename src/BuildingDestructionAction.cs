@@ -353,6 +353,15 @@ public class BuildingDestructionAction : PlayerAction
         Shooter.HasFiredOnTheMove = ShooterHasFiredOnTheMoveBefore;
         Shooter.HasFiredWithConsumables = ShooterHasFiredWithConsumablesBefore;
 
+        Target.Damage = TargetDamageBefore;
+        if (Consequence_Destroyed)
+        {
+            for (int i = 0; i < Units.Length; i++)
+            {
+                Units[i].SuppressedCount = UnitsSuppressedCountBefore[i];
+            }
+        }
+
         DestructionDiceRolls.UndoAction();
 
         if (!Weapon.IsStickyBomb && Weapon.RecruitmentOption != null)
