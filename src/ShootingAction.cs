@@ -517,6 +517,9 @@ public class ShootingAction : PlayerAction {
 	}
 
 	public override bool UndoAction(bool mustRegister) {
+		// Takes back the kill DoAction credited, while the target still stands as the shot left it.
+		if (Target.IsDestroyed)
+			Shooter.Kills[Target.IsHero ? 3 : (int)Target.UnitType]--;
 		Shooter.CurrentSide = ShooterSideBefore;
 		Weapon.HasFired = false;
 		if (!Weapon.IsStickyBomb) {
