@@ -193,7 +193,7 @@ public class RecruitPanelHandler : MonoBehaviour
   /// new cost of 30 fits because 30 &lt;= 35.
   /// </summary>
   public bool QueryOnContainer(int index, int cost){
-    if(cost <= totalPoints + recruitCosts[index])
+    if(cost <= totalPoints + recruitTiles[index].GetTileReference().Cost)
       return true;
     else{
       // Orange-red tells the designer the cost does not fit; QueryOFF restores green.
