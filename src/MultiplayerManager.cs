@@ -22,7 +22,7 @@ public class MultiplayerManager
 
     static MultiplayerManager instance = null;
 
-    public string BaseHref = "http://www.pbem-server.example/PBEM2/hon_iPad/";
+    public string BaseHref = "https://www.pbem-server.example/PBEM2/hon_iPad/";
 
     PbemCrc32 pbemCrc32 = new PbemCrc32();
 	
