@@ -69,7 +69,7 @@ public class ToolPanelHandler : MonoBehaviour {
     /// <param name="sprite">The selected map's sprite filename.</param>
     /// <param name="en">The tool selected.</param>
     public void SetOptions(GridManager map, Vector3 hitPos, String name, UIAtlas atlas, String sprite, ToolEnum en) {
-        // Rotate is always offered for a map. Only the Hexagon tool hides delete and flip; other
+        // Rotate is always offered for a map. Only the Map tool hides delete and flip; other
         // tools keep those buttons as they were.
         rotateButton.SetActive(true);
         switch (en) {
