@@ -16,7 +16,6 @@ public class RecruitPanelHandler : MonoBehaviour
   public Vector2 panelSizeLimit;
   public PlayerSide currentPanelSide;
   List<RecruitTileHandler> recruitTiles = new List<RecruitTileHandler>();
-  int[] recruitCosts;
   UnitRecruitArea actualArea;
   int actualIndex;
   RecruitTileHandler tileSelected;
